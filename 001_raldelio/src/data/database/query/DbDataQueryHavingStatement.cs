@@ -1,0 +1,27 @@
+using System.Data.SqlClient;
+
+using raldelio.@base;
+
+using raldelio.data.database.feature;
+using raldelio.system.script;
+
+namespace raldelio.data.database.query
+{
+    public class DbDataQueryHavingStatement
+    {
+        #region Properties
+
+        /// <summary>
+        /// Holds one DataExpression and stays null until assigned.
+        /// </summary>
+        private DataExpression myDataExpression;
+
+        public DataExpression DataExpression
+        {
+            get { return myDataExpression; }
+            set { myDataExpression = value; }
+        }
+
+        #endregion Properties
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace cor_bizLibDatabase_blb.connectionKinds.sqlClient {
+    /// <summary>
+    /// SQL client settings. Values are read from option attributes of the configuration.
+    /// </summary>
+    public class ConnectionSettings_SqlClient : raldelio.data.settings.ConnectionSettings {
+        [XmlElement("serverName")]
+        public string ServerName {
+            get {
+                return myConnectionConfiguration?.OptionDetail.GetAttributeStringValue("ServerName");
+            }
+        }
+
+        public raldelio.data.database.DatabaseKind DatabaseKind {
+            get {
+                switch(myConnectionConfiguration) {
+                    case null:
+                    return raldelio.data.database.DatabaseKind.UNKNOWN;
+                    default:
+                    var lDatabaseKindAttributeValue = myConnectionConfiguration.OptionDetail.GetAttributeStringValue("DatabaseKind");
+                    // The parse ignores case. A missing or unparseable value gives UNKNOWN.
+                    // DatabaseKind is not in the repair template, so this depends on what the
+                    // stored configuration already holds.
+                    if(Enum.TryParse<raldelio.data.database.DatabaseKind>(lDatabaseKindAttributeValue, true, out var lDatabaseKind)) {
+                        return lDatabaseKind;
+                    } else {
+                        return raldelio.data.database.DatabaseKind.UNKNOWN;
+                    }
+                }
+            }
+        }
+
+        [XmlElement("connectionString")]
+        public string ConnectionString {
+            get {
+                return myConnectionConfiguration?.OptionDetail.GetAttributeStringValue("ConnectionString");
+            }
+        }
+
+        public ConnectionSettings_SqlClient() : base() { }
+
+        public ConnectionSettings_SqlClient(raldelio.data.connections.ConnectionConfiguration aConnectionConfiguration) : base(aConnectionConfiguration) { }
+
+        protected override void Initialize() {
+            switch(myConnectionConfiguration) {
+                case null:
+                    myConnectionConfiguration = new raldelio.data.connections.ConnectionConfiguration();
+                    break;
+            }
+            // The kind name is always forced to the SQL client name, whatever was passed in.
+            myConnectionConfiguration.ConnectionKindUniqueName = "database$sqlclient";
+            // Unlike the OLE DB settings, the existing option detail is repaired in place against
+            // the template rather than replaced.
+            myConnectionConfiguration.OptionDetail.Repair(new raldelio.data.objects.ObjectDetail {
+                Attributes = new List<raldelio.data.objects.ObjectAttribute> {
+                    new raldelio.data.objects.ObjectAttribute("ServerName", raldelio.data.objects.ObjectAttributeValueType.STRING),
+                    new raldelio.data.objects.ObjectAttribute("ConnectionString", raldelio.data.objects.ObjectAttributeValueType.STRING)
+                }
+            }, null, null);
+        }
+    }
+}

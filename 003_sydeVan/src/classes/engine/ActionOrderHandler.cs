@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+
+using cor_runtime_wdl.application.actions;
+using raldelio.data.objects;
+using raldelio.data.@global;
+using raldelio.data.strings;
+using raldelio.system.tracking;
+using raldelio.data.references;
+
+using pbl_bizLibBpm_blb.classes.actions;
+using cor_bizLibStandard_blb.connectionKinds.fileLocal;
+using sydeVan.projects.bpm;
+
+namespace sydeVan.classes.engine 
+{
+    public class ActionOrderHandler
+    {
+        private String                          vRuntimeFolderPath          = "";
+        private String                          vBpmProjectRootFolderPath   = "";
+        private String                          vEngineId                   = "";
+
+        public  ActionOrderHandler(String aRuntimeFolderPath, String aProjectRootFolderPath, String aEngineId = null)
+        {
+            // A trailing backslash is enforced because order file names are appended directly to
+            // this folder path.
+            this.vRuntimeFolderPath         = aRuntimeFolderPath.GetEndedString("\\");
+            this.vBpmProjectRootFolderPath  = aProjectRootFolderPath; 
+            // A null id means the instance only picks orders not bound to any engine.
+            this.vEngineId                  = aEngineId;
+        }
+
+        public TaskLog  SubmitExecutionOrder(
+            BpmProject                        aBpmProject, 
+            BpmAction                       aBpmAction, 
+            BpmActionProfile                  aBpmActionProfile,
+            String                          aOwner              = null,
+            String                          aEngineInstanceName = null,
+            String                          aVariantKey         = "en")
+        {
+            TaskLog aTaskLog                             = new TaskLog();
+
+            // Nothing is queued and an empty log is returned when no profile can be found from
+            // either argument.
+            if ((aBpmActionProfile == null) && ((aBpmAction == null) || (aBpmAction.ActionProfile == null)))
+                return aTaskLog;
+
+            BpmActionProfile aActionProfile                        = aBpmActionProfile == null ? aBpmAction.ActionProfile : aBpmActionProfile;
+            BpmActionExecutionOrder aOrder                          = new BpmActionExecutionOrder()
+            {
+                                                                            CreationDate                = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"),
+                                                                            Priority                    = aActionProfile != null ? (ActionPriority)aActionProfile.Priority : ActionPriority.Normal,
+                                                                            Owner                       = aOwner,
+                                                                            UserActionProfile           = aActionProfile,
+                                                                            EngineInstanceName          = aEngineInstanceName
+            };
+
+            if (aActionProfile != null)
+            {
+                String aLabel;
+
+                aLabel  = "";
+                // Label lookup order: invariant profile label, then the variant, then the task or
+                // workflow label in the same order; the result is stored under the invariant key
+                // only.
+                aLabel  = aActionProfile.Title.GetLabel("*");
+                if (String.IsNullOrEmpty(aLabel))
+                    aLabel  = aActionProfile.Title.GetLabel(aVariantKey);
+                if (String.IsNullOrEmpty(aLabel))
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                        aLabel = aActionProfile.BusinessTask.Title.GetLabel("*");
+                    else
+                        aLabel = aActionProfile.Workflow.Title.GetLabel("*");
+                if (String.IsNullOrEmpty(aLabel))
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                        aLabel = aActionProfile.BusinessTask.Title.GetLabel(aVariantKey);
+                    else
+                        aLabel = aActionProfile.Workflow.Title.GetLabel(aVariantKey);
+                aOrder.Title = new GlobalObjectAttribute
+                {
+                    Values = new List<GlobalObjectAttributeValue> { new GlobalObjectAttributeValue("*", aLabel) }
+                };
+
+                aLabel  = "";
+                aLabel  = aActionProfile.Description.GetLabel("*");
+                if (String.IsNullOrEmpty(aLabel))
+                    aLabel  = aActionProfile.Description.GetLabel(aVariantKey);
+                if (String.IsNullOrEmpty(aLabel))
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                        aLabel = aActionProfile.BusinessTask.Description.GetLabel("*");
+                    else
+                        aLabel = aActionProfile.Workflow.Description.GetLabel("*");
+                if (String.IsNullOrEmpty(aLabel))
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                        aLabel = aActionProfile.BusinessTask.Description.GetLabel(aVariantKey);
+                    else
+                        aLabel = aActionProfile.Workflow.Description.GetLabel(aVariantKey);
+                aOrder.Description = new GlobalObjectAttribute
+                {
+                    Values = new List<GlobalObjectAttributeValue> { new GlobalObjectAttributeValue("*", aLabel) }
+                };
+            }
+
+            if (aBpmProject != null)
+            {
+                // Build Reference
+                String         aProjectsFolderPath                 = this.vBpmProjectRootFolderPath;
+                aOrder.ProjectReference                            = new InformationReference
+                {
+                    SourceKind                  = InformationReferenceSourceKind.ProjectFileSystem,
+                    FilePath                    = aBpmProject.FilePath.ToLower().Replace(aProjectsFolderPath.ToLower(), "")
+                };
+            }
+            // Calcul ExecutionOrder Path
+            String aResourcePath               = 
+                                                vRuntimeFolderPath +
+                                                (aOrder.Priority.ToString() + '_' +
+                                                aOrder.CreationDate.Replace(" ", "-").Replace(":", "-") + "_" + aActionProfile.Id + "_" + aOrder.EngineInstanceName + ".ord").ToLower(); 
+
+            aTaskLog = aOrder.Save(aResourcePath); 
+
+            return aTaskLog; 
+        }
+
+        public TaskLog  SubmitExecutionOrders(
+            BpmProject                        aBpmProject, 
+            String                          aOwner              = null,
+            String                          aEngineInstanceName = null)
+        {
+            TaskLog aTaskLog             = new TaskLog();
+            
+            if(aBpmProject != null)
+            {
+                // Only actions whose trigger currently fires are queued; each result is merged
+                // into one log.
+                foreach (BpmAction aBpmAction in aBpmProject.Actions)
+                    if(aBpmAction != null)
+                        if(aBpmAction.ActionTrigger != null)
+                            if(aBpmAction.ActionTrigger.IsTriggered())
+                                if(aBpmAction.ActionProfile != null)
+                                    aTaskLog.AddTaskResults(this.SubmitExecutionOrder(aBpmProject, aBpmAction, aBpmAction.ActionProfile, aOwner, aEngineInstanceName)); 
+            }
+            return aTaskLog; 
+        }
+
+        public TaskLog GetFirstExecutionOrder(out BpmActionExecutionOrder aExecutionOrder)
+        {
+            TaskLog aTaskLog;
+
+            aTaskLog                   = new TaskLog();
+            aExecutionOrder            = null;
+
+            if (Directory.Exists(vRuntimeFolderPath))
+            {
+                // Retrieve First Action Order File Path
+                String aLastExecutionOrderPath   = Directory.GetFiles(vRuntimeFolderPath, "*.ord").ToList().OrderBy(aFileSystemInfo => aFileSystemInfo).Where(aFileSystemInfo => aFileSystemInfo.ToLower().EndsWith("_.ord")|aFileSystemInfo.ToLower().EndsWith("_"+ (this.vEngineId ?? "").ToLower() +".ord")).FirstOrDefault();
+                if (aLastExecutionOrderPath != null)
+                {
+                    // Load the Action Order
+                    aExecutionOrder            = BpmActionExecutionOrder.Load(aLastExecutionOrderPath, false, aTaskLog);
+                    // The file is deleted only after a successful load, so an unreadable order
+                    // stays in the folder and is picked again next time.
+                    if (aExecutionOrder != null)
+                    {
+                        // Delete the ActionOrder File
+                        RepositoryConnectionManager_FileLocal.DeleteFile(aLastExecutionOrderPath);
+                    }
+                }
+            }
+
+            return aTaskLog;
+        }
+    }
+}

@@ -1,0 +1,445 @@
+using raldelio.data.connections;
+using raldelio.data.emails;
+using raldelio.data.information;
+using raldelio.data.objects;
+using raldelio.data.references;
+using raldelio.system.script;
+using pelviTec.controls.connections;
+using pelviTec.controls.references;
+using pelviTec.main;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+
+namespace pelviTec.controls.attributes
+{
+  /// <summary>
+  /// Interaction logic for AttributeViewer_Document_Email.xaml
+  /// </summary>
+  public partial class AttributeViewer_Document_Email : UserControl
+  {
+    private AttributeViewer_Document mo= null;
+    private Email mp= null;
+
+    public AttributeViewer_Document_Email()
+    {
+    }
+
+    public AttributeViewer_Document_Email(AttributeViewer_Document aAttributeViewer_Document)
+    {
+      mo= aAttributeViewer_Document;
+
+      InitializeComponent();
+
+      Initialize();
+    }
+
+    public Email GetEmail()
+    {
+      return mp;
+    }
+
+    public void DetectFormat()
+    {
+      if (mp== null)
+        return;
+    }
+
+    public void Initialize()
+    {
+      if (mo== null)
+        return;
+      if (mo.ObjectAttribute== null)
+        return;
+
+      mp= (Email)mo.ObjectAttribute.GetValue(DataExpressionKind.Value, null, null);
+    }
+
+    public void Refresh()
+    {
+      // Handlers are detached while the controls are set from the model, so programmatic selection
+      // changes do not write back into the e-mail or call Refresh again; each block reattaches its
+      // handler at the end.
+      ComboBox_Connection.SelectionChanged-= ComboBox_Connection_SelectionChanged;
+      ComboBox_Connection.SelectedItem= null;
+      if (mp!= null)
+      {
+        foreach (ComboBoxItem CurrentComboBoxItem in ComboBox_Connection.Items)
+        {
+          // An empty AvailableConnectionKindUniqueNames list shows every connection kind;
+          // otherwise only items whose Tag matches a listed name, compared case-insensitively,
+          // stay visible.
+          CurrentComboBoxItem.Visibility= (mp.AvailableConnectionKindUniqueNames.Count== 0 || (CurrentComboBoxItem.Tag!= null && (mp.AvailableConnectionKindUniqueNames.Any(e=> e?.ToLower()== CurrentComboBoxItem.Tag.ToString().ToLower()))))? Visibility.Visible: Visibility.Collapsed;
+        }
+        ComboBox_Connection.SelectedItem= ComboBox_Connection.Items.Cast<ComboBoxItem>().Where(e=> e.Tag.ToString().ToLower()== mp.ConnectionKindUniqueName.ToLower()).FirstOrDefault();
+      }
+      // When no item matches the stored connection kind, or there is no e-mail, the first item is
+      // selected so the combo box is never left without a selection.
+      if (ComboBox_Connection.SelectedItem== null)
+        ComboBox_Connection.SelectedIndex=0;
+      ComboBox_Connection.SelectionChanged+= ComboBox_Connection_SelectionChanged;
+
+      ComboBox_Kind.SelectionChanged-= ComboBox_Kind_SelectionChanged;
+      ComboBox_Kind.SelectedItem= null;
+      if (mp!= null)
+      {
+        foreach (ComboBoxItem CurrentComboBoxItem in ComboBox_Kind.Items)
+        {
+          // Unlike the connection list, an empty AvailableObjectKinds hides every kind item,
+          // because Any over an empty list is false.
+          CurrentComboBoxItem.Visibility= (CurrentComboBoxItem.Tag!= null && (mp.AvailableObjectKinds.Any(e=> e.ToString().ToLower()== CurrentComboBoxItem.Tag.ToString().ToLower()))) ? Visibility.Visible: Visibility.Collapsed;
+        }
+        ComboBox_Kind.SelectedItem= ComboBox_Kind.Items.Cast<ComboBoxItem>().Where(e=> e.Tag.ToString().ToLower()== mp.ObjectKind.ToString().ToLower()).FirstOrDefault();
+      }
+      if (ComboBox_Kind.SelectedItem== null)
+        ComboBox_Kind.SelectedIndex=0;
+      ComboBox_Kind.SelectionChanged+= ComboBox_Kind_SelectionChanged;
+
+      CheckBox_Path_IsReferenced.Checked-= CheckBox_Path_IsReferenced_Checked;
+      CheckBox_Path_IsReferenced.Unchecked-= CheckBox_Path_IsReferenced_Unchecked;
+      // The check box reflects whether the attribute has a ValueReference, not the e-mail's
+      // ObjectKind.
+      CheckBox_Path_IsReferenced.IsChecked= (mo.ObjectAttribute!= null && mo.ObjectAttribute.ValueReference!= null);
+      CheckBox_Path_IsReferenced.Checked+= CheckBox_Path_IsReferenced_Checked;
+      CheckBox_Path_IsReferenced.Unchecked+= CheckBox_Path_IsReferenced_Unchecked;
+
+      ComboBox_Reference.SelectionChanged -= ComboBox_Reference_SelectionChanged;
+      ComboBox_Reference.SelectedItem = null;
+      // The reference combo box is matched against the reference's SourceKind by Tag name,
+      // ignoring case; index 0 is the fallback when nothing matches.
+      if (mo.ObjectAttribute != null && mo.ObjectAttribute.ValueReference != null)
+        ComboBox_Reference.SelectedItem = ComboBox_Reference.Items.Cast<ComboBoxItem>().Where(e => e.Tag.ToString().ToLower() == mo.ObjectAttribute.ValueReference.SourceKind.ToString().ToLower()).FirstOrDefault();
+      if (ComboBox_Reference.SelectedItem == null)
+        ComboBox_Reference.SelectedIndex = 0;
+      ComboBox_Reference.SelectionChanged += ComboBox_Reference_SelectionChanged;
+
+      TextBox_EmailId.TextChanged-= TextBox_EmailId_TextChanged;
+      TextBox_EmailId.Text= "";
+      if (mp!= null)
+      {
+        // Only the _Unspecified kind carries a single id, so the text box stays empty for every
+        // other kind.
+        switch(mp.ObjectKind)
+        {
+          case InformationCarrier.InformationCarrierObjectKind._Unspecified:
+            TextBox_EmailId.Text= mp.EmailUniqueId;
+            break;
+        }
+      }
+      TextBox_EmailId.TextChanged+= TextBox_EmailId_TextChanged;
+
+      ListBox_MultipleFiles.SelectionChanged-= ListBox_SelectionChanged;
+      // The selected file's Tag is saved before the list is cleared, so the same entry can be
+      // reselected after rebuilding.
+      String LocalSelectedUniqueEmailIdentification= ListBox_MultipleFiles.SelectedItem!= null? ((ListBoxItem)ListBox_MultipleFiles.SelectedItem).Tag.ToString(): null;
+      ListBox_MultipleFiles.Items.Clear();
+      if (mp!= null && mp.ObjectKind== InformationCarrier.InformationCarrierObjectKind._TextFile)
+      {
+        foreach (String CurrentEmailUniqueId in mp.EmailUniqueIds)
+        {
+          ListBox_MultipleFiles.Items.Add(new ListBoxItem()
+          {
+            Content= CurrentEmailUniqueId,
+            Tag= CurrentEmailUniqueId,
+          });
+        }
+        if (mp!= null)
+        {
+          // If the saved id is no longer in EmailUniqueIds, FirstOrDefault yields null and the
+          // list is left without a selection.
+          ListBox_MultipleFiles.SelectedItem= ListBox_MultipleFiles.Items.Cast<ListBoxItem>().Where(e=> e.Tag!= null && e.Tag.ToString()== LocalSelectedUniqueEmailIdentification).FirstOrDefault();
+        }
+      }
+      ListBox_MultipleFiles.SelectionChanged+= ListBox_SelectionChanged;
+
+      return;
+    }
+
+    public void RefreshVisibilityAndEnablement()
+    {
+      // The connection section is shown only when the e-mail permits connection choice at the
+      // viewer's current specification level; the HideConnectionSection option then overrides it.
+      Grid_Connection.Visibility= mp!= null && mp.ConnectionKindSpecificationLevels.Has(mo.SpecificationLevel)? Visibility.Visible: Visibility.Collapsed;
+
+      if (mo.Options.Contains(AttributeViewerHandler.Option.HideConnectionSection))
+        Grid_Connection.Visibility=Visibility.Collapsed;
+      // The configuration links also appear at the DefinableProjects level, but only once a
+      // ConnectionConfiguration exists, because both link handlers read it.
+      TextBlock_EditConfiguration.Visibility= TextBlock_SelectConfiguration.Visibility= mp!= null && (mp.ConnectionKindSpecificationLevels.Has(mo.SpecificationLevel) | mp.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.DefinableProjects)) && mp.ConnectionConfiguration!= null? Visibility.Visible: Visibility.Collapsed;
+      Image_EditConfiguration.Visibility= mo.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink)? Visibility.Visible: Visibility.Collapsed;
+
+      Grid_Kind.Visibility= (mp!= null && mp.ObjectKindSpecificationLevels.Has(mo.SpecificationLevel))? Visibility.Visible: Visibility.Collapsed;
+      if (mo.Options.Contains(AttributeViewerHandler.Option.HideKindSection))
+        Grid_Kind.Visibility= Visibility.Collapsed;
+
+      CheckBox_Path_IsReferenced.Visibility = (mo.ObjectAttribute != null && mo.ObjectAttribute.IsReferenceable) ? Visibility.Visible : Visibility.Collapsed;
+      if (mo.Options.Contains(AttributeViewerHandler.Option.HideReferenceCheckBox))
+        CheckBox_Path_IsReferenced.Visibility = Visibility.Collapsed;
+
+      if (mo.Options.Contains(AttributeViewerHandler.Option.HideKindComboBox))
+        ComboBox_Kind.Visibility= Visibility.Collapsed;
+      else
+        ComboBox_Kind.Visibility= !CheckBox_Path_IsReferenced.IsChecked.Value? Visibility.Visible: Visibility.Collapsed;
+
+      Grid_Reference.Visibility = mo.ObjectAttribute != null && mo.ObjectAttribute.ValueReference != null ? Visibility.Visible : Visibility.Collapsed;
+
+      // The single-id and multiple-file grids are shown only when no reference grid is visible,
+      // and at most one of them, depending on ObjectKind.
+      Grid_Path_Single.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind._Unspecified ? Visibility.Visible : Visibility.Collapsed;
+      Grid_Path_Multiple.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind._TextFile ? Visibility.Visible : Visibility.Collapsed;
+
+      // Index 0 of the reference combo box stands for no editable source, so editing is enabled
+      // only for later entries.
+      Button_EditReference.IsEnabled = (ComboBox_Reference.SelectedIndex> 0);
+
+      Image_MultipleAddFile.IsEnabled= true;
+      if (Image_MultipleAddFile.IsEnabled)
+        Image_MultipleAddFile.Source= new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_add.png"));
+      else
+        Image_MultipleAddFile.Source= new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_add_disabled.png"));
+
+      // Removing needs a selected file; the icon switches to the disabled image so the state is
+      // visible.
+      Image_MultipleRemoveFile.IsEnabled= ListBox_MultipleFiles.SelectedItem!= null;
+      if (Image_MultipleRemoveFile.IsEnabled)
+        Image_MultipleRemoveFile.Source= new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_delete.png"));
+      else
+        Image_MultipleRemoveFile.Source= new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_delete_disabled.png"));
+
+      ((ComboBoxItem)mo.ComboBox_Format.Items[1]).Visibility= Visibility.Collapsed;
+    }
+
+    public void Enable(Boolean aIsEnabled)
+    {
+      IsEnabled= aIsEnabled;
+    }
+
+    public void DoubleClick()
+    {
+    }
+
+    private void ComboBox_Connection_SelectionChanged(Object sender, SelectionChangedEventArgs e)
+    {
+      // The chosen Tag becomes the connection kind name; Refresh on the parent then rebuilds this
+      // panel from the updated e-mail.
+      String LocalSelectedItem = ((ComboBoxItem)ComboBox_Connection.SelectedItem).Tag.ToString();
+      if (mp != null)
+      {
+        mp.ConnectionKindUniqueName = LocalSelectedItem;
+        mo.UpdateObjectAttributeValue();
+      }
+
+      mo.Refresh();
+    }
+
+    private void TextBlock_EditConfiguration_Hyperlink_Click(Object sender, RoutedEventArgs e)
+    {
+      if (mp == null)
+        return;
+
+      ConnectionConfiguration LocalConnectionConfiguration = mp.ConnectionConfiguration;
+
+      // The editor changes the configuration object in place, so the attribute value is written
+      // back after the dialog closes.
+      if (LocalConnectionConfiguration != null)
+        new Window_ConnectionConfigurationEditor(mo.MainController.MainWindow, LocalConnectionConfiguration).ShowDialog();
+
+      mo.UpdateObjectAttributeValue();
+    }
+
+    private void TextBlock_SelectConfiguration_Hyperlink_Click(Object sender, RoutedEventArgs e)
+    {
+      String LocalSelectedItem= ((ComboBoxItem)ComboBox_Connection.SelectedItem).Tag.ToString();
+
+      pelviTec.controls.connections.Window_SelectConnection LocalWindow_SelectConnection = new pelviTec.controls.connections.Window_SelectConnection(mo.MainController, LocalSelectedItem, mo.MainController.SelectedProject.ConnectionConfigurations.Where(e => e.Name == mp.ConnectionConfiguration.Name).FirstOrDefault());
+
+      var ShowDialogResult = LocalWindow_SelectConnection.ShowDialog();
+      // Leaving the dialog with Escape keeps the current configuration unchanged.
+      if (LocalWindow_SelectConnection.IsEchaped)
+        return;
+      if (LocalWindow_SelectConnection.SelectedConnectionConfiguration == null || mp == null)
+        return;
+      // A clone is stored, so later edits through this e-mail do not change the project's shared
+      // configuration entry.
+      mp.ConnectionConfiguration = LocalWindow_SelectConnection.SelectedConnectionConfiguration.Clone();
+      mo.UpdateObjectAttributeValue();
+
+      mo.Refresh();
+    }
+
+    private void Image_EditConfiguration_MouseDown(Object sender, MouseButtonEventArgs e)
+    {
+      // The project configuration is found by name; when none matches, the general connection list
+      // is opened instead, and only while the parent's schema selection is at index 0.
+      ConnectionConfiguration CurrentItem = mo.MainController.SelectedProject.ConnectionConfigurations.Where(i => i.Name == mp.ConnectionConfiguration.Name).FirstOrDefault();
+
+      if (CurrentItem != null)
+      {
+        mo.MainController.ShowPanel("Project_Configuration_Connection_View", true, true, true, true, CurrentItem);
+        return;
+      }
+
+      if (mo.ComboBox_Schema.SelectedIndex== 0)
+        mo.MainController.ShowPanel("Project_Configuration_Connections", true, true, true, true);
+    }
+
+    private void ComboBox_Kind_SelectionChanged(Object sender, SelectionChangedEventArgs e)
+    {
+      if (mp != null)
+      {
+        InformationCarrier.InformationCarrierObjectKind LocalInformationCarrierObjectKind;
+        // A Tag that does not parse as a kind, case ignored, falls back to _Unspecified.
+        Boolean LocalParsed= Enum.TryParse<InformationCarrier.InformationCarrierObjectKind>(((ComboBoxItem)ComboBox_Kind.SelectedItem).Tag.ToString(), true, out LocalInformationCarrierObjectKind);
+        if (!LocalParsed)
+          LocalInformationCarrierObjectKind= InformationCarrier.InformationCarrierObjectKind._Unspecified;
+
+        mp.ObjectKind =LocalInformationCarrierObjectKind;
+        mo.UpdateObjectAttributeValue();
+      }
+
+      mo.Refresh();
+    }
+
+    private void CheckBox_Path_IsReferenced_Checked(Object sender, RoutedEventArgs e)
+    {
+      if (mo.ObjectAttribute != null)
+      {
+        // Checking starts a fresh, empty reference and switches the e-mail to the _Reference kind
+        // so the path grids are hidden.
+        mo.ObjectAttribute.ValueReference = new InformationReference();
+        while(true)
+        {
+          mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._Reference;
+          mo.UpdateObjectAttributeValue();
+          break;
+        }
+      }
+
+      mo.Refresh();
+    }
+
+    private void CheckBox_Path_IsReferenced_Unchecked(Object sender, RoutedEventArgs e)
+    {
+      if (mo.ObjectAttribute != null)
+      {
+        // Unchecking drops the reference and switches to the multiple-file kind; the attribute
+        // value is not rewritten here.
+        mo.ObjectAttribute.ValueReference = null;
+        mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._TextFile;
+      }
+
+      mo.Refresh();
+    }
+
+    private void ComboBox_Reference_SelectionChanged(Object sender, SelectionChangedEventArgs e)
+    {
+      InformationReferenceSourceKind LocalSourceKind = InformationReferenceSourceKind._Unspecified;
+      Boolean LocalParsed= Enum.TryParse<InformationReferenceSourceKind>(((ComboBoxItem)ComboBox_Reference.SelectedItem).Tag.ToString(), true, out LocalSourceKind);
+      if (!LocalParsed)
+        LocalSourceKind = InformationReferenceSourceKind._Unspecified;
+
+      if (mo.ObjectAttribute != null)
+      {
+        // A new reference replaces the old one each time the source kind changes, so earlier
+        // reference settings are lost; text-file sources start at data field index 1.
+        mo.ObjectAttribute.ValueReference = new InformationReference(LocalSourceKind);
+        if (LocalSourceKind == InformationReferenceSourceKind.TextFile)
+          mo.ObjectAttribute.ValueReference.DataFieldIndex= 1;
+      }
+
+      mo.Refresh();
+    }
+
+    private void Button_EditReference_Click(Object sender, RoutedEventArgs e)
+    {
+      if (mo.ObjectAttribute?.ValueReference == null)
+        return;
+
+      // Each source kind opens its own editor, which edits the reference in place; other kinds
+      // open nothing but still write back.
+      switch (mo.ObjectAttribute.ValueReference.SourceKind)
+      {
+        case InformationReferenceSourceKind.XmlFile:
+          new Window_ReferenceEditor_XmlFile(Window.GetWindow(this), mo.ObjectAttribute.ValueReference).ShowDialog();
+          break;
+        case InformationReferenceSourceKind.TextFile:
+          new Window_ReferenceEditor_TextFile(Window.GetWindow(this), mo.ObjectAttribute.ValueReference).ShowDialog();
+          break;
+        case InformationReferenceSourceKind.TextString:
+          new Window_ReferenceEditor_TextString(Window.GetWindow(this), mo.ObjectAttribute.ValueReference).ShowDialog();
+          break;
+      }
+
+      mo.UpdateObjectAttributeValue();
+    }
+
+    private void TextBox_EmailId_TextChanged(Object sender, TextChangedEventArgs e)
+    {
+      if (mp!= null)
+      {
+        // Typing an id forces the single-id kind. Only visibility is refreshed, so the text box
+        // keeps focus and caret.
+        mp.ObjectKind= InformationCarrier.InformationCarrierObjectKind._Unspecified;
+        mp.EmailUniqueId= TextBox_EmailId.Text;
+        mo.UpdateObjectAttributeValue();
+      }
+      RefreshVisibilityAndEnablement();
+    }
+
+    private void Image_MultipleOpenFile_MouseDown(Object sender, RoutedEventArgs e)
+    {
+      if (mp== null)
+        return;
+
+      Microsoft.Win32.OpenFileDialog LocalOpenFileDialog= new Microsoft.Win32.OpenFileDialog();
+      LocalOpenFileDialog.Title="Open file";
+      LocalOpenFileDialog.Filter= "All files|*.*|Tab delimited text (*.txt)|*.txt|CSV files (*.csv)|*.csv|Excel 2003 files (*.xls)|*.xls|Excel 2007 files|*.xlsx";
+      // Filter indexes are 1-based, so 0 selects the first entry, "All files".
+      LocalOpenFileDialog.FilterIndex= 0;
+      LocalOpenFileDialog.InitialDirectory= Path.GetFullPath(mo.DefaultFolderPath);
+
+      // Display OpenFileDialog by calling ShowDialog method 
+      Nullable<Boolean> LocalDialogResult = LocalOpenFileDialog.ShowDialog();
+
+      if (LocalDialogResult != true)
+        return;
+
+      String LocalFilename = LocalOpenFileDialog.FileName;
+
+      // Adding a file switches to the multiple-file kind; the same path may be added more than
+      // once.
+      mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._TextFile;
+      mp.EmailUniqueIds.Add(LocalFilename);
+      mo.UpdateObjectAttributeValue();
+
+      mo.Refresh();
+    }
+
+    private void Image_MultipleRemoveFile_MouseDown(Object sender, RoutedEventArgs e)
+    {
+      ListBoxItem Selecteditem= (ListBoxItem)ListBox_MultipleFiles.SelectedItem;
+      if (Selecteditem== null)
+        return;
+      if (mp== null)
+        return;
+      if (Selecteditem.Tag== null)
+        return;
+
+      String EmailId = Selecteditem.Tag.ToString();
+      // Remove takes out only the first entry equal to the selected id when duplicates exist.
+      mp.EmailUniqueIds.Remove(EmailId);
+      mo.UpdateObjectAttributeValue();
+      mo.Refresh();
+    }
+
+    private void ListBox_SelectionChanged(Object sender, SelectionChangedEventArgs e)
+    {
+      RefreshVisibilityAndEnablement();
+    }
+  }
+}
