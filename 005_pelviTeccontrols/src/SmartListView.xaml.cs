@@ -60,7 +60,7 @@ namespace pelviTec.controls
             }
         }
 
-        private ObjectVisibility allowedVisibility = ObjectVisibility.PUBLIC;
+        private ObjectVisibility allowedVisibility = ObjectVisibility.Public;
         public ObjectVisibility AllowedVisibility
         {
             get
@@ -319,11 +319,11 @@ namespace pelviTec.controls
 
                 // SortDirection only sets the header arrow. Sort descriptions were cleared above,
                 // so the rows keep the list's order.
-                if (lDataColumn.SortingOrder == DataSortingOrder.ASCENDING)
+                if (lDataColumn.SortingOrder == DataSortingOrder.Ascending)
                 {
                     lDataColumnDefintion.SortDirection = ListSortDirection.Ascending;
                 }
-                else if (lDataColumn.SortingOrder == DataSortingOrder.DESCENDING)
+                else if (lDataColumn.SortingOrder == DataSortingOrder.Descending)
                 {
                     lDataColumnDefintion.SortDirection = ListSortDirection.Descending;
                 }

@@ -77,15 +77,15 @@ namespace cor_bizLibDatabase_blb.connectionKinds {
             // FILE and WEBSERVICE yield null. Every other connection kind is built as an OLE DB
             // manager.
             switch(aConnectionKind) {
-                case BasicConnectionKind.FILE:
-                case BasicConnectionKind.WEBSERVICE:
+                case BasicConnectionKind.FileLocal:
+                case BasicConnectionKind.None:
                     return null;
             }
-            // The kind name is built from the lower-cased enum name, e.g. DatabaseKind.SQLSERVER
+            // The kind name is built from the lower-cased enum name, e.g. DatabaseKind.MSSqlServer
             // gives "database$sqlserver".
             ConnectionConfiguration lConfiguration = new ConnectionConfiguration("database$" + aDatabaseKind.ToString().ToLower());
-            lConfiguration.OptionDetail.AddAttribute("DatabaseKind", aDatabaseKind.ToString(), raldelio.data.objects.ObjectAttributeValueType.STRING);
-            lConfiguration.OptionDetail.AddAttribute("ConnectionString", aConnectionString, raldelio.data.objects.ObjectAttributeValueType.STRING);
+            lConfiguration.OptionDetail.AddAttribute("DatabaseKind", aDatabaseKind.ToString(), raldelio.data.objects.ObjectAttributeValueType.Text);
+            lConfiguration.OptionDetail.AddAttribute("ConnectionString", aConnectionString, raldelio.data.objects.ObjectAttributeValueType.Text);
             return new cor_bizLibDatabase_blb.connectionKinds.oleDb.DatabaseConnectionManager_OleDb(new cor_bizLibDatabase_blb.connectionKinds.oleDb.ConnectionSettings_OleDb(lConfiguration), aScriptInterpreter, aDataModuleDictionary);
         }
 
@@ -130,20 +130,20 @@ namespace cor_bizLibDatabase_blb.connectionKinds {
         /// </summary>
         /// <returns></returns>
         public static DatabaseKind GuessDatabaseKindFromConnectionString(string aConnectionString) {
-            DatabaseKind rDatabaseKind = DatabaseKind.UNKNOWN;
+            DatabaseKind rDatabaseKind = DatabaseKind.None;
             // aConnectionString must not be null. Upper-casing makes the provider checks
             // case-insensitive.
             aConnectionString = aConnectionString.ToUpper().Trim();
             // The checks run in order and the first match wins. A string containing both
             // "SQLOLEDB" and "POSTGRESQL" gives SQLSERVER. With no match the result stays UNKNOWN.
             if(aConnectionString.ToUpper().Contains("SQLOLEDB")) {
-                rDatabaseKind = DatabaseKind.SQLSERVER;
+                rDatabaseKind = DatabaseKind.MSSqlServer;
             } else if(aConnectionString.ToUpper().Contains("MSDASQL")) {
-                rDatabaseKind = DatabaseKind.ACCESS;
+                rDatabaseKind = DatabaseKind.MicrosoftAccess;
             } else if(aConnectionString.ToUpper().Contains("MSDAORA")) {
-                rDatabaseKind = DatabaseKind.ORACLE;
+                rDatabaseKind = DatabaseKind.Oracle;
             } else if(aConnectionString.ToUpper().Contains("POSTGRESQL")) {
-                rDatabaseKind = DatabaseKind.POSTGRES;
+                rDatabaseKind = DatabaseKind.PostgreSQL;
             }
             return rDatabaseKind;
         }

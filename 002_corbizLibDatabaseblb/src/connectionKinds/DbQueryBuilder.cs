@@ -39,7 +39,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 				}
 
 				// PostgreSql
-				case DatabaseKind.PostgreSql:
+				case DatabaseKind.PostgreSQL:
 				{
 					lResult = new cor_bizLibDatabase_blb.connectionKinds.postgreSql.DbQueryBuilder_PostgreSql(aScriptInterpreter, aDataModuleDictionary);
 					break;
@@ -65,7 +65,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
 			if (aDbDataQuery == null)
 			{
-				lLog.AddTaskError("[QUERYBUILDER_SIMPLEQUERY_DATAQUERYMISSING] Build simple query not possible because data query to interprete was missing.", TaskResult.TaskResultCriticality.Error, "", "Could not build query '(Undefinied)' because its data module was missing.");
+				lLog.AddTaskError("[QUERYBUILDER_SIMPLEQUERY_DATAQUERYMISSING] Build simple query not possible because data query to interprete was missing.", TaskResult.TaskResultCriticality.High, "", "Could not build query '(Undefinied)' because its data module was missing.");
 				return lLog;
 			}
 
@@ -83,7 +83,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 			}
 			catch(Exception ex)
 			{
-				lLog.AddTaskError("Error trying to build query '" + (aDbDataQuery.Name == null ? "(Undefinied)" : aDbDataQuery.Name) + "'.", TaskResult.TaskResultCriticality.Error, "", ex.ToString() + ". Built query is : '" + aQuery + "'.");
+				lLog.AddTaskError("Error trying to build query '" + (aDbDataQuery.Name == null ? "(Undefinied)" : aDbDataQuery.Name) + "'.", TaskResult.TaskResultCriticality.High, "", ex.ToString() + ". Built query is : '" + aQuery + "'.");
 			}
 
 			return lLog;
@@ -104,7 +104,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
 			if (aDbDataQuery == null)
 			{
-				lLog.AddTaskError("[QUERYBUILDER_SIMPLEQUERY_DATAQUERYMISSING] Build simple query not possible because data query to interprete was missing.", TaskResult.TaskResultCriticality.Error, "", "Could not build query '(Undefinied)' because its data module was missing.");
+				lLog.AddTaskError("[QUERYBUILDER_SIMPLEQUERY_DATAQUERYMISSING] Build simple query not possible because data query to interprete was missing.", TaskResult.TaskResultCriticality.High, "", "Could not build query '(Undefinied)' because its data module was missing.");
 				return lLog;
 			}
 
@@ -122,7 +122,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 			}
 			catch (Exception ex)
 			{
-				lLog.AddTaskError("Error trying to build query '" + (aDbDataQuery.Name == null ? "(Undefinied)" : aDbDataQuery.Name) + "'.", TaskResult.TaskResultCriticality.Error, "", ex.ToString() + ". Built query is : '" + aQuery + "'.");
+				lLog.AddTaskError("Error trying to build query '" + (aDbDataQuery.Name == null ? "(Undefinied)" : aDbDataQuery.Name) + "'.", TaskResult.TaskResultCriticality.High, "", ex.ToString() + ". Built query is : '" + aQuery + "'.");
 			}
 
 			return lLog;
@@ -180,7 +180,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 						{
 							new DbDataQueryJointureStatement()
 							{
-								Type = DbDataQueryJointureType.FirstFrom,
+								Type = DbDataQueryJointureType.None,
 								DataTable = aDataTable
 							}
 						}
@@ -210,13 +210,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 						{
 							new DbDataQueryJointureStatement()
 							{
-								Type = DbDataQueryJointureType.FirstFrom,
+								Type = DbDataQueryJointureType.None,
 								DataModule = aDataModule,
 								DataTable = aDataTable
 							},
 							new DbDataQueryJointureStatement()
 							{
-								Type = DbDataQueryJointureType.LeftJoin,
+								Type = DbDataQueryJointureType.Left,
 								DataModule = "ENT_MASTERDATA_DB",
 								DataTable = "TYPEDGLOBALCODE",
 								DataTableAlias = "TITLE_TYPEDGLOBALCODE",
@@ -224,7 +224,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 							},
 							new DbDataQueryJointureStatement()
 							{
-								Type = DbDataQueryJointureType.LeftJoin,
+								Type = DbDataQueryJointureType.Left,
 								DataModule = "ENT_MASTERDATA_DB",
 								DataTable = "TYPEDGLOBALLABEL",
 								DataTableAlias = "TITLE_TYPEDGLOBALLABEL",
@@ -263,10 +263,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 					if (lIdxField > 0)
 						lWhereClause += ",";
 
-					if ((lField.ValueType == DbDataType.VariableText) || (lField.ValueType == DbDataType.VariablePrimaryKey))
-						lWhereClause += "\t#SqlEqual(%SqlField(\"" + lField.Name + "\"),\"" + lField.Value.GetValue(DataExpressionKind.Variable, lCbLists) + "\" )";
+					if ((lField.ValueType == DbField.DbFieldValueTypeKind.VariableText) || (lField.ValueType == DbField.DbFieldValueTypeKind.VariablePrimaryKey))
+						lWhereClause += "\t#SqlEqual(%SqlField(\"" + lField.Name + "\"),\"" + lField.Value.GetValue(DataExpressionKind.Literal, lCbLists) + "\" )";
 					else
-						lWhereClause += "\t#SqlEqual(%SqlField(\"" + lField.Name + "\"),#SqlText(\"" + lField.Value.GetValue(DataExpressionKind.Variable, lCbLists) + "\") )";
+						lWhereClause += "\t#SqlEqual(%SqlField(\"" + lField.Name + "\"),#SqlText(\"" + lField.Value.GetValue(DataExpressionKind.Literal, lCbLists) + "\") )";
 
 					lIdxField++;
 				}
@@ -277,10 +277,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 					if (lIdxField > 0)
 						lWhereClause += ",";
 
-					if ((lIdField.ValueType == DbDataType.VariableText) || (lIdField.ValueType == DbDataType.VariablePrimaryKey))
-						lWhereClause += "\t#SqlNot(#SqlEqual(%SqlField(\"" + lIdField.Name + "\")," + lIdField.Value.GetValue(DataExpressionKind.Variable, lCbLists) + " ))";
+					if ((lIdField.ValueType == DbField.DbFieldValueTypeKind.VariableText) || (lIdField.ValueType == DbField.DbFieldValueTypeKind.VariablePrimaryKey))
+						lWhereClause += "\t#SqlNot(#SqlEqual(%SqlField(\"" + lIdField.Name + "\")," + lIdField.Value.GetValue(DataExpressionKind.Literal, lCbLists) + " ))";
 					else
-						lWhereClause += "    #SqlNot(#SqlEqual(%SqlField(\"" + lIdField.Name + "\"),#SqlText(\"" + lIdField.Value.GetValue(DataExpressionKind.Variable, lCbLists) + "\") ))";
+						lWhereClause += "    #SqlNot(#SqlEqual(%SqlField(\"" + lIdField.Name + "\"),#SqlText(\"" + lIdField.Value.GetValue(DataExpressionKind.Literal, lCbLists) + "\") ))";
 
 					lIdxField++;
 				}
@@ -301,7 +301,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 						{
 							new DbDataQueryJointureStatement()
 							{
-								Type = DbDataQueryJointureType.FirstFrom,
+								Type = DbDataQueryJointureType.None,
 								DataTable = aDbDataQuery_CheckUnicity.DataTable
 							}
 						}

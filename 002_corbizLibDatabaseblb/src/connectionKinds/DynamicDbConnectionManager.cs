@@ -134,7 +134,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
             if (DataModuleDictionary == null)
             {
-                tTaskLog.AddTaskError("Data module dictionary missing.", TaskResult.TaskResultCriticality.Critical, "", "");
+                tTaskLog.AddTaskError("Data module dictionary missing.", TaskResult.TaskResultCriticality.VeryHigh, "", "");
                 return tTaskLog;
             }
 
@@ -142,7 +142,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
             if (tCurrentConnectionSettings == null)
             {
-                tTaskLog.AddTaskError("Could not find the connection configuration.", TaskResult.TaskResultCriticality.Critical,
+                tTaskLog.AddTaskError("Could not find the connection configuration.", TaskResult.TaskResultCriticality.VeryHigh,
                     "", "Could not find the connection configuration related to the data module '" + aDataModuleName + "'.");
                 return tTaskLog;
             }
@@ -163,7 +163,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
             if (String.IsNullOrEmpty(aConnectionString))
             {
-                tTaskLog.AddTaskError("Connection string missing.", TaskResult.TaskResultCriticality.Critical, "", "");
+                tTaskLog.AddTaskError("Connection string missing.", TaskResult.TaskResultCriticality.VeryHigh, "", "");
                 return tTaskLog;
             }
 

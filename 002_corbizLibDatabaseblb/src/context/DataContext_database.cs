@@ -3,7 +3,6 @@ namespace cor_bizLibDatabase_blb.context
   using raldelio.data.context;
   using raldelio.business.context;
 
-  using cor_bizLibDatabase_blb.classes.definitions;
   using cor_bizLibDatabase_blb.classes.instances;
   
   public class DataContext_database : BusinessDataContext

@@ -34,7 +34,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"NOT (" + aValue1 + ")";
 								break;
@@ -80,7 +80,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"(";
 
@@ -144,7 +144,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"(";
 
@@ -206,7 +206,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"(";
 
@@ -266,7 +266,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"(" + aValue1 + @" LIKE " + aValue2 + @")";
 								break;
@@ -311,7 +311,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"REPLACE (" + aValue1 + @", " + aValue2 + @", " + aValue3 + @")";
 								break;
@@ -357,7 +357,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								// ToUpper uses the current culture, so the match against "%NULL()"
 								// follows that culture's case rules.
@@ -440,7 +440,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								if (aValue1.ToUpper() == @"%NULL()")
 								{
@@ -505,7 +505,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								if (aValue1.ToUpper() == @"%NULL()")
 								{
@@ -570,7 +570,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								if (aValue1.ToUpper() == @"%NULL()")
 								{
@@ -636,7 +636,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								// The quote is doubled here. For example, the value it's becomes
 								// 'it''s'.
@@ -685,7 +685,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"(" + aValue1 + @" IS NULL)";
 								break;
@@ -731,7 +731,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								// For example, the condition "a>1" with values "x" and "y" gives
 								// "CASE WHEN (a>1) THEN x ELSE y END".
@@ -779,7 +779,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								foreach (string tString in someStrings)
 								{
@@ -835,7 +835,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"CONVERT(NVARCHAR," + aValue1 + @")";
 								break;
@@ -880,7 +880,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"NULL";
 								break;
@@ -927,7 +927,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"COUNT(";
 
@@ -990,7 +990,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"SUM(";
 
@@ -1049,7 +1049,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"AVG(";
 
@@ -1108,7 +1108,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"GETDATE()";
 								break;
@@ -1154,7 +1154,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"NEWID()";
 								break;
@@ -1200,7 +1200,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								tStringTotal = tStringTotal + @"1";
 								break;
@@ -1249,7 +1249,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								if (aDataContext != null)
 								{
@@ -1323,7 +1323,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								// aScriptWord must not be null, and the parent must be a
 								// ScriptWord, or the cast throws.
@@ -1386,7 +1386,7 @@ namespace cor_bizLibDatabase_blb.script
 
 					switch (databaseKind)
 					{
-						case DatabaseKind.MicrosoftSqlServer:
+						case DatabaseKind.MSSqlServer:
 							{
 								if (aScriptWord.ParentScriptWord != null)
 								{

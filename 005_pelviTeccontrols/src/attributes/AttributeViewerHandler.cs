@@ -69,7 +69,7 @@ namespace pelviTec.controls.attributes
 			// type is not Text; callers must handle a null viewer.
 			switch (aObjectAttribute.InformationCarrierKind)
 			{
-				case InformationCarrier.InformationCarrierKind.DataBase:
+				case InformationCarrier.InformationCarrierKind.DatabaseTable:
 					if (aObjectAttribute.ValueType == ObjectAttributeValueType.Text)
 					{
 						AttributeViewer_DataSchema anAttributeViewer_DataSchema = new AttributeViewer_DataSchema();
@@ -87,11 +87,11 @@ namespace pelviTec.controls.attributes
 						anAttributeViewer_DataSchema.ObjectAttribute = aObjectAttribute;
 					}
 					break;
-				case InformationCarrier.InformationCarrierKind.File1:
-				case InformationCarrier.InformationCarrierKind.File2:
-				case InformationCarrier.InformationCarrierKind.File3:
+				case InformationCarrier.InformationCarrierKind.RepositoryFile:
+				case InformationCarrier.InformationCarrierKind.RepositoryFile:
+				case InformationCarrier.InformationCarrierKind.RepositoryFile:
 					AttributeViewer_Document anAttributeViewer_Document = new AttributeViewer_Document();
-					anAttributeViewer_Document.SpecificationLevel = InformationSpecificationLevel.DocumentAttributeSpecification;
+					anAttributeViewer_Document.SpecificationLevel = InformationSpecificationLevel.Design;
 					anAttributeViewer_Document.Width = 750;
 					anAttributeViewer = anAttributeViewer_Document;
 

@@ -57,7 +57,7 @@ namespace pelviTec.controls.attributes
       if (mo.ObjectAttribute== null)
         return;
 
-      mp= (Email)mo.ObjectAttribute.GetValue(DataExpressionKind.Value, null, null);
+      mp= (Email)mo.ObjectAttribute.GetValue(DataExpressionKind.Literal, null, null);
     }
 
     public void Refresh()
@@ -138,7 +138,7 @@ namespace pelviTec.controls.attributes
       // reselected after rebuilding.
       String LocalSelectedUniqueEmailIdentification= ListBox_MultipleFiles.SelectedItem!= null? ((ListBoxItem)ListBox_MultipleFiles.SelectedItem).Tag.ToString(): null;
       ListBox_MultipleFiles.Items.Clear();
-      if (mp!= null && mp.ObjectKind== InformationCarrier.InformationCarrierObjectKind._TextFile)
+      if (mp!= null && mp.ObjectKind== InformationCarrier.InformationCarrierObjectKind.Single)
       {
         foreach (String CurrentEmailUniqueId in mp.EmailUniqueIds)
         {
@@ -170,7 +170,7 @@ namespace pelviTec.controls.attributes
         Grid_Connection.Visibility=Visibility.Collapsed;
       // The configuration links also appear at the DefinableProjects level, but only once a
       // ConnectionConfiguration exists, because both link handlers read it.
-      TextBlock_EditConfiguration.Visibility= TextBlock_SelectConfiguration.Visibility= mp!= null && (mp.ConnectionKindSpecificationLevels.Has(mo.SpecificationLevel) | mp.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.DefinableProjects)) && mp.ConnectionConfiguration!= null? Visibility.Visible: Visibility.Collapsed;
+      TextBlock_EditConfiguration.Visibility= TextBlock_SelectConfiguration.Visibility= mp!= null && (mp.ConnectionKindSpecificationLevels.Has(mo.SpecificationLevel) | mp.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.Design)) && mp.ConnectionConfiguration!= null? Visibility.Visible: Visibility.Collapsed;
       Image_EditConfiguration.Visibility= mo.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink)? Visibility.Visible: Visibility.Collapsed;
 
       Grid_Kind.Visibility= (mp!= null && mp.ObjectKindSpecificationLevels.Has(mo.SpecificationLevel))? Visibility.Visible: Visibility.Collapsed;
@@ -191,7 +191,7 @@ namespace pelviTec.controls.attributes
       // The single-id and multiple-file grids are shown only when no reference grid is visible,
       // and at most one of them, depending on ObjectKind.
       Grid_Path_Single.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind._Unspecified ? Visibility.Visible : Visibility.Collapsed;
-      Grid_Path_Multiple.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind._TextFile ? Visibility.Visible : Visibility.Collapsed;
+      Grid_Path_Multiple.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Single ? Visibility.Visible : Visibility.Collapsed;
 
       // Index 0 of the reference combo box stands for no editable source, so editing is enabled
       // only for later entries.
@@ -314,7 +314,7 @@ namespace pelviTec.controls.attributes
         mo.ObjectAttribute.ValueReference = new InformationReference();
         while(true)
         {
-          mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._Reference;
+          mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Referenced;
           mo.UpdateObjectAttributeValue();
           break;
         }
@@ -330,7 +330,7 @@ namespace pelviTec.controls.attributes
         // Unchecking drops the reference and switches to the multiple-file kind; the attribute
         // value is not rewritten here.
         mo.ObjectAttribute.ValueReference = null;
-        mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._TextFile;
+        mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
       }
 
       mo.Refresh();
@@ -338,10 +338,10 @@ namespace pelviTec.controls.attributes
 
     private void ComboBox_Reference_SelectionChanged(Object sender, SelectionChangedEventArgs e)
     {
-      InformationReferenceSourceKind LocalSourceKind = InformationReferenceSourceKind._Unspecified;
+      InformationReferenceSourceKind LocalSourceKind = InformationReferenceSourceKind.None;
       Boolean LocalParsed= Enum.TryParse<InformationReferenceSourceKind>(((ComboBoxItem)ComboBox_Reference.SelectedItem).Tag.ToString(), true, out LocalSourceKind);
       if (!LocalParsed)
-        LocalSourceKind = InformationReferenceSourceKind._Unspecified;
+        LocalSourceKind = InformationReferenceSourceKind.None;
 
       if (mo.ObjectAttribute != null)
       {
@@ -413,7 +413,7 @@ namespace pelviTec.controls.attributes
 
       // Adding a file switches to the multiple-file kind; the same path may be added more than
       // once.
-      mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind._TextFile;
+      mp.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
       mp.EmailUniqueIds.Add(LocalFilename);
       mo.UpdateObjectAttributeValue();
 

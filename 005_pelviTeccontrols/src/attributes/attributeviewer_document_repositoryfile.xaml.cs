@@ -72,7 +72,7 @@ namespace pelviTec.controls.attributes
                 // The schema is made from the attribute's information kind. A kind that does not
                 // produce a DocumentSchema ends detection with nothing changed.
                 DocumentSchema lDocumentSchema = MyParent.MainController.ProjectManager.BusinessUniverse.CreateBusinessObjectInstance(
-                    BasicBusinessEntity.BasicInformationSchema, MyParent.ObjectAttribute.InformationKindUniqueName) as DocumentSchema;
+                    BasicBusinessEntity.DataSchema, MyParent.ObjectAttribute.InformationKindUniqueName) as DocumentSchema;
                 if (lDocumentSchema == null)
                     break;
                 // The detected settings replace the held file. The 'as' cast gives null when the
@@ -90,7 +90,7 @@ namespace pelviTec.controls.attributes
                     MyParent.ObjectAttribute.Configuration.InformationFormatUniqueName = this.MyRepositoryFile.Configuration.InformationFormatUniqueName;
                     // The settings are stored as a property value reference, so the attribute
                     // carries them directly and not through a lookup.
-                    MyParent.ObjectAttribute.Configuration.SetSettingsObject(this.MyRepositoryFile.Configuration.GetSettingsObject(), InformationReferenceSourceKind.InformationReferencePropertyValue);
+                    MyParent.ObjectAttribute.Configuration.SetSettingsObject(this.MyRepositoryFile.Configuration.GetSettingsObject(), InformationReferenceSourceKind.XmlString);
                 }
                 // The parent has to be told after every change to the held file, or the attribute
                 // keeps its old value.
@@ -111,7 +111,7 @@ namespace pelviTec.controls.attributes
 
                 // A direct cast is used here, so a value that is not a RepositoryFile throws. A
                 // null value passes through as null.
-                this.MyRepositoryFile = (RepositoryFile)this.MyParent.ObjectAttribute.GetValue(DataExpressionKind.Write, null, null);
+                this.MyRepositoryFile = (RepositoryFile)this.MyParent.ObjectAttribute.GetValue(DataExpressionKind.Literal, null, null);
                 break;
             }
         }
@@ -135,7 +135,7 @@ namespace pelviTec.controls.attributes
                 // is shown or resolved.
                 this.MyRepositoryFile.RelativePath = this.MyParent.MainController.ProjectManager.GetProjectFolder();
                 var lConnections = this.MyParent.MainController.ProjectManager.BusinessUniverse.GetConnectionKinds(
-                    aDataObjectKind: DataSourceKind.DataProvider);
+                    aDataObjectKind: DataSourceKind.Database);
                 foreach (ConnectionKind lConnection in lConnections)
                 {
                     // An empty list of available names means every data-provider connection kind
@@ -199,10 +199,10 @@ namespace pelviTec.controls.attributes
             {
                 switch (this.MyRepositoryFile.ObjectKind)
                 {
-                    case InformationCarrier.InformationCarrierObjectKind.File:
+                    case InformationCarrier.InformationCarrierObjectKind.Single:
                         this.TextBox_FilePath.Text = MyRepositoryFile.Path;
                         break;
-                    case InformationCarrier.InformationCarrierObjectKind.Folder:
+                    case InformationCarrier.InformationCarrierObjectKind.MultipleInContainer:
                         this.TextBox_FolderPath.Text = MyRepositoryFile.Path;
                         this.TextBox_FolderFilter.Text = MyRepositoryFile.Filter;
                         // The same filter goes into both the free-text box and the read-only
@@ -220,7 +220,7 @@ namespace pelviTec.controls.attributes
             // is selected again after the rebuild.
             string lTagSelectedListItem = this.ListBox_MultipleFiles.SelectedItem != null ? ((ListBoxItem)this.ListBox_MultipleFiles.SelectedItem).Tag.ToString() : null;
             this.ListBox_MultipleFiles.Items.Clear();
-            if (MyRepositoryFile != null && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.FileList)
+            if (MyRepositoryFile != null && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Multiple)
             {
                 // Populate the file list
                 foreach (string lMultipleFile in this.MyRepositoryFile.Paths)
@@ -252,7 +252,7 @@ namespace pelviTec.controls.attributes
             // checks are combined with a non-short-circuit '|'.
             this.TextBlock_EditConfiguration.Visibility = this.TextBlock_SelectConfiguration.Visibility = (MyRepositoryFile != null && (
                 MyRepositoryFile.ConnectionKindSpecificationLevels.Has(MyParent.SpecificationLevel) | 
-                MyRepositoryFile.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.Functional))
+                MyRepositoryFile.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.Configuration))
                     && MyRepositoryFile.ConnectionConfiguration != null
                     && this.ComboBox_Connection.SelectedIndex > 0) ? Visibility.Visible : Visibility.Hidden;
             this.Image_EditConfiguration.Visibility = MyParent.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink) ? Visibility.Visible : Visibility.Hidden;
@@ -271,17 +271,17 @@ namespace pelviTec.controls.attributes
             this.Grid_Path_Single.Visibility = 
                 Grid_Reference.Visibility == Visibility.Collapsed
                 && MyRepositoryFile != null
-                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.File
+                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Single
                     ? Visibility.Visible : Visibility.Collapsed;
             this.Grid_Path_MultipleInContainer.Visibility =
                 Grid_Reference.Visibility == Visibility.Collapsed
                 && MyRepositoryFile != null
-                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Folder
+                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.MultipleInContainer
                     ? Visibility.Visible : Visibility.Collapsed;
             this.Grid_Path_Multiple.Visibility =
                 Grid_Reference.Visibility == Visibility.Collapsed
                 && MyRepositoryFile != null
-                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.FileList
+                && MyRepositoryFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Multiple
                     ? Visibility.Visible : Visibility.Collapsed;
             // Reference
             this.Button_EditReference.IsEnabled = this.ComboBox_Reference.SelectedIndex > 0;
@@ -303,12 +303,12 @@ namespace pelviTec.controls.attributes
             else this.Image_MultipleRemoveFile.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_delete_disabled.png"));
             // * * *
             // log4net is only for standard. Should be stretched if more connections will use the same algorithms.
-            ((ComboBoxItem)MyParent.ComboBox_Format.Items[1]).Visibility = (MyRepositoryFile != null && (MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.StandardFileLocal.ToString().ToLower() | MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.StandardFileRemote.ToString().ToLower())) ? Visibility.Visible : Visibility.Collapsed;
+            ((ComboBoxItem)MyParent.ComboBox_Format.Items[1]).Visibility = (MyRepositoryFile != null && (MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.FileLocal.ToString().ToLower() | MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.FileRemote.ToString().ToLower())) ? Visibility.Visible : Visibility.Collapsed;
             // * * *
             while (true)
             {
                 // The following check applies only to the local standard file connection.
-                if (!(MyRepositoryFile != null && MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.StandardFileLocal.ToString().ToLower()))
+                if (!(MyRepositoryFile != null && MyRepositoryFile.ConnectionKindUniqueName.ToLower() == "standard$" + BasicConnectionKind.FileLocal.ToString().ToLower()))
                     break;
                 // Index 1 is File and index 2 is Folder, following the item order in the markup.
                 // The chosen path must exist on disk.
@@ -368,7 +368,7 @@ namespace pelviTec.controls.attributes
                 // A new configuration is created for each selection, which replaces any
                 // configuration edited or selected before.
                 this.MyRepositoryFile.ConnectionConfiguration = MyParent.MainController.ProjectManager.BusinessUniverse.CreateBusinessObjectInstance(
-                    BasicBusinessEntity.BasicConnection, ((ComboBoxItem)this.ComboBox_Connection.SelectedItem).Tag.ToString()) as ConnectionConfiguration;
+                    BasicBusinessEntity.ConnectionConfiguration, ((ComboBoxItem)this.ComboBox_Connection.SelectedItem).Tag.ToString()) as ConnectionConfiguration;
                 // The path is reset because its shape depends on the connection kind.
                 this.MyRepositoryFile.InitializePath();
                 MyParent.UpdateObjectAttributeValue();
@@ -455,11 +455,11 @@ namespace pelviTec.controls.attributes
                 return;
             while (true)
             {
-                InformationCarrier.InformationCarrierObjectKind lKind = InformationCarrier.InformationCarrierObjectKind.File;
+                InformationCarrier.InformationCarrierObjectKind lKind = InformationCarrier.InformationCarrierObjectKind.Single;
                 // Tags are parsed case-insensitively. An unknown tag falls back to File.
                 bool lResult = Enum.TryParse<InformationCarrier.InformationCarrierObjectKind>(((ComboBoxItem)ComboBox_Kind.SelectedItem).Tag.ToString(), true, out lKind);
                 if (!lResult)
-                    lKind = InformationCarrier.InformationCarrierObjectKind.File;
+                    lKind = InformationCarrier.InformationCarrierObjectKind.Single;
                 this.MyRepositoryFile.ObjectKind = lKind;
                 // The path is reset because its shape depends on the object kind.
                 this.MyRepositoryFile.InitializePath();
@@ -481,7 +481,7 @@ namespace pelviTec.controls.attributes
                 MyParent.ObjectAttribute.ValueReference = new InformationReference();
                 while (true)
                 {
-                    this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Self;
+                    this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
                     this.MyRepositoryFile.InitializePath();
                     MyParent.UpdateObjectAttributeValue();
                     break;
@@ -501,7 +501,7 @@ namespace pelviTec.controls.attributes
                 this.MyParent.ObjectAttribute.ValueReference = null;
                 // Unchecking drops the reference and switches the kind to FileList. The path is
                 // not reset here.
-                this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.FileList;
+                this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Multiple;
                 break;
             }
             MyParent.Refresh();
@@ -510,12 +510,12 @@ namespace pelviTec.controls.attributes
         /// <summary>Selection changed reference event</summary>
         private void ComboBox_Reference_SelectionChanged(object e, SelectionChangedEventArgs a)
         {
-            InformationReferenceSourceKind lKind = InformationReferenceSourceKind.CurrentDomainSession;
+            InformationReferenceSourceKind lKind = InformationReferenceSourceKind.DynamicDataContext;
             // An unparsable tag falls back to CurrentDomainSession, which is the same as the
             // "(none)" item.
             bool lResult = Enum.TryParse<InformationReferenceSourceKind>(((ComboBoxItem)ComboBox_Reference.SelectedItem).Tag.ToString(), true, out lKind);
             if (!lResult)
-                lKind = InformationReferenceSourceKind.CurrentDomainSession;
+                lKind = InformationReferenceSourceKind.DynamicDataContext;
             while (true)
             {
                 if(MyParent.ObjectAttribute == null)
@@ -525,7 +525,7 @@ namespace pelviTec.controls.attributes
                 MyParent.ObjectAttribute.ValueReference = new InformationReference(lKind);
                 while (true)
                 {
-                    if (lKind != InformationReferenceSourceKind.FromTextFile)
+                    if (lKind != InformationReferenceSourceKind.TextFile)
                         break;
                     // Set default value of the references (index '0' is the master key)
                     MyParent.ObjectAttribute.ValueReference.DataFieldIndex = 1;
@@ -550,13 +550,13 @@ namespace pelviTec.controls.attributes
                 // opens nothing.
                 switch (informationReferenceSourceKind)
                 {
-                    case InformationReferenceSourceKind.FromMasterReference:
+                    case InformationReferenceSourceKind.ReferenceSourceId:
                         new pelviTec.controls.references.Window_ReferenceEditor_TextString(Window.GetWindow(this), MyParent.ObjectAttribute.ValueReference).ShowDialog();
                         break;
-                    case InformationReferenceSourceKind.FromTextFile:
+                    case InformationReferenceSourceKind.TextFile:
                         new pelviTec.controls.references.Window_ReferenceEditor_TextFile(Window.GetWindow(this), MyParent.ObjectAttribute.ValueReference).ShowDialog();
                         break;
-                    case InformationReferenceSourceKind.FromXMLFile:
+                    case InformationReferenceSourceKind.XmlFile:
                         new pelviTec.controls.references.Window_ReferenceEditor_XmlFile(Window.GetWindow(this), MyParent.ObjectAttribute.ValueReference).ShowDialog();
                         break;
                 }
@@ -575,7 +575,7 @@ namespace pelviTec.controls.attributes
         {
             // Typing makes this a single-file source and clears the folder filter. Refresh
             // detaches this handler, so loading a value does not get here.
-            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.File;
+            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
             this.MyRepositoryFile.Path = TextBox_FilePath.Text;
             this.MyRepositoryFile.Filter = "";
             MyParent.UpdateObjectAttributeValue();
@@ -633,7 +633,7 @@ namespace pelviTec.controls.attributes
                         if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                             return;
                         string lPath = dlg.SelectedPath;
-                        this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Folder;
+                        this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer;
                         this.MyRepositoryFile.Path = lPath;
                         MyParent.UpdateObjectAttributeValue();    // This also tells the parent control that the file object has to be updated by calling {MyParent.ObjectAttribute.SetValue(this.MyRepositoryFile)}
                         break;
@@ -649,7 +649,7 @@ namespace pelviTec.controls.attributes
         private void TextBox_FolderPath_TextChanged(object e, TextChangedEventArgs a)
         {
             // Editing the folder makes this a folder source. The filter is left as it was.
-            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Folder;
+            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer;
             this.MyRepositoryFile.Path = TextBox_FolderPath.Text;
             MyParent.UpdateObjectAttributeValue();
             RefreshVisibilityAndEnablement();
@@ -658,7 +658,7 @@ namespace pelviTec.controls.attributes
         /// <summary>Folder filter changed</summary>
         private void TextBox_Folder_Filter_TextChanged(object e, TextChangedEventArgs a)
         {
-            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Folder;
+            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer;
             // An empty filter is stored as "*.*", so a blank box matches all files.
             this.MyRepositoryFile.Filter = string.IsNullOrEmpty(TextBox_FolderFilter.Text) ? "*.*" : TextBox_FolderFilter.Text;
             MyParent.UpdateObjectAttributeValue();
@@ -716,7 +716,7 @@ namespace pelviTec.controls.attributes
                     break;
                 string lFileName = lOpenFileDialog.FileName;
                 // Adding a file forces the FileList kind, even when another kind was active.
-                this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.FileList;
+                this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Multiple;
                 this.MyRepositoryFile.Paths.Add(lFileName);
                 MyParent.UpdateObjectAttributeValue();
                 MyParent.Refresh();

@@ -135,7 +135,7 @@ namespace pelviTec.controls.bpm
 
             List<DataFormAttribute> attributes = new List<DataFormAttribute>();
             // The editor shows a single Title field, focused when editing starts.
-            attributes.Add(new DataFormAttribute() { BoundDataField = "Title", Text = "Title", ControlType = DataControlType.Textbox, ControlOptions = new List<KeyValue>() { new KeyValue("CurrentKey", "*") }, IsFocus = true });
+            attributes.Add(new DataFormAttribute() { BoundDataField = "Title", Text = "Title", ControlType = DataControlType.TextBox, ControlOptions = new List<KeyValue>() { new KeyValue("CurrentKey", "*") }, IsFocus = true });
 
             formBox_ActionProfile.ImageSourceSet = new FormBoxAttributeViewer_ImageSourceSet() { Source_Edit = new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_edit.png")), Source_Save = new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_save.png")), Source_SaveCancel = new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_saveCancel.png")) };
             formBox_ActionProfile.CurrentUICulture = "*";        

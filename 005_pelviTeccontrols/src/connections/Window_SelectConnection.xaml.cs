@@ -75,7 +75,7 @@ namespace pelviTec.controls.connections
                 };
                 SmartListView_ConnectionConfigurations.ImageSourceSet = MainController.SmartListView_ImageSourceSet;
                 SmartListView_ConnectionConfigurations.DataColumns = new List<CustomDataColumn>() {
-                   new CustomDataColumn() { Text = "Name", BoundDataField = "Name", Width = "200", SortingOrder = raldelio.data.DataSortingOrder.ASC },
+                   new CustomDataColumn() { Text = "Name", BoundDataField = "Name", Width = "200", SortingOrder = raldelio.data.DataSortingOrder.Ascending },
                    new CustomDataColumn() { Text = "Title", BoundDataField = "., ExtractorClass=pelviTec.converters.ICustomConverter_BaseObjectLabel, ExtractorParameter=" + MainController.UserPreferenceStatement.CurrentUICultureName, Width = "300" }
                 };
             }

@@ -25,11 +25,11 @@ namespace pelviTec.controls.documents
                     _InformationFormatUniqueName = aDocument.Configuration.InformationFormatUniqueName.ToLower();
 
                 // Only file-carried documents can be opened.
-                if (aDocument.InformationCarrierKind == InformationCarrier.InformationCarrierKind.File)
+                if (aDocument.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile)
                 {
                     RepositoryFile _RepositoryFile = aDocument.GetValue() as RepositoryFile;
                     if (_RepositoryFile == null)
-                        _TaskLog.AddTaskError("Could not retrieve repository file information.", TaskResult.TaskResultCriticality.Fatal, "");
+                        _TaskLog.AddTaskError("Could not retrieve repository file information.", TaskResult.TaskResultCriticality.VeryHigh, "");
                     else
                     {
                         // Every branch checks that the file exists before opening it, and a
@@ -41,7 +41,7 @@ namespace pelviTec.controls.documents
                             case "email$file_excel":
                                 if (!_RepositoryFile.IsExisting())
                                 {
-                                    _TaskLog.AddTaskError("File not found.", TaskResult.TaskResultCriticality.Fatal, "");
+                                    _TaskLog.AddTaskError("File not found.", TaskResult.TaskResultCriticality.VeryHigh, "");
                                     break;
                                 }
 
@@ -52,7 +52,7 @@ namespace pelviTec.controls.documents
                             default:
                                 if (!_RepositoryFile.IsExisting())
                                 {
-                                    _TaskLog.AddTaskError("File not found.", TaskResult.TaskResultCriticality.Fatal, "");
+                                    _TaskLog.AddTaskError("File not found.", TaskResult.TaskResultCriticality.VeryHigh, "");
                                     break;
                                 }
 
@@ -62,7 +62,7 @@ namespace pelviTec.controls.documents
                     }
                 }
                 else
-                    _TaskLog.AddTaskError("Could not find relevant opener for this document.", TaskResult.TaskResultCriticality.Fatal, "");
+                    _TaskLog.AddTaskError("Could not find relevant opener for this document.", TaskResult.TaskResultCriticality.VeryHigh, "");
             }
 
             return _TaskLog;

@@ -137,7 +137,7 @@ namespace pelviTec.controls.documents
         }
         public void Initialize(MetaObject aMetaObject)
         {
-            Initialize(InformationCarrier.InformationCarrierKind.File, aMetaObject);
+            Initialize(InformationCarrier.InformationCarrierKind.RepositoryFile, aMetaObject);
         }
         public void Initialize(InformationCarrier.InformationCarrierKind aInformationCarrierKind, MetaObject aMetaObject)
         {
@@ -152,8 +152,8 @@ namespace pelviTec.controls.documents
             // replaces it later.
             CurrentDocument.Title.AddValue(this.MainController.UserPreferenceStatement.CurrentUICultureName, CurrentDocument.Name);
 
-            CurrentDocument.Configuration.SchemaSpecificationLevels.Add(InformationSpecificationLevel.Institution);
-            CurrentDocument.Configuration.SettingsSpecificationLevels.Add(InformationSpecificationLevel.Institution);
+            CurrentDocument.Configuration.SchemaSpecificationLevels.Add(InformationSpecificationLevel.Application);
+            CurrentDocument.Configuration.SettingsSpecificationLevels.Add(InformationSpecificationLevel.Application);
 
             this.Refresh();
         }
@@ -192,7 +192,7 @@ namespace pelviTec.controls.documents
             while (ComboBox_InformationKinds.Items.Count > 1)
                 ComboBox_InformationKinds.Items.RemoveAt(1);
 
-            List<InformationKind> informationKinds = this.MainController.ProjectManager.BusinessUniverse.GetInformationKinds(null, BaseDataSchema.BaseDataSchemaKind.Repository);
+            List<InformationKind> informationKinds = this.MainController.ProjectManager.BusinessUniverse.GetInformationKinds(null, BaseDataSchema.BaseDataSchemaKind.DocumentSchema);
             // Only information kinds with at least one format for the current carrier kind are
             // listed, so changing the carrier changes this list. When CurrentDocument is null the
             // list stays empty.
@@ -262,7 +262,7 @@ namespace pelviTec.controls.documents
             button_Next.IsEnabled = (mCurrentIndex == 0);
 
             // Display adapted sub title
-            this.Label_Title1_File.Visibility = (this.CurrentDocument != null && this.CurrentDocument.InformationCarrierKind == InformationCarrier.InformationCarrierKind.File) ? Visibility.Visible : Visibility.Collapsed;
+            this.Label_Title1_File.Visibility = (this.CurrentDocument != null && this.CurrentDocument.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile) ? Visibility.Visible : Visibility.Collapsed;
 
             this.Label_Title1_DatabaseTable.Visibility = (this.CurrentDocument != null && this.CurrentDocument.InformationCarrierKind == InformationCarrier.InformationCarrierKind.DatabaseTable) ? Visibility.Visible : Visibility.Collapsed;
 
@@ -314,7 +314,7 @@ namespace pelviTec.controls.documents
             // sender tells which carrier was picked. Refresh then rebuilds the information kinds
             // for that carrier.
             if (e == Hyperlink_File || e == RadioButton_RepositoryFile)
-                this.CurrentDocument.InformationCarrierKind = InformationCarrier.InformationCarrierKind.File;
+                this.CurrentDocument.InformationCarrierKind = InformationCarrier.InformationCarrierKind.RepositoryFile;
             else if (e == Hyperlink_Data || e == RadioButton_Data)
                 this.CurrentDocument.InformationCarrierKind = InformationCarrier.InformationCarrierKind.Data;
             else if (e == Hyperlink_DatabaseTable || e == RadioButton_DatabaseTable)
@@ -332,15 +332,15 @@ namespace pelviTec.controls.documents
 
             // Reject wrose cases (i.e. do not have the minimum required to validate a new entity)
             if (this.CurrentDocument == null || this.CurrentDocument.InformationKindUniqueName == "")
-                taskLog.AddTaskError("Document kind missing", TaskResult.TaskResultCriticality.Error, "", "The information kind of the document is missing.");
+                taskLog.AddTaskError("Document kind missing", TaskResult.TaskResultCriticality.High, "", "The information kind of the document is missing.");
             else
             {
-                informationCarrier = (InformationCarrier)this.CurrentDocument.GetValue(DataExpressionKind.Value, null, null);
+                informationCarrier = (InformationCarrier)this.CurrentDocument.GetValue(DataExpressionKind.Literal, null, null);
                 // The carrier is rejected when it is null, or when it has a connection
                 // configuration whose kind is not the basic Connection kind. A carrier without a
                 // configuration passes.
-                if (informationCarrier == null || (informationCarrier.ConnectionConfiguration != null && informationCarrier.ConnectionConfiguration.ConnectionKindUniqueName != BasicConnectionKind.Connection.ToString()))
-                    taskLog.AddTaskError("Document connection configuration missing", TaskResult.TaskResultCriticality.Error, "", "The connection configuration of the document is missing.");
+                if (informationCarrier == null || (informationCarrier.ConnectionConfiguration != null && informationCarrier.ConnectionConfiguration.ConnectionKindUniqueName != BasicConnectionKind.Any.ToString()))
+                    taskLog.AddTaskError("Document connection configuration missing", TaskResult.TaskResultCriticality.High, "", "The connection configuration of the document is missing.");
             }
                 
             // Errors from either check above stop here, before informationCarrier is used, so it
@@ -391,7 +391,7 @@ namespace pelviTec.controls.documents
             if (CurrentDocument == null || CurrentDocument.InformationKindUniqueName == "")
             {
                 TaskLog taskLog = new TaskLog();
-                taskLog.AddTaskError("Document kind missing", TaskResult.TaskResultCriticality.Error, "", "The information kind of the document is missing.");
+                taskLog.AddTaskError("Document kind missing", TaskResult.TaskResultCriticality.High, "", "The information kind of the document is missing.");
 
                 TaskLogMessageBox.Show(taskLog, this.Owner, null);
 
@@ -431,7 +431,7 @@ namespace pelviTec.controls.documents
         // internal methods
         public TaskLog CheckValues()
         {
-            TaskLog taskLog = new TaskLog(TaskLog.LogMode.StopProcessingOnError);
+            TaskLog taskLog = new TaskLog(TaskLog.LogMode.Manual);
 
             return taskLog;
         }

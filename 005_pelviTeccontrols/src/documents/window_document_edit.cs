@@ -59,7 +59,7 @@ namespace pelviTec.controls.documents
             this.IsEchaped = true;
 
             this.AttributeViewer_Document1.MainController = this.MainController;
-            this.AttributeViewer_Document1.SpecificationLevel = raldelio.data.information.InformationSpecificationLevel.LEVEL_04;
+            this.AttributeViewer_Document1.SpecificationLevel = raldelio.data.information.InformationSpecificationLevel.Runtime;
             this.AttributeViewer_Document1.IsAttributeOptionConsidered = false;
             // The viewer shows only file attributes. Document selection, the format and schema
             // sections, and automatic detection or schema edits are turned off because the schema
@@ -90,7 +90,7 @@ namespace pelviTec.controls.documents
                     BoundDataField = "Title",
                     Text = "Title",
                     Width = "450",
-                    ControlType = raldelio.data.controls.DataControlType.TEXTBOX,
+                    ControlType = raldelio.data.controls.DataControlType.TextBox,
                     ControlOptions = new System.Collections.Generic.List<raldelio.data.objects.KeyValue> { new raldelio.data.objects.KeyValue("CurrentKey", this.MainController.UserPreferenceStatement.CurrentUICultureName) },
                     IsFocus = true,
                 },
@@ -126,7 +126,7 @@ namespace pelviTec.controls.documents
 
             // Hidden keeps the viewer's row size, so the dialog keeps the same layout for every
             // kind of document.
-            this.AttributeViewer_Document1.Visibility = ((this.currentDocument != null) && (this.currentDocument.InformationCarrierKind == raldelio.data.information.InformationCarrier.InformationCarrierKind.FILE)) ? Visibility.Visible : Visibility.Hidden;
+            this.AttributeViewer_Document1.Visibility = ((this.currentDocument != null) && (this.currentDocument.InformationCarrierKind == raldelio.data.information.InformationCarrier.InformationCarrierKind.RepositoryFile)) ? Visibility.Visible : Visibility.Hidden;
             // Without a document there is nothing to bind. The list and the visibility above are
             // still set so the dialog stays usable.
             if (this.currentDocument == null)
@@ -134,7 +134,7 @@ namespace pelviTec.controls.documents
 
             switch (this.currentDocument.InformationCarrierKind)
             {
-                case raldelio.data.information.InformationCarrier.InformationCarrierKind.FILE:
+                case raldelio.data.information.InformationCarrier.InformationCarrierKind.RepositoryFile:
                     this.AttributeViewer_Document1.ObjectAttribute = this.currentDocument;
                     this.AttributeViewer_Document1.Refresh();
                     break;
@@ -173,7 +173,7 @@ namespace pelviTec.controls.documents
         public raldelio.system.tracking.TaskLog CheckValues()
         {
             // The log consolidates only on the first error, and the title check is its only check.
-            raldelio.system.tracking.TaskLog ret = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.CONSOLIDATE_ON_FIRST_ERROR_ONLY);
+            raldelio.system.tracking.TaskLog ret = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.Manual);
 
             pbl_bizLibFormsGrids_blb.classes.forms.DataFormAttribute dataFormAttribute = this.ObjectFormBox_Labels.DataForm.GetAttributeWithName("title");
             // If the form has no attribute under this name, no error is added and the values pass.
@@ -183,7 +183,7 @@ namespace pelviTec.controls.documents
                 // Only null or "" count as empty. A title made only of spaces passes.
                 if ((value == null) || (value == ""))
                 {
-                    ret.AddTaskError("Title empty.", raldelio.system.tracking.TaskResult.TaskResultCriticality.HIGH, "pelviTec", "");
+                    ret.AddTaskError("Title empty.", raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
                 }
             }
 

@@ -139,7 +139,7 @@ namespace pelviTec.controls.fileBrowsers
 
                     // Lists only the current folder, not its subfolders, with both files and
                     // folders; folder mode narrows this in the continuation.
-                    temp = connectionManager.GetRepositoryElements(CurrentFolderPath, "*.*", false, RepositoryElement.RepositoryElementKind.All);
+                    temp = connectionManager.GetRepositoryElements(CurrentFolderPath, "*.*", false, RepositoryElement.RepositoryElementKind.Any);
                 }
                 catch (Exception ex)
                 {

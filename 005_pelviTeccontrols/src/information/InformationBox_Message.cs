@@ -47,7 +47,7 @@ namespace pelviTec.controls.information
             // A kind other than these three leaves the icon empty.
             switch (iAutomaticMessage.Kind)
             {
-                case TaskResult.TaskResultKind.Information:
+                case TaskResult.TaskResultKind.Message:
                     Image_MessageKind.Source = new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_message.png"));
                     break;
                 case TaskResult.TaskResultKind.Warning:
@@ -110,7 +110,7 @@ namespace pelviTec.controls.information
             // profile and save it. SelectedProject must be a BpmProject or the cast throws.
             if (iAutomaticMessage.DisplayOption != AutomaticMessage.AutomaticMessage_DisplayOption.Session)
             {
-                ((BpmProject)iMainController.SelectedProject).UserProject.AddOptionProfileStatement("automaticMessages").AddProfile("default").AddAttribute("isHidden_" + iAutomaticMessage.Id, true, raldelio.data.objects.ObjectAttributeValueType.rawValue);
+                ((BpmProject)iMainController.SelectedProject).UserProject.AddOptionProfileStatement("automaticMessages").AddProfile("default").AddAttribute("isHidden_" + iAutomaticMessage.Id, true, raldelio.data.objects.ObjectAttributeValueType.Text);
                 ((BpmProject)iMainController.SelectedProject).UserProject.Save();
             }
 

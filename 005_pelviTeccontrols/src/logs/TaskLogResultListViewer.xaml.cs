@@ -33,12 +33,12 @@ namespace pelviTec.controls.logs
         /// </summary>
         private List<TaskResult.TaskResultKind> _filteringKinds = new List<TaskResult.TaskResultKind> 
                                                             { 
-                                                                TaskResult.TaskResultKind.TRK_CHECKPOINT,
-                                                                TaskResult.TaskResultKind.TRK_ERROR,
+                                                                TaskResult.TaskResultKind.Checkpoint,
+                                                                TaskResult.TaskResultKind.Error,
                                                                 default(TaskResult.TaskResultKind),
-                                                                TaskResult.TaskResultKind.TRK_EXCEPTION,
-                                                                TaskResult.TaskResultKind.TRK_MESSAGE,
-                                                                TaskResult.TaskResultKind.TRK_WARNING
+                                                                TaskResult.TaskResultKind.Exception,
+                                                                TaskResult.TaskResultKind.Message,
+                                                                TaskResult.TaskResultKind.Warning
                                                             };
 
 
@@ -139,11 +139,11 @@ namespace pelviTec.controls.logs
             // Checked or Unchecked, whose handler re-runs Refresh. That nested pass finds the
             // boxes already matching the list, so no further events fire and the recursion stops
             // after one level.
-            CheckBox_Checkpoints.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.TRK_CHECKPOINT);
-            CheckBox_Errors.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.TRK_ERROR);
-            CheckBox_Exceptions.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.TRK_EXCEPTION);
-            CheckBox_Messages.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.TRK_MESSAGE);
-            CheckBox_Warnings.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.TRK_WARNING);
+            CheckBox_Checkpoints.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.Checkpoint);
+            CheckBox_Errors.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.Error);
+            CheckBox_Exceptions.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.Exception);
+            CheckBox_Messages.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.Message);
+            CheckBox_Warnings.IsChecked = _filteringKinds.Contains(TaskResult.TaskResultKind.Warning);
 
             //Getting filtered task results:
             if (TaskLog != null) _filteredTaskResults = TaskLog.GetTaskResults(_filteringKinds.ToArray(), false);
@@ -176,9 +176,9 @@ namespace pelviTec.controls.logs
             // The Contains guard keeps each kind in the list at most once. Remove in the unchecked
             // handler drops only the first match, so a duplicate would leave the kind still
             // filtered in.
-            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.TRK_ERROR))
+            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.Error))
             {
-                _filteringKinds.Add(TaskResult.TaskResultKind.TRK_ERROR);
+                _filteringKinds.Add(TaskResult.TaskResultKind.Error);
             }
             Refresh();
         }
@@ -186,66 +186,66 @@ namespace pelviTec.controls.logs
         private void CheckBox_Errors_Unchecked(object sender, RoutedEventArgs e)
         {
             // Removing a kind that is not present does nothing, so repeated unchecks are harmless.
-            _filteringKinds.Remove(TaskResult.TaskResultKind.TRK_ERROR);
+            _filteringKinds.Remove(TaskResult.TaskResultKind.Error);
             Refresh();
         }
 
         private void CheckBox_Warnings_Checked(object sender, RoutedEventArgs e)
         {
-            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.TRK_WARNING))
+            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.Warning))
             {
-                _filteringKinds.Add(TaskResult.TaskResultKind.TRK_WARNING);
+                _filteringKinds.Add(TaskResult.TaskResultKind.Warning);
             }
             Refresh();
         }
 
         private void CheckBox_Warnings_Unchecked(object sender, RoutedEventArgs e)
         {
-            _filteringKinds.Remove(TaskResult.TaskResultKind.TRK_WARNING);
+            _filteringKinds.Remove(TaskResult.TaskResultKind.Warning);
             Refresh();
         }
 
         private void CheckBox_Exceptions_Checked(object sender, RoutedEventArgs e)
         {
-            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.TRK_EXCEPTION))
+            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.Exception))
             {
-                _filteringKinds.Add(TaskResult.TaskResultKind.TRK_EXCEPTION);
+                _filteringKinds.Add(TaskResult.TaskResultKind.Exception);
             }
             Refresh();
         }
 
         private void CheckBox_Exceptions_Unchecked(object sender, RoutedEventArgs e)
         {
-            _filteringKinds.Remove(TaskResult.TaskResultKind.TRK_EXCEPTION);
+            _filteringKinds.Remove(TaskResult.TaskResultKind.Exception);
             Refresh();
         }
 
         private void CheckBox_Messages_Checked(object sender, RoutedEventArgs e)
         {
-            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.TRK_MESSAGE))
+            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.Message))
             {
-                _filteringKinds.Add(TaskResult.TaskResultKind.TRK_MESSAGE);
+                _filteringKinds.Add(TaskResult.TaskResultKind.Message);
             }
             Refresh();
         }
 
         private void CheckBox_Messages_Unchecked(object sender, RoutedEventArgs e)
         {
-            _filteringKinds.Remove(TaskResult.TaskResultKind.TRK_MESSAGE);
+            _filteringKinds.Remove(TaskResult.TaskResultKind.Message);
             Refresh();
         }
         private void CheckBox_Checkpoints_Checked(object sender, RoutedEventArgs e)
         {
-            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.TRK_CHECKPOINT))
+            if (!_filteringKinds.Contains(TaskResult.TaskResultKind.Checkpoint))
             {
-                _filteringKinds.Add(TaskResult.TaskResultKind.TRK_CHECKPOINT);
+                _filteringKinds.Add(TaskResult.TaskResultKind.Checkpoint);
             }
             Refresh();
         }
 
         private void CheckBox_Checkpoints_Unchecked(object sender, RoutedEventArgs e)
         {
-            _filteringKinds.Remove(TaskResult.TaskResultKind.TRK_CHECKPOINT);
+            _filteringKinds.Remove(TaskResult.TaskResultKind.Checkpoint);
             Refresh();
         }
 

@@ -208,7 +208,7 @@ namespace pelviTec.controls.logs
                     Text = "Title",
                     IsFocus = true,
                     Width = "350",
-                    ControlType = raldelio.data.controls.DataControlType.TextLineMultilingual,
+                    ControlType = raldelio.data.controls.DataControlType.GlobalObjectEditor,
                     ControlOptions = new List<KeyValue>()
                 {
                     new KeyValue("CurrentKey", this.currentUICulture)
@@ -221,7 +221,7 @@ namespace pelviTec.controls.logs
                     BoundDataField = "Description",
                     Text = "Description",
                     Width = "350",
-                    ControlType = raldelio.data.controls.DataControlType.TextMultilineMultilingual,
+                    ControlType = raldelio.data.controls.DataControlType.GlobalObjectEditor,
                     Options = cultures,
                     ControlOptions = new List<KeyValue>()
                 {
@@ -306,8 +306,8 @@ namespace pelviTec.controls.logs
 
             List<DataFormAttribute> dfamembers2 = new List<DataFormAttribute>();
             dfamembers2.Add(new DataFormAttribute() { Name="Name", BoundDataField = "Name", Text = "Identifier", Width = "250", IsFocus = true });
-            dfamembers2.Add(new DataFormAttribute() { Name="Title", BoundDataField = "Title", Text = "Title", Width = "350", ControlType = raldelio.data.controls.DataControlType.TextLineMultilingual, IsFocus = true });
-            dfamembers2.Add(new DataFormAttribute() { Name="Description", BoundDataField = "Description", Text = "Description", Width = "350", ControlType = raldelio.data.controls.DataControlType.TextMultilineMultilingual});
+            dfamembers2.Add(new DataFormAttribute() { Name="Title", BoundDataField = "Title", Text = "Title", Width = "350", ControlType = raldelio.data.controls.DataControlType.GlobalObjectEditor, IsFocus = true });
+            dfamembers2.Add(new DataFormAttribute() { Name="Description", BoundDataField = "Description", Text = "Description", Width = "350", ControlType = raldelio.data.controls.DataControlType.GlobalObjectEditor});
             dfamembers2.Add(new DataFormAttribute() { Name="CreationDate", BoundDataField = "CreationDate", Text = "Creation date", IsReadOnly=true, Width = "150" });
             dfamembers2.Add(new DataFormAttribute() { Name="LastModificationDate", BoundDataField = "LastModificationDate", Text = "Last modification date", IsReadOnly=true, Width = "150" });
             dfamembers2.Add(new DataFormAttribute() { BoundDataField = "Kind", Text = "Kind", Width = "150" });

@@ -240,7 +240,7 @@ namespace pelviTec.controls.objects
                         BoundDataField = "Title",
                         Text = "Title",
                         Width = "280",
-                        ControlType = this._isGlobalEditionPossible ? raldelio.data.controls.DataControlType.LocalizedString : raldelio.data.controls.DataControlType.String,
+                        ControlType = this._isGlobalEditionPossible ? raldelio.data.controls.DataControlType.GlobalObjectEditor : raldelio.data.controls.DataControlType.TextBox,
                         Options = result,
                         ControlOptions = new List<raldelio.data.objects.KeyValue>{ new raldelio.data.objects.KeyValue("CurrentKey", _currentUICulture)},
                         IsFocus = true,
@@ -252,7 +252,7 @@ namespace pelviTec.controls.objects
                         BoundDataField = "Description",
                         Text = "Description",
                         Width = "280",
-                        ControlType =  this._isGlobalEditionPossible ? raldelio.data.controls.DataControlType.LocalizedString : raldelio.data.controls.DataControlType.StringMultiline,
+                        ControlType =  this._isGlobalEditionPossible ? raldelio.data.controls.DataControlType.GlobalObjectEditor : raldelio.data.controls.DataControlType.MemoTextBox,
                         Options =  result,
                         ControlOptions = new List<raldelio.data.objects.KeyValue>{ new raldelio.data.objects.KeyValue("CurrentKey", _currentUICulture)},
                         IsReadOnly = _isReadOnly
@@ -303,7 +303,7 @@ namespace pelviTec.controls.objects
                 };
                 // The lock flag is appended last and only when IsLockEditable is set, so it never
                 // appears otherwise.
-                if (this._isLockEditable) attributeViewerAttributes.Add(new DataFormAttribute() { Name = "IsLocked", BoundDataField = "IsLocked", Text = "Locked", IsReadOnly = _isReadOnly, ControlType = raldelio.data.controls.DataControlType.Boolean });
+                if (this._isLockEditable) attributeViewerAttributes.Add(new DataFormAttribute() { Name = "IsLocked", BoundDataField = "IsLocked", Text = "Locked", IsReadOnly = _isReadOnly, ControlType = raldelio.data.controls.DataControlType.CheckBox });
             }
             // Rgles
             else if (_displayedSection == BaseObjectBoxSection.UserRules)
@@ -311,7 +311,7 @@ namespace pelviTec.controls.objects
                 // Attributs d'affichage
                 attributeViewerAttributes = new List<DataFormAttribute>
                 {
-                    new DataFormAttribute(){ Name = "Visibility", BoundDataField = "Visibility", Text = "Visibility", IsReadOnly = _isReadOnly, ControlType = raldelio.data.controls.DataControlType.Int32}
+                    new DataFormAttribute(){ Name = "Visibility", BoundDataField = "Visibility", Text = "Visibility", IsReadOnly = _isReadOnly, ControlType = raldelio.data.controls.DataControlType.TextBox}
                 };
             }
 
@@ -390,12 +390,12 @@ namespace pelviTec.controls.objects
                             string name = attributeViewerAttribute.GetValue();
                             // Empty and null names are both rejected as blocking errors before the
                             // format check runs.
-                            if (name == null || name == "") result.AddTaskError("Name empty.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                            if (name == null || name == "") result.AddTaskError("Name empty.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                             else
                             {
                                 // Names must pass the shared format rule with a maximum length of
                                 // 50.
-                                if (!raldelio.data.strings.StringHelper.CheckNameFormat(name, 50)) result.AddTaskError("Invalid name format.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                                if (!raldelio.data.strings.StringHelper.CheckNameFormat(name, 50)) result.AddTaskError("Invalid name format.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                             }
                         }
                         break;

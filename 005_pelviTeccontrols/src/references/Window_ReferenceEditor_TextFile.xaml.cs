@@ -63,8 +63,8 @@ namespace pelviTec.controls.references
             // Creation d'une liste d'attributs  afficher
             List<DataFormAttribute> attributeViewerAttributes = new List<DataFormAttribute>
             {
-                new DataFormAttribute { BoundDataField = "FilePath", Text = "File path", ControlType = raldelio.data.controls.DataControlType.String },
-                new DataFormAttribute { BoundDataField = "DataFieldIndex", Text = "Field index", ControlType = raldelio.data.controls.DataControlType.String },
+                new DataFormAttribute { BoundDataField = "FilePath", Text = "File path", ControlType = raldelio.data.controls.DataControlType.TextBox },
+                new DataFormAttribute { BoundDataField = "DataFieldIndex", Text = "Field index", ControlType = raldelio.data.controls.DataControlType.TextBox },
             };
 
             #endregion
@@ -146,7 +146,7 @@ namespace pelviTec.controls.references
                 {
                     case "filepath":
                         string filePath = aDataFormAttribute.GetValue();
-                        if (string.IsNullOrEmpty(filePath)) result.AddTaskError("File path missing.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                        if (string.IsNullOrEmpty(filePath)) result.AddTaskError("File path missing.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                         break;
                     case "datafieldindex":
                         string datafieldindex = aDataFormAttribute.GetValue();
@@ -154,15 +154,15 @@ namespace pelviTec.controls.references
                         if (!string.IsNullOrEmpty(datafieldindex))
                         {
                             int dataFieldIndex;
-                            if (!int.TryParse(datafieldindex, out dataFieldIndex)) result.AddTaskError("Field index must be integer.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                            if (!int.TryParse(datafieldindex, out dataFieldIndex)) result.AddTaskError("Field index must be integer.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                             else
                             {
                                 // The lowest accepted index is 1: "1" passes, "0" and "-3" are
                                 // rejected; values too large for an int fail the parse above.
-                                if (dataFieldIndex < 1) result.AddTaskError("Field index must be greater than 1.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                                if (dataFieldIndex < 1) result.AddTaskError("Field index must be greater than 1.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                             }
                         }
-                        else result.AddTaskError("Field index missing.", raldelio.system.tracking.TaskResult.TaskResultCriticality.BlockingError, "pelviTec");
+                        else result.AddTaskError("Field index missing.", raldelio.system.tracking.TaskResult.TaskResultCriticality.VeryHigh, "pelviTec");
                         break;
                     default:
                         break;

@@ -68,7 +68,7 @@ namespace pelviTec.controls.references
               {
                 BoundDataField = "DataString",
                 Text = "String",
-                ControlType = DataControlType.TextEditArea
+                ControlType = DataControlType.MemoTextBox
               }
         });
     }
@@ -127,7 +127,7 @@ namespace pelviTec.controls.references
               if (string.IsNullOrEmpty(lValue))
               {
                 taskLog.AddTaskError("Host missing.",
-                  raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                  raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
               }
             }
             break;
@@ -138,7 +138,7 @@ namespace pelviTec.controls.references
               if (string.IsNullOrEmpty(lValue))
               {
                 taskLog.AddTaskError("Port missing.",
-                  raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                  raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
                 // Each failed check breaks out early, so at most one port error is logged per
                 // call.
                 break;
@@ -149,7 +149,7 @@ namespace pelviTec.controls.references
               if (!int.TryParse(lValue, out lIntegerValue))
               {
                 taskLog.AddTaskError("Port must be integer.",
-                  raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                  raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
                 break;
               }
               else
@@ -159,7 +159,7 @@ namespace pelviTec.controls.references
                 if (lIntegerValue < 1 || lIntegerValue > 65535)
                 {
                   taskLog.AddTaskError("Port must be between 1 and 65535.",
-                    raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                    raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
                   break;
                 }
               }

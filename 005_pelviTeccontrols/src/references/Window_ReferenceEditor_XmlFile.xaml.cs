@@ -67,13 +67,13 @@ namespace pelviTec.controls.references
                 // Both FilePath and XPath use the file path select control.
                 BoundDataField = "FilePath",
                 Text = "File path",
-                ControlType = DataControlType.FilePathSelect
+                ControlType = DataControlType.ClientFileSelector
               },
               new DataFormAttribute()
               {
                 BoundDataField = "XPath",
                 Text = "XPath",
-                ControlType = DataControlType.FilePathSelect
+                ControlType = DataControlType.ClientFileSelector
               }
         });
     }
@@ -128,7 +128,7 @@ namespace pelviTec.controls.references
               if (string.IsNullOrEmpty(lValue))
               {
                 taskLog.AddTaskError("File path missing.",
-                  raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                  raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
               }
             }
             break;
@@ -139,7 +139,7 @@ namespace pelviTec.controls.references
               if (string.IsNullOrEmpty(lValue))
               {
                 taskLog.AddTaskError("Xpath missing.",
-                  raldelio.system.tracking.TaskResult.TaskResultCriticality.Error, "pelviTec", "");
+                  raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "pelviTec", "");
               }
             }
             break;

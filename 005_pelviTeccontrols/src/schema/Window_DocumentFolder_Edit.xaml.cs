@@ -104,7 +104,7 @@ namespace pelviTec.controls.schema
                     BoundDataField = "Title",
                     Text = "Title",
                     Width = "250",
-                    ControlType = DataControlType.LabelTextBox,
+                    ControlType = DataControlType.Label,
                     ControlOptions = new List<KeyValue>(){new KeyValue("CurrentKey", MainController.UserPreferenceStatement.CurrentUICultureName)},
                     IsFocus = true
                 }
@@ -177,7 +177,7 @@ namespace pelviTec.controls.schema
             TaskLog rs = new TaskLog();
             DataFormAttribute attribute;
             attribute = ObjectFormBox_Labels.DataForm.GetAttributeWithName("title");
-            if (attribute != null) { string t = attribute.GetValue(); if (t == null || t == "") rs.AddTaskError("Title empty.", TaskResult.TaskResultCriticality.Error, "pelviTec", ""); }
+            if (attribute != null) { string t = attribute.GetValue(); if (t == null || t == "") rs.AddTaskError("Title empty.", TaskResult.TaskResultCriticality.High, "pelviTec", ""); }
             return rs;
         }
         #endregion

@@ -214,7 +214,7 @@ namespace pelviTec.controls.schema
 						Text = "Title",
 						Width = "250",
 
-						ControlType = DataControlType.LabelTextMultiBox,
+						ControlType = DataControlType.MemoTextBox,
 						
 						ControlOptions = new List<KeyValue>()
 						{
@@ -455,7 +455,7 @@ int minOccurences = currentMetaObject.MinOccurences;
         public TaskLog CheckValues()
 		{
 			// Quiet mode collects errors for the caller instead of reporting them here.
-			TaskLog taskLog = new TaskLog(TaskLog.LogMode.Quiet);
+			TaskLog taskLog = new TaskLog(TaskLog.LogMode.Manual);
 
 			// The attribute is looked up by the name "title". If none is found, no error is added
 			// and the title is treated as valid.
@@ -465,7 +465,7 @@ int minOccurences = currentMetaObject.MinOccurences;
 			{
 				taskLog.AddTaskError(
 					"Title empty.",
-					TaskResult.TaskResultCriticality.Minor, "pelviTec", "");
+					TaskResult.TaskResultCriticality.Low, "pelviTec", "");
 			}
 
 			return taskLog;

@@ -72,7 +72,7 @@ namespace garbeRen.tasks
             {
                 return;
             }
-            if (myInputFile == null || myInputFile.ObjectKind != InformationCarrier.InformationCarrierObjectKind.File)
+            if (myInputFile == null || myInputFile.ObjectKind != InformationCarrier.InformationCarrierObjectKind.Single)
             {
                 return;
             }
@@ -88,13 +88,13 @@ namespace garbeRen.tasks
                     // through, and -1 is the default.
                     TableDocumentHandler.CheckReportSummary report = TableDocumentHandler.CheckDocument(myOutputReportFile.GetPath(), myInputFile, ref aTaskLog, myMaximumLineNumber);
                     ObjectAttribute outputReportAttribute = aTaskLog.Task.GetOutputWithName("OutputReportFile");
-                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.File)
+                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.Single)
                     {
                         // The output is tagged with the check report kind and linked to the file
                         // that was checked. This is done only when the output is declared as a
                         // file.
                         outputReportAttribute.InformationKindUniqueName = "ECM_Generic$Report_CheckTextTable";
-                        outputReportAttribute.PropertyStatement.AddAttribute("checkedFile", myInputFile, ObjectAttributeValueType.Repository);
+                        outputReportAttribute.PropertyStatement.AddAttribute("checkedFile", myInputFile, ObjectAttributeValueType.Object);
 
                     }
                     
@@ -104,7 +104,7 @@ namespace garbeRen.tasks
                 {
                     // Any failure during the check stops the task with an error-level exception in
                     // the log.
-                    aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, "");
+                    aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
                     aTaskLog.Declare_ExecutionStopByException();
                 }
             }

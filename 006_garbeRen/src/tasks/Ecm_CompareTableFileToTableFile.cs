@@ -127,7 +127,7 @@ namespace garbeRen.tasks
                     {
                         // Only a null or data-kind schema reference on the input is overwritten.
                         // Any other source kind is left untouched, and the method returns.
-                        if (inputAttribute.Configuration.SchemaDefinitionReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.Null | inputAttribute.Configuration.SchemaDefinitionReference.SourceKind == InformationReferenceSourceKind.Data)
+                        if (inputAttribute.Configuration.SchemaDefinitionReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.None | inputAttribute.Configuration.SchemaDefinitionReference.SourceKind == InformationReferenceSourceKind.XmlString)
                         {
                             //No features
                         }
@@ -140,7 +140,7 @@ namespace garbeRen.tasks
                     // input's schema definition reflects the rebuilt statement.
                     inputAttribute.Configuration.SchemaDefinitionReference = new InformationReference()
                     {
-                        SourceKind = InformationReferenceSourceKind.Data,
+                        SourceKind = InformationReferenceSourceKind.XmlString,
                         DataString = myCrossReferenceStatement.ToXml(),
                         Object = myCrossReferenceStatement
                     };

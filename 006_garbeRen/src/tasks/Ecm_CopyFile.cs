@@ -126,8 +126,8 @@ namespace garbeRen.tasks
         protected override void Process(ref TaskLog aTaskLog)
         {
             base.Process(ref aTaskLog);
-            State = TaskExecutionState.Elarbored;
-            Status = TaskExecutionStatus.Prerequisitive;
+            State = TaskExecutionState.Pending;
+            Status = TaskExecutionStatus.Waiting;
             // All three inputs are required. Without any one of them the task ends as completed
             // with nothing done, and no report is written.
             if (mySourceFile == null | myDestinationFile == null | myTemporaryFolderPath == null) //Global checks
@@ -189,13 +189,13 @@ namespace garbeRen.tasks
                                 {
                                     SourceFilePath = sourceFilePath,
                                     SourceFileName = sourceFileName,
-                                    DestinationFilePath = (((myDestinationFile.ConnectionKindUniqueName.ToLower() == BasicConnectionKind.FILE.ToString().ToLower()) | (myDestinationFile.ConnectionKindUniqueName.ToLower() == BasicConnectionKind.FOLDER.ToString().ToLower())) ? myDestinationFile.GetPath() : myTemporaryFolderPath) + destinationFileName,
+                                    DestinationFilePath = (((myDestinationFile.ConnectionKindUniqueName.ToLower() == BasicConnectionKind.FileLocal.ToString().ToLower()) | (myDestinationFile.ConnectionKindUniqueName.ToLower() == BasicConnectionKind.FileLocal.ToString().ToLower())) ? myDestinationFile.GetPath() : myTemporaryFolderPath) + destinationFileName,
                                     DestinationFileName = destinationFileName
                                 });
                     }
                     catch (Exception ex)
                     {
-                        aTaskLog.AddTaskError(ex.ToString(), TaskResult.TaskResultCriticality.Error, "", "The following error occuring while copying the file: " + ex.ToString());
+                        aTaskLog.AddTaskError(ex.ToString(), TaskResult.TaskResultCriticality.High, "", "The following error occuring while copying the file: " + ex.ToString());
                     }
                 }
 
@@ -204,7 +204,7 @@ namespace garbeRen.tasks
                 {
                     // A new report log is created for each run, named with the execution date. It
                     // is saved only once all copies have been attempted.
-                    outputReport = new TaskLog(myOutputReportFile.GetPath(), TaskLog.LogMode.CreateNewWithExecutionDate);
+                    outputReport = new TaskLog(myOutputReportFile.GetPath(), TaskLog.LogMode.Manual);
                 }
                 foreach (FileCopyItem copiedFile in copiedFiles)
                 {
@@ -213,7 +213,7 @@ namespace garbeRen.tasks
                     // Only destinations that are not FILE or FOLDER kinds take this branch. For
                     // those, the file was pulled into the temporary folder, and the whole
                     // temporary folder is then pushed to the destination path.
-                    if (!tl.HasTaskErrorsOrExceptions() && (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FILE.ToString().ToLower()) & (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FOLDER.ToString().ToLower()))
+                    if (!tl.HasTaskErrorsOrExceptions() && (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FileLocal.ToString().ToLower()) & (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FileLocal.ToString().ToLower()))
                     {
                         var pushResults = toRcm.Push(myTemporaryFolderPath, myDestinationFile.GetPath(), CanOverwriteExistingFiles);
                         if (outputReport != null)
@@ -243,7 +243,7 @@ namespace garbeRen.tasks
                         {
                             taskResult = new TaskResult()
                             {
-                                Kind = TaskResult.TaskResultKind.Information,
+                                Kind = TaskResult.TaskResultKind.Message,
                                 Title = new GlobalObjectAttribute("'" + copiedFile.SourceFileName + "' successfully copied."),
                                 Description = new GlobalObjectAttribute("Successful copy: '" + copiedFile.SourceFilePath + "' to '" + copiedFile.DestinationFilePath + "'")
                             };
@@ -267,7 +267,7 @@ namespace garbeRen.tasks
                 {
                     outputReport.SaveXml();
                     ObjectAttribute outputReportAttribute = aTaskLog.Task.GetOutputWithName("OutputReportFile");
-                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.File)
+                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.Single)
                     {
                         RepositoryFile outputReportFile = new RepositoryFile();
                         outputReportFile.RelativePath = aTaskLog.LogFolderPath;
@@ -280,8 +280,8 @@ namespace garbeRen.tasks
             }
             catch (Exception ex)
             {
-                aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, "");
-                Status = TaskExecutionStatus.Failed;
+                aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
+                Status = TaskExecutionStatus.Stopped_Error;
                 aTaskLog.Declare_ExecutionStopByException();
             }
             finally

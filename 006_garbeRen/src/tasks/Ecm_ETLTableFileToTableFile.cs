@@ -124,7 +124,7 @@ namespace garbeRen.tasks
                             outputFileIndex += 1;
                             DbDataReader iDataReader = TableDocumentHandler.LoadDocument(inputFile, ref writingLog, myMaximumLineNumber);
                             this.CurrentIndex += internalProgressIndexStep/2;
-                            if (myDestinationFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.File)
+                            if (myDestinationFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Single)
                             {
                                 // For a file destination, the name pattern comes from the
                                 // destination file name and the output goes into the same
@@ -140,7 +140,7 @@ namespace garbeRen.tasks
                                 outputFileName = outputFileName.ToLower().Replace("%timestamp()", DateTime.Now.ToString("yyyyMMddHHmmss"));
                                 outputFilePath = System.IO.Path.GetDirectoryName(myDestinationFile.GetPath()) + @"\" + outputFileName;
                             }
-                            else if (myDestinationFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Folder)
+                            else if (myDestinationFile.ObjectKind == InformationCarrier.InformationCarrierObjectKind.MultipleInContainer)
                             {
                                 outputFileName = System.IO.Path.GetFileName(myDestinationFile.Filter);
                                 outputFileName = outputFileName.ToLower().Replace("%filename()", System.IO.Path.GetFileNameWithoutExtension(inputFilePath));
@@ -164,14 +164,14 @@ namespace garbeRen.tasks
                             myExecutionDynamicDbConnectionManager.Close();
                             if (!writingLog.HasTaskErrorsOrExceptions())
                             {
-                                writingLog.AddTaskMessage("File correctly transformed.", TaskResult.TaskResultCriticality.Error, "", "Table file correctly transformed.");
+                                writingLog.AddTaskMessage("File correctly transformed.", TaskResult.TaskResultCriticality.High, "", "Table file correctly transformed.");
                             }
                         }
                         catch (Exception ex)
                         {
                             // A failure on one file is logged, and the loop moves on to the next
                             // input.
-                            writingLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, "");
+                            writingLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
                         }
                         // All results for one input, including exceptions, share one detail naming
                         // the input and output paths. outputFilePath keeps the previous file's
@@ -192,7 +192,7 @@ namespace garbeRen.tasks
                 {
                     // Only errors outside the per-file loop, such as listing input paths, reach
                     // here. Completion is not declared in either case.
-                    aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, "");
+                    aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
                 }
             }
         }

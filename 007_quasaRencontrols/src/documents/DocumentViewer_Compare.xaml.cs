@@ -202,7 +202,7 @@ namespace quasaRen.controls.documents
         // file. Otherwise ReportFilePath stays null until it is set from outside.
         if (aObjectAttribute.PropertyStatement != null && (aObjectAttribute.PropertyStatement.HasAttributeWithName("sourceFile") && aObjectAttribute.PropertyStatement.HasAttributeWithName("destinationFile")))
         {
-          RepositoryFile lFile = (aObjectAttribute.GetValue(DataExpressionKind.Evaluated, null, null) as RepositoryFile);
+          RepositoryFile lFile = (aObjectAttribute.GetValue(DataExpressionKind.Literal, null, null) as RepositoryFile);
 
           // A value that is not a RepositoryFile gives an empty path, not null.
           ReportFilePath =  lFile == null ? "" : lFile.Path;

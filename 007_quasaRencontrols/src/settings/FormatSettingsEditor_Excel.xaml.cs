@@ -40,7 +40,7 @@ namespace quasaRen.controls.settings {
             // source.
             if( myRepositoryFile.Configuration != null )
                 myRepositoryFile.Configuration.SetSettingsObject(myFormatSettings_File_Excel,
-                    InformationReferenceSourceKind.Primary);
+                    InformationReferenceSourceKind.XmlString);
 
             Initialize();
         }

@@ -141,7 +141,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
         /// </summary>
         /// <param name="aInformationSpecificationLevel">A <code>InformationSpecificationLevel</code> reference</param>
         /// <returns>True if is configurable, false if not</returns>
-        public bool IsConfigurable(InformationSpecificationLevel aInformationSpecificationLevel = InformationSpecificationLevel.List)
+        public bool IsConfigurable(InformationSpecificationLevel aInformationSpecificationLevel = InformationSpecificationLevel.All)
         {
             // Only a profile of kind BusinessTask can be configurable. The specification level
             // defaults to List.

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using raldelio.auth.roles;
 using raldelio.business.contacts;
 using raldelio.business.tasks;
 using raldelio.data.objects;

@@ -141,7 +141,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
         {
             // Failures are never thrown to the caller. They end up in this log as warnings, so
             // callers must inspect it to know whether the file was written.
-            var aTaskLog = new TaskLog(TaskLog.LogMode.Internal);
+            var aTaskLog = new TaskLog(TaskLog.LogMode.Manual);
 
             // With a null or empty path nothing is written and the returned log stays empty.
             if (!string.IsNullOrEmpty(aFilePath))
@@ -168,7 +168,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
                 }
                 catch (Exception exc)
                 {
-                    aTaskLog.AddTaskException(exc, TaskResult.TaskResultCriticality.Warning, "dgd_base_wdl");
+                    aTaskLog.AddTaskException(exc, TaskResult.TaskResultCriticality.Low, "dgd_base_wdl");
                 }
                 finally
                 {
@@ -200,7 +200,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
                 //if the file doesn't exist then return null
                 if (File.Exists(aFilePath) == false)
                 {
-                    aLoadTaskLog.AddTaskError("Action order file not found.", TaskResult.TaskResultCriticality.Warning, "", "Could not find the execution order file.");
+                    aLoadTaskLog.AddTaskError("Action order file not found.", TaskResult.TaskResultCriticality.Low, "", "Could not find the execution order file.");
                     return null;
                 }
                 StreamReader streamReader = null;
@@ -213,7 +213,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
                         XDocument aXDocument = XDocument.Load(aFilePath);
                         XmlSchemaSet aXmlSchemaSet = null;
 
-                        XsdLoader.LoadXmlSchemaSet(aXmlSchemaSet, Assembly.Load("raldelio"),
+                        aXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(aXmlSchemaSet, Assembly.Load("raldelio"),
                             new System.Collections.Generic.List<string> { 
                                 "dgd_base_wdl.data.xsd.BpmActionExecutionOrder.xsd"
                             });
@@ -222,7 +222,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
                         // added to the log as a separate warning and validation carries on.
                         aXDocument.Validate(aXmlSchemaSet, (o, e) =>
                         {
-                            aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Warning, "", e.Message);
+                            aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Low, "", e.Message);
                         });
                     }
 
@@ -239,7 +239,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
                 {
                     // Reading, parsing and deserialization failures are logged as warnings; the
                     // method does not rethrow them.
-                    aLoadTaskLog.AddTaskException(exc, TaskResult.TaskResultCriticality.Warning, "");
+                    aLoadTaskLog.AddTaskException(exc, TaskResult.TaskResultCriticality.Low, "");
                 }
                 finally
                 {

@@ -64,7 +64,7 @@ namespace pbl_bizLibBpm_blb.classes.actions
         /// Constructor
         /// </summary>
         public BpmActionProfile()
-            : base("ActionProfile_", BasicBusinessEntity.BusinessEntityKind.BusinessElement)
+            : base("ActionProfile_", BasicBusinessEntity.ActionProfile)
         {
         }
 

@@ -173,7 +173,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
   /// </summary>
   public TaskLog UpdateAttributeValues(DbDataQuery aSelectDbDataQuery)
   {
-   TaskLog lTaskLog = new TaskLog(TaskLog.LogMode.LOG_OBJECT);
+   TaskLog lTaskLog = new TaskLog(TaskLog.LogMode.Manual);
    lTaskLog.Task_SetGeneralProperties("UPDATE_ATTRIBUTEVALUES", "Update the attribute values of a dataform from database.", "");
    
    if (aSelectDbDataQuery == null) { return lTaskLog; }
@@ -196,15 +196,15 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 	   if (lDbIdField.Value != null) 
 	   { 
 	    DataExpression lValue = new DataExpression();
-		lValue.Script = lDbIdField.Value.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
-	    lDbIdField.SetLiteralValue(lValue.GetValue(DataExpressionKind.TIMERVALUE)); 
+		lValue.Script = lDbIdField.Value.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	    lDbIdField.SetLiteralValue(lValue.GetValue(DataExpressionKind.Literal)); 
 	   }
     }
    }
     
    if (mySessionManager != null) 
    {
-    lTaskLog.AddTaskResults(mySessionManager.DbConnectionManager.OpenDataModule(aSelectDbDataQuery.DataModule, BasicConnectionKind.STANDARD)); 
+    lTaskLog.AddTaskResults(mySessionManager.DbConnectionManager.OpenDataModule(aSelectDbDataQuery.DataModule, BasicConnectionKind.OleDb)); 
     
 	// Only a successful open gets closed at the end; a failed open leaves lIsConnection false.
 	if (!lTaskLog.HasTaskErrorsOrExceptions())
@@ -230,7 +230,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
      {
       if (lDbIdField.Value != null)
       {
-       string lLiteralValue = lDbIdField.Value.GetValue(DataExpressionKind.LITERALEXPRESSION, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+       string lLiteralValue = lDbIdField.Value.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
        lDbIdField.SetLiteralValue(lLiteralValue);
       }
      }
@@ -262,30 +262,30 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
      // control type keeps its current value.
      switch (lDataFormAttribute.ControlType)
      {
-  	  case DataControlType.STRING:
-      case DataControlType.PICTURE:
-      case DataControlType.YESNOSELECT:
-      case DataControlType.COMBOSELECT:
-      case DataControlType.LISTSELECT:
-      case DataControlType.MEMO:
+  	  case DataControlType.TextBox:
+      case DataControlType.Custom:
+      case DataControlType.CheckBox:
+      case DataControlType.ComboBox:
+      case DataControlType.ListBox:
+      case DataControlType.MemoTextBox:
       if (lDataFormAttribute.DefaultValue != null)
        {
         DataExpression lValue = new DataExpression();
 		// Two steps: the script runs first, then its output is evaluated again as a timer
 		// expression to get the final value.
-		lValue.Script = lDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
-	    lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.TIMERVALUE));
+		lValue.Script = lDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	    lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.Literal));
        }
        break;
        
-      case DataControlType.LABEL:
-      case DataControlType.TEXT:
-      case DataControlType.XMLNODE:
+      case DataControlType.Label:
+      case DataControlType.TextBox:
+      case DataControlType.Custom:
        if (lDataFormAttribute.DefaultText != null)
        {
 	    DataExpression lValue = new DataExpression();
-		lValue.Script = lDataFormAttribute.DefaultText.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
-	    lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.TIMERVALUE));
+		lValue.Script = lDataFormAttribute.DefaultText.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	    lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.Literal));
        }
        break;
       }
@@ -305,7 +305,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
   /// </summary>
   public TaskLog UpdateAttributeValues(XmlNode aRootXmlNode, XmlNamespaceManager aXmlNamespaceManager)
   {
-   TaskLog lTaskLog = new TaskLog(TaskLog.LogMode.LOG_OBJECT);
+   TaskLog lTaskLog = new TaskLog(TaskLog.LogMode.Manual);
    lTaskLog.Task_SetGeneralProperties("UPDATE_ATTRIBUTEVALUES", "Update the attribute values of a dataform from Xml file.", "");
    
    if (aRootXmlNode == null) { return lTaskLog; }
@@ -325,7 +325,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 	  DataExpression lBoundXmlNodeXPath = new DataExpression("", lDataFormAttribute.BoundXmlNodeXPath);
       // The bound path is an expression, so it is resolved to literal text before it is used as an
       // XPath.
-      String lLiteralBoundXmlNodeXPath = lBoundXmlNodeXPath.GetValue(DataExpressionKind.LITERALEXPRESSION);
+      String lLiteralBoundXmlNodeXPath = lBoundXmlNodeXPath.GetValue(DataExpressionKind.Literal);
       XmlNode lXmlNode = null;
       lXmlNode = aRootXmlNode.SelectSingleNode(lLiteralBoundXmlNodeXPath, aXmlNamespaceManager);
 	  // A path that matches nothing leaves the value unchanged and does not apply the default
@@ -340,35 +340,35 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 	
       switch (lDataFormAttribute.ControlType)
       {
-  	   case DataControlType.STRING:
-       case DataControlType.PICTURE:
-       case DataControlType.YESNOSELECT:
-       case DataControlType.COMBOSELECT:
-       case DataControlType.LISTSELECT:
-       case DataControlType.MEMO:
+  	   case DataControlType.TextBox:
+       case DataControlType.Custom:
+       case DataControlType.CheckBox:
+       case DataControlType.ComboBox:
+       case DataControlType.ListBox:
+       case DataControlType.MemoTextBox:
         if (lDataFormAttribute.DefaultValue != null)
         {
          DataExpression lValue = new DataExpression();
-	     lValue.Script = lDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
-	     lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.TIMERVALUE));
+	     lValue.Script = lDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	     lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.Literal));
         }
         break;
        
-       case DataControlType.LABEL:
-       case DataControlType.TEXT:
-       case DataControlType.XMLNODE:
+       case DataControlType.Label:
+       case DataControlType.TextBox:
+       case DataControlType.Custom:
         if (lDataFormAttribute.DefaultText != null)
         {
 	     DataExpression lValue = new DataExpression();
-		 lValue.Script = lDataFormAttribute.DefaultText.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
-	     lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.TIMERVALUE));
+		 lValue.Script = lDataFormAttribute.DefaultText.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	     lDataFormAttribute.SetValue(lValue.GetValue(DataExpressionKind.Literal));
         }
         break;
        }
       }
     }
    }
-   catch (Exception lException) { lTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.ERROR, ""); }
+   catch (Exception lException) { lTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.High, ""); }
       
    return lTaskLog;
   }
@@ -395,7 +395,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 	 // A script already set on the field takes precedence over the form value.
 	 if (lDbField.Value != null) 
 	 { 
-	  string lValue = lDbField.Value.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	  string lValue = lDbField.Value.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
 	  lDbField.SetLiteralValue(lValue);
 	 }
 	 else
@@ -414,7 +414,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
      {
 	  if (lDbIdField.Value != null) 
 	  {
-	   string lValue = lDbIdField.Value.GetValue(DataExpressionKind.TIMERVALUE, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
+	   string lValue = lDbIdField.Value.GetValue(DataExpressionKind.Literal, mySessionManager.ScriptInterpreter, lInheritedParameterTable);
 	   lDbIdField.SetLiteralValue(lValue); 
 	  }
 	  else

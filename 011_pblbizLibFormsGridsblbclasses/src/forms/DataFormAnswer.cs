@@ -144,13 +144,13 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
                     List<String> lSchemaFilePathrefrences = new List<String>();
                     lSchemaFilePathrefrences.Add("raldelio.data.xsd.DataFormAnswer.xsd");
                     lSchemaFilePathrefrences.Add("raldelio.data.xsd.DataFormAttributeAnswer.xsd");
-                    XsdLoader.LoadXmlSchemaSet(lSchemaSet, lAssemblyReference, lSchemaFilePathrefrences);
+                    lSchemaSet = XsdLoader.LoadXmlSchemaSet(lSchemaSet, lAssemblyReference, lSchemaFilePathrefrences);
                     lXmlDoc.Validate(lSchemaSet, delegate(object sender, ValidationEventArgs e)
                     {
                         // Each validation problem adds its own critical entry, so one invalid file
                         // can log several errors; with a handler given, validation reports and
                         // continues rather than throwing.
-                        aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.CriticalExit, "", e.Message);
+                        aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
                     });
                 }
                 // Deserialization runs only while the log holds no errors, exceptions or warnings,
@@ -171,7 +171,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
             {
                 // Failures while reading or validating are logged rather than thrown, and the
                 // caller then gets null.
-                aLoadTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.CriticalExit, "");
+                aLoadTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             return lTasks;
         }

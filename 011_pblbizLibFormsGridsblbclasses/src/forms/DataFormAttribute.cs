@@ -797,8 +797,8 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 			{
 				switch(aValueType)
 				{
-					case ObjectAttributeValueType.ObjectReference:
-					case ObjectAttributeValueType.GeoLocation:
+					case ObjectAttributeValueType.Object:
+					case ObjectAttributeValueType.Text:
 						return matchingOption.Value;
 					case ObjectAttributeValueType.Date:
 						break;
@@ -819,8 +819,8 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 			// GetInt(10) type with no match and aDefaultText "7", the result is the integer 7.
 			switch(aValueType)
 			{
-				case ObjectAttributeValueType.ObjectReference:
-				case ObjectAttributeValueType.GeoLocation:
+				case ObjectAttributeValueType.Object:
+				case ObjectAttributeValueType.Text:
 				case ObjectAttributeValueType.Date:
 					return aDefaultText;
 				default:
@@ -889,11 +889,11 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 			{
 				case ObjectAttributeValueType.Date:
                     return (DataControlType)DataAccess.GetInt(3);
-				case ObjectAttributeValueType.GeoLocation:
+				case ObjectAttributeValueType.Text:
                     return (DataControlType)DataAccess.GetInt(7);
-				case ObjectAttributeValueType.ObjectReference:
-				case ObjectAttributeValueType.TimeDuration:
-				case ObjectAttributeValueType.TimeMoment:
+				case ObjectAttributeValueType.Object:
+				case ObjectAttributeValueType.Time:
+				case ObjectAttributeValueType.Date:
                     return (DataControlType)DataAccess.GetInt(0);
 				case ObjectAttributeValueType.Boolean:
                     return (DataControlType)DataAccess.GetInt(8);

@@ -36,7 +36,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.grids
  private string myMaxValue = null;
  private string myNavigateUrl = "";
  private string myNavigateSelectionObject = "";
- private InformationPersistenceLevel myNavigatePersistenceLevel = InformationPersistenceLevel.DATAFORM;
+ private InformationPersistenceLevel myNavigatePersistenceLevel = InformationPersistenceLevel.Temporary;
  private string myNavigateSelectionId = "";
  private string myNavigateSelectionBoundIdField = "";
  private bool isVisible = true;

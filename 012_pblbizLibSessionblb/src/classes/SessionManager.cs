@@ -470,7 +470,7 @@ namespace pbl_bizLibSession_blb.classes
             }
 
             // Relies on myTaskLog having been assigned above.
-            myTaskLog.AddTaskMessage("Logged as '" + aLogUserCompleteLogin + "'.", TaskResult.TaskResultCriticality.Information, "");
+            myTaskLog.AddTaskMessage("Logged as '" + aLogUserCompleteLogin + "'.", TaskResult.TaskResultCriticality.Low, "");
 
             return lLoginResult;
         }
@@ -488,7 +488,7 @@ namespace pbl_bizLibSession_blb.classes
             {
                 // Logged before the visitor is replaced so the departing user's id is recorded;
                 // this needs a working visitor whenever a task log exists.
-                myTaskLog.AddTaskMessage("Visitor (userID=" + myWorkingVisitor.UserId + ") logs out", TaskResult.TaskResultCriticality.Information, "");
+                myTaskLog.AddTaskMessage("Visitor (userID=" + myWorkingVisitor.UserId + ") logs out", TaskResult.TaskResultCriticality.Low, "");
             }
 
             // A public visitor with an empty login takes over, so CurrentVisitor and the culture
@@ -496,7 +496,7 @@ namespace pbl_bizLibSession_blb.classes
             myLogVisitor = new Visitor(this, "", "", Visitor.UserKind.Public);
             myWorkingVisitor = myLogVisitor;
 
-            myTaskLog = new TaskLog(TaskLog.LogMode.Logging);
+            myTaskLog = new TaskLog(TaskLog.LogMode.Manual);
             // The new log uses the public visitor's folder but the same unique id as the login
             // log.
             myTaskLog.SetLogFile(myWorkingVisitor.GetUserFolderPath() + "logs", null, "log_" + myUniqueId + ".log");
@@ -524,7 +524,7 @@ namespace pbl_bizLibSession_blb.classes
                 // Preferences are written to disk at once; the returned task log is not checked.
                 SavePreferences();
 
-                myTaskLog.AddTaskMessage("Language changed to '" + aUICultureName + "'.", TaskResult.TaskResultCriticality.Information, "");
+                myTaskLog.AddTaskMessage("Language changed to '" + aUICultureName + "'.", TaskResult.TaskResultCriticality.Low, "");
             }
         }
 
@@ -538,7 +538,7 @@ namespace pbl_bizLibSession_blb.classes
         public virtual void GoTo(string aSectionKeyName)
         {
             // Needs a task log, so LogIn or LogOut must have run first.
-            myTaskLog.AddTaskMessage("Goes to section '" + aSectionKeyName + "'.", TaskResult.TaskResultCriticality.Information, "");
+            myTaskLog.AddTaskMessage("Goes to section '" + aSectionKeyName + "'.", TaskResult.TaskResultCriticality.Low, "");
         }
 
         #endregion

@@ -147,9 +147,9 @@ namespace pbl_bizLibSession_blb.classes
             // statement starts from the application defaults and is repaired in full.
             if (myPreferenceStatement != null)
                 myPreferenceStatement.Repair (SessionManager.ApplicationManager.OptionStatement,aOwners: new System.Collections.Generic.List<ObjectAttribute.ObjectAttributeArea> (
-                    new ObjectAttribute.ObjectAttributeArea[] { ObjectAttribute.ObjectAttributeArea.CURRENT,
-                    ObjectAttribute.ObjectAttributeArea.SESSION,
-                    ObjectAttribute.ObjectAttributeArea.SESSION | ObjectAttribute.ObjectAttributeArea.CURRENT}));
+                    new ObjectAttribute.ObjectAttributeArea[] { ObjectAttribute.ObjectAttributeArea.Values,
+                    ObjectAttribute.ObjectAttributeArea.Values,
+                    ObjectAttribute.ObjectAttributeArea.Values | ObjectAttribute.ObjectAttributeArea.Values}));
             else
                 {
                 this.myPreferenceStatement = new UserPreferenceStatement ();
@@ -159,7 +159,7 @@ namespace pbl_bizLibSession_blb.classes
                 }
             // Only attributes specified at execution time are kept, then the trimmed statement is
             // written back at once.
-            myPreferenceStatement.Attributes.RemoveAll (a => (a.ValueSpecificationLevels.Has (InformationSpecificationLevel.EXECUTIONTIME) == false));
+            myPreferenceStatement.Attributes.RemoveAll (a => (a.ValueSpecificationLevels.Has (InformationSpecificationLevel.Runtime) == false));
             myPreferenceStatement.SaveXml (GetPreferenceFilePath ());
             UserSelectionStatement lSelStatement = UserSelectionStatement.Load (GetSelectionFilePath (),aAwareIfNotExists: false,aLog: lLog);
             if (lSelStatement != null)

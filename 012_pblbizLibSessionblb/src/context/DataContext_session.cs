@@ -25,7 +25,7 @@ namespace pbl_bizLibSession_blb.context
         /// </summary>
         public void AddCurrentVisitor (Visitor aVisitor,InformationPersistenceLevel aInformationPersistenceLevel)
             {
-            DataContext.AddDynamicElement ("%CURRENTVISITOR()",BasicBusinessEntity.currentvisitor.ToString (),aVisitor,aInformationPersistenceLevel);
+            DataContext.AddDynamicElement ("%CURRENTVISITOR()",BasicBusinessEntity.Visitor.ToString (),aVisitor,aInformationPersistenceLevel);
             }
         /// <summary>
         /// Request selections are always kept at request level, so they do not outlive the current
@@ -33,7 +33,7 @@ namespace pbl_bizLibSession_blb.context
         /// </summary>
         public void AddCurrentRequestSelectionObject (UserSelection aVisitorSelectionObject)
             {
-            DataContext.AddDynamicElement ("%CURRENTREQUESTSELECTION()",BasicBusinessEntity.currentrequestselection.ToString (),aVisitorSelectionObject,InformationPersistenceLevel.REQUEST);
+            DataContext.AddDynamicElement ("%CURRENTREQUESTSELECTION()",BasicBusinessEntity.VisitorSelection.ToString (),aVisitorSelectionObject,InformationPersistenceLevel.Temporary);
             }
         /// <summary>
         /// Returns null when no visitor has been added; the cast throws if another type was stored
@@ -41,11 +41,11 @@ namespace pbl_bizLibSession_blb.context
         /// </summary>
         public Visitor GetCurrentVisitor ()
             {
-            return  (Visitor )DataContext.GetDynamicElement ("%CURRENTVISITOR()",BasicBusinessEntity.currentvisitor.ToString ());
+            return  (Visitor )DataContext.GetDynamicElement ("%CURRENTVISITOR()",BasicBusinessEntity.Visitor.ToString ());
             }
         public UserSelection GetCurrentRequestSelectionObject ()
             {
-            return (UserSelection)DataContext.GetDynamicElement ("%CURRENTREQUESTSELECTION()",BasicBusinessEntity.currentrequestselection.ToString ());
+            return (UserSelection)DataContext.GetDynamicElement ("%CURRENTREQUESTSELECTION()",BasicBusinessEntity.VisitorSelection.ToString ());
             }
 
         }//class

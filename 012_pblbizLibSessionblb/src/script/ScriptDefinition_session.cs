@@ -82,7 +82,7 @@ namespace pbl_bizLibSession_blb.script
                 return lSel;
             // Throws when no current visitor is present, unlike the session variant below, which
             // returns null.
-            return ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentVisitor ().SelectionStatement.GetSelection (InformationPersistenceLevel.REQUEST,aObjectName);
+            return ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentVisitor ().SelectionStatement.GetSelection (InformationPersistenceLevel.Temporary,aObjectName);
             }
         public static UserSelection Var_CurrentVisitor_SessionSelection (DataContext aDataContext,Hashtable someInterpretationVariables,DynamicScriptWord aScriptWord,string aObjectName)
             {
@@ -91,7 +91,7 @@ namespace pbl_bizLibSession_blb.script
                 return null;
             Visitor lVisitor = ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentVisitor ();
             if (lVisitor != null)
-                return lVisitor.SelectionStatement.GetSelection (InformationPersistenceLevel.SESSION,aObjectName);
+                return lVisitor.SelectionStatement.GetSelection (InformationPersistenceLevel.SessionPersistent,aObjectName);
             return null;
             }
         public static string Var_CurrentVisitor_SessionSelection_Id (DataContext aDataContext,Hashtable someInterpretationVariables,DynamicScriptWord aScriptWord,string aName)

@@ -29,6 +29,6 @@ namespace raldelio.business.entities
     /* Cunstructors */
 
     /// <summary> Basic constructor </summary>
-    public BusinessEntity() : base("BusinessEntity_", BasicBusinessEntity.Information) {}
+    public BusinessEntity() : base("BusinessEntity_", BasicBusinessEntity.BusinessEntity) {}
   }
 }

@@ -33,7 +33,7 @@ namespace raldelio.business.metrics
 		public int? GetValue(ScriptInterpreter aScriptInterpreter, Hashtable someInterpretationVariables)
 		{	
 			var lValueDataExpression = new DataExpression(ValueScript);
-			var lValueExpressionResult = lValueDataExpression.GetValue(DataExpressionKind.Arithmetic, aScriptInterpreter, someInterpretationVariables);
+			var lValueExpressionResult = lValueDataExpression.GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables);
 			
 			int?lValue = null;
 							

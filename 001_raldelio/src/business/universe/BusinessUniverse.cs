@@ -72,12 +72,12 @@ namespace raldelio.business.universe
             AssemblyHelper.ClassReference oClassReference = new AssemblyHelper.ClassReference();
             aDictionaryObject = null;
 
-            aBusinessObjectKind = BusinessLibrary.BusinessObjectKind.Unknown;
+            aBusinessObjectKind = BusinessLibrary.BusinessObjectKind.None;
             // Entity kinds not listed below return an empty class reference, which ResolveType
             // turns into a null type.
             switch (aBasicBusinessEntity)
             {
-                case BasicBusinessEntity.BusinessTask:
+                case BasicBusinessEntity.Task:
                     BusinessTask oBusinessTask = GetBusinessTaskWithUniqueName(aUniqueName);
                     if (oBusinessTask != null)
                     {
@@ -86,7 +86,7 @@ namespace raldelio.business.universe
                     aDictionaryObject = oBusinessTask;
                     break;
 
-                case BasicBusinessEntity.InformationKind:
+                case BasicBusinessEntity.DataSchema:
                 // DocumentSchema shares the InformationKind lookup and resolves to the schema
                 // class of that information kind.
                 case BasicBusinessEntity.DocumentSchema:
@@ -97,7 +97,7 @@ namespace raldelio.business.universe
                     }
                     break;
 
-                case BasicBusinessEntity.FormatSettings:
+                case BasicBusinessEntity.DocumentFormatSettings:
                     InformationFormat oInformationFormat = GetInformationFormatWithUniqueName(aUniqueName);
                     if (oInformationFormat != null)
                     {
@@ -105,7 +105,7 @@ namespace raldelio.business.universe
                     }
                     break;
 
-                case BasicBusinessEntity.ConnectionSettings:
+                case BasicBusinessEntity.ConnectionConfiguration:
                     ConnectionKind oConnectionKind = GetConnectionKindWithUniqueName(aUniqueName);
 
                     if (oConnectionKind != null)
@@ -371,7 +371,7 @@ namespace raldelio.business.universe
         public Type GetBusinessObjectType(BasicBusinessEntity aBasicBusinessEntity, string aUniqueName)
         {
             object oDictionaryObject = null;
-            BusinessLibrary.BusinessObjectKind oBusinessObjectKind = BusinessLibrary.BusinessObjectKind.Unknown;
+            BusinessLibrary.BusinessObjectKind oBusinessObjectKind = BusinessLibrary.BusinessObjectKind.None;
             AssemblyHelper.ClassReference oClassReference = GetAssemblyReference(aBasicBusinessEntity, aUniqueName, out oDictionaryObject, out oBusinessObjectKind);
 
             return ResolveType(oClassReference);
@@ -385,12 +385,12 @@ namespace raldelio.business.universe
 
         public BasicBusinessEntity GetBusinessObjectKind(object aObject, out string aUniqueName)
         {
-            BasicBusinessEntity oBusinessObjectKind = BasicBusinessEntity.Unknown;
+            BasicBusinessEntity oBusinessObjectKind = BasicBusinessEntity.None;
             aUniqueName = null;
 
             if (aObject is BusinessTask)
             {
-                oBusinessObjectKind = BasicBusinessEntity.BusinessTask;
+                oBusinessObjectKind = BasicBusinessEntity.Task;
 
                 // The match is a substring test of the object's full type name against ClassName,
                 // so a ClassName that also names an assembly still matches, and when several tasks
@@ -405,11 +405,11 @@ namespace raldelio.business.universe
             }
             else if (aObject is ConnectionConfiguration)
             {
-                oBusinessObjectKind = BasicBusinessEntity.ConnectionSettings;
+                oBusinessObjectKind = BasicBusinessEntity.ConnectionConfiguration;
 
                 // Only connection kinds of Local data sources are searched, so a connection object
                 // of any other source gets ConnectionSettings as its kind but a null unique name.
-                ConnectionKind oConnectionKind = GetConnectionKinds(null, DataSourceKind.Local).Where(oItem => !string.IsNullOrEmpty(oItem.ConnectionSettingsClassName) && oItem.ConnectionSettingsClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
+                ConnectionKind oConnectionKind = GetConnectionKinds(null, DataSourceKind.Repository).Where(oItem => !string.IsNullOrEmpty(oItem.ConnectionSettingsClassName) && oItem.ConnectionSettingsClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
                 if (oConnectionKind != null)
                 {
                     aUniqueName = oConnectionKind.UniqueName;
@@ -418,11 +418,11 @@ namespace raldelio.business.universe
             }
             else if (aObject is FormatSettings)
             {
-                oBusinessObjectKind = BasicBusinessEntity.FormatSettings;
+                oBusinessObjectKind = BasicBusinessEntity.DocumentFormatSettings;
 
                 // Only Local schema formats carried by File are searched; other format settings
                 // keep a null unique name.
-                InformationFormat oInformationFormat = GetInformationFormats(null, BaseDataSchema.BaseDataSchemaKind.Local, InformationCarrier.InformationCarrierKind.File).Where(oItem => !string.IsNullOrEmpty(oItem.SettingsClassName) && oItem.SettingsClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
+                InformationFormat oInformationFormat = GetInformationFormats(null, BaseDataSchema.BaseDataSchemaKind.Any, InformationCarrier.InformationCarrierKind.RepositoryFile).Where(oItem => !string.IsNullOrEmpty(oItem.SettingsClassName) && oItem.SettingsClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
                 if (oInformationFormat != null)
                 {
                     aUniqueName = oInformationFormat.UniqueName;
@@ -434,7 +434,7 @@ namespace raldelio.business.universe
 
                 // Only Local information kinds are searched, so the same null-name rule as above
                 // applies to other schema kinds.
-                InformationKind oInformationKind = GetInformationKinds(null, BaseDataSchema.BaseDataSchemaKind.Local).Where(oItem => !string.IsNullOrEmpty(oItem.SchemaClassName) && oItem.SchemaClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
+                InformationKind oInformationKind = GetInformationKinds(null, BaseDataSchema.BaseDataSchemaKind.Any).Where(oItem => !string.IsNullOrEmpty(oItem.SchemaClassName) && oItem.SchemaClassName.ToLower().Contains(aObject.GetType().ToString().ToLower())).FirstOrDefault();
                 if (oInformationKind != null)
                 {
                     aUniqueName = oInformationKind.UniqueName;
@@ -489,7 +489,7 @@ namespace raldelio.business.universe
             {
                 // The loading source is set even when the library is rejected as a duplicate
                 // below, so the caller's object is changed either way.
-                aDynamicBusinessLibrary.LoadingSource = InformationReferenceSourceKind.BusinessLibraryProject;
+                aDynamicBusinessLibrary.LoadingSource = InformationReferenceSourceKind.XmlFile;
 
                 // A library without a name is compared as "none", while existing libraries without
                 // a name are compared as "", so a nameless library is added even when another

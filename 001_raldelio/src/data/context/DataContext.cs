@@ -139,7 +139,7 @@ namespace raldelio.data.context
                 aName = ("$" + aName).ToString();
             }
 
-            if (aPersistenceMode == InformationPersistenceLevel.Persistent_task)
+            if (aPersistenceMode == InformationPersistenceLevel.Temporary)
             {
                 if (this.myTemporaryElements.Contains(aName))
                 {
@@ -188,7 +188,7 @@ namespace raldelio.data.context
         /// <param name="aElement">indata element object</param>
         public void AddSystemElement(String aName, Object aElement)
         {
-            this.AddDynamicElement(aName, "Data_System", aElement, InformationPersistenceLevel.Persistent_global);
+            this.AddDynamicElement(aName, "Data_System", aElement, InformationPersistenceLevel.Persistent);
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace raldelio.data.context
             }
             catch (Exception lException)
             {
-                aTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.hight, "");
+                aTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.High, "");
             }
             finally
             {

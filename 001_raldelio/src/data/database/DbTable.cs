@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-using raldelio.@base;
 
 namespace raldelio.data.database
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using raldelio.data.objects;
-using raldelio.globals.global_settings;
 using System.Xml;
 using System.IO;
 using raldelio.data.configuration;
@@ -12,7 +11,6 @@ using raldelio.data.settings;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using raldelio.data.information;
-using raldelio.helpers;
 using raldelio.data.connections;
 
 

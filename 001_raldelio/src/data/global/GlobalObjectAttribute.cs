@@ -375,7 +375,7 @@ namespace raldelio.data.global
                     // The set passed in is null and nothing assigns this variable, so Validate
                     // receives whatever is still held in it.
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load(new AssemblyName("raldelio")),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load(new AssemblyName("raldelio")),
                         new List<string>() {"raldelio.data.xsd.TaskLog.xsd","raldelio.data.xsd.TaskResult.xsd","raldelio.data.xsd.Task.xsd",
                                             "raldelio.data.xsd.GlobalObjectAttribute.xsd","raldelio.data.xsd.GlobalObjectAttributeValue.xsd",
                                             "raldelio.data.xsd.ObjectDetail.xsd","raldelio.data.xsd.ObjectAttribute.xsd","raldelio.data.xsd.ObjectAttributeValueType.xsd"});
@@ -384,7 +384,7 @@ namespace raldelio.data.global
                     {
                         // Each validation message is logged as fatal, which then stops
                         // deserialization below.
-                        aLoadTaskLog.AddTaskError("File '" + lPath + "' not valid.", TaskResult.TaskResultCriticality.Fatal, "", e.Message);
+                        aLoadTaskLog.AddTaskError("File '" + lPath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
                     });
                 }
 
@@ -400,7 +400,7 @@ namespace raldelio.data.global
             }
             catch (Exception lException)
             {
-                aLoadTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.Fatal, "");
+                aLoadTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
 
             return lGlobalObjectAttribute;
@@ -416,20 +416,20 @@ namespace raldelio.data.global
 
             // A separate log collects this call's results, so earlier entries in aLoadTaskLog do
             // not stop loading; it is merged afterwards only when aLoadTaskLog is not null.
-            TaskLog lTaskLogResult = new TaskLog(TaskLog.LogMode.LogPart);
+            TaskLog lTaskLogResult = new TaskLog(TaskLog.LogMode.Manual);
             try
             {
                 if (aIsCheckXml)
                 {
                     XDocument lXDocument = XDocument.Load(XmlReader.Create(new StringReader(aXmlString), new XmlReaderSettings() { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }));
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load(new AssemblyName("raldelio")),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load(new AssemblyName("raldelio")),
                         new List<string>() {"raldelio.data.xsd.TaskLog.xsd","raldelio.data.xsd.TaskResult.xsd","raldelio.data.xsd.Task.xsd",
                                             "raldelio.data.xsd.GlobalObjectAttribute.xsd","raldelio.data.xsd.GlobalObjectAttributeValue.xsd",
                                             "raldelio.data.xsd.ObjectDetail.xsd","raldelio.data.xsd.ObjectAttribute.xsd","raldelio.data.xsd.ObjectAttributeValueType.xsd"});
                     lXDocument.Validate(lXmlSchemaSet, delegate(object sender, ValidationEventArgs e)
                     {
-                        lTaskLogResult.AddTaskError("Xml String not valid.", TaskResult.TaskResultCriticality.Fatal, "", e.Message);
+                        lTaskLogResult.AddTaskError("Xml String not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
                     });
                 }
 
@@ -445,7 +445,7 @@ namespace raldelio.data.global
             }
             catch (Exception lException)
             {
-                lTaskLogResult.AddTaskException(lException, TaskResult.TaskResultCriticality.Fatal, "");
+                lTaskLogResult.AddTaskException(lException, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
 
             if (aLoadTaskLog != null)

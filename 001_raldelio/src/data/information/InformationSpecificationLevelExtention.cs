@@ -19,7 +19,7 @@ namespace raldelio.data.information
             // The default level never matches, even when the list holds EverybodyKnows; any other
             // level matches whenever EverybodyKnows is present. A null list throws, because
             // Contains is called on it.
-            return aInformationSpecificationLevel != default(InformationSpecificationLevel) && (someInformationSpecificationLevels.Contains(InformationSpecificationLevel.EverybodyKnows) || someInformationSpecificationLevels.Contains(aInformationSpecificationLevel));
+            return aInformationSpecificationLevel != default(InformationSpecificationLevel) && (someInformationSpecificationLevels.Contains(InformationSpecificationLevel.All) || someInformationSpecificationLevels.Contains(aInformationSpecificationLevel));
         }
     }
 }

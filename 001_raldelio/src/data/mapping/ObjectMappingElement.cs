@@ -60,7 +60,7 @@ namespace raldelio.data.mapping
         {
             if (this.myInput != null)
             {
-                return this.myInput.GetValue(DataExpressionKind.Request, aScriptInterpreter, someInterpretationVariables);
+                return this.myInput.GetValue(DataExpressionKind.Literal, aScriptInterpreter, someInterpretationVariables);
             }
             return "";
         }
@@ -69,7 +69,7 @@ namespace raldelio.data.mapping
         {
             if (this.myOutput != null)
             {
-                return this.myOutput.GetValue(DataExpressionKind.Request, aScriptInterpreter, someInterpretationVariables);
+                return this.myOutput.GetValue(DataExpressionKind.Literal, aScriptInterpreter, someInterpretationVariables);
             }
             return "";
         }

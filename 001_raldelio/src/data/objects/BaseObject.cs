@@ -32,16 +32,16 @@ namespace raldelio.data.objects
 		
 		private List<InformationSpecificationLevel> mySpecificationLevels = new List<InformationSpecificationLevel>();
 		
-		private ObjectVisibility myVisibility = ObjectVisibility.Detail;
+		private ObjectVisibility myVisibility = ObjectVisibility.Public;
 		
 		private bool myIsLocked = false;
 		
-		private BasicBusinessEntity myBasicBusinessEntity = null;
+		private BasicBusinessEntity myBasicBusinessEntity = BasicBusinessEntity.None;
 		
 		// ########################### BASIC ATTRIBUTES METHODS ####################  
 		
 		public BaseObject()
-			:this(null, null)
+			:this(null, BasicBusinessEntity.None)
 		{
 		}
 
@@ -210,8 +210,8 @@ namespace raldelio.data.objects
 		{
 			if(aUpdateBaseObject != null)
 			{
-			    this.Title = new GlobalObjectAttribute(aUpdateBaseObject.Title);
-			    this.Description = new GlobalObjectAttribute(aUpdateBaseObject.Description);
+			    this.Title = aUpdateBaseObject.Title.Clone();
+			    this.Description = aUpdateBaseObject.Description.Clone();
 			}
 		}
 		    
@@ -219,7 +219,7 @@ namespace raldelio.data.objects
 		{
 			// Adding Undefined discards all previously added levels and leaves a list holding only
 			// Undefined.
-			if(mySpecificationLevels == null || aInformationSpecificationLevel == InformationSpecificationLevel.Undefined)
+			if(mySpecificationLevels == null || aInformationSpecificationLevel == InformationSpecificationLevel.None)
 				mySpecificationLevels = new List<InformationSpecificationLevel>();
 			
 			mySpecificationLevels.Add(aInformationSpecificationLevel);
@@ -296,8 +296,8 @@ namespace raldelio.data.objects
 		public virtual BaseObject Clone()
 		{
 			return new BaseObject(){
-				Description = new GlobalObjectAttribute(this.Description),
-				Title = new GlobalObjectAttribute(this.Title),
+				Description = this.Description.Clone(),
+				Title = this.Title.Clone(),
 				SpecificationLevels = new List<InformationSpecificationLevel>(this.SpecificationLevels),
 				IsLocked = this.IsLocked,
 				Visibility = this.Visibility

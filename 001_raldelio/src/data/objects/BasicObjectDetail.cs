@@ -181,7 +181,7 @@ namespace raldelio.data.objects
 
     public static ObjectDetail Load(string aFilePath, bool aIsCheckXml, raldelio.system.tracking.TaskLog aLoadTaskLog)
     {
-      raldelio.system.tracking.TaskLog vLoadTaskLog = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.NONE); 
+      raldelio.system.tracking.TaskLog vLoadTaskLog = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.Manual); 
       ObjectDetail vObjectDetail = new ObjectDetail();
       StreamReader vStreamReader = null;
       try
@@ -199,7 +199,7 @@ namespace raldelio.data.objects
             "raldelio.data.xsd.GlobalBasicObjectAttributeValueType.xsd"});
           vXDocument.Validate(vXmlSchemaSet, delegate(Object sender, ValidationEventArgs args)
             {
-              vLoadTaskLog.AddTaskError("Xml String not valid.", raldelio.system.tracking.TaskResult.TaskResultCriticality.ERROR, "", args.Message);
+              vLoadTaskLog.AddTaskError("Xml String not valid.", raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "", args.Message);
             });
         }
         // Deserialization runs only while the local log is still empty, which means validation was
@@ -213,7 +213,7 @@ namespace raldelio.data.objects
       }
       catch (Exception vException)
       {
-        vLoadTaskLog.AddTaskException(vException, raldelio.system.tracking.TaskResult.TaskResultCriticality.ERROR, "");
+        vLoadTaskLog.AddTaskException(vException, raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "");
       }
       finally
       {
@@ -236,7 +236,7 @@ namespace raldelio.data.objects
 
     public static ObjectDetail LoadFromXmlString(string aXmlString, bool aIsCheckXml, raldelio.system.tracking.TaskLog aLoadTaskLog)
     {
-      raldelio.system.tracking.TaskLog vLoadTaskLog = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.NONE); 
+      raldelio.system.tracking.TaskLog vLoadTaskLog = new raldelio.system.tracking.TaskLog(raldelio.system.tracking.TaskLog.LogMode.Manual); 
       ObjectDetail vObjectDetail = new ObjectDetail();
       try
       {
@@ -253,7 +253,7 @@ namespace raldelio.data.objects
             "raldelio.data.xsd.GlobalBasicObjectAttributeValueType.xsd"});
           vXDocument.Validate(vXmlSchemaSet, delegate(Object sender, ValidationEventArgs args)
             {
-              vLoadTaskLog.AddTaskError("Xml String not valid.", raldelio.system.tracking.TaskResult.TaskResultCriticality.ERROR, "", args.Message);
+              vLoadTaskLog.AddTaskError("Xml String not valid.", raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "", args.Message);
             });
         }
         if (vLoadTaskLog.HasTaskErrorsOrExceptionsOrWarnings() == false)
@@ -266,7 +266,7 @@ namespace raldelio.data.objects
       }
       catch (Exception vException)
       {
-        vLoadTaskLog.AddTaskException(vException, raldelio.system.tracking.TaskResult.TaskResultCriticality.ERROR, "");
+        vLoadTaskLog.AddTaskException(vException, raldelio.system.tracking.TaskResult.TaskResultCriticality.High, "");
       }
       
       if (aLoadTaskLog != null)

@@ -78,7 +78,7 @@ namespace raldelio.data.objects
                 case InformationCarrier.InformationCarrierKind.RepositoryFile:
                     AddValue(new RepositoryFile());
                     break;
-                case InformationCarrier.InformationCarrierKind.DataBaseTable:
+                case InformationCarrier.InformationCarrierKind.DatabaseTable:
                     AddValue(new DatabaseTable());
                     break;
                 case InformationCarrier.InformationCarrierKind.Email:
@@ -231,13 +231,13 @@ namespace raldelio.data.objects
         /// Recommanded both count as configurable.
         /// </summary>
         public Boolean IsConfigurable() {
-            return (ConfigurationRequirementLevel != InformationRequirementLevel.Optional) & (ConfigurationRequirementLevel != InformationRequirementLevel.Forbidden);
+            return (ConfigurationRequirementLevel != InformationRequirementLevel.Possible) & (ConfigurationRequirementLevel != InformationRequirementLevel.NotPossible);
         }
         /// <summary>
         /// True when an operator, interactive or automatic, may supply the value outside design.
         /// </summary>
         public bool IsValueSpecificableOutOfDesign() {
-            return ValueSpecificationLevels.Contains(InformationSpecificationLevel.OperatorInteractive) | ValueSpecificationLevels.Contains(InformationSpecificationLevel.OperatorAutomatic) ;
+            return ValueSpecificationLevels.Contains(InformationSpecificationLevel.Runtime) | ValueSpecificationLevels.Contains(InformationSpecificationLevel.Runtime) ;
         }
         /// <summary>
         /// With a Literal default, the result is Literal only when there are no values and
@@ -250,11 +250,11 @@ namespace raldelio.data.objects
                     if (Values.Count == 0) {
                         return DataExpressionKind.Literal;
                     } else {
-                        return DataExpressionKind.ScriptValue;
+                        return DataExpressionKind.Script;
                     }
                 default:
                     if (myScript == "") {
-                        return DataExpressionKind.ScriptValue;
+                        return DataExpressionKind.Script;
                     } else {
                         return DataExpressionKind.Literal;
                     }
@@ -297,9 +297,9 @@ namespace raldelio.data.objects
                 default:
                     if (myValues.Count > 0) {
                         if (aScriptInterpreter == null) {
-                            tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.ScriptValue, someInterpretationVariables);
+                            tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, someInterpretationVariables);
                         } else {
-                            tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.ScriptValue, aScriptInterpreter, someInterpretationVariables);
+                            tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables);
                         }
                     }
                     break;
@@ -336,7 +336,7 @@ namespace raldelio.data.objects
             string tReturned = null;
 
             if (!string.IsNullOrEmpty(myScript)) {
-                tReturned = new DataExpression("", myScript).GetValue(DataExpressionKind.ScriptValue, aScriptInterpreter, someInterpretationVariables).ToString();
+                tReturned = new DataExpression("", myScript).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables).ToString();
             } else {
                 switch (aDataExpressionDefaultKind) {
                     case DataExpressionKind.Literal:
@@ -352,9 +352,9 @@ namespace raldelio.data.objects
                     default:
                         if (myValues.Count > 0) {
                             if (aScriptInterpreter == null) {
-                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.ScriptValue, someInterpretationVariables).ToString();
+                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, someInterpretationVariables).ToString();
                             } else {
-                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.ScriptValue, aScriptInterpreter, someInterpretationVariables).ToString();
+                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables).ToString();
                             }
                         }
                         break;
@@ -427,13 +427,13 @@ namespace raldelio.data.objects
                 if ((InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile) & (aObject is RepositoryFile)) {
                     tValue += ((RepositoryFile)aObject).ToXml();
                 } else {
-                    if ((InformationCarrierKind == InformationCarrier.InformationCarrierKind.DataBaseTable) & (aObject is DatabaseTable)) {
+                    if ((InformationCarrierKind == InformationCarrier.InformationCarrierKind.DatabaseTable) & (aObject is DatabaseTable)) {
                         tValue += ((DatabaseTable)aObject).ToXml();
                     } else {
                         if ((InformationCarrierKind == InformationCarrier.InformationCarrierKind.Email) & (aObject is Email)) {
                             tValue += ((Email)aObject).ToXml();
                         } else {
-                            if ((myValueType == ObjectAttributeValueType.DateTime) & (aObject is DateTime)) {
+                            if ((myValueType == ObjectAttributeValueType.Date) & (aObject is DateTime)) {
                                 tValue += ((DateTime)aObject).ToString("yyyyMMdd HH:mm:ss.fff");
                             } else {
                                 if ((myValueType == ObjectAttributeValueType.Boolean) & (aObject is Boolean)) {
@@ -463,14 +463,14 @@ namespace raldelio.data.objects
                 case InformationCarrier.InformationCarrierKind.RepositoryFile:
                     tValue = RepositoryFile.LoadFromXmlString(aString);
                     break;
-                case InformationCarrier.InformationCarrierKind.DataBaseTable:
+                case InformationCarrier.InformationCarrierKind.DatabaseTable:
                     tValue = DatabaseTable.LoadFromXmlString(aString);
                     break;
                 case InformationCarrier.InformationCarrierKind.Email:
                     tValue = Email.LoadFromXmlString(aString);
                     break;
-                case InformationCarrier.InformationCarrierKind.Generic:
-                    if (myValueType == ObjectAttributeValueType.DateTime) {
+                case InformationCarrier.InformationCarrierKind.Data:
+                    if (myValueType == ObjectAttributeValueType.Date) {
                         DateTime tDateTime = default(DateTime);
                         String tFormat = null;
                         if (ValueConstraintStatement != null)
@@ -498,7 +498,7 @@ namespace raldelio.data.objects
                         if (myValueType == ObjectAttributeValueType.Boolean) {
                             tValue = aString.ToUpper().Equals("%TRUE()") | aString.ToUpper().Equals("TRUE");
                         } else {
-                            if (myValueType == ObjectAttributeValueType.FloatingNumber) {
+                            if (myValueType == ObjectAttributeValueType.Number) {
                                 Double tValue2 = 0;
                                 if (!Double.TryParse(aString, out tValue2)) {
                                     tValue2 = 0;
@@ -506,7 +506,7 @@ namespace raldelio.data.objects
 
                                 tValue = tValue2;
                             } else {
-                                if (myValueType == ObjectAttributeValueType.RealNumber) {
+                                if (myValueType == ObjectAttributeValueType.Integer) {
                                     int tValue2 = -1;
                                     if (!int.TryParse(aString, out tValue2)) {
                                         tValue2 = -1;
@@ -537,23 +537,23 @@ namespace raldelio.data.objects
                 case InformationCarrier.InformationCarrierKind.RepositoryFile:
                     tValue = new RepositoryFile();
                     break;
-                case InformationCarrier.InformationCarrierKind.DataBaseTable:
+                case InformationCarrier.InformationCarrierKind.DatabaseTable:
                     tValue = new DatabaseTable();
                     break;
                 case InformationCarrier.InformationCarrierKind.Email:
                     tValue = new Email();
                     break;
-                case InformationCarrier.InformationCarrierKind.Generic:
-                    if (myValueType == ObjectAttributeValueType.DateTime) {
+                case InformationCarrier.InformationCarrierKind.Data:
+                    if (myValueType == ObjectAttributeValueType.Date) {
                         tValue = default(DateTime);
                     } else {
                         if (myValueType == ObjectAttributeValueType.Boolean) {
                             tValue = false;
                         } else {
-                            if (myValueType == ObjectAttributeValueType.FloatingNumber) {
+                            if (myValueType == ObjectAttributeValueType.Number) {
                                 tValue = -1;
                             } else {
-                                if (myValueType == ObjectAttributeValueType.RealNumber) {
+                                if (myValueType == ObjectAttributeValueType.Integer) {
                                     tValue = -1;
                                 } else {
                                     tValue = "";
@@ -743,7 +743,7 @@ namespace raldelio.data.objects
             object tValueObject;
             // Generic values are kept one by one and pruned. Every other carrier kind is reduced
             // to a single value, which is rebuilt as an object and stored again.
-            if (myInformationCarrierKind == InformationCarrier.InformationCarrierKind.Generic)
+            if (myInformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)
             {
                 int tMaxValueNumber = -1;
                 if (myValueConstraintStatement != null)
@@ -787,11 +787,11 @@ namespace raldelio.data.objects
                         }
                         if (myValueReference != null)
                         {
-                            ((RepositoryFile)tValueObject).ObjectKind = InformationCarrier.InformationCarrierObjectKind.ReferenceValue;
+                            ((RepositoryFile)tValueObject).ObjectKind = InformationCarrier.InformationCarrierObjectKind.Referenced;
                         }
 
                         break;
-                    case InformationCarrier.InformationCarrierKind.DataBaseTable:
+                    case InformationCarrier.InformationCarrierKind.DatabaseTable:
                         if (tValueObject == null)
                         {
                             tValueObject = new DatabaseTable();
@@ -803,7 +803,7 @@ namespace raldelio.data.objects
                         if (myValueReference != null)
                         {
                             ((DatabaseTable)tValueObject).ObjectKind =
-                                InformationCarrier.InformationCarrierObjectKind.ReferenceValue;
+                                InformationCarrier.InformationCarrierObjectKind.Referenced;
                         }
 
                         break;
@@ -836,13 +836,13 @@ namespace raldelio.data.objects
             // Optional and Forbidden levels discard any configuration. Mandatory and Recommanded
             // levels get one when it is missing: a clone of the template's configuration when
             // there is one, otherwise a new empty statement.
-            if (((myConfigurationRequirementLevel == InformationRequirementLevel.Optional) | (myConfigurationRequirementLevel == InformationRequirementLevel.Forbidden)) & (myConfiguration != null))
+            if (((myConfigurationRequirementLevel == InformationRequirementLevel.Possible) | (myConfigurationRequirementLevel == InformationRequirementLevel.NotPossible)) & (myConfiguration != null))
             {
                 myConfiguration = null;
             }
             else
             {
-                if (((myConfigurationRequirementLevel == InformationRequirementLevel.Mandatory) | (myConfigurationRequirementLevel == InformationRequirementLevel.Recommanded)) & (myConfiguration == null))
+                if (((myConfigurationRequirementLevel == InformationRequirementLevel.Required) | (myConfigurationRequirementLevel == InformationRequirementLevel.Possible)) & (myConfiguration == null))
                 {
                     if (aObjectAttribute != null)
                     {
@@ -903,7 +903,7 @@ namespace raldelio.data.objects
         private void CheckValues(TaskLog aTaskLog, bool aIsFileExistenceChecked = false, string aResultCodeSuffix = null, BasicObjectDetail aObjectDetail = null) {
             switch (myInformationCarrierKind)
             {
-                case InformationCarrier.InformationCarrierKind.Generic:
+                case InformationCarrier.InformationCarrierKind.Data:
                     foreach (String tValue in myValues)
                     {
                         aTaskLog.AddTaskResults(myValueConstraintStatement.CheckValue(tValue, myValueType, new CultureInfo("en-US"), aResultCodeSuffix, null));
@@ -915,10 +915,10 @@ namespace raldelio.data.objects
                     {
                         aTaskLog.AddTaskResults(tRepositoryFile.Check(aIsFileExistenceChecked));
                     } else {
-                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.MediumError, "", "Bad information carrier kind: value is not a repository file.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Workflow;
+                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.Medium, "", "Bad information carrier kind: value is not a repository file.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Event;
                     }
                     break;
-                case InformationCarrier.InformationCarrierKind.DataBaseTable:
+                case InformationCarrier.InformationCarrierKind.DatabaseTable:
                     DatabaseTable tDatabaseTable = (DatabaseTable)GetValue(DataExpressionKind.Literal);
                     if (tDatabaseTable != null)
                     {
@@ -926,7 +926,7 @@ namespace raldelio.data.objects
                     }
                     else
                     {
-                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.MediumError, "", "Bad information carrier kind: value is not a data base.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Workflow;
+                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.Medium, "", "Bad information carrier kind: value is not a data base.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Event;
                     }
                     break;
                 case InformationCarrier.InformationCarrierKind.Email:
@@ -934,7 +934,7 @@ namespace raldelio.data.objects
                     if (tEmail != null) {
                         aTaskLog.AddTaskResults(tEmail.Check());
                     } else {
-                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.MediumError, "", "Bad information carrier kind: value is not a data base.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Workflow;
+                        aTaskLog.AddTaskError("Bad information carrier kind.", TaskResult.TaskResultCriticality.Medium, "", "Bad information carrier kind: value is not a data base.", "__BADINFORMATIONCARRIERKIND" + (aResultCodeSuffix == null ? "" : ":" + aResultCodeSuffix)).Kind = TaskResult.TaskResultKind.Event;
                     }
                     break;
                 default:
@@ -947,33 +947,33 @@ namespace raldelio.data.objects
         /// conditions matched.
         /// </summary>
         private void CheckConfiguration(TaskLog aTaskLog, BusinessUniverse aBusinessUniverse) {
-            if ((ConfigurationRequirementLevel == InformationRequirementLevel.Mandatory) && (Configuration == null))
+            if ((ConfigurationRequirementLevel == InformationRequirementLevel.Required) && (Configuration == null))
             {
-                aTaskLog.AddTaskError("Configuration missing.",TaskResult.TaskResultCriticality.MediumError, "", "Configuration missing.", "CONFIGURATIONMISSING");
+                aTaskLog.AddTaskError("Configuration missing.",TaskResult.TaskResultCriticality.Medium, "", "Configuration missing.", "CONFIGURATIONMISSING");
             }
             else
             {
-                if ((ConfigurationRequirementLevel == InformationRequirementLevel.Mandatory) && (Configuration.GetSchemaObject() == null))
+                if ((ConfigurationRequirementLevel == InformationRequirementLevel.Required) && (Configuration.GetSchemaObject() == null))
                 {
-                    aTaskLog.AddTaskError("Configuration schema missing.",TaskResult.TaskResultCriticality.MediumError, "", "Configuration schema missing.", "CONFIGURATIONMISSING");
+                    aTaskLog.AddTaskError("Configuration schema missing.",TaskResult.TaskResultCriticality.Medium, "", "Configuration schema missing.", "CONFIGURATIONMISSING");
                 }
                 else
                 {
-                    if ((Configuration != null) && (Configuration.SettingsRequirementLevel == InformationRequirementLevel.Mandatory) && (Configuration.GetSettingsObject() == null))
+                    if ((Configuration != null) && (Configuration.SettingsRequirementLevel == InformationRequirementLevel.Required) && (Configuration.GetSettingsObject() == null))
                     {
-                        aTaskLog.AddTaskError("Configuration settings missing.", TaskResult.TaskResultCriticality.MediumError, "", "Configuration settings missing.", "CONFIGURATIONMISSING");
+                        aTaskLog.AddTaskError("Configuration settings missing.", TaskResult.TaskResultCriticality.Medium, "", "Configuration settings missing.", "CONFIGURATIONMISSING");
                     }
                     else
                     {
-                        if ((ConfigurationRequirementLevel == InformationRequirementLevel.Forbidden) && (Configuration != null) && (Configuration.GetSchemaObject() != null))
+                        if ((ConfigurationRequirementLevel == InformationRequirementLevel.NotPossible) && (Configuration != null) && (Configuration.GetSchemaObject() != null))
                         {
-                            aTaskLog.AddTaskWarning("Attribute configured while configuration is not possible.", TaskResult.TaskResultCriticality.MediumError, "", "Configuration is not allowed.");
+                            aTaskLog.AddTaskWarning("Attribute configured while configuration is not possible.", TaskResult.TaskResultCriticality.Medium, "", "Configuration is not allowed.");
                         }
                         else
                         {
-                            if ((ConfigurationRequirementLevel == InformationRequirementLevel.Forbidden) && (Configuration != null) && (Configuration.GetSettingsObject() != null))
+                            if ((ConfigurationRequirementLevel == InformationRequirementLevel.NotPossible) && (Configuration != null) && (Configuration.GetSettingsObject() != null))
                             {
-                                aTaskLog.AddTaskWarning("Attribute settings configured while settings configuration is not possible.", TaskResult.TaskResultCriticality.MediumError, "", "Configuration is not allowed.");
+                                aTaskLog.AddTaskWarning("Attribute settings configured while settings configuration is not possible.", TaskResult.TaskResultCriticality.Medium, "", "Configuration is not allowed.");
                             }
                             else
                             {
@@ -983,21 +983,21 @@ namespace raldelio.data.objects
                                     tInformationKind = aBusinessUniverse.GetInformationKindWithUniqueName(Configuration.InformationKindUniqueName);
                                     if (tInformationKind == null)
                                     {
-                                        aTaskLog.AddTaskWarning("The configuration information kind is unknown.", TaskResult.TaskResultCriticality.MediumError, "", "The information kind '" + Configuration.InformationKindUniqueName + "' definied is unknown.");
+                                        aTaskLog.AddTaskWarning("The configuration information kind is unknown.", TaskResult.TaskResultCriticality.Medium, "", "The information kind '" + Configuration.InformationKindUniqueName + "' definied is unknown.");
                                     }
                                     else
                                     {
                                         Type tBusinessObjectType;
                                         if ((Configuration.SchemaDefinitionReference != null) && (Configuration.SchemaDefinitionReference.Object != null))
                                         {
-                                            tBusinessObjectType = aBusinessUniverse.GetBusinessObjectType(BasicBusinessEntity.Schema, tInformationKind.UniqueName);
+                                            tBusinessObjectType = aBusinessUniverse.GetBusinessObjectType(BasicBusinessEntity.DataSchema, tInformationKind.UniqueName);
                                             // The schema class counts as correct only when its
                                             // GUID matches the type the universe expects for this
                                             // information kind. Only then is the schema's own
                                             // validity checked.
                                             if ((tBusinessObjectType == null) || (tBusinessObjectType.GUID != Configuration.GetSchemaObjectType().GUID))
                                             {
-                                                aTaskLog.AddTaskError("The configuration schema class is not the expected.", TaskResult.TaskResultCriticality.MediumError, "", "The schema class '" + Configuration.InformationKindUniqueName + "' definied is not the proper one.");
+                                                aTaskLog.AddTaskError("The configuration schema class is not the expected.", TaskResult.TaskResultCriticality.Medium, "", "The schema class '" + Configuration.InformationKindUniqueName + "' definied is not the proper one.");
                                             }
                                             else
                                             {
@@ -1009,17 +1009,17 @@ namespace raldelio.data.objects
                                             InformationFormat tInformationFormat = tInformationKind.GetFormatWithUniqueName(Configuration.InformationFormatUniqueName);
                                             if (tInformationFormat == null)
                                             {
-                                                aTaskLog.AddTaskWarning("The configuration information kind format is unknown.", TaskResult.TaskResultCriticality.MediumError, "", "The format '" + Configuration.InformationFormatUniqueName + "' of the information kind '" + Configuration.InformationKindUniqueName + "' definied for the attribute '" + Name + "' is unknown.");
+                                                aTaskLog.AddTaskWarning("The configuration information kind format is unknown.", TaskResult.TaskResultCriticality.Medium, "", "The format '" + Configuration.InformationFormatUniqueName + "' of the information kind '" + Configuration.InformationKindUniqueName + "' definied for the attribute '" + Name + "' is unknown.");
                                             }
                                             else
                                             {
-                                                tBusinessObjectType = aBusinessUniverse.GetBusinessObjectType(BasicBusinessEntity.Setting, tInformationFormat.UniqueName);
+                                                tBusinessObjectType = aBusinessUniverse.GetBusinessObjectType(BasicBusinessEntity.DocumentFormatSettings, tInformationFormat.UniqueName);
                                                 // Same rule for settings: the expected type is
                                                 // looked up by format unique name and compared by
                                                 // GUID.
                                                 if ((tBusinessObjectType == null) || (tBusinessObjectType.GUID != Configuration.GetSettingsObjectType().GUID))
                                                 {
-                                                    aTaskLog.AddTaskError("The configuration settings class is not the expected.", TaskResult.TaskResultCriticality.MediumError, "", "The settings class '" + Configuration.InformationKindUniqueName + "' definied is not the proper one.");
+                                                    aTaskLog.AddTaskError("The configuration settings class is not the expected.", TaskResult.TaskResultCriticality.Medium, "", "The settings class '" + Configuration.InformationKindUniqueName + "' definied is not the proper one.");
                                                 }
                                                 else
                                                 {
@@ -1041,9 +1041,9 @@ namespace raldelio.data.objects
         /// </summary>
         private void CheckMetaData(TaskLog aTaskLog)
         {
-            if ((PropertyStatementRequirementLevel == InformationRequirementLevel.Mandatory) & PropertyStatement == null)
+            if ((PropertyStatementRequirementLevel == InformationRequirementLevel.Required) & PropertyStatement == null)
             {
-                aTaskLog.AddTaskError("Meta data missing.",TaskResult.TaskResultCriticality.MediumError, "", "Meta data missing.", "METADATAMISSING");
+                aTaskLog.AddTaskError("Meta data missing.",TaskResult.TaskResultCriticality.Medium, "", "Meta data missing.", "METADATAMISSING");
             }
         }
 
@@ -1059,7 +1059,7 @@ namespace raldelio.data.objects
             foreach (string tStringValue in myValues) {
                 // For non-Generic carriers the stored string itself is not inspected. Each pass
                 // reads the whole value back and only tests it for null.
-                if (myInformationCarrierKind != InformationCarrier.InformationCarrierKind.Generic) {
+                if (myInformationCarrierKind != InformationCarrier.InformationCarrierKind.Data) {
                     Object tValue = GetValue();
                     tValid = tValid & tValue != null;
                 } else {
@@ -1081,7 +1081,7 @@ namespace raldelio.data.objects
             // "1.5". Real numbers must fit an int. Dates use the current culture. Text, and all
             // non-Generic carriers, always pass.
             CultureInfo tCultureInfo = new CultureInfo("en-US");
-            if (myInformationCarrierKind == InformationCarrier.InformationCarrierKind.Generic) {
+            if (myInformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) {
                 switch (myValueType) {
                     case ObjectAttributeValueType.Boolean: {
                         Boolean tValue2;
@@ -1090,21 +1090,21 @@ namespace raldelio.data.objects
                         }
                     }
                         break;
-                    case ObjectAttributeValueType.DateTime: {
+                    case ObjectAttributeValueType.Date: {
                         DateTime tValue1;
                         if (!DateTime.TryParse(aString, out tValue1)) {
                             return false;
                         }
                     }
                         break;
-                    case ObjectAttributeValueType.FloatingNumber: {
+                    case ObjectAttributeValueType.Number: {
                             Double tValue2;
                             if (!double.TryParse(aString, NumberStyles.Float, tCultureInfo.NumberFormat, out tValue2)) {
                                 return false;
                             }
                         }
                         break;
-                    case ObjectAttributeValueType.RealNumber: {
+                    case ObjectAttributeValueType.Integer: {
                             int tValue2;
                             if (!int.TryParse(aString, out tValue2)) {
                                 return false;
@@ -1117,6 +1117,18 @@ namespace raldelio.data.objects
             }
 
             return true;
+        }
+        /// <summary>
+        /// Two attributes are compatible when they carry the same kind of information with the same
+        /// value type; an empty information kind on either side matches any.
+        /// </summary>
+        public bool IsCompatibleWith(ObjectAttribute aObjectAttribute) {
+            if (aObjectAttribute == null) {
+                return false;
+            }
+            return (InformationCarrierKind == aObjectAttribute.InformationCarrierKind) && (ValueType == aObjectAttribute.ValueType)
+                && (String.IsNullOrEmpty(InformationKindUniqueName) || String.IsNullOrEmpty(aObjectAttribute.InformationKindUniqueName)
+                    || InformationKindUniqueName.ToLower() == aObjectAttribute.InformationKindUniqueName.ToLower());
         }
         public ObjectAttribute Clone() {
             return Clone(null);
@@ -1264,7 +1276,7 @@ namespace raldelio.data.objects
         [XmlAttribute("uniqueName")]
         public String UniqueName { get { if ((!String.IsNullOrEmpty(myUniqueName))) { return myUniqueName; } else { return Name; } } set { myUniqueName = value; } }
 
-        private InformationCarrier.InformationCarrierKind myInformationCarrierKind = InformationCarrier.InformationCarrierKind.Generic;
+        private InformationCarrier.InformationCarrierKind myInformationCarrierKind = InformationCarrier.InformationCarrierKind.Data;
 
         private String myInformationKindUniqueName = "";
         private List<string> myAvailableInformationFormatUniqueNames = new List<string>();
@@ -1272,7 +1284,7 @@ namespace raldelio.data.objects
         private List<InformationSpecificationLevel> myValueSpecificationLevels = new List<InformationSpecificationLevel>();
 
         private String myBusinessEntityUniqueName = "";
-        private ObjectAttributeValueConstraintStatement.InformationCriticity myCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.Mandatory;
+        private ObjectAttributeValueConstraintStatement.InformationCriticity myCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.High;
 
         [XmlElement("minimumValueNumber")]
         public int MinValueNumber { get { return myMinValueNumber; } set { myMinValueNumber = value; } }
@@ -1301,7 +1313,7 @@ namespace raldelio.data.objects
 
         private List<Object> myObjectValues = new List<Object>();
 
-        private DataControlType myControlType = DataControlType.Text;
+        private DataControlType myControlType = DataControlType.TextBox;
 
         private List<string> myDesignOptions = new List<string>();
 
@@ -1436,7 +1448,7 @@ namespace raldelio.data.objects
                 // A null field gives a fresh list holding only SystemManagement. That list is not
                 // stored, so changes made to it are lost.
                 if (myValueSpecificationLevels == null) {
-                    return new List<InformationSpecificationLevel>() { InformationSpecificationLevel.SystemManagement };
+                    return new List<InformationSpecificationLevel>() { InformationSpecificationLevel.Application };
                 } else {
                     return myValueSpecificationLevels;
                 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using raldelio.system.tracking;
 
 using raldelio.data.controls;
 using raldelio.data.information;
@@ -73,6 +76,109 @@ namespace raldelio.data.objects
         }
 
         /// <summary>
+        /// Checks a stored value against the rules of this statement; each rule that the value
+        /// breaks gives an error (High criticity) or a warning, coded with the rule name, followed by
+        /// ":" and the suffix when a suffix is given, and carrying the given detail.
+        /// </summary>
+        public TaskLog CheckValue(string aValue, ObjectAttributeValueType aValueType, CultureInfo aCultureInfo, string aResultCodeSuffix, BasicObjectDetail aDetail)
+        {
+            TaskLog lTaskLog = new TaskLog();
+            string lValue = aValue ?? "";
+            ObjectDetail lRules = GetAllCheckRules(aValueType);
+            double lNumber;
+            bool lIsNumber = double.TryParse(lValue, NumberStyles.Float, aCultureInfo.NumberFormat, out lNumber);
+
+            foreach (ObjectAttribute lRule in Attributes)
+            {
+                if (lRule.Name == null || lRules.GetAttributeWithName(lRule.Name) == null)
+                    continue;
+                string lRuleValue = lRule.GetStringValue();
+                bool lIsBroken;
+                switch (lRule.Name)
+                {
+                    case "__ValueRequired":
+                    case "__IsValueRequired":
+                        lIsBroken = IsTrue(lRuleValue) && lValue.Trim() == "";
+                        break;
+                    case "__ValueType_Boolean":
+                        bool lBoolean;
+                        lIsBroken = IsTrue(lRuleValue) && lValue != "" && !bool.TryParse(lValue, out lBoolean);
+                        break;
+                    case "__ValueType_Date":
+                    case "__ValueType_Time":
+                        DateTime lDateTime;
+                        lIsBroken = IsTrue(lRuleValue) && lValue != "" && !DateTime.TryParse(lValue, aCultureInfo, DateTimeStyles.None, out lDateTime);
+                        break;
+                    case "__ValueType_Integer":
+                        long lInteger;
+                        lIsBroken = IsTrue(lRuleValue) && lValue != "" && !long.TryParse(lValue, NumberStyles.Integer, aCultureInfo.NumberFormat, out lInteger);
+                        break;
+                    case "__ValueType_Number":
+                        lIsBroken = IsTrue(lRuleValue) && lValue != "" && !lIsNumber;
+                        break;
+                    case "__AllowedValues":
+                        lIsBroken = lRule.Values.Count > 0 && lValue != "" && !lRule.HasValue(lValue, false);
+                        break;
+                    case "__ForbiddenValues":
+                        lIsBroken = lRule.Values.Count > 0 && lRule.HasValue(lValue, false);
+                        break;
+                    case "__MaxValue":
+                    case "__MinValue":
+                        double lLimit;
+                        lIsBroken = lIsNumber && double.TryParse(lRuleValue, NumberStyles.Float, CultureInfo.InvariantCulture, out lLimit)
+                            && (lRule.Name == "__MaxValue" ? lNumber > lLimit : lNumber < lLimit);
+                        break;
+                    case "__MaxSize":
+                    case "__MinSize":
+                        int lSize;
+                        lIsBroken = int.TryParse(lRuleValue, out lSize) && (lRule.Name == "__MaxSize" ? lValue.Length > lSize : lValue.Length < lSize);
+                        break;
+                    case "__IsZeroValueForbidden":
+                        lIsBroken = IsTrue(lRuleValue) && lIsNumber && lNumber == 0;
+                        break;
+                    case "__MaxDecimalNumber":
+                        int lDecimalNumber;
+                        int lSeparatorIndex = lValue.IndexOf(aCultureInfo.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal);
+                        lIsBroken = lIsNumber && int.TryParse(lRuleValue, out lDecimalNumber) && lSeparatorIndex >= 0
+                            && lValue.Length - lSeparatorIndex - aCultureInfo.NumberFormat.NumberDecimalSeparator.Length > lDecimalNumber;
+                        break;
+                    case "__ValidationRegex":
+                        lIsBroken = lRuleValue != "" && lValue != "" && !Regex.IsMatch(lValue, lRuleValue);
+                        break;
+                    case "__TextFormat":
+                        lIsBroken = lValue != "" && ((lRuleValue == TextFormatKind.Email.ToString() && !Regex.IsMatch(lValue, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                            || (lRuleValue == TextFormatKind.StrongPassword.ToString() && !Regex.IsMatch(lValue, @"^(?=.*[a-z])(?=.*[A-Z])(?=.*\d)(?=.*[^a-zA-Z\d]).{8,}$")));
+                        break;
+                    default:
+                        lIsBroken = false;
+                        break;
+                }
+                if (!lIsBroken)
+                    continue;
+
+                TaskResult lTaskResult = new TaskResult()
+                {
+                    ResultCode = lRule.Name + (aResultCodeSuffix != null ? ":" + aResultCodeSuffix : ""),
+                    Detail = aDetail ?? new BasicObjectDetail(),
+                    Kind = lRule.Criticity == InformationCriticity.High ? TaskResult.TaskResultKind.Error : TaskResult.TaskResultKind.Warning,
+                    Criticality = lRule.Criticity == InformationCriticity.High ? TaskResult.TaskResultCriticality.High : TaskResult.TaskResultCriticality.Low
+                };
+                lTaskResult.Title.SetValue(GetTitle(lRules, lRule.Name));
+                lTaskResult.Description.SetValue(GetDescription(lRules, lRule.Name));
+                if (lTaskResult.Kind == TaskResult.TaskResultKind.Error)
+                    lTaskLog.AddTaskError(lTaskResult);
+                else
+                    lTaskLog.AddTaskWarning(lTaskResult);
+            }
+            return lTaskLog;
+        }
+
+        private static bool IsTrue(string aValue)
+        {
+            return aValue != null && (aValue.ToUpper() == "TRUE" || aValue.ToUpper() == "%TRUE()");
+        }
+
+        /// <summary>
         /// Get the tile of the rule given as a parameter.
         /// </summary>
         /// <param name="aRuleDetail">The rule.</param>
@@ -142,35 +248,35 @@ namespace raldelio.data.objects
             ObjectAttribute lObjectAttribute;
 
             // Common rules.
-            (lObjectAttribute = lObjectDetail.AddAttribute("__SchemaFieldNotFound", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__SchemaFieldNotFound", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The schema field is not found");
             lObjectAttribute.Description.SetValue("Schema field not found");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__FieldNotFound", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__FieldNotFound", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The field is not found");
             lObjectAttribute.Description.SetValue("Field not found");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueRequired", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueRequired", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be required");
             lObjectAttribute.Description.SetValue("Value must be required");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Boolean", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Boolean", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be a boolean");
             lObjectAttribute.Description.SetValue("Value must be boolean");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Date", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Date", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be a date");
             lObjectAttribute.Description.SetValue("Value must be date");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Time", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Time", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be a time");
             lObjectAttribute.Description.SetValue("Value must be time");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Integer", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Integer", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be an integer");
             lObjectAttribute.Description.SetValue("Value must be integer");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Number", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__ValueType_Number", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be a number");
             lObjectAttribute.Description.SetValue("Value must be number");
 
@@ -184,7 +290,7 @@ namespace raldelio.data.objects
             lObjectAttribute.Title.SetValue("The following values are forbidden");
             lObjectAttribute.Description.SetValue("Value forbidden");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__IsValueRequired", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__IsValueRequired", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value is required");
             lObjectAttribute.Description.SetValue("Value required");
 
@@ -192,7 +298,7 @@ namespace raldelio.data.objects
             lObjectAttribute.Title.SetValue("The format must be the following");
             lObjectAttribute.Description.SetValue("Bad format");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__IsUnique", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__IsUnique", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must be unique");
             lObjectAttribute.Description.SetValue("Value not unique");
 
@@ -210,7 +316,7 @@ namespace raldelio.data.objects
             lObjectAttribute.Title.SetValue("The value must correspond to the following regular expression");
             lObjectAttribute.Description.SetValue("Bad format");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__IsZeroValueForbidden", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.Hidden;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__IsZeroValueForbidden", true, ObjectAttributeValueType.Boolean)).ControlType = DataControlType.None;
             lObjectAttribute.Title.SetValue("The value must not equal to zero");
             lObjectAttribute.Description.SetValue("Cannot equal to zero");
 
@@ -228,7 +334,7 @@ namespace raldelio.data.objects
             lObjectAttribute.Title.SetValue("The value size must not be lower than");
             lObjectAttribute.Description.SetValue("Number of characters lower than {1}");
 
-            (lObjectAttribute = lObjectDetail.AddAttribute("__TextFormat", TextFormatKind.Email.ToString(), ObjectAttributeValueType.Text)).ControlType = DataControlType.List;
+            (lObjectAttribute = lObjectDetail.AddAttribute("__TextFormat", TextFormatKind.Email.ToString(), ObjectAttributeValueType.Text)).ControlType = DataControlType.ListBox;
             // Only Email and StrongPassword are offered in the list, and TextFormatKind.None is
             // never among the choices.
             lObjectAttribute.DesignOptions.Add(TextFormatKind.Email.ToString());
@@ -328,7 +434,7 @@ namespace raldelio.data.objects
             ObjectDetail lObjectDetail = GetAllCheckRules(aObjectAttributeValueType);
 
             // Repairing optimistically.
-            Repair(lObjectDetail, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Design }, new List<UpdateMode>() { UpdateMode.UPDATE_MODE_FOR_OPTIMISTIC_REPAIRING_OF_THE_OBJECT }, null);
+            Repair(lObjectDetail, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.View }, new List<UpdateMode>() { UpdateMode.Incremental_AddItemsMissingInTarget }, null);
         }
 
         /// <summary>

@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 
-using raldelio.@base;
 using raldelio.system.script;
 using raldelio.system.tracking;
 
 using raldelio.data.database.query;
-using raldelio.system.tracking.format.xml;
 
 namespace raldelio.data.references
 {
@@ -200,17 +198,17 @@ namespace raldelio.data.references
 
             switch (mySourceKind)
             {
-                case (InformationReferenceSourceKind.DataBaseAccess):
+                case (InformationReferenceSourceKind.Database):
                     break;
 
-                case (InformationReferenceSourceKind.File):
+                case (InformationReferenceSourceKind.XmlFile):
                     try
                     {
                         // IsNullOrEmpty covers both null and the empty initial value.
                         if (String.IsNullOrEmpty(myFilePath) == true)
                         {
                             tTaskLog.AddTaskError("File path missing in reference."
-                                , TaskResult.TaskResultCriticality.ERROR
+                                , TaskResult.TaskResultCriticality.High
                                 , ""
                                 , "The file path is missing in reference."
                                 , (aResultId != null) ? "ERROR_REFERENCEMISSINGFILEPATH:" + aResultId : "701");
@@ -218,7 +216,7 @@ namespace raldelio.data.references
                         else if (File.Exists(myFilePath) == false)
                         {
                             tTaskLog.AddTaskError("File not existing in reference."
-                                , TaskResult.TaskResultCriticality.ERROR
+                                , TaskResult.TaskResultCriticality.High
                                 , ""
                                 , "Could not find the file path specified in the reference."
                                 , (aResultId != null) ? "ERROR_REFERENCEFILENOTEXISTING:" + aResultId : "702");
@@ -227,29 +225,29 @@ namespace raldelio.data.references
                     catch
                     {
                         tTaskLog.AddTaskError("Bad file path missing in reference."
-                            , TaskResult.TaskResultCriticality.ERROR
+                            , TaskResult.TaskResultCriticality.High
                             , ""
                             , "The file path specified in reference is not correct."
                             , (aResultId != null) ? "ERROR_REFERENCEMISSINGFILEPATH:" + aResultId : "702");
                     }
                     break;
 
-                case (InformationReferenceSourceKind.RegEx):
+                case (InformationReferenceSourceKind.TextString):
                     if (String.IsNullOrEmpty(myFilePath) == true)
                     {
                         tTaskLog.AddTaskError("Empty text in reference."
-                            , TaskResult.TaskResultCriticality.ERROR
+                            , TaskResult.TaskResultCriticality.High
                             , ""
                             , "The text is empty in reference."
                             , (aResultId != null) ? "WARNING_REFERENCETEXTMISSING:" + aResultId : "703");
                     }
                     break;
 
-                case (InformationReferenceSourceKind.Table):
+                case (InformationReferenceSourceKind.XmlString):
                     if (String.IsNullOrEmpty(myDataString) == true)
                     {
                         tTaskLog.AddTaskError("Data string missing in reference."
-                            , TaskResult.TaskResultCriticality.ERROR
+                            , TaskResult.TaskResultCriticality.High
                             , ""
                             , "The data string is empty in reference."
                             , (aResultId != null) ? "WARNING_REFERENCEDATASTRINGMISSING:" + aResultId : "704");
@@ -258,11 +256,11 @@ namespace raldelio.data.references
 
                 // Without aResultId, Table, WebForm and DataQuery all report 704, so the code
                 // alone does not tell them apart.
-                case (InformationReferenceSourceKind.WebForm):
+                case (InformationReferenceSourceKind.SourceId):
                     if (String.IsNullOrEmpty(myObjectId) == true)
                     {
                         tTaskLog.AddTaskError("Object ID missing in reference."
-                            , TaskResult.TaskResultCriticality.ERROR
+                            , TaskResult.TaskResultCriticality.High
                             , ""
                             , "The object ID is empty in reference."
                             , (aResultId != null) ? "WARNING_OBJECTIDMISSING:" + aResultId : "704");
@@ -271,11 +269,11 @@ namespace raldelio.data.references
 
                 // A DataQuery reference is judged by its Script alone. The DataQuery member itself
                 // is not checked.
-                case (InformationReferenceSourceKind.DataQuery):
+                case (InformationReferenceSourceKind.DkMScript):
                     if (String.IsNullOrEmpty(myScript) == true)
                     {
                         tTaskLog.AddTaskError("Script missing in reference."
-                            , TaskResult.TaskResultCriticality.ERROR
+                            , TaskResult.TaskResultCriticality.High
                             , ""
                             , "The script is empty in reference."
                             , (aResultId != null) ? "WARNING_REFERENCEDATASTRINGMISSING:" + aResultId : "704");

@@ -44,7 +44,7 @@ namespace raldelio.data.schema
             None, Any, DocumentSchema, OperationRuleSet, Report
         }
 
-        public BaseDataSchema() : this("", "", BasicBusinessEntity.Application_file) { }
+        public BaseDataSchema() : this("", "", BasicBusinessEntity.Custom) { }
 
         /// <summary>
         /// the information kind unique name to be edited with this schema

@@ -30,7 +30,7 @@ namespace raldelio.data.schema
 
         public DocumentSchema(
             String aInformationKindUniqueName) 
-            : base(aInformationKindUniqueName, "documentSchema", BasicBusinessEntity.User_documentSchema)
+            : base(aInformationKindUniqueName, "documentSchema", BasicBusinessEntity.DocumentSchema)
         {
 
         }

@@ -15,7 +15,7 @@ namespace raldelio.data.schema
         public OperationRuleSet() { }
         
         public OperationRuleSet(String aInformationKindUniqueName)
-            : base(aInformationKindUniqueName, "operationRuleSet", BasicBusinessEntity.User_operationRuleSet)
+            : base(aInformationKindUniqueName, "operationRuleSet", BasicBusinessEntity.OperationRuleSet)
         {
         }
         

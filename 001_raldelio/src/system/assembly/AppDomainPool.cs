@@ -80,7 +80,7 @@ namespace raldelio.system.assembly
                 }
             }
             
-            ResourceAllocations.RemoveAll ( ( iResourceAllocation => iResourceAllocation.Id == aAppDomainId &&
+            ResourceAllocations.RemoveAll ( ( iResourceAllocation =>
                                          iResourceAllocation.AllocatedResourceId == aAppDomainId &&
                                          iResourceAllocation.OwnerId == aOwnerId ) );
             
@@ -97,7 +97,7 @@ namespace raldelio.system.assembly
             if ( aAppDomainId == null )
                 return false;
             
-            ResourceAllocations.RemoveAll ( ( iResourceAllocation => iResourceAllocation.Id == aAppDomainId &&
+            ResourceAllocations.RemoveAll ( ( iResourceAllocation =>
                                               iResourceAllocation.AllocatedResourceId == aAppDomainId &&
                                               iResourceAllocation.OwnerId == aOwnerId ) );
 

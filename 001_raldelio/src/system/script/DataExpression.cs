@@ -18,7 +18,7 @@ namespace raldelio.system.script
 
 		private string myScript;
 
-		private DataExpressionLiteralMode myLiteralMode = DataExpressionLiteralMode.RawTextWithPrefixOnly;
+		private DataExpressionLiteralMode myLiteralMode = DataExpressionLiteralMode.PossiblyAsScript;
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		[XmlElement("literal")]
@@ -69,7 +69,7 @@ namespace raldelio.system.script
 		{
 			// A leading "=" marks script text and is removed: "=a+b" gives Script "a+b" and no
 			// Literal.
-			if (aValue == null || !aValue.StartsWith("=") || this.LiteralMode != DataExpressionLiteralMode.RawTextWithPrefixOnly)
+			if (aValue == null || !aValue.StartsWith("=") || this.LiteralMode != DataExpressionLiteralMode.PossiblyAsScript)
 			{
 				this.myLiteral = aValue;
 				this.myScript = null;
@@ -90,7 +90,7 @@ namespace raldelio.system.script
 			// With neither part set, the result is Literal.
 			if (this.myLiteral != null & this.myScript != null)
 			{
-				return DataExpressionType.LiteralAndScript;
+				return DataExpressionType.Both;
 			}
 			if (this.myScript != null)
 			{
@@ -105,7 +105,7 @@ namespace raldelio.system.script
 		public string GetValue(DataExpressionKind aDefaultMode, Hashtable someInterpretationVariables)
 		{
 			string text;
-			if (aDefaultMode == DataExpressionKind.PreferScript)
+			if (aDefaultMode == DataExpressionKind.Script)
 			{
 				if (this.myScript != null)
 				{
@@ -136,17 +136,17 @@ namespace raldelio.system.script
 
 		public string GetValue(DataExpressionKind aDataExpressionKind, ScriptInterpreter aScriptInterpreter, Hashtable someInterpretationVariables)
 		{
-			TaskLog taskLog = new TaskLog(TaskLog.LogMode.None);
+			TaskLog taskLog = new TaskLog(TaskLog.LogMode.Manual);
 			return this.GetValue(aDataExpressionKind, aScriptInterpreter, ref taskLog, someInterpretationVariables);
 		}
 
 		public string GetValue(DataExpressionKind aDataExpressionKind, ScriptInterpreter aScriptInterpreter, ref TaskLog aTaskLog, Hashtable someInterpretationVariables)
 		{
-			TaskLog taskLog = new TaskLog(TaskLog.LogMode.None);
+			TaskLog taskLog = new TaskLog(TaskLog.LogMode.Manual);
 			string text;
 			// With PreferScript, the script is interpreted only when an interpreter is given;
 			// otherwise its raw text is returned.
-			if (aDataExpressionKind == DataExpressionKind.PreferScript)
+			if (aDataExpressionKind == DataExpressionKind.Script)
 			{
 				if (this.myScript != null)
 				{

@@ -288,7 +288,7 @@ namespace raldelio.system.tasks
             List<ObjectAttribute> lObjectAttributes = new List<ObjectAttribute>();
             lObjectAttributes.AddRange( myInputs );
             // Outputs of Contained kind are left out of the check, but every input counts.
-            lObjectAttributes.AddRange( myOutputs.Where( (x) => x.InformationCarrierKind != InformationCarrier.InformationCarrierKind.Contained ) );
+            lObjectAttributes.AddRange( myOutputs.Where( (x) => x.InformationCarrierKind != InformationCarrier.InformationCarrierKind.Data ) );
             // A task with nothing to check is reported as not configurable. It does not count as
             // vacuously true.
             if( lObjectAttributes.Count == 0 ) return false;
@@ -395,10 +395,10 @@ namespace raldelio.system.tasks
             {
                 foreach( ObjectAttribute lSourceObjectAttribute in someAttributes )
                 {
-                    // The lookup uses the source UniqueName against the target Name, without
+                    // The lookup matches the source Name against the target Name, without
                     // regard to case. Sources with no matching input are ignored, so nothing is
                     // ever added here.
-                    ObjectAttribute lTargetObjectAttribute = this.GetInputWithName( lSourceObjectAttribute.UniqueName );
+                    ObjectAttribute lTargetObjectAttribute = this.GetInputWithName( lSourceObjectAttribute.Name );
                     if( lTargetObjectAttribute != null )
                     {
                         lTargetObjectAttribute.SetValues( lSourceObjectAttribute.Values );
@@ -419,9 +419,9 @@ namespace raldelio.system.tasks
             {
                 foreach( ObjectAttribute lSourceObjectAttribute in someAttributes )
                 {
-                    // The lookup uses the source UniqueName against the target Name. Outputs with
+                    // The lookup matches the source Name against the target Name. Outputs with
                     // no match are ignored, not added.
-                    ObjectAttribute lTargetObjectAttribute = this.GetOutputWithName( lSourceObjectAttribute.UniqueName );
+                    ObjectAttribute lTargetObjectAttribute = this.GetOutputWithName( lSourceObjectAttribute.Name );
                     if( lTargetObjectAttribute != null )
                     {
                         lTargetObjectAttribute.SetValues( lSourceObjectAttribute.Values );
@@ -440,7 +440,7 @@ namespace raldelio.system.tasks
             foreach( ObjectAttribute lSourceObjectAttribute in someAttributes )
             {
                 // Contained outputs keep their current values and configuration.
-                if( lSourceObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Contained ) continue;
+                if( lSourceObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data ) continue;
                 ObjectAttribute lTargetObjectAttribute = this.GetOutputWithName( lSourceObjectAttribute.UniqueName );
                 if( lTargetObjectAttribute != null )
                 {
@@ -458,7 +458,7 @@ namespace raldelio.system.tasks
         {
             foreach( ObjectAttribute lObjectAttribute in myInputs )
             {
-                if( lObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.File )
+                if( lObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile )
                 {
                     // File inputs are expected to hold a RepositoryFile, since the cast throws on
                     // any other value type.
@@ -475,7 +475,7 @@ namespace raldelio.system.tasks
             }
             foreach( ObjectAttribute lObjectAttribute in myOutputs )
             {
-                if( lObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.File )
+                if( lObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile )
                 {
                     data.repository.RepositoryFile lRepositoryFile = (data.repository.RepositoryFile)lObjectAttribute.GetValue();
                     if( lRepositoryFile != null )

@@ -933,6 +933,8 @@ namespace raldelio.system.tracking
                         break;
                 }
             }
+            // The child logs are deserialized the same way, so their lists are rebuilt too.
+            foreach (TaskLog aChildTaskLog in myChildTaskLogs) aChildTaskLog.SortTaskResults();
         }
 
 
@@ -1229,6 +1231,26 @@ namespace raldelio.system.tracking
             myTaskWarnings.Add(aTaskResult);
             AddTaskResult(aTaskResult);
             return aTaskResult;
+        }
+
+        /// <summary>
+        /// Ajoute une erreur d'une tâche dans le log, de criticité haute.
+        /// </summary>
+        /// <param name="aTitle"> Le Titre du Résultat de tâche. </param>
+        /// <returns> La nouvelle Erreur TaskResult. </returns>
+        public TaskResult AddTaskError(string aTitle)
+        {
+            return AddTaskError(aTitle, TaskResult.TaskResultCriticality.High, "", "");
+        }
+
+        /// <summary>
+        /// Ajoute un Avertissement d'une tâche dans le log, de criticité basse.
+        /// </summary>
+        /// <param name="aTitle"> Le Titre du Résultat de tâche. </param>
+        /// <returns> La nouvelle Avertissement TaskResult. </returns>
+        public TaskResult AddTaskWarning(string aTitle)
+        {
+            return AddTaskWarning(aTitle, TaskResult.TaskResultCriticality.Low, "");
         }
 
         /// <summary>
@@ -1541,7 +1563,7 @@ namespace raldelio.system.tracking
         /// <param name="aValue"> Les Propriétés du Détail de chaque tâche. </param>
         public void Task_AddDetailProperties(string aName, string aValue)
         {
-            myTask.Detail.AddAttribute(new ObjectAttribute(aName, aValue, ObjectAttributeValueType.String));
+            myTask.Detail.AddAttribute(new ObjectAttribute(aName, aValue, ObjectAttributeValueType.Text));
             // Detail attributes are always added, even when a name repeats. Only the text log
             // records the key as "task.properties.detail:<name>".
             if (Mode == LogMode.Snap || myLogMode == LogMode.SnapAndXmlDynamic)
@@ -2055,7 +2077,7 @@ namespace raldelio.system.tracking
                     XDocument aDocument;
                     using (XmlReader aReader = XmlReader.Create(aFilePath, aReaderSettings)) aDocument = XDocument.Load(aReader);
                     XmlSchemaSet aSchemaSet = null;
-                    raldelio.data.serialization.XsdLoader.
+                    aSchemaSet = raldelio.data.serialization.XsdLoader.
                         LoadXmlSchemaSet(aSchemaSet, Assembly.Load("raldelio"), new List<string> { "raldelio.data.xsd.TaskLog.xsd",
                         "raldelio.data.xsd.TaskResult.xsd",
                         "raldelio.data.xsd.Task.xsd",
@@ -2069,7 +2091,7 @@ namespace raldelio.system.tracking
                     // loading continues past it.
                     aDocument.Validate(aSchemaSet, delegate(object sender, ValidationEventArgs e)
                     {
-                        aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Error, "", e.Message);
+                        aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.High, "", e.Message);
                     });
                 }
                 // Any error, exception or warning already present in aLoadTaskLog or its children
@@ -2084,7 +2106,7 @@ namespace raldelio.system.tracking
                     iLog.SortTaskResults();
                 }
             }
-            catch (System.Exception ex) { aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, ""); }
+            catch (System.Exception ex) { aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, ""); }
             finally { if (aStreamReader != null) aStreamReader.Close(); }
             return iLog;
         }
@@ -2116,7 +2138,7 @@ namespace raldelio.system.tracking
                     XDocument aDocument;
                     using (XmlReader aReader = XmlReader.Create(new StringReader(aXmlString), aReaderSettings)) aDocument = XDocument.Load(aReader);
                     XmlSchemaSet aSchemaSet = null;
-                    raldelio.data.serialization.XsdLoader.
+                    aSchemaSet = raldelio.data.serialization.XsdLoader.
                         LoadXmlSchemaSet(aSchemaSet, Assembly.Load("raldelio"), new List<string> { "raldelio.data.xsd.TaskLog.xsd",
                         "raldelio.data.xsd.TaskResult.xsd",
                         "raldelio.data.xsd.Task.xsd",
@@ -2128,7 +2150,7 @@ namespace raldelio.system.tracking
                     aDocument.Validate(aSchemaSet, delegate(object sender, ValidationEventArgs e)
                     {
                         internalLoadTaskLog.AddTaskError(
-                            "Xml String not valid.", TaskResult.TaskResultCriticality.Error, "", e.Message);
+                            "Xml String not valid.", TaskResult.TaskResultCriticality.High, "", e.Message);
                     }
                     );
                 }
@@ -2142,7 +2164,7 @@ namespace raldelio.system.tracking
             }
             catch (System.Exception ex)
             {
-                internalLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Error, "");
+                internalLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
             }
             // The caller's log may be null here. In that case, validation problems and exceptions
             // are silently dropped.
@@ -2455,13 +2477,13 @@ namespace raldelio.system.tracking
             myExecutionStartDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             myExecutionRestartDate = "";
             myExecutionEndDate = "";
-            myExecutionState = Task.TaskExecutionState.Running;
-            myExecutionStatus = Task.TaskExecutionStatus.WorkInProgress;
+            myExecutionState = Task.TaskExecutionState.Pending;
+            myExecutionStatus = Task.TaskExecutionStatus.Processing;
             myExecutionProgressIndex = 0.00f;
             // The state is copied to the task before the checkpoint is added, so any dynamic save
             // already contains the new status.
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task started.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task started.", TaskResult.TaskResultCriticality.Low, "");
         }
     
         /// <summary>
@@ -2470,13 +2492,13 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionStop()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
-            myExecutionStatus = Task.TaskExecutionStatus.Done;
+            myExecutionState = Task.TaskExecutionState.Ended;
+            myExecutionStatus = Task.TaskExecutionStatus.Completed;
             // A normal stop fills progress up to the maximum; for example, with a maximum of 10,
             // the index becomes 10.
             myExecutionProgressIndex = myExecutionProgressMax;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task ended.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task ended.", TaskResult.TaskResultCriticality.Low, "");
         }
 
 
@@ -2487,11 +2509,11 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionCompletion()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
+            myExecutionState = Task.TaskExecutionState.Ended;
             myExecutionStatus = Task.TaskExecutionStatus.Completed;
             myExecutionProgressIndex = myExecutionProgressMax;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task completed.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task completed.", TaskResult.TaskResultCriticality.Low, "");
         }
 
         /// <summary>
@@ -2500,11 +2522,11 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionCompletionWithNothingDone()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
-            myExecutionStatus = Task.TaskExecutionStatus.DoneNothingToDo;
+            myExecutionState = Task.TaskExecutionState.Ended;
+            myExecutionStatus = Task.TaskExecutionStatus.NothingDone;
             myExecutionProgressIndex = myExecutionProgressMax;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task completed.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task completed.", TaskResult.TaskResultCriticality.Low, "");
         }
     
         /// <summary>
@@ -2513,12 +2535,12 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionStopByException()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
-            myExecutionStatus = Task.TaskExecutionStatus.CompletedByException;
+            myExecutionState = Task.TaskExecutionState.Ended;
+            myExecutionStatus = Task.TaskExecutionStatus.Stopped_Exception;
             // Stops by exception, error or user leave progress where it was, so a partial index
             // stays visible.
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task stopped by exception.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task stopped by exception.", TaskResult.TaskResultCriticality.Low, "");
         }
         /// <summary>
         /// Définit Execution (Task) stop par erreur.
@@ -2526,10 +2548,10 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionStopByError()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
-            myExecutionStatus = Task.TaskExecutionStatus.CompletedByError;
+            myExecutionState = Task.TaskExecutionState.Ended;
+            myExecutionStatus = Task.TaskExecutionStatus.Stopped_Error;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task stopped by error.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task stopped by error.", TaskResult.TaskResultCriticality.Low, "");
         }
 
         /// <summary>
@@ -2538,10 +2560,10 @@ namespace raldelio.system.tracking
         public void Declare_ExecutionStopByUser()
         {
             myExecutionEndDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
-            myExecutionState = Task.TaskExecutionState.Stopped;
-            myExecutionStatus = Task.TaskExecutionStatus.CompletedByUserRequest;
+            myExecutionState = Task.TaskExecutionState.Ended;
+            myExecutionStatus = Task.TaskExecutionStatus.Stopped_User;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task stopped by user.", TaskResult.TaskResultCriticality.Info, "");
+            AddTaskCheckpoint("Task stopped by user.", TaskResult.TaskResultCriticality.Low, "");
         }
 
         /// <summary>
@@ -2553,11 +2575,11 @@ namespace raldelio.system.tracking
             // clears the end date and resets progress to 0.
             myExecutionRestartDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             myExecutionEndDate = "";
-            myExecutionState = Task.TaskExecutionState.Running;
-            myExecutionStatus = Task.TaskExecutionStatus.WorkInProgress;
+            myExecutionState = Task.TaskExecutionState.Pending;
+            myExecutionStatus = Task.TaskExecutionStatus.Processing;
             myExecutionProgressIndex = 0.00f;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task re-started.", TaskResult.TaskResultCriticality.Error, "");
+            AddTaskCheckpoint("Task re-started.", TaskResult.TaskResultCriticality.High, "");
         }
     
         /// <summary>
@@ -2567,11 +2589,11 @@ namespace raldelio.system.tracking
         {
             myExecutionRestartDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
             myExecutionEndDate = "";
-            myExecutionState = Task.TaskExecutionState.Running;
-            myExecutionStatus = Task.TaskExecutionStatus.WorkInProgress;
+            myExecutionState = Task.TaskExecutionState.Pending;
+            myExecutionStatus = Task.TaskExecutionStatus.Processing;
             myExecutionProgressIndex = 0.00f;
             SetTaskExecutionStatus();
-            AddTaskCheckpoint("Task resumed.", TaskResult.TaskResultCriticality.Error, "");
+            AddTaskCheckpoint("Task resumed.", TaskResult.TaskResultCriticality.High, "");
         }
     
         /// <summary>

@@ -1,9 +1,6 @@
+using raldelio.data;
 using raldelio.data.database;
 using raldelio.data.database.query;
-using raldelio.system.exceptions;
-using raldelio.system.language;
-using raldelio.system.logs;
-using raldelio.system.property;
 using raldelio.system.script;
 using raldelio.system.tracking;
 using cor_bizLibDatabase_blb.classes.instances;
@@ -109,12 +106,12 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 						}
 						else
 						{
-							string dtValue = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+							string dtValue = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
-							if (iDbField.ValueType == DataType.Number
-								|| iDbField.ValueType == DataType.Boolean
-								|| iDbField.ValueType == DataType.Date
-								|| iDbField.ValueType == DataType.Object)
+							if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+								|| iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+								|| iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+								|| iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
 							{
 								aQuery += (dtValue.Trim() == "" ? "NULL" : dtValue);
 							}
@@ -154,9 +151,9 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                             {
                                 switch (iDbQueryJointure.Type)
                                 {
-                                    case DbDataQueryJointureType.InnerJoin: aQuery += " INNER JOIN "; break;
-                                    case DbDataQueryJointureType.LeftJoin: aQuery += " LEFT JOIN "; break;
-                                    case DbDataQueryJointureType.RightJoin: aQuery += " RIGHT JOIN "; break;
+                                    case DbDataQueryJointureType.Inner: aQuery += " INNER JOIN "; break;
+                                    case DbDataQueryJointureType.Left: aQuery += " LEFT JOIN "; break;
+                                    case DbDataQueryJointureType.Right: aQuery += " RIGHT JOIN "; break;
                                     case DbDataQueryJointureType.None: break;
                                     default: aQuery += " INNER JOIN "; break;
                                 }
@@ -178,7 +175,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                                 {
                                     aQuery += " ON ";
 
-                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
                                     aQuery += dtCondition;
                                 }
@@ -246,17 +243,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                             if (iDbField.Value != null)
                             {
-                                value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                             }
 
                             if (value == null || value.ToUpper() == "%NULL()")
                             {
                                 aQuery += "NULL";
                             }
-                            else if (iDbField.ValueType == DataType.Number
-                                 || iDbField.ValueType == DataType.Boolean
-                                 || iDbField.ValueType == DataType.Date
-                                 || iDbField.ValueType == DataType.Object)
+                            else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (value.Trim() == "" ? "NULL" : value);
                             }
@@ -280,7 +277,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 								aQuery += ", ";
 							}
 
-                            if (iDbQueryOrderBy.Sorting == DbDataQueryOrderBySorting.Rand)
+                            if (iDbQueryOrderBy.Sorting == DataSortingOrder.Random)
                             {
                                 aQuery += "NEWID()";
                             }
@@ -322,10 +319,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                                 switch (iDbQueryOrderBy.Sorting)
                                 {
-                                    case DbDataQueryOrderBySorting.Asc:
+                                    case DataSortingOrder.Ascending:
                                         aQuery += "ASC";
                                         break;
-                                    case DbDataQueryOrderBySorting.Desc:
+                                    case DataSortingOrder.Descending:
                                         aQuery += "DESC";
                                         break;
                                 }
@@ -372,17 +369,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                         if (iDbField.Value != null)
                         {
-                            value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                            value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                         }
 
                         if (value == null || value.ToUpper() == "%NULL()")
                         {
                             aQuery += "NULL";
                         }
-                        else if (iDbField.ValueType == DataType.Number
-                             || iDbField.ValueType == DataType.Boolean
-                             || iDbField.ValueType == DataType.Date
-                             || iDbField.ValueType == DataType.Object)
+                        else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                         {
                             aQuery += (value.Trim() == "" ? "NULL" : value);
                         }
@@ -410,9 +407,9 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                             {
                                 switch (iDbQueryJointure.Type)
                                 {
-                                    case DbDataQueryJointureType.InnerJoin: aQuery += " INNER JOIN "; break;
-                                    case DbDataQueryJointureType.LeftJoin: aQuery += " LEFT JOIN "; break;
-                                    case DbDataQueryJointureType.RightJoin: aQuery += " RIGHT JOIN "; break;
+                                    case DbDataQueryJointureType.Inner: aQuery += " INNER JOIN "; break;
+                                    case DbDataQueryJointureType.Left: aQuery += " LEFT JOIN "; break;
+                                    case DbDataQueryJointureType.Right: aQuery += " RIGHT JOIN "; break;
                                     case DbDataQueryJointureType.None: break;
                                     default: aQuery += " INNER JOIN "; break;
                                 }
@@ -435,7 +432,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                                 {
                                     aQuery += " ON ";
 
-                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
                                     aQuery += dtCondition;
                                 }
@@ -511,17 +508,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                             if (iDbField.Value != null)
                             {
-                                value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                             }
 
                             if (value == null || value.ToUpper() == "%NULL()")
                             {
                                 aQuery += "NULL";
                             }
-                            else if (iDbField.ValueType == DataType.Number
-                                 || iDbField.ValueType == DataType.Boolean
-                                 || iDbField.ValueType == DataType.Date
-                                 || iDbField.ValueType == DataType.Object)
+                            else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (value.Trim() == "" ? "NULL" : value);
                             }
@@ -570,17 +567,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                             if (iDbField.Value != null)
                             {
-                                value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                             }
 
                             if (value == null || value.ToUpper() == "%NULL()")
                             {
                                 aQuery += "NULL";
                             }
-                            else if (iDbField.ValueType == DataType.Number
-                                 || iDbField.ValueType == DataType.Boolean
-                                 || iDbField.ValueType == DataType.Date
-                                 || iDbField.ValueType == DataType.Object)
+                            else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (value.Trim() == "" ? "NULL" : value);
                             }
@@ -643,17 +640,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                             if (iDbField.Value != null)
                             {
-                                value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                             }
 
                             if (value == null || value.ToUpper() == "%NULL()")
                             {
                                 aQuery += "NULL";
                             }
-                            else if (iDbField.ValueType == DataType.Number
-                                 || iDbField.ValueType == DataType.Boolean
-                                 || iDbField.ValueType == DataType.Date
-                                 || iDbField.ValueType == DataType.Object)
+                            else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (value.Trim() == "" ? "NULL" : value);
                             }
@@ -756,12 +753,12 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                         }
                         else
                         {
-                            string dtValue = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                            string dtValue = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
-                            if (iDbField.ValueType == DataType.Number
-                                || iDbField.ValueType == DataType.Boolean
-                                || iDbField.ValueType == DataType.Date
-                                || iDbField.ValueType == DataType.Object)
+                            if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (dtValue.Trim() == "" ? "NULL" : dtValue);
                             }
@@ -796,9 +793,9 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                         {
                             switch (iDbQueryJointure.Type)
                             {
-                                case DbDataQueryJointureType.InnerJoin: aQuery += " INNER JOIN "; break;
-                                case DbDataQueryJointureType.LeftJoin: aQuery += " LEFT JOIN "; break;
-                                case DbDataQueryJointureType.RightJoin: aQuery += " RIGHT JOIN "; break;
+                                case DbDataQueryJointureType.Inner: aQuery += " INNER JOIN "; break;
+                                case DbDataQueryJointureType.Left: aQuery += " LEFT JOIN "; break;
+                                case DbDataQueryJointureType.Right: aQuery += " RIGHT JOIN "; break;
                                 case DbDataQueryJointureType.None: break;
                                 default: aQuery += " INNER JOIN "; break;
                             }
@@ -820,7 +817,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                             {
                                 aQuery += " ON ";
 
-                                string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
                                 aQuery += dtCondition;
                             }
@@ -850,7 +847,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                     if(aDbDataQuery.WhereClause != null)
                     {
                         aQuery += " WHERE ";
-                        string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                        string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                         aQuery += dtWhereClause;
                     }
 
@@ -907,7 +904,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 					if (aDbDataQuery.HavingClause != null)
 					{
 						aQuery += " HAVING ";
-						string dtHavingClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+						string dtHavingClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 						aQuery += dtHavingClause;
 					}
 
@@ -923,7 +920,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 								aQuery += ", ";
 							}
 
-                            if (iDbQueryOrderBy.Sorting == DbDataQueryOrderBySorting.Rand)
+                            if (iDbQueryOrderBy.Sorting == DataSortingOrder.Random)
                             {
                                 aQuery += "NEWID()";
                             }
@@ -965,10 +962,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                                 switch (iDbQueryOrderBy.Sorting)
                                 {
-                                    case DbDataQueryOrderBySorting.Asc:
+                                    case DataSortingOrder.Ascending:
                                         aQuery += "ASC";
                                         break;
-                                    case DbDataQueryOrderBySorting.Desc:
+                                    case DataSortingOrder.Descending:
                                         aQuery += "DESC";
                                         break;
                                 }
@@ -1029,17 +1026,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                         if (iDbField.Value != null)
                         {
-                            value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                            value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                         }
 
                         if (value == null || value.ToUpper() == "%NULL()")
                         {
                             aQuery += "NULL";
                         }
-                        else if (iDbField.ValueType == DataType.Number
-                             || iDbField.ValueType == DataType.Boolean
-                             || iDbField.ValueType == DataType.Date
-                             || iDbField.ValueType == DataType.Object)
+                        else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                             || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                         {
                             aQuery += (value.Trim() == "" ? "NULL" : value);
                         }
@@ -1067,9 +1064,9 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                             {
                                 switch (iDbQueryJointure.Type)
                                 {
-                                    case DbDataQueryJointureType.InnerJoin: aQuery += " INNER JOIN "; break;
-                                    case DbDataQueryJointureType.LeftJoin: aQuery += " LEFT JOIN "; break;
-                                    case DbDataQueryJointureType.RightJoin: aQuery += " RIGHT JOIN "; break;
+                                    case DbDataQueryJointureType.Inner: aQuery += " INNER JOIN "; break;
+                                    case DbDataQueryJointureType.Left: aQuery += " LEFT JOIN "; break;
+                                    case DbDataQueryJointureType.Right: aQuery += " RIGHT JOIN "; break;
                                     case DbDataQueryJointureType.None: break;
                                     default: aQuery += " INNER JOIN "; break;
                                 }
@@ -1092,7 +1089,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                                 {
                                     aQuery += " ON ";
 
-                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                    string dtCondition = iDbQueryJointure.Condition.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 
                                     aQuery += dtCondition;
                                 }
@@ -1123,7 +1120,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 					if (aDbDataQuery.WhereClause != null)
 					{
 						aQuery += " WHERE ";
-						string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+						string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 						aQuery += dtWhereClause;
                     }
 
@@ -1140,7 +1137,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
                     if (aDbDataQuery.WhereClause != null)
                     {
                         aQuery += " WHERE ";
-                        string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                        string dtWhereClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                         aQuery += dtWhereClause;
                     }
 
@@ -1197,17 +1194,17 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 
                             if (iDbField.Value != null)
                             {
-                                value = iDbField.Value.GetValue(DataExpressionKind.DTValue, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+                                value = iDbField.Value.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
                             }
 
                             if (value == null || value.ToUpper() == "%NULL()")
                             {
                                 aQuery += "NULL";
                             }
-                            else if (iDbField.ValueType == DataType.Number
-                                 || iDbField.ValueType == DataType.Boolean
-                                 || iDbField.ValueType == DataType.Date
-                                 || iDbField.ValueType == DataType.Object)
+                            else if (iDbField.ValueType == DbField.DbFieldValueTypeKind.Integer || iDbField.ValueType == DbField.DbFieldValueTypeKind.Float
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Bool
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.DateTime
+                                 || iDbField.ValueType == DbField.DbFieldValueTypeKind.Object)
                             {
                                 aQuery += (value.Trim() == "" ? "NULL" : value);
                             }

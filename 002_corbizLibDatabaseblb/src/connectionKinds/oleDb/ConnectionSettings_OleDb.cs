@@ -19,7 +19,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb {
             get {
                 switch(myConnectionConfiguration) {
                     case null:
-                    return raldelio.data.database.DatabaseKind.UNKNOWN;
+                    return raldelio.data.database.DatabaseKind.None;
                     default:
                     var lDatabaseKindAttributeValue = myConnectionConfiguration.OptionDetail.GetAttributeStringValue("DatabaseKind");
                     // The parse ignores case. A missing or unparseable value gives UNKNOWN. A
@@ -27,7 +27,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb {
                     if(Enum.TryParse<raldelio.data.database.DatabaseKind>(lDatabaseKindAttributeValue, true, out var lDatabaseKind)) {
                         return lDatabaseKind;
                     } else {
-                        return raldelio.data.database.DatabaseKind.UNKNOWN;
+                        return raldelio.data.database.DatabaseKind.None;
                     }
                 }
             }
@@ -56,14 +56,14 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb {
             // The template fixes the attribute set to these three string attributes.
             raldelio.data.objects.ObjectDetail lOptionDetail = new raldelio.data.objects.ObjectDetail() {
                 Attributes = new List<raldelio.data.objects.ObjectAttribute> {
-                    new raldelio.data.objects.ObjectAttribute("ServerName", raldelio.data.objects.ObjectAttributeValueType.STRING),
-                    new raldelio.data.objects.ObjectAttribute("DatabaseKind", raldelio.data.objects.ObjectAttributeValueType.STRING),
-                    new raldelio.data.objects.ObjectAttribute("ConnectionString", raldelio.data.objects.ObjectAttributeValueType.STRING)
+                    new raldelio.data.objects.ObjectAttribute("ServerName", raldelio.data.objects.ObjectAttributeValueType.Text),
+                    new raldelio.data.objects.ObjectAttribute("DatabaseKind", raldelio.data.objects.ObjectAttributeValueType.Text),
+                    new raldelio.data.objects.ObjectAttribute("ConnectionString", raldelio.data.objects.ObjectAttributeValueType.Text)
                 }
             };
             // The template takes the stored option values before it replaces the old detail.
             // Assigning first would leave nothing to copy those values from.
-            lOptionDetail.Update(myConnectionConfiguration.OptionDetail, null, new List<raldelio.data.UpdateMode>() { raldelio.data.UpdateMode.KEEP_BOTH });
+            lOptionDetail.Update(myConnectionConfiguration.OptionDetail, null, new List<raldelio.data.UpdateMode>() { raldelio.data.UpdateMode.Incremental_AddItemsMissingInTarget });
             myConnectionConfiguration.OptionDetail = lOptionDetail;
         }
     }

@@ -77,13 +77,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 (aDbDataQuery != null) &&
                 (
                     (aDbDataQuery.ExecutionCondition == null) ||
-                    (aDbDataQuery.ExecutionCondition.GetValue(raldelio.system.script.DataExpressionKind.Criterium, myDbQueryBuilder.ScriptInterpreter).ToUpper() == "%TRUE()")
+                    (aDbDataQuery.ExecutionCondition.GetValue(raldelio.system.script.DataExpressionKind.Literal, myDbQueryBuilder.ScriptInterpreter, someInterpretationVariables).ToUpper() == "%TRUE()")
                 )
             )
             {
                 if (myOleDbConnection == null)
                 {
-                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
                 }
                 else
                 {
@@ -119,7 +119,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                     }
                     catch (Exception e)
                     {
-                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                     }
                 }
             }
@@ -141,13 +141,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 (aDbDataQuery != null) &&
                 (
                     (aDbDataQuery.ExecutionCondition == null) ||
-                    (aDbDataQuery.ExecutionCondition.GetValue(raldelio.system.script.DataExpressionKind.Criterium, myDbQueryBuilder.ScriptInterpreter).ToUpper() == "%TRUE()")
+                    (aDbDataQuery.ExecutionCondition.GetValue(raldelio.system.script.DataExpressionKind.Literal, myDbQueryBuilder.ScriptInterpreter, someInterpretationVariables).ToUpper() == "%TRUE()")
                 )
             )
             {
                 if (myOleDbConnection == null)
                 {
-                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
                 }
                 else
                 {
@@ -181,7 +181,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                     }
                     catch (Exception e)
                     {
-                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                     }
                 }
             }
@@ -201,7 +201,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
             //Step 1: Check for connection
             if (myOleDbConnection == null)
             {
-                tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
             }
             else
             {
@@ -238,7 +238,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 }
                 catch (Exception e)
                 {
-                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                 }
             }
 
@@ -261,7 +261,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
 
             if (mySettings == null)
             {
-                tTaskLog.AddTaskError("Configuration missing.", TaskResult.TaskResultCriticality.Critical, "", "No configuration was specified.");
+                tTaskLog.AddTaskError("Configuration missing.", TaskResult.TaskResultCriticality.VeryHigh, "", "No configuration was specified.");
             }
             else
             {
@@ -279,7 +279,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 }
                 catch (Exception e)
                 {
-                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to open the configured connection.");
+                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to open the configured connection.");
                 }
             }
 
@@ -296,7 +296,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
             }
             catch (Exception e)
             {
-                tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Closing the current connection.");
+                tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Closing the current connection.");
             }
 
             return tTaskLog;
@@ -328,7 +328,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
             //Step 1: Check for connection
             if (myOleDbConnection == null)
             {
-                tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
             }
             else
             {
@@ -351,7 +351,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 {
                     // tCommandString is never assigned here, so the logged query text is always
                     // empty.
-                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                    tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                 }
             }
 
@@ -379,7 +379,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 //Step 2: Check for connection
                 if (myOleDbConnection == null)
                 {
-                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
                 }
                 else
                 {
@@ -411,7 +411,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                     }
                     catch (Exception e)
                     {
-                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                     }
                 }
             }
@@ -441,7 +441,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                 //Step 2: Check for connection
                 if (myOleDbConnection == null)
                 {
-                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.Critical, "", "DBCONNECTION_NOTINITIALIZED");
+                    tTaskLog.AddTaskError(TaskResult.TaskResultCriticality.VeryHigh, "", "DBCONNECTION_NOTINITIALIZED");
                 }
                 else
                 {
@@ -477,7 +477,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                     }
                     catch (Exception e)
                     {
-                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Critical, "", "Trying to execute the following query: '" + tCommandString + "'.");
+                        tTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "", "Trying to execute the following query: '" + tCommandString + "'.");
                     }
                 }
             }

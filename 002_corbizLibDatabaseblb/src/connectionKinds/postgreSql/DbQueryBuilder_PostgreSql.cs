@@ -5,6 +5,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
   using tracking = raldelio.system.tracking;
 
   using System;
+  using raldelio.data;
   using cor_bizLibDatabase_blb.classes.instances;
   using raldelio.system.script;
   using global::raldelio.data.database.query;
@@ -18,7 +19,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
     #region Constructors
 
     public DbQueryBuilder_PostgreSql(ScriptInterpreter aScriptInterpreter, DataModuleDictionary aDataModuleDictionary = null)
-      : base(libDatabase.DatabaseKind.PostgreSql, aScriptInterpreter, aDataModuleDictionary)
+      : base(libDatabase.DatabaseKind.PostgreSQL, aScriptInterpreter, aDataModuleDictionary)
     {
 
     }
@@ -113,7 +114,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                   case DbDataQueryJointureType.Right:
                     aQuery += " RIGHT JOIN ";
                     break;
-                  case DbDataQueryJointureType.Default:
+                  case DbDataQueryJointureType.None:
                     aQuery += " INNER JOIN ";
                     break;
                 }
@@ -138,7 +139,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 if (lJointureStatement.Type != DbDataQueryJointureType.None)
                 {
                   aQuery += " ON ";
-                  lStrFields = lJointureStatement.Condition.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+                  lStrFields = lJointureStatement.Condition.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
                   aQuery += lStrFields;
                 }
               }
@@ -190,7 +191,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
 
               aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {
@@ -221,7 +222,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += ", ";
               }
 
-              if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Random)
+              if (lOrderByStatement.Sorting == DataSortingOrder.Random)
               {
                 aQuery += "RANDOM()";
 
@@ -238,11 +239,11 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += "\"" + lOrderByStatement.Field.Name.ToUpper() + "\" ";
               }
 
-              if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Asc)
+              if (lOrderByStatement.Sorting == DataSortingOrder.Ascending)
               {
                 aQuery += "ASC";
               }
-              else if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Desc)
+              else if (lOrderByStatement.Sorting == DataSortingOrder.Descending)
               {
                 aQuery += "DESC";
               }
@@ -267,7 +268,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
 
             aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
-            lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
             switch (lDbField.ValueType)
             {
@@ -299,7 +300,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
 
               aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {
@@ -338,7 +339,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
 
               aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {
@@ -388,7 +389,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += ",";
               }
 
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {
@@ -490,7 +491,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
             }
             else
             {
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {
@@ -539,7 +540,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 case DbDataQueryJointureType.Right:
                   aQuery += " RIGHT JOIN ";
                   break;
-                case DbDataQueryJointureType.Default:
+                case DbDataQueryJointureType.None:
                   aQuery += " INNER JOIN ";
                   break;
               }
@@ -564,7 +565,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               if (lJointureStatement.Type != DbDataQueryJointureType.None)
               {
                 aQuery += " ON ";
-                lStrFields = lJointureStatement.Condition.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+                lStrFields = lJointureStatement.Condition.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
                 aQuery += lStrFields;
               }
             }
@@ -590,7 +591,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           if (aDbDataQuery.WhereClause != null)
           {
             aQuery += " WHERE ";
-            lStrFields = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrFields = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
             aQuery += lStrFields;
           }
 
@@ -634,7 +635,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           if (aDbDataQuery.HavingClause != null)
           {
             aQuery += " HAVING ";
-            lStrFields = aDbDataQuery.HavingClause.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrFields = aDbDataQuery.HavingClause.DataExpression.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
             aQuery += lStrFields;
           }
 
@@ -649,7 +650,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += ", ";
               }
 
-              if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Random)
+              if (lOrderByStatement.Sorting == DataSortingOrder.Random)
               {
                 aQuery += "RANDOM()";
 
@@ -685,11 +686,11 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += "\"" + lOrderByStatement.Field.Name.ToUpper() + "\" ";
               }
 
-              if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Asc)
+              if (lOrderByStatement.Sorting == DataSortingOrder.Ascending)
               {
                 aQuery += "ASC";
               }
-              else if (lOrderByStatement.Sorting == DbDataQueryOrderByKind.Desc)
+              else if (lOrderByStatement.Sorting == DataSortingOrder.Descending)
               {
                 aQuery += "DESC";
               }
@@ -730,7 +731,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
 
             aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
-            lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
             switch (lDbField.ValueType)
             {
@@ -752,7 +753,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           if (aDbDataQuery.WhereClause != null)
           {
             aQuery += " WHERE ";
-            lStrValue = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrValue = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
             aQuery += lStrValue;
           }
           break;
@@ -769,7 +770,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           if (aDbDataQuery.WhereClause != null)
           {
             aQuery += " WHERE ";
-            lStrValue = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+            lStrValue = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
             aQuery += lStrValue;
           }
           break;
@@ -807,7 +808,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 aQuery += ",";
               }
 
-              lStrValue = lDbField.Value.GetValue(DataExpressionKind.SQL, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
+              lStrValue = lDbField.Value.GetValue(DataExpressionKind.Literal, ScriptInterpreter, ref lTaskLog, someInterpretationVariables);
 
               switch (lDbField.ValueType)
               {

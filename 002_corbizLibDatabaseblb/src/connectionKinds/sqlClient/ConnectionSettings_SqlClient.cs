@@ -18,7 +18,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.sqlClient {
             get {
                 switch(myConnectionConfiguration) {
                     case null:
-                    return raldelio.data.database.DatabaseKind.UNKNOWN;
+                    return raldelio.data.database.DatabaseKind.None;
                     default:
                     var lDatabaseKindAttributeValue = myConnectionConfiguration.OptionDetail.GetAttributeStringValue("DatabaseKind");
                     // The parse ignores case. A missing or unparseable value gives UNKNOWN.
@@ -27,7 +27,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.sqlClient {
                     if(Enum.TryParse<raldelio.data.database.DatabaseKind>(lDatabaseKindAttributeValue, true, out var lDatabaseKind)) {
                         return lDatabaseKind;
                     } else {
-                        return raldelio.data.database.DatabaseKind.UNKNOWN;
+                        return raldelio.data.database.DatabaseKind.None;
                     }
                 }
             }
@@ -56,8 +56,8 @@ namespace cor_bizLibDatabase_blb.connectionKinds.sqlClient {
             // the template rather than replaced.
             myConnectionConfiguration.OptionDetail.Repair(new raldelio.data.objects.ObjectDetail {
                 Attributes = new List<raldelio.data.objects.ObjectAttribute> {
-                    new raldelio.data.objects.ObjectAttribute("ServerName", raldelio.data.objects.ObjectAttributeValueType.STRING),
-                    new raldelio.data.objects.ObjectAttribute("ConnectionString", raldelio.data.objects.ObjectAttributeValueType.STRING)
+                    new raldelio.data.objects.ObjectAttribute("ServerName", raldelio.data.objects.ObjectAttributeValueType.Text),
+                    new raldelio.data.objects.ObjectAttribute("ConnectionString", raldelio.data.objects.ObjectAttributeValueType.Text)
                 }
             }, null, null);
         }

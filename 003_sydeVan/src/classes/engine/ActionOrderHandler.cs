@@ -109,7 +109,7 @@ namespace sydeVan.classes.engine
                 String         aProjectsFolderPath                 = this.vBpmProjectRootFolderPath;
                 aOrder.ProjectReference                            = new InformationReference
                 {
-                    SourceKind                  = InformationReferenceSourceKind.ProjectFileSystem,
+                    SourceKind                  = InformationReferenceSourceKind.XmlFile,
                     FilePath                    = aBpmProject.FilePath.ToLower().Replace(aProjectsFolderPath.ToLower(), "")
                 };
             }

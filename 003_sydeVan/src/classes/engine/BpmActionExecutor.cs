@@ -75,7 +75,7 @@ namespace sydeVan.classes.engine
             {
                 // Returning early leaves the project manager null, so Start and any code reaching
                 // it must only run when vOrder is set and the log has no errors.
-                this.vTaskLog.AddTaskError("Execution order missing.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl", "");
+                this.vTaskLog.AddTaskError("Execution order missing.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl", "");
                 return;
             }
             // -----------------
@@ -89,7 +89,7 @@ namespace sydeVan.classes.engine
             this.vProjectManager.LoadFile(aProjectRootFolderPath + vOrder.ProjectReference.FilePath, false, vTaskLog, true);
             if (this.vProjectManager.CurrentProject == null)
             {
-                this.vTaskLog.AddTaskError("Could not retrieve project.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl", "");
+                this.vTaskLog.AddTaskError("Could not retrieve project.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl", "");
                 return;
             }
 
@@ -100,7 +100,7 @@ namespace sydeVan.classes.engine
             String folderPath   = this.vProjectManager.GetProjectLogsFolder();
             // The log is recreated inside the project logs folder, which discards every entry
             // written so far, including the earlier load messages.
-            this.vTaskLog       = new TaskLog(folderPath, "*.log", TaskLog.LogMode.UserSchema);
+            this.vTaskLog       = new TaskLog(folderPath, "*.log", TaskLog.LogMode.XmlDynamic);
 
             if (vBpmActionProfile != null)
             {
@@ -111,7 +111,7 @@ namespace sydeVan.classes.engine
                 return;
             }
 
-            this.vTaskLog.AddTaskError("Action profile missing.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl", "");
+            this.vTaskLog.AddTaskError("Action profile missing.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl", "");
         }
 
         public void                     SetCheckTimerInterval(Double aTimerInterval)
@@ -135,13 +135,13 @@ namespace sydeVan.classes.engine
             try
             {
                 if (aBpmActionProfile == null)
-                    aTasklog.AddTaskError("No action profile.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl", "");
+                    aTasklog.AddTaskError("No action profile.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl", "");
                 else 
                 {
                     // A profile with only a workflow passes with no further checks; only business
                     // tasks are repaired and checked.
                     if((aBpmActionProfile.BusinessTask == null) && (aBpmActionProfile.Workflow == null))
-                        aTasklog.AddTaskError("Business task and workflow missing in action profile.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl", "");
+                        aTasklog.AddTaskError("Business task and workflow missing in action profile.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl", "");
                     else if(aBpmActionProfile.BusinessTask != null)
                     {
                         RuntimeBusinessTask aRuntimeBusinessTask      = null; 
@@ -150,7 +150,7 @@ namespace sydeVan.classes.engine
                         if(aProjectManager.Analyzer != null)
                             aRuntimeBusinessTask    = aProjectManager.Analyzer.RepairBusinessTask(aBpmActionProfile.BusinessTask, aIsReferenceObjectLoaded);
                         if (aRuntimeBusinessTask == null)
-                            aTasklog.AddTaskError("Could not retrieve the business task.", TaskResult.TaskResultCriticality.Critical, "zaltalia_base_wdl",
+                            aTasklog.AddTaskError("Could not retrieve the business task.", TaskResult.TaskResultCriticality.VeryHigh, "zaltalia_base_wdl",
                                 "Could not retrieve the specified business task in the business universe. Maybe a business library is missing or the task unique name is not correct.");
                         else 
                         {
@@ -164,7 +164,7 @@ namespace sydeVan.classes.engine
             }
             catch (Exception aEx)
             {
-                aTasklog.AddTaskException(aEx, TaskResult.TaskResultCriticality.Critical, "");
+                aTasklog.AddTaskException(aEx, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             return aTasklog; 
         }
@@ -220,7 +220,7 @@ namespace sydeVan.classes.engine
         public virtual String   GetTaskLogFilePath()
         {
             if (this.vTaskLog != null)
-                return this.vTaskLog.GetLogFilePath(TaskLog.LogMode.UserSchema);
+                return this.vTaskLog.GetLogFilePath(TaskLog.LogMode.XmlDynamic);
             return "";
         }
 
@@ -260,7 +260,7 @@ namespace sydeVan.classes.engine
                         // The stop is declared before the exception is added so the saved log
                         // shows an abnormal end.
                         this.vTaskLog.Declare_ExecutionStopByException(); 
-                        this.vTaskLog.AddTaskException(aEx, TaskResult.TaskResultCriticality.Critical);
+                        this.vTaskLog.AddTaskException(aEx, TaskResult.TaskResultCriticality.VeryHigh);
                     }
                 }
                 // Saved whether the run succeeded, failed, or was skipped, giving every order a

@@ -139,11 +139,11 @@ namespace sydeVan.classes.engine
                 // Status is set from the executors that survived cleanup, before the next order is
                 // loaded. An order started on this tick therefore shows as Running only on the
                 // following tick.
-                ExecutionStatus = Task.TaskExecutionStatus.Running;
+                ExecutionStatus = Task.TaskExecutionStatus.Processing;
             }
             else
             {
-                ExecutionStatus = Task.TaskExecutionStatus.Ready;
+                ExecutionStatus = Task.TaskExecutionStatus.Queueing;
             }
 
             //Load order and start to execute
@@ -197,7 +197,7 @@ namespace sydeVan.classes.engine
 
             //Get value
             {
-                string lValueText = myDynamicOptionStatement.GetAttributeStringValue("SimultaneousThreadMaximumNumber", DataExpressionKind.Constant, null, null);
+                string lValueText = myDynamicOptionStatement.GetAttributeStringValue("SimultaneousThreadMaximumNumber", DataExpressionKind.Literal, null, null);
                 // Empty or unparsable text falls back to 1. TryParse writes 0 on failure, so the
                 // reset after it is required. Parsed zero or negative values are kept as given.
                 switch (lValueText)
@@ -213,7 +213,7 @@ namespace sydeVan.classes.engine
                         break;
                 }
 
-                lValueText = myDynamicOptionStatement.GetAttributeStringValue("SimultaneousBranchThreadMaximumNumber", DataExpressionKind.Constant, null, null);
+                lValueText = myDynamicOptionStatement.GetAttributeStringValue("SimultaneousBranchThreadMaximumNumber", DataExpressionKind.Literal, null, null);
                 switch (lValueText)
                 {
                     case "":
@@ -259,7 +259,7 @@ namespace sydeVan.classes.engine
             // "taskId*progressIndex*progressMax*logFilePath", for example an order at step 3 of 10
             // gives "id*3*10*" followed by the log path. The id part is empty when the log has no
             // task.
-            raldelio.data.objects.ObjectAttribute lElement = aOptionDetail.AddAttribute(new raldelio.data.objects.ObjectAttribute("pendingJobs", raldelio.data.objects.ObjectAttributeValueType.Xml));
+            raldelio.data.objects.ObjectAttribute lElement = aOptionDetail.AddAttribute(new raldelio.data.objects.ObjectAttribute("pendingJobs", raldelio.data.objects.ObjectAttributeValueType.Text));
 
             // Loop each executor
             foreach (var lExecuter in ActionExecutors)
@@ -282,7 +282,7 @@ namespace sydeVan.classes.engine
                     string lData = ((lExecuter.TaskLog.Task == null) ? "" : lExecuter.TaskLog.Task.Id)
                         + "*" + lExecuter.TaskLog.ExecutionProgressIndex.ToString()
                         + "*" + lExecuter.TaskLog.ExecutionProgressMax.ToString()
-                        + "*" + lExecuter.TaskLog.GetLogFilePath(TaskLog.LogMode.ExecutingProgress);
+                        + "*" + lExecuter.TaskLog.GetLogFilePath(TaskLog.LogMode.Snap);
 
                     // Add
                     lElement.AddValue(lData);
@@ -321,7 +321,7 @@ namespace sydeVan.classes.engine
                 }
 
                 //Execute the action
-                TaskLog.AddTaskMessage("Executing order (ID='" + lExecutionOrder.Id + "').", TaskResult.TaskResultCriticality.Full, "ptf_bpmEngineService_wda");
+                TaskLog.AddTaskMessage("Executing order (ID='" + lExecutionOrder.Id + "').", TaskResult.TaskResultCriticality.VeryHigh, "ptf_bpmEngineService_wda");
 
                 //Create action executor
                 BpmActionExecutor lBpmActionExecutor = new BpmActionExecutor(AppDomainPool, lExecutionOrder, TaskLog, myActionExecutionPath, myActionInfluenceIdentifierFilePath, myPrivateKey);
@@ -362,9 +362,9 @@ namespace sydeVan.classes.engine
             if (lResult == true)
             {
                 //Change to ready
-                TaskLog.Task.Status = Task.TaskExecutionStatus.Ready;
+                TaskLog.Task.Status = Task.TaskExecutionStatus.Queueing;
                 // Engine and task status are reset to Ready only when the base start succeeded.
-                ExecutionStatus = Task.TaskExecutionStatus.Ready;
+                ExecutionStatus = Task.TaskExecutionStatus.Queueing;
 
                 //Console
                 Console.WriteLine("Started");

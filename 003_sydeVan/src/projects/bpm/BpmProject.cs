@@ -611,7 +611,7 @@ namespace sydeVan.projects.bpm
             }
             catch (Exception e)
             {
-                log.AddTaskException(e, TaskResult.TaskResultCriticality.Error, "");
+                log.AddTaskException(e, TaskResult.TaskResultCriticality.High, "");
             }
 
             return log;
@@ -638,7 +638,7 @@ namespace sydeVan.projects.bpm
                 }
                 catch (Exception exception)
                 {
-                    log.AddTaskException(exception, TaskResult.TaskResultCriticality.Error, "sydeVan");
+                    log.AddTaskException(exception, TaskResult.TaskResultCriticality.High, "sydeVan");
                 }
 
                 break;
@@ -731,7 +731,7 @@ namespace sydeVan.projects.bpm
 
             catch (Exception exception)
             {
-                result.AddTaskException(exception, TaskResult.TaskResultCriticality.Error, "sydeVan");
+                result.AddTaskException(exception, TaskResult.TaskResultCriticality.High, "sydeVan");
             }
             finally
             {

@@ -332,9 +332,9 @@ namespace sydeVan.projects.bpm
 
             if (aObjectAttribute.Configuration == null) aObjectAttribute.Configuration = new InformationConfigurationStatement(); // pour les nouveaux attribut
 
-            aObjectAttribute.Configuration.SetSchemaObject(aDocumentSchema, InformationReferenceSourceKind.CustomCommand);
+            aObjectAttribute.Configuration.SetSchemaObject(aDocumentSchema, InformationReferenceSourceKind.DkMScript);
 
-            if (aObjectAttribute.Configuration.SchemaDefinitionReference.SourceKind == InformationReferenceSourceKind.Module)
+            if (aObjectAttribute.Configuration.SchemaDefinitionReference.SourceKind == InformationReferenceSourceKind.EmbedResource)
             {
                 if (Analyzer != null) Analyzer.RepairSchema(aDocumentSchema);
                 return;
@@ -355,7 +355,7 @@ namespace sydeVan.projects.bpm
 
             if (aObjectAttribute.Configuration == null) aObjectAttribute.Configuration = new InformationConfigurationStatement(); // pour les nouveaux attribut
 
-            aObjectAttribute.Configuration.SetSchemaObject( aOperationRuleSet, InformationReferenceSourceKind.CustomCommand );
+            aObjectAttribute.Configuration.SetSchemaObject( aOperationRuleSet, InformationReferenceSourceKind.DkMScript );
         }
 
         public TaskLog SaveMLS(string aFilePath = null)
@@ -408,7 +408,7 @@ namespace sydeVan.projects.bpm
             }
             catch (Exception e)
             {
-                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.ErrorAndAbort, "msq_base_wdl" );
+                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "msq_base_wdl" );
             }
 
             return lLog;
@@ -434,17 +434,17 @@ namespace sydeVan.projects.bpm
                         if (lBusinessProject.IsExpirable && lBusinessProject.ExpirationDate < DateTime.Now )
                         {
                             lBusinessProject = null;
-                            if( aLoadTaskLog != null ) aLoadTaskLog.AddTaskError("Square expired.", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "The square date has expired.");
+                            if( aLoadTaskLog != null ) aLoadTaskLog.AddTaskError("Square expired.", TaskResult.TaskResultCriticality.VeryHigh, "", "The square date has expired.");
                         }
                     }
                     else
                     {
-                        aLoadTaskLog.AddTaskError("Could not load the square project.", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "An error occured while trying to load the square.");
+                        aLoadTaskLog.AddTaskError("Could not load the square project.", TaskResult.TaskResultCriticality.VeryHigh, "", "An error occured while trying to load the square.");
                      }
                 }
                 else
                 {
-                    aLoadTaskLog.AddTaskError("Used business square (ID='" + aBusinessExtensionId + "') not found.", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "This project uses a business square that was not found. Please check it is installed.");
+                    aLoadTaskLog.AddTaskError("Used business square (ID='" + aBusinessExtensionId + "') not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "This project uses a business square that was not found. Please check it is installed.");
                 }
 
                 if (lBusinessProject != null) lBusinessProject.Lock();
@@ -467,7 +467,7 @@ namespace sydeVan.projects.bpm
                 var lExtensionReference = ExtensionReference.Load(aFilePath, false, aLoadTaskLog);
                 if (lExtensionReference == null)
                 {
-                    aLoadTaskLog.AddTaskError("Bad tutorial extension file", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "Could not open the tutorial extension file '" + aFilePath + "'.");
+                    aLoadTaskLog.AddTaskError("Bad tutorial extension file", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not open the tutorial extension file '" + aFilePath + "'.");
                 }
                 else
                 {
@@ -511,13 +511,13 @@ namespace sydeVan.projects.bpm
 
 	        if (lProjectFilePath == null)
             {
-                aLoadTaskLog.AddTaskError( "Invalid solution file.", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "The file: '" + aFilePath + "' is an invalid solution file.");
+                aLoadTaskLog.AddTaskError( "Invalid solution file.", TaskResult.TaskResultCriticality.VeryHigh, "", "The file: '" + aFilePath + "' is an invalid solution file.");
 	            return lResult;
             }
 	        
             if (!File.Exists(lProjectFilePath) )
             {
-                aLoadTaskLog.AddTaskError("Project file not found.", TaskResult.TaskResultCriticality.ErrorAndAbort, "", "The project file: '" + lProjectFilePath + "' not found in solution file '" + aFilePath + "'.");
+                aLoadTaskLog.AddTaskError("Project file not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "The project file: '" + lProjectFilePath + "' not found in solution file '" + aFilePath + "'.");
                 return lResult;
             }
 
@@ -552,7 +552,7 @@ namespace sydeVan.projects.bpm
                 {
                     CurrentProject.UserProject = new UserBpmProject();
                     CurrentProject.UserProject.Save(CurrentUserProfileFilePath);
-                    lUserReadLog.AddTaskWarning("User project configuration not found or corrupted.", TaskResult.TaskResultCriticality.ErrorAndAbort, "");
+                    lUserReadLog.AddTaskWarning("User project configuration not found or corrupted.", TaskResult.TaskResultCriticality.VeryHigh, "");
                 }
             }
 
@@ -698,7 +698,7 @@ namespace sydeVan.projects.bpm
             }
             catch (Exception e)
             {
-                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.ErrorAndAbort, "msq_base_wdl");
+                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "msq_base_wdl");
             }
             finally
             {
@@ -736,7 +736,7 @@ namespace sydeVan.projects.bpm
             }
             catch (Exception e)
             {
-                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.ErrorAndAbort, "msq_base_wdl");
+                lLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "msq_base_wdl");
             }
             finally
             {

@@ -234,7 +234,7 @@ namespace sydeVan.projects.bpm
             }
             catch (Exception lEx)
             {
-                lSaveTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.Normal, "sydeVan");
+                lSaveTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.Medium, "sydeVan");
             }
             finally
             {
@@ -277,12 +277,12 @@ namespace sydeVan.projects.bpm
 
                     // Load schame
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"), new List<string>() { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"), new List<string>() { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
 
                     // Check valid one by one
                     lXDocument.Validate(lXmlSchemaSet, (object sender, ValidationEventArgs aArgs) =>
                         {
-                            aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Normal, "", aArgs.Message);
+                            aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Medium, "", aArgs.Message);
                         });
                 }
 
@@ -303,7 +303,7 @@ namespace sydeVan.projects.bpm
             {
                 // On any failure the result is null and the exception is in aLoadTaskLog, which
                 // must not be null.
-                aLoadTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.Normal, "");
+                aLoadTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.Medium, "");
             }
             finally
             {

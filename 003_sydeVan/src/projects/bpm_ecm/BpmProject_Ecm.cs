@@ -151,7 +151,7 @@ namespace sydeVan.projects.bpm_ecm
         /// </summary>
         public static BasicBusinessEntity DetectBusinessEntity(BaseObject aBaseObject)
         {
-            BasicBusinessEntity vResult = BasicBusinessEntity.Other;
+            BasicBusinessEntity vResult = BasicBusinessEntity.Custom;
 
             if (aBaseObject is BpmAction)
             {
@@ -191,7 +191,7 @@ namespace sydeVan.projects.bpm_ecm
             }
             else if (aBaseObject is MetaObjectGroup)
             {
-                vResult = BasicBusinessEntity.MetaGroup;
+                vResult = BasicBusinessEntity.MetaObjectGroup;
             }
             else if (aBaseObject is MetaSchema)
             {
@@ -905,29 +905,29 @@ namespace sydeVan.projects.bpm_ecm
         {
             foreach (BaseDataSchema vSchema in DataSchemas)
             {
-                vSchema.ApplyVisibility(ObjectVisibility.Self, true);
+                vSchema.ApplyVisibility(ObjectVisibility.Private, true);
             }
 
             foreach (BusinessEntity vEntity in BusinessEntities)
             {
-                vEntity.ApplyVisibility(ObjectVisibility.Self, true);
+                vEntity.ApplyVisibility(ObjectVisibility.Private, true);
             }
 
             foreach (BusinessRole vRole in BusinessRoles)
             {
-                vRole.ApplyVisibility(ObjectVisibility.Self, true);
+                vRole.ApplyVisibility(ObjectVisibility.Private, true);
             }
 
-            MetaSchema.ApplyVisibility(ObjectVisibility.Self, true);
-            DocumentLibrary.ApplyVisibility(ObjectVisibility.Self, true);
+            MetaSchema.ApplyVisibility(ObjectVisibility.Private, true);
+            DocumentLibrary.ApplyVisibility(ObjectVisibility.Private, true);
 
             foreach (BpmAction vAction in Actions)
             {
-                vAction.ApplyVisibility(ObjectVisibility.Self, true);
+                vAction.ApplyVisibility(ObjectVisibility.Private, true);
             }
             foreach (ConnectionConfiguration vConnection in ConnectionConfigurations)
             {
-                vConnection.ApplyVisibility(ObjectVisibility.Self, true);
+                vConnection.ApplyVisibility(ObjectVisibility.Private, true);
             }
         }
 
@@ -1040,7 +1040,7 @@ namespace sydeVan.projects.bpm_ecm
             }
             catch (Exception vExcept)
             {
-                vTaskLog.AddTaskException(vExcept, TaskResult.TaskResultCriticality.VeryImportant, "sydeVan");
+                vTaskLog.AddTaskException(vExcept, TaskResult.TaskResultCriticality.VeryHigh, "sydeVan");
 
                 if (vStreamWriter != null)
                 {
@@ -1110,14 +1110,13 @@ namespace sydeVan.projects.bpm_ecm
 
                     XmlSchemaSet vXmlSchemaSet = null;
 
-                    XsdLoader.LoadXmlSchemaSet(
-                        vXmlSchemaSet,
+                    vXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(vXmlSchemaSet,
                         Assembly.Load("raldelio"),
                         new List<string> { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
 
                     // Validation problems are added to aLoadTaskLog, and that blocks
                     // deserialization below.
-                    vXDocument.Validate(vXmlSchemaSet, (aSender, aE) => aLoadTaskLog.AddTaskError("File '" + vFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryImportant, "", aE.Message));
+                    vXDocument.Validate(vXmlSchemaSet, (aSender, aE) => aLoadTaskLog.AddTaskError("File '" + vFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", aE.Message));
                 }
 
                 // Any error already in aLoadTaskLog, including one from before this call, skips
@@ -1173,7 +1172,7 @@ namespace sydeVan.projects.bpm_ecm
             {
                 // If an exception occurs after deserialization, the partly set up project is still
                 // returned. Callers should check the log, not only the result.
-                aLoadTaskLog.AddTaskException(vExcept, TaskResult.TaskResultCriticality.VeryImportant, "");
+                aLoadTaskLog.AddTaskException(vExcept, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {

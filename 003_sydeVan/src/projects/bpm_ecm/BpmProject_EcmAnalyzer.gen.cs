@@ -193,23 +193,23 @@ namespace sydeVan.projects.bpm_ecm
             {
                 // Master data elements are forced to repository values held as local files. Their
                 // configuration is prohibited, whatever they held before.
-                if (aObjectAttribute.ValueType != ObjectAttributeValueType.Repository)
+                if (aObjectAttribute.ValueType != ObjectAttributeValueType.Object)
                 {
-                    aObjectAttribute.ValueType = ObjectAttributeValueType.Repository;
+                    aObjectAttribute.ValueType = ObjectAttributeValueType.Object;
                 }
                 if (aObjectAttribute.InformationCarrierKind !=
-                        InformationCarrier.InformationCarrierKind.Repository)
+                        InformationCarrier.InformationCarrierKind.RepositoryFile)
                 {
                     aObjectAttribute.InformationCarrierKind =
-                        InformationCarrier.InformationCarrierKind.Repository;
+                        InformationCarrier.InformationCarrierKind.RepositoryFile;
                     aObjectAttribute.SetValue(
                         new RepositoryFile()
                         {
                             AvailableConnectionKindUniqueNames = new List<string>() { "FileLocal" },
                             AvailableObjectKinds
                                 = new List<InformationCarrier.InformationCarrierObjectKind>() 
-                        { InformationCarrier.InformationCarrierObjectKind.File},
-                            ObjectKind = InformationCarrier.InformationCarrierObjectKind.File,
+                        { InformationCarrier.InformationCarrierObjectKind.Single},
+                            ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single,
                         });
                 }
                 // The cast assumes the stored value is a RepositoryFile. That is guaranteed only
@@ -223,17 +223,17 @@ namespace sydeVan.projects.bpm_ecm
                 // The value is set again after it is changed, so the attribute holds the updated
                 // file object.
                 aObjectAttribute.SetValue(lRepositoryFile);
-                if (aObjectAttribute.ConfigurationRequirementLevel != InformationRequirementLevel.Prohibited)
+                if (aObjectAttribute.ConfigurationRequirementLevel != InformationRequirementLevel.NotPossible)
                 {
-                    aObjectAttribute.ConfigurationRequirementLevel = InformationRequirementLevel.Prohibited;
+                    aObjectAttribute.ConfigurationRequirementLevel = InformationRequirementLevel.NotPossible;
                 }
                 if (aObjectAttribute.Configuration == null)
                 {
                     aObjectAttribute.Configuration = new InformationConfigurationStatement()
                     {
-                        SchemaSpecificationLevels = new List<InformationSpecificationLevel> { InformationSpecificationLevel.Standard },
-                        SettingsRequirementLevel = InformationRequirementLevel.Prohibited,
-                        SettingsSpecificationLevels = new List<InformationSpecificationLevel> { InformationSpecificationLevel.Standard }
+                        SchemaSpecificationLevels = new List<InformationSpecificationLevel> { InformationSpecificationLevel.Design },
+                        SettingsRequirementLevel = InformationRequirementLevel.NotPossible,
+                        SettingsSpecificationLevels = new List<InformationSpecificationLevel> { InformationSpecificationLevel.Design }
                     };
                 }
             }
@@ -464,7 +464,7 @@ namespace sydeVan.projects.bpm_ecm
                 // A fresh runtime task is built from the unique name. If none can be created, the
                 // stored task is left as it is.
                 lTask = (RuntimeBusinessTask)BusinessUniverse.CreateBusinessObjectInstance(
-                    BasicBusinessEntity.BusinessTasks, aBusinessTask.UniqueName);
+                    BasicBusinessEntity.Task, aBusinessTask.UniqueName);
             }
             if (lTask != null)
             {
@@ -502,10 +502,10 @@ namespace sydeVan.projects.bpm_ecm
                 if (BusinessUniverse != null)
                 {
                     TaskLog lReportDocument = aObjectAttribute.Repair(null, null);
-                    if (aObjectAttribute.ValueType == ObjectAttributeValueType.Repository)
+                    if (aObjectAttribute.ValueType == ObjectAttributeValueType.Object)
                     {
                         if (aObjectAttribute.InformationCarrierKind ==
-                            InformationCarrier.InformationCarrierKind.Repository)
+                            InformationCarrier.InformationCarrierKind.RepositoryFile)
                         {
                             RepositoryFile lValue = (RepositoryFile)aObjectAttribute.GetValue();
                             if (lValue != null)
@@ -520,10 +520,10 @@ namespace sydeVan.projects.bpm_ecm
                             // Settings references with source kind Stataement are moved to
                             // RuntimeSchema.
                             if (aObjectAttribute.Configuration.SettingsDefinitionReference.SourceKind ==
-                                 InformationReferenceSourceKind.Stataement)
+                                 InformationReferenceSourceKind.XmlString)
                             {
                                 aObjectAttribute.Configuration.SettingsDefinitionReference.SourceKind =
-                                    InformationReferenceSourceKind.RuntimeSchema;
+                                    InformationReferenceSourceKind.DynamicDataContext;
                             }
                         }
                         // Referenced objects are loaded only on request. Their load log is thrown

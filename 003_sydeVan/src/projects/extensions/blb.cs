@@ -217,14 +217,14 @@ namespace sydeVan.projects.extensions
                 {
                     var lXDocument = XDocument.Load(aFilePath);
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"),
                         new List<string>() { "sydeVan.data.xsd.ExtensionReference.xsd" });
                     // Schema problems do not throw. Each one becomes a log entry, so all of them
                     // are reported before the check on the next step.
                     lXDocument.Validate(lXmlSchemaSet, delegate (object o, ValidationEventArgs me)
                     {
                         aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.",
-                            TaskResult.TaskResultCriticality.Normal, "", me.Message);
+                            TaskResult.TaskResultCriticality.Medium, "", me.Message);
                     });
                 }
 
@@ -240,7 +240,7 @@ namespace sydeVan.projects.extensions
             }
             catch (Exception ex)
             {
-                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Normal, "");
+                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Medium, "");
             }
             finally
             {
@@ -271,7 +271,7 @@ namespace sydeVan.projects.extensions
             catch (Exception ex)
             {
                 // Failures are returned in the log and never thrown to the caller.
-                lTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Normal, "sydeVan");
+                lTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Medium, "sydeVan");
             }
             finally
             {

@@ -483,7 +483,7 @@ namespace pelviTec.main
                     {
                         ObjectAttribute aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.GetAttributeWithName("recentProjects");
                         if (aObjectAttribute == null)
-                            aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.AddAttribute("recentProjects", null, ObjectAttributeValueType.String);
+                            aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.AddAttribute("recentProjects", null, ObjectAttributeValueType.Text);
                         aObjectAttribute.ClearValues();
 
                         foreach (FileInfo aFileInfo in aRecentProjects)
@@ -621,12 +621,12 @@ namespace pelviTec.main
             // objects.
             if (string.IsNullOrEmpty(aRepositoryFolderPath))
             {
-                ApplicationManager.TaskLog.AddTaskError("Could not retrieve the repository 'ecm_main_rp'.", TaskResult.TaskResultCriticality.MajorLimitation, "", "Repository 'ecm_main_rp' is not defined in the data settings.");
+                ApplicationManager.TaskLog.AddTaskError("Could not retrieve the repository 'ecm_main_rp'.", TaskResult.TaskResultCriticality.VeryHigh, "", "Repository 'ecm_main_rp' is not defined in the data settings.");
             }
             else
             {
                 if (!Directory.Exists(aRepositoryFolderPath))
-                    ApplicationManager.TaskLog.AddTaskWarning("Repository 'ecm_main_rp' was not found and is created.", TaskResult.TaskResultCriticality.MajorLimitation, "", "Could not find the repository 'ecm_main_rp' folder path '" + aRepositoryFolderPath + "'. As a consequence, this folder is created.");
+                    ApplicationManager.TaskLog.AddTaskWarning("Repository 'ecm_main_rp' was not found and is created.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the repository 'ecm_main_rp' folder path '" + aRepositoryFolderPath + "'. As a consequence, this folder is created.");
 
                 // The session's runtime folder is "runtime\" under the repository. Note that this
                 // lookup uses "ecm_main_rp" while GetRepositoryFolder uses "ECM_MAIN_RP".
@@ -654,7 +654,7 @@ namespace pelviTec.main
             {
                 // The log is saved whenever anything was reported, warnings included. The status
                 // message appears only for errors or exceptions.
-                string aTaskLogFilePath = ApplicationManager.TaskLog.GetLogFilePath(TaskLog.LogMode.All);
+                string aTaskLogFilePath = ApplicationManager.TaskLog.GetLogFilePath(TaskLog.LogMode.SnapAndXmlDynamic);
 
                 if (ApplicationManager.TaskLog.HasTaskErrorsOrExceptions())
                     ShowStatusMessage("An error occured while initializing the application.", TaskResult.TaskResultKind.Error, aTaskLogFilePath);
@@ -989,7 +989,7 @@ namespace pelviTec.main
                 ObjectAttribute aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.GetAttributeWithName("recentProjects");
                 if (aObjectAttribute == null)
                 {
-                    aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.AddAttribute("recentProjects", null, ObjectAttributeValueType.String);
+                    aObjectAttribute = SessionManager.CurrentVisitor.PreferenceStatement.AddAttribute("recentProjects", null, ObjectAttributeValueType.Text);
                     aObjectAttribute.ClearValues();
                 }
                 // The new path goes at the end. The case-insensitive Distinct keeps the first
@@ -1072,7 +1072,7 @@ namespace pelviTec.main
             {
 			    string aDataClassKindCode = "";
 			    ProjectManager.BusinessUniverse.GetBusinessObjectKind(aBaseDataSchema, out aDataClassKindCode);
-			    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.Viewer, aDataClassKindCode, "winForms");
+			    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer, aDataClassKindCode, "winForms");
                 // A null assembly name means no viewer is registered, and the error message below
                 // is shown.
                 if (aClassReference.AssemblyName != null)
@@ -1115,7 +1115,7 @@ namespace pelviTec.main
                 {
                     string aDataClassKindCode = "";
                     ProjectManager.BusinessUniverse.GetBusinessObjectKind(aFormatSettings, out aDataClassKindCode);
-                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.Editor, aDataClassKindCode, "winForms");
+                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.DocumentSchemaViewer, aDataClassKindCode, "winForms");
 
                     // The plug-in library must sit in the project library folder under its
                     // assembly name with ".dll".
@@ -1173,7 +1173,7 @@ namespace pelviTec.main
                 try
                 {
                     string aDataClassKindCode = aObjectAttribute.InformationKindUniqueName;
-                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.Viewer, aDataClassKindCode, "winForms");
+                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer, aDataClassKindCode, "winForms");
 
                     Assembly aAssembly = Assembly.LoadFrom(ProjectManager.GetProjectLibraryFolder() + aClassReference.AssemblyName + ".dll");
                     if (aAssembly != null)
@@ -1635,11 +1635,11 @@ namespace pelviTec.main
                         // The assignment inside the condition is intended: the loop stops at the
                         // first engine whose acknowledgement state reads as running, ignoring
                         // case.
-                        if (aIsRunning = aAckObjectDetail.GetAttributeStringValue("state").ToLower() == Task.TaskExecutionState.Running.ToString().ToLower())
+                        if (aIsRunning = aAckObjectDetail.GetAttributeStringValue("state").ToLower() == Task.TaskExecutionState.Pending.ToString().ToLower())
                             break;
                     }
                     if (!aIsRunning)
-                        ApplicationManager.TaskLog.AddTaskWarning("No external engine running.", TaskResult.TaskResultCriticality.MajorLimitation, "", "No external engine seem to be running.");
+                        ApplicationManager.TaskLog.AddTaskWarning("No external engine running.", TaskResult.TaskResultCriticality.VeryHigh, "", "No external engine seem to be running.");
                 }
             }
             // The warning was written to the application log, so the returned log holds no entries
@@ -1713,8 +1713,8 @@ namespace pelviTec.main
                     {
                         // Only the loaded acknowledgement object is marked as not executed and
                         // cancelled, which is what CheckEngine then reads.
-                        aAckObjectDetail.AddAttribute("state", Task.TaskExecutionState.NotExecuted, ObjectAttributeValueType.String);
-                        aAckObjectDetail.AddAttribute("status", Task.TaskExecutionStatus.Cancelled, ObjectAttributeValueType.String);
+                        aAckObjectDetail.AddAttribute("state", Task.TaskExecutionState.None, ObjectAttributeValueType.Text);
+                        aAckObjectDetail.AddAttribute("status", Task.TaskExecutionStatus.Stopped_User, ObjectAttributeValueType.Text);
                     }
                 }
             }
@@ -1774,7 +1774,7 @@ namespace pelviTec.main
 
             if (aLicenseManger != null)
             {
-                TaskLog aTaskLog = new TaskLog(TaskLog.LogMode.Seance);
+                TaskLog aTaskLog = new TaskLog(TaskLog.LogMode.Manual);
                 aIsLicenceActive = aLicenseManger.CheckProductValidity(out aTaskLog);
                 if (aIsLicenceActive)
                 {
@@ -1819,7 +1819,7 @@ namespace pelviTec.main
                                         {
                                             // The first hidden module creates an unbounded value
                                             // list. Later ones are appended and saved at once.
-                                            aObjectAttribute = UserPreferenceStatement.AddAttribute("hideModuleReminder", true, ObjectAttributeValueType.String);
+                                            aObjectAttribute = UserPreferenceStatement.AddAttribute("hideModuleReminder", true, ObjectAttributeValueType.Text);
                                             aObjectAttribute.IsValueList = true;
                                             aObjectAttribute.MaxValueNumber = -1;
                                         }

@@ -468,7 +468,7 @@ namespace garbeRen.informationKinds.schemas
 
             
             DbDataQuerySimple lSelectQuery = new DbDataQuerySimple();
-            lSelectQuery.Type = DbDataQuery.DbDataQueryType.SELECT;
+            lSelectQuery.Type = DbDataQuery.DbDataQueryType.Select;
             lSelectQuery.Fields = new List<DbField>();
             // A Top of -1 is the default passed through when no line limit is given.
             lSelectQuery.Top = aLineMaxNumber;
@@ -514,7 +514,7 @@ namespace garbeRen.informationKinds.schemas
                 {
                     Alias = "#ROWINDEX",
                     Value = new DataExpression() { Literal = "CASE WHEN ISNUMERIC([" + lEscapedLabel + "]) THEN 1 ELSE 0 END AS [" + lEscapedLabel + "]" },
-                    ValueType = ObjectAttributeValueType.INTEGER
+                    ValueType = ObjectAttributeValueType.Integer
                 });
                 lResult.Add(lQuery);
             }
@@ -599,7 +599,7 @@ namespace garbeRen.informationKinds.schemas
 
             if (lTextTableFile is null)
             {
-                lResult.AddTaskError("File missing.", TaskResult.TaskResultCriticality.BLOCKING);
+                lResult.AddTaskError("File missing.", TaskResult.TaskResultCriticality.VeryHigh);
                 // Returns before the field list is touched, so a missing file leaves the existing
                 // fields untouched.
                 return lResult;
@@ -626,7 +626,7 @@ namespace garbeRen.informationKinds.schemas
                 int lIndex = 1;
                 foreach (string lFieldName in lFieldNames)
                 {
-                    ObjectAttribute lDataField = new ObjectAttribute(lFieldName, ObjectAttributeValueType.TEXT);
+                    ObjectAttribute lDataField = new ObjectAttribute(lFieldName, ObjectAttributeValueType.Text);
                     lDataField.Index = lIndex;
                     myDetail.Attributes.Add(lDataField);
                     lIndex += 1;

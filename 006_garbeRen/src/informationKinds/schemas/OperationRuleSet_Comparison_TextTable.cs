@@ -163,12 +163,12 @@ namespace garbeRen.informationKinds.schemas {
       DocumentSchema_TextTable aSourceSchema = null;
       DocumentSchema_TextTable aDestinationSchema = null;
       
-      if (this.SourceSchemaReference != null && this.SourceSchemaReference.SourceKind == InformationReferenceSourceKind.Information && this.SourceSchemaReference.ObjectId == aSchema.Id)
+      if (this.SourceSchemaReference != null && this.SourceSchemaReference.SourceKind == InformationReferenceSourceKind.ReferenceSourceId && this.SourceSchemaReference.ObjectId == aSchema.Id)
       {
         aSourceSchema = aSchema as DocumentSchema_TextTable;
       }
       
-      if (this.DestinationSchemaReference != null && this.DestinationSchemaReference.SourceKind == InformationReferenceSourceKind.Information && this.DestinationSchemaReference.ObjectId == aSchema.Id)
+      if (this.DestinationSchemaReference != null && this.DestinationSchemaReference.SourceKind == InformationReferenceSourceKind.ReferenceSourceId && this.DestinationSchemaReference.ObjectId == aSchema.Id)
       {
         aDestinationSchema = aSchema as DocumentSchema_TextTable;
       }

@@ -79,7 +79,7 @@ namespace garbeRen.informationKinds.schemas
           
           DbField aDbField = new DbField(aMappingStatementAttribute.Name, aMappingStatementAttribute.ValueType);
           aDbField.Alias = aMappingStatementAttribute.Name;
-          aDbField.Value = new DataExpression(aMappingStatementAttribute.GetStringValue(DataExpressionKind.Source, aScriptInterpreter, someInterpretationVariables), "");
+          aDbField.Value = new DataExpression(aMappingStatementAttribute.GetStringValue(DataExpressionKind.Literal, aScriptInterpreter, someInterpretationVariables), "");
           aSelectDataQuery.Fields.Add(aDbField);
         }
       }
@@ -103,7 +103,7 @@ namespace garbeRen.informationKinds.schemas
         this.OutputSchemaReference = new InformationReference();
       }
 
-      this.OutputSchemaReference.SourceKind = InformationReferenceSourceKind.Information;
+      this.OutputSchemaReference.SourceKind = InformationReferenceSourceKind.ReferenceSourceId;
       this.OutputSchemaReference.ObjectId = (aOutputSchema == null)
         ? ""
         : aOutputSchema.Id;
@@ -116,7 +116,7 @@ namespace garbeRen.informationKinds.schemas
         aOutputSchemaDataFields.AddAttribute(anAttribute);
       }
       
-      return this.MappingStatement.Repair(new List<ObjectDetail>() { aOutputSchemaDataFields }, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Detail, ObjectAttribute.ObjectAttributeArea.Name, ObjectAttribute.ObjectAttributeArea.TechnicalCode, ObjectAttribute.ObjectAttributeArea.Title }, null, null);
+      return this.MappingStatement.Repair(new List<ObjectDetail>() { aOutputSchemaDataFields }, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification }, null, null);
     }
     
     /// <summary>
@@ -130,7 +130,7 @@ namespace garbeRen.informationKinds.schemas
         this.OutputSchemaReference = new raldelio.data.references.InformationReference();
       }
 
-      this.OutputSchemaReference.SourceKind = raldelio.data.references.InformationReferenceSourceKind.Information;
+      this.OutputSchemaReference.SourceKind = raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId;
       this.OutputSchemaReference.ObjectId = (aOutputSchema == null)
         ? ""
         : aOutputSchema.Id;

@@ -43,11 +43,11 @@ namespace garbeRen.informationKinds.settings
             TaskResult taskResult;
             if (string.IsNullOrEmpty(Version))
             {
-                taskResult = taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.MAJOR, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
             }
             if (string.IsNullOrEmpty(SheetName))
             {
-                taskResult = taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.MAJOR, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
             }
             return taskLog;
         }

@@ -286,7 +286,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
                 currentObjectAttribute.Configuration = new InformationConfigurationStatement();
                 currentObjectAttribute.Configuration.SettingsSpecificationLevels = new List<InformationSpecificationLevel>
                     {
-                        InformationSpecificationLevel.DocumentAttributes_TextTable
+                        InformationSpecificationLevel.Design
                     };
             }
 

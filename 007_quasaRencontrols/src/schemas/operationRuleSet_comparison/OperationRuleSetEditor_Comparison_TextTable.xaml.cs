@@ -254,9 +254,9 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				// advanced settings
 				{
 					List<DataFormAttribute> aDataFormAttributes = new List<DataFormAttribute>();
-					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "FoundItemThreshold", Text = "Found item threshold (%)", ControlType = DataControlType.TextBox_Integer } );
-					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "ToBeDefinedItemThreshold", Text = "Undefined threshold (%)", ControlType = DataControlType.TextBox_Integer } );
-					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "BestFoundItemRatio", Text = "Best found item ratio", ControlType = DataControlType.TextBox_Integer } );
+					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "FoundItemThreshold", Text = "Found item threshold (%)", ControlType = DataControlType.TextBox } );
+					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "ToBeDefinedItemThreshold", Text = "Undefined threshold (%)", ControlType = DataControlType.TextBox } );
+					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "BestFoundItemRatio", Text = "Best found item ratio", ControlType = DataControlType.TextBox } );
 					// Thresholds are edited as integers directly on the rule set's properties. The
 					// label marks the first two as percentages.
 					formBox_AdvancedSettings.SetObject( myRuleSetEditor, aDataFormAttributes );
@@ -448,13 +448,13 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 			// Index 0 is always the placeholder item from XAML, so choosing it on any combo counts
 			// as a missing value. All four checks run so that one message box lists every gap.
 			if ( ComboBox_SimilarityRuleToAdd_SourceField.SelectedIndex == 0 )
-				aTaskLog.AddTaskError( "File 1 field missing.", TaskResult.TaskResultCriticality.ERROR, "pelviTec", "" );
+				aTaskLog.AddTaskError( "File 1 field missing.", TaskResult.TaskResultCriticality.High, "pelviTec", "" );
 			if ( ComboBox_SimilarityRuleToAdd_DestinationField.SelectedIndex == 0 )
-				aTaskLog.AddTaskError( "File 2 field missing.", TaskResult.TaskResultCriticality.ERROR, "pelviTec", "" );
+				aTaskLog.AddTaskError( "File 2 field missing.", TaskResult.TaskResultCriticality.High, "pelviTec", "" );
 			if ( ComboBox_SimilarityRuleToAdd_Algorithm.SelectedIndex == 0 )
-				aTaskLog.AddTaskError( "Algorithm missing.", TaskResult.TaskResultCriticality.ERROR, "pelviTec", "" );
+				aTaskLog.AddTaskError( "Algorithm missing.", TaskResult.TaskResultCriticality.High, "pelviTec", "" );
 			if ( ComboBox_SimilarityRuleToAdd_Weight.SelectedIndex == 0 )
-				aTaskLog.AddTaskError( "Weight missing.", TaskResult.TaskResultCriticality.ERROR, "pelviTec", "" );
+				aTaskLog.AddTaskError( "Weight missing.", TaskResult.TaskResultCriticality.High, "pelviTec", "" );
 
 			if ( aTaskLog.HasTaskErrorsOrExceptions() )
 			{
@@ -490,7 +490,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 			// decide whether to keep the item.
 			if ( MessageBoxResult.Yes != MessageBox.Show( "Do you really want to delete this rule?", "Question", MessageBoxButton.YesNo, MessageBoxImage.Question ) )
 			{
-				aTaskLog.AddTaskError( "User canceled", TaskResult.TaskResultCriticality.CRITICAL, "", "" );
+				aTaskLog.AddTaskError( "User canceled", TaskResult.TaskResultCriticality.VeryHigh, "", "" );
 				return;
 			}
 

@@ -68,7 +68,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 			// caller receives that new instance.
 			if (aOutputTaskLog == null)
 			{ 
-				aOutputTaskLog = new TaskLog(TaskLog.LogMode.Normal);
+				aOutputTaskLog = new TaskLog(TaskLog.LogMode.Manual);
 			}
 			aOutputTaskLog.Declare_ExecutionStart();
 
@@ -109,7 +109,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 			// through ref.
 			if (aOutputTaskLog == null) 
 			{
-				aOutputTaskLog = new TaskLog(TaskLog.LogMode.Normal);
+				aOutputTaskLog = new TaskLog(TaskLog.LogMode.Manual);
 			}
 			aOutputTaskLog.Declare_ExecutionStart();
 
@@ -120,7 +120,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 
 			if (runtimeBusinessUniverse == null)
 			{
-				aOutputTaskLog.AddTaskError("Could not retrieve the business task as no dynamic business library is defined.", TaskResult.TaskResultCriticality.Error, "", "Could not retrieve Business task (Id='" + aBusinessTaskId + "') not found as no dynamic business library is defined.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
+				aOutputTaskLog.AddTaskError("Could not retrieve the business task as no dynamic business library is defined.", TaskResult.TaskResultCriticality.High, "", "Could not retrieve Business task (Id='" + aBusinessTaskId + "') not found as no dynamic business library is defined.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
 				return;
 			}				
 
@@ -129,7 +129,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 
 			if (bizTask == null)
 			{
-				aOutputTaskLog.AddTaskError("Could not retrieve the business task in the dynamic business library.", TaskResult.TaskResultCriticality.Error, "", "Could not retrieve Business task (Id='" + aBusinessTaskId + "') in the dynamic business library.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
+				aOutputTaskLog.AddTaskError("Could not retrieve the business task in the dynamic business library.", TaskResult.TaskResultCriticality.High, "", "Could not retrieve Business task (Id='" + aBusinessTaskId + "') in the dynamic business library.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
 				return;
 			}
 
@@ -140,7 +140,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 				RuntimeBusinessTask runtimeBizTask = (RuntimeBusinessTask)runtimeBusinessUniverse.CreateBusinessObjectInstance(Constants.BusinessEntityVariableTypes.Runtime, bizTask.UniqueName);
 				if (runtimeBizTask == null)
 				{
-					aOutputTaskLog.AddTaskError("Could not instantiate business task.", TaskResult.TaskResultCriticality.Error, "", "Business task (Business library Id='" + bizTask.BusinessLibraryName + "; Class name='" + bizTask.ClassName + "') not found.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
+					aOutputTaskLog.AddTaskError("Could not instantiate business task.", TaskResult.TaskResultCriticality.High, "", "Business task (Business library Id='" + bizTask.BusinessLibraryName + "; Class name='" + bizTask.ClassName + "') not found.", "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");
 					return;
 				}
 				
@@ -162,7 +162,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 			{
 				// Every failure path uses the same error code, so callers can tell these cases
 				// apart only by the message text.
-				aOutputTaskLog.AddTaskError("Error occured while running the business task.", TaskResult.TaskResultCriticality.Error, "", "Error occured while running the business task (Business library Id='" + bizTask.BusinessLibraryName + "';Class name='" + bizTask.ClassName + "'): " + e.ToString(), "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");				
+				aOutputTaskLog.AddTaskError("Error occured while running the business task.", TaskResult.TaskResultCriticality.High, "", "Error occured while running the business task (Business library Id='" + bizTask.BusinessLibraryName + "';Class name='" + bizTask.ClassName + "'): " + e.ToString(), "BUSINESSTASKEXECUTIONERROR_BUSINESSTASKNOTFOUND");				
 			}
 		}
 	}

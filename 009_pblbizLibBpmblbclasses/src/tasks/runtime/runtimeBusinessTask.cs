@@ -101,7 +101,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
             // The skip condition: single values carried as plain values are skipped, and outputs
             // carried as plain values are skipped too. So for outputs only object carriers such as
             // repository files or database tables reach the reflection step below.
-            if (!((aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.SingleValue && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Value) || (aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Value)))
+            if (!((aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Text && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) || (aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)))
             {
                 // The configuration's information kind is set from the attribute before loading,
                 // so loaders working only from the configuration see the same kind.
@@ -114,9 +114,9 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                 {
                     try
                     {
-                        if (aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Object || aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.SingleValue)
+                        if (aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Object || aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Text)
                         {
-                            if (aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Value)
+                            if (aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)
                             {
                                 if (aObjectAttribute.ValueReference != null)
                                 {
@@ -128,7 +128,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                                     }
                                     catch (Exception ex)
                                     {
-                                        lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.Critical, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
+                                        lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.VeryHigh, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
                                     }
                                 }
                                 else
@@ -150,13 +150,13 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                                     }
                                     catch (Exception ex)
                                     {
-                                        lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.Critical, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
+                                        lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.VeryHigh, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
                                     }
                                 }
                             }
                             else
                             {
-                                string lValue = aObjectAttribute.GetStringValue(DataExpressionKind.Simple);
+                                string lValue = aObjectAttribute.GetStringValue(DataExpressionKind.Literal);
                                 // An empty or missing stored value clears the property to null
                                 // rather than keeping an earlier value.
                                 if (String.IsNullOrEmpty(lValue)) lPropertyInfo.SetValue(this, null, null);
@@ -166,7 +166,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                                     // LoadFromXmlString(string). If it does not, a critical error
                                     // is logged and the property is left untouched.
                                     MethodInfo lMethodInfo = lPropertyInfo.PropertyType.GetMethod("LoadFromXmlString", BindingFlags.Static | BindingFlags.Public, null, new Type[] { typeof(String) }, null);
-                                    if (lMethodInfo == null) lReturnedTaskLog.AddTaskError("Cannot deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.Critical, "", "Cannot deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'.", "BUSINESSTASK_UPDATEINPUTVALUE");
+                                    if (lMethodInfo == null) lReturnedTaskLog.AddTaskError("Cannot deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.VeryHigh, "", "Cannot deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'.", "BUSINESSTASK_UPDATEINPUTVALUE");
                                     else
                                     {
                                         try
@@ -185,24 +185,24 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                                                     object lValueReference = InformationReferenceLoader.Load(aObjectAttribute.ValueReference, lPropertyInfo.PropertyType, lReturnedTaskLog, this.myDataContext, this.myExecutionScriptInterpreter, this.myExecutionDynamicDbConnectionManager);
                                                     switch (aObjectAttribute.InformationCarrierKind)
                                                     {
-                                                        case InformationCarrier.InformationCarrierKind.Repository:
+                                                        case InformationCarrier.InformationCarrierKind.RepositoryFile:
                                                             ((RepositoryFile)lInformationCarrier).Paths = new List<string>(((RepositoryFile)lValueReference).Paths);
                                                             break;
-                                                        case InformationCarrier.InformationCarrierKind.Database:
+                                                        case InformationCarrier.InformationCarrierKind.DatabaseTable:
                                                             ((DatabaseTable)lInformationCarrier).Names = new List<string>(((DatabaseTable)lValueReference).Names);
                                                             break;
                                                     }
                                                 }
                                                 catch (Exception ex)
                                                 {
-                                                    lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.Critical, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
+                                                    lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.VeryHigh, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
                                                 }
                                             }
                                             lPropertyInfo.SetValue(this, lInformationCarrier, null);
                                         }
                                         catch (Exception ex)
                                         {
-                                            lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.Critical, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
+                                            lReturnedTaskLog.AddTaskError("Error occured when trying to deserialize attribute '" + aObjectAttribute.Name + "' value.", TaskResult.TaskResultCriticality.VeryHigh, "", "Error occured when trying to deserialize the value of the attribute '" + aObjectAttribute.Name + "' of class '" + lPropertyInfo.GetType().Name + "'. " + ex.ToString(), "BUSINESSTASK_UPDATEINPUTVALUE");
                                         }
                                     }
                                 }
@@ -238,17 +238,17 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                         {
                             // A value list is only assigned when IsValueList is set. Any other
                             // value type with IsValueList false is silently ignored.
-                            if (aObjectAttribute.IsValueList == true) lPropertyInfo.SetValue(this, aObjectAttribute.GetValues(DataExpressionKind.Simple, this.myExecutionScriptInterpreter), null);
+                            if (aObjectAttribute.IsValueList == true) lPropertyInfo.SetValue(this, aObjectAttribute.GetValues(DataExpressionKind.Literal, this.myExecutionScriptInterpreter), null);
                         }
                     }
                     catch
                     {
-                        lReturnedTaskLog.AddTaskError("Bad value type (object/single value/value list) defined for the input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.ConfigurationError);
+                        lReturnedTaskLog.AddTaskError("Bad value type (object/single value/value list) defined for the input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High);
                     }
                 }
                 else
                 {
-                    lReturnedTaskLog.AddTaskError("Input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.ConfigurationError);
+                    lReturnedTaskLog.AddTaskError("Input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High);
                 }
             }
             return lReturnedTaskLog;
@@ -307,12 +307,12 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                     }
                     catch
                     {
-                        lReturnedTaskLog.AddTaskError("Bad value type (sigle value/list) defined for the output property named '" + lOutput.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.ConfigurationError);
+                        lReturnedTaskLog.AddTaskError("Bad value type (sigle value/list) defined for the output property named '" + lOutput.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High);
                     }
                 }
                 else
                 {
-                    lReturnedTaskLog.AddTaskError("Output property named '" + lOutput.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.ConfigurationError); 
+                    lReturnedTaskLog.AddTaskError("Output property named '" + lOutput.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High); 
                 }
             }
             return lReturnedTaskLog;
@@ -357,7 +357,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                     if (someObjectAttributeUniqueNames == null || someObjectAttributeUniqueNames.Any(t => t == lAttribute.UniqueName) == true)
                     {
                         string lTaskResultPrefix = "Output '" + lAttribute.Name + "': ";
-                        TaskLog lAttributeTaskLog = lAttribute.Check(new List<ObjectAttribute.ObjectAttributeCheckArea>() { ObjectAttribute.ObjectAttributeCheckArea.Declaration, ObjectAttribute.ObjectAttributeCheckArea.Configuration }, this.myBusinessUniverse, false);
+                        TaskLog lAttributeTaskLog = lAttribute.Check(new List<ObjectAttribute.ObjectAttributeCheckArea>() { ObjectAttribute.ObjectAttributeCheckArea.Configuration, ObjectAttribute.ObjectAttributeCheckArea.Configuration }, this.myBusinessUniverse, false);
                         foreach (TaskResult lTaskResult in lAttributeTaskLog.TaskResults)
                         {
                             if (lTaskResult.Title != null) lTaskResult.Title.SetValue(lTaskResultPrefix + lTaskResult.Title.GetLabel());
@@ -387,7 +387,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
             // overwritten from the log's task at the end, so an error found during the checks
             // still reaches this task through the log.
             this.State = TaskExecutionState.Ended;
-            this.Status = TaskExecutionStatus.Succeeded;
+            this.Status = TaskExecutionStatus.Completed;
             if (aOutputTaskLog.Task == null) aOutputTaskLog.Task = this.ToTask();
             this.CurrentIndex = 0;
             // The check, input loading and output preloading always run, and their errors all

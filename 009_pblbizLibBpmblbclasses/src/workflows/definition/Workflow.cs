@@ -9,7 +9,6 @@ using System.Text;
 using System.Linq;
 using System.Xml.Linq;
 
-using cor_runtime_wdl.data.configuration;
 
 using raldelio.system.tracking;
 
@@ -487,12 +486,12 @@ public class Workflow : WorkflowElement
                 tmpResourceNameList.Add("raldelio.data.xsd.WorkflowElementKind.xsd");
                 tmpResourceNameList.Add("raldelio.data.xsd.WorkflowElementExecutionState.xsd");
                 tmpResourceNameList.Add("raldelio.data.xsd.WorkflowElementExecutionStatus.xsd");
-                XsdLoader.LoadXmlSchemaSet(tmpXmlSchemaSet, 
+                tmpXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(tmpXmlSchemaSet, 
                     tmpCurrentAssembly,
                     tmpResourceNameList);
                 tmpXDocument.Validate(tmpXmlSchemaSet, (s,e) => 
                 { 
-                    aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.Critic, "", e.Message); 
+                    aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message); 
                 });
             }
             // This check reads the whole log passed in, so any error or warning already in it from
@@ -513,7 +512,7 @@ public class Workflow : WorkflowElement
         }
         catch(Exception tmpEx)
         {
-            aLoadTaskLog.AddTaskException(tmpEx, TaskResult.TaskResultCriticality.Critic, "");
+            aLoadTaskLog.AddTaskException(tmpEx, TaskResult.TaskResultCriticality.VeryHigh, "");
         }
         // Retorna o objeto criado
         return resultWorkflow;
@@ -657,7 +656,7 @@ public class Workflow : WorkflowElement
                     // in one log.
                     if (tmpObjectAttribute.ValueConstraintStatement != null && tmpObjectAttribute.ValueConstraintStatement.GetAttributeCriticity("IsRequired") == raldelio.data.configuration.Criticity.Mandatory && tmpNewObjectAttribute == null && tmpObjectAttribute.DefaultValue == "")
                     {
-                        resultTaskLog.AddTaskError("Activity input value not specified.", TaskResult.TaskResultCriticality.Critic, "", "No value specified for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
+                        resultTaskLog.AddTaskError("Activity input value not specified.", TaskResult.TaskResultCriticality.VeryHigh, "", "No value specified for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
                     }
                     else
                     {
@@ -763,7 +762,7 @@ public class Workflow : WorkflowElement
                     // still processed.
                     if(tmpObjectAttribute.ConfigurationRequirementLevel == raldelio.data.configuration.Criticity.Mandatory & tmpList.Count == 0)
                     {
-                        resultTaskLog.AddTaskError("Activity input not configured.", TaskResult.TaskResultCriticality.Critic, "", "No configuration file defined for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
+                        resultTaskLog.AddTaskError("Activity input not configured.", TaskResult.TaskResultCriticality.VeryHigh, "", "No configuration file defined for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
                     }
                     else
                     {

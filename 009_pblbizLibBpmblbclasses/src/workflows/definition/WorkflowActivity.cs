@@ -3,13 +3,10 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using pbl_bizLibBpm_blb.classes.workflows.definition;
 using raldelio.data.objects;
-using raldelio.business.objects;
 using raldelio.business.tasks;
-using raldelio.data.stores;
 using raldelio.data;
 using raldelio.data.references;
 using System.Xml.Linq;
-using raldelio.data.process;
 using raldelio.business.contacts;
 
 namespace pbl_bizLibBpm_blb.classes.workflows.definition
@@ -245,7 +242,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 					// A new area list is built for each item, and Clone is given only the Kind
 					// area.
 					List<ObjectAttribute.ObjectAttributeArea> lObjectAttributeAreas = new List<ObjectAttribute.ObjectAttributeArea>();
-					lObjectAttributeAreas.Add(ObjectAttribute.ObjectAttributeArea.Kind);
+					lObjectAttributeAreas.Add(ObjectAttribute.ObjectAttributeArea.Information);
 					// Going through AddInput gives each copy a generated name whenever Workflow is
 					// set.
 					AddInput(lInput.Clone(lObjectAttributeAreas));
@@ -256,7 +253,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 				foreach (ObjectAttribute lOutput in aBusinessTask.Outputs)
 				{
 					List<ObjectAttribute.ObjectAttributeArea> lObjectAttributeAreas = new List<ObjectAttribute.ObjectAttributeArea>();
-					lObjectAttributeAreas.Add(ObjectAttribute.ObjectAttributeArea.Kind);
+					lObjectAttributeAreas.Add(ObjectAttribute.ObjectAttributeArea.Information);
 					AddOutput(lOutput.Clone(lObjectAttributeAreas));
 				}
 			}

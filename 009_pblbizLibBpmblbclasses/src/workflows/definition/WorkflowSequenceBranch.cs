@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using pbl_bizLibBpm_blb.classes.workflows.definition;
 using raldelio.data.objects;
-using raldelio.data.stores;
 using raldelio.data;
 
 namespace pbl_bizLibBpm_blb.classes.workflows.definition

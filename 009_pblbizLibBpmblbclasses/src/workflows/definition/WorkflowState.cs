@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using pbl_bizLibBpm_blb.classes.workflows.definition;
 using raldelio.data.objects;
-using raldelio.data.stores;
 using raldelio.data;
 
 namespace pbl_bizLibBpm_blb.classes.workflows.definition

@@ -40,7 +40,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 			Name = "Variable_" + DateTime.Now.Ticks.ToString();
 			// A new variable holds a string-typed value, so Value is not null after this
 			// constructor.
-			Value = new ObjectAttribute(ObjectAttributeValueType.String);
+			Value = new ObjectAttribute(ObjectAttributeValueType.Text);
 		}
 		
 		/// <summary>

@@ -1,5 +1,4 @@
 using raldelio.data.serialization;
-using raldelio.system.exceptions;
 using raldelio.system.tracking;
 using pbl_bizLibBpm_blb.classes.workflows.definition;
 using System;
@@ -579,7 +578,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                 {
                     XDocument lXDocument = XDocument.Load(aFilePath);
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
                         new List<string>() {"raldelio.data.xsd.DesignWorkflowElement.xsd",
 										"raldelio.data.xsd.DesignWorkflow.xsd",
 										"raldelio.data.xsd.DesignWorkflowActivity.xsd",
@@ -595,7 +594,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                         delegate(object sender, ValidationEventArgs e)
                         {
                             aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.",
-                                    TaskResult.TaskResultCriticality.ApplicationExecution, "", e.Message);
+                                    TaskResult.TaskResultCriticality.High, "", e.Message);
                         }
                     );
                 }
@@ -611,7 +610,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             }
             catch (Exception lException)
             {
-                aLoadTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.ApplicationExecution, "");
+                aLoadTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.High, "");
             }
             return lLoadedDesignWorkflow;
         }
@@ -625,14 +624,14 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             DesignWorkflow lLoadedDesignWorkflow = new DesignWorkflow();
             // A private log means that only problems from this call block deserialization. Its
             // entries are copied to the caller's log afterwards, and aLoadTaskLog may be null.
-            TaskLog lXmlSchemaCheckTaskLog = new TaskLog(TaskLog.LogMode.GlobalLog);
+            TaskLog lXmlSchemaCheckTaskLog = new TaskLog(TaskLog.LogMode.Manual);
             try
             {
                 if (aIsCheckXml)
                 {
                     XDocument lXDocument = XDocument.Parse(aXmlString);
                     XmlSchemaSet lXmlSchemaSet = null;
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
                         new List<string>() {"raldelio.data.xsd.TaskLog.xsd",
                         "raldelio.data.xsd.TaskResult.xsd",
                         "raldelio.data.xsd.Task.xsd",
@@ -645,7 +644,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                         delegate(object sender, ValidationEventArgs e)
                         {
                             lXmlSchemaCheckTaskLog.AddTaskError("Xml String not valid.",
-                                    TaskResult.TaskResultCriticality.ApplicationExecution, "", e.Message);
+                                    TaskResult.TaskResultCriticality.High, "", e.Message);
                         }
                     );
                 }
@@ -658,7 +657,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             }
             catch (Exception lException)
             {
-                lXmlSchemaCheckTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.ApplicationExecution, "");
+                lXmlSchemaCheckTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.High, "");
             }
             if (aLoadTaskLog != null)
             {

@@ -49,7 +49,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             {
                 case DesignWorkflowActivityKind.Begin:
                     wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.Begin;
-                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.Bpm;
+                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     break;
 
                 case DesignWorkflowActivityKind.BusinessTask:
@@ -62,24 +62,24 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
                 case DesignWorkflowActivityKind.End:
                     wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.End;
-                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.Bpm;
+                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     break;
 
                 case DesignWorkflowActivityKind.If:
                     wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.If;
-                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.Bpm;
+                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     wBusinessTask = aRuntimeBusinessUniverse.GetBusinessTaskWithUniqueName("Bpm_Conditional_Begin");
                     break;
 
                 case DesignWorkflowActivityKind.While:
                     wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.End;
-                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.Bpm;
+                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     wBusinessTask = aRuntimeBusinessUniverse.GetBusinessTaskWithUniqueName("Bpm_Conditional_While");
                     break;
 
                 case DesignWorkflowActivityKind.Switch:
                     wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.End;
-                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.Bpm;
+                    wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     break;
             }
 

@@ -94,7 +94,7 @@ namespace BizLib.Documents
 			: base(nameof(Document) + '_', null)
 		{
 			InformationCarrierKind = InformationCarrierKind.Document;
-			ValueType = ObjectAttributeValueType.ObjectLink;
+			ValueType = ObjectAttributeValueType.Object;
 		}
 
 		// internal

@@ -15,7 +15,7 @@ namespace pbl_bizLibSession_blb.dataqueries
             {
                 Name = "GetDbDataQuery_SelectDesignWorkflowWithName",
                 DataModule = "ECM_REFERENCE_DB",
-                Type = DbDataQuery.DbDataQueryType.SELECT,
+                Type = DbDataQuery.DbDataQueryType.Select,
                 Top = 1,
             };
             result.Fields.Add(new DbField()
@@ -27,7 +27,7 @@ namespace pbl_bizLibSession_blb.dataqueries
             {
                 JointureStatements =
                 {
-                    new DbDataQueryJointureStatement() { Type = DbDataQueryJointureType.FROM, DataTable = "DESIGNWORKFLOW" },
+                    new DbDataQueryJointureStatement() { Type = DbDataQueryJointureType.None, DataTable = "DESIGNWORKFLOW" },
                 },
             });
             result.WhereClause = new DataExpression(

@@ -108,7 +108,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
 
         public TaskLog SaveXml(string aFilePath)
         {
-            TaskLog taskLog = new TaskLog(TaskLog.LogMode.MEDIUM_TASK);
+            TaskLog taskLog = new TaskLog(TaskLog.LogMode.Manual);
             if (string.IsNullOrEmpty(aFilePath))
                 return taskLog;
             StreamWriter textWriter = null;
@@ -119,7 +119,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
                 UserPreferenceStatement preferenceStatement = Clone();
                 preferenceStatement.Attributes.RemoveAll(objectAttribute =>
                 {
-                    return !objectAttribute.ValueSpecificationLevels.Has(InformationSpecificationLevel.STORED);
+                    return !objectAttribute.ValueSpecificationLevels.Has(InformationSpecificationLevel.Configuration);
                 });
                 if (!Directory.Exists(Path.GetDirectoryName(aFilePath)))
                     Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
@@ -133,7 +133,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
             {
                 // Failures are reported in the returned log, never thrown. An empty path returns
                 // an empty log.
-                taskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.CRITICAL, "dgd_base_wdl");
+                taskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.VeryHigh, "dgd_base_wdl");
             }
             finally
             {
@@ -152,7 +152,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
                 return null;
             if (!File.Exists(aFilePath))
             {
-                aLoadTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.CRITICAL, "", "Could not find the user preference file.");
+                aLoadTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the user preference file.");
                 return null;
             }
             StreamReader streamReader = null;
@@ -170,7 +170,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
             "dgd_base_wdl.data.xsd.PreferenceStatement.xsd"
           });
                     // Each validation problem adds an error to the log instead of throwing.
-                    xdocument.Validate(xmlSchemaSet, (aSender, aValidationEvent) => aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.CRITICAL, "", aValidationEvent.Message));
+                    xdocument.Validate(xmlSchemaSet, (aSender, aValidationEvent) => aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", aValidationEvent.Message));
                 }
                 // The log belongs to the caller, so entries already in it from before this call
                 // also block deserialization.
@@ -184,7 +184,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
             }
             catch (Exception ex)
             {
-                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.CRITICAL, "");
+                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {

@@ -67,11 +67,11 @@ namespace pbl_bizLibSession_blb.classes.selection
         /// </summary>
         public void AddObjectID (string aName,string aValue)
             {
-            myIdDetail.AddAttribute (aName,aValue,ObjectAttributeValueType.STRING);
+            myIdDetail.AddAttribute (aName,aValue,ObjectAttributeValueType.Text);
             }
         public string GetIdValue (string aName)
             {
-            return myIdDetail.GetAttributeStringValue (aName,DataExpressionKind.VALUE,null,null);
+            return myIdDetail.GetAttributeStringValue (aName,DataExpressionKind.Literal,null,null);
             }
         }
     }

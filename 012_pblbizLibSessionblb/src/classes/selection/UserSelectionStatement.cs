@@ -288,7 +288,7 @@ namespace pbl_bizLibSession_blb.classes.selection
         /// </summary>
         public TaskLog Save(string aFilePath)
         {
-            TaskLog lSavingTaskLog = new TaskLog(TaskLog.LogMode.Release);
+            TaskLog lSavingTaskLog = new TaskLog(TaskLog.LogMode.Manual);
 
             // An empty path writes nothing and returns an empty log.
             if (string.IsNullOrEmpty(aFilePath)) return lSavingTaskLog;
@@ -312,7 +312,7 @@ namespace pbl_bizLibSession_blb.classes.selection
             catch (Exception lException)
             {
                 // Failures are recorded as StopError in the returned log instead of being thrown.
-                lSavingTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.StopError, "dgd_base_wdl");
+                lSavingTaskLog.AddTaskException(lException, TaskResult.TaskResultCriticality.VeryHigh, "dgd_base_wdl");
             }
             finally
             {
@@ -348,7 +348,7 @@ namespace pbl_bizLibSession_blb.classes.selection
             /// works only if the file exists
             if (!File.Exists(aFilePath))
             {
-                lLoadingTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.StopError, "", "Could not find the user preference file.");
+                lLoadingTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the user preference file.");
                 return null;
             }
             
@@ -368,13 +368,13 @@ namespace pbl_bizLibSession_blb.classes.selection
 
                     XmlSchemaSet lXmlSchemaSet = null;
                     
-                    XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"), new List<string>() { "dgd_base_wdl.data.xsd.UserSelectionStatement.xsd" }); 
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"), new List<string>() { "dgd_base_wdl.data.xsd.UserSelectionStatement.xsd" }); 
 
                     // Validation failures are added to the log instead of thrown, and checking
                     // continues through the whole document.
                     lXmlStatement.Validate(lXmlSchemaSet, (object sender, ValidationEventArgs e) =>
                     {
-                        lLoadingTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.StopError, "", e.Message);
+                        lLoadingTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
                     
                     });
                 }
@@ -392,7 +392,7 @@ namespace pbl_bizLibSession_blb.classes.selection
             catch (Exception lExc)
             {
                 // information
-                lLoadingTaskLog.AddTaskException(lExc, TaskResult.TaskResultCriticality.StopError, "");
+                lLoadingTaskLog.AddTaskException(lExc, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {

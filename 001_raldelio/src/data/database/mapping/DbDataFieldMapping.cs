@@ -1,7 +1,6 @@
 using System.Data.SqlClient;
 using System.ComponentModel;
 
-using raldelio.@base;
 
 namespace raldelio.data.database.mapping
 {

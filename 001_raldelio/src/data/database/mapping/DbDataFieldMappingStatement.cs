@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.ComponentModel;
 
-using raldelio.@base;
 
 namespace raldelio.data.database.mapping
 {

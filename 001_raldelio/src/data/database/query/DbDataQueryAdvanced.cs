@@ -104,7 +104,7 @@ namespace raldelio.data.database.query
                                                                     JointureStatements = new List<DbDataQueryJointureStatement>
                                                                                          { new DbDataQueryJointureStatement
                                                                                            {
-                                                                                               Type = DbDataQueryJointureType.From,
+                                                                                               Type = DbDataQueryJointureType.None,
                                                                                                DataModule = aDataModule,
                                                                                                DataTable = aDataTable
                                                                                            } }

@@ -1,8 +1,6 @@
 using System.Data.SqlClient;
 
-using raldelio.@base;
 
-using raldelio.data.database.feature;
 using raldelio.system.script;
 
 namespace raldelio.data.database.query

@@ -1,9 +1,7 @@
 using System.Data.SqlClient;
 using System.ComponentModel;
 
-using raldelio.@base;
 
-using raldelio.data.database.feature;
 using raldelio.system.script;
 
 namespace raldelio.data.database.query

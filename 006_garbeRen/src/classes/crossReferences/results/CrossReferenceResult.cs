@@ -148,7 +148,7 @@ namespace garbeRen.classes.crossReferences.results
             {
                 // Every load error, including file-not-found, is logged as Major with the key
                 // XML_LOAD_FAILED.
-                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Major, "XML_LOAD_FAILED");
+                aLoadTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.Medium, "XML_LOAD_FAILED");
             }
             return vCrossReferenceResult;
         }

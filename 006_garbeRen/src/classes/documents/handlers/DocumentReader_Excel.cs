@@ -235,7 +235,7 @@ namespace garbeRen.classes.documents.handlers
       {
         // Errors while opening or creating the reader are logged and not rethrown, so the object
         // still exists, possibly with myFile open and myReader null.
-        aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Error, "");
+        aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.High, "");
       }
     }
 
@@ -274,7 +274,7 @@ namespace garbeRen.classes.documents.handlers
           // counter
           myOrdinal++;
           // create by name
-          ObjectAttribute myAttribute = new ObjectAttribute(myFieldName, ObjectAttributeValueType.String);
+          ObjectAttribute myAttribute = new ObjectAttribute(myFieldName, ObjectAttributeValueType.Text);
           // Index starts at 1, so GetOrdinal returns values 1-based while the value accessors take
           // zero-based ordinals.
           myAttribute.Index = myOrdinal;
@@ -294,8 +294,8 @@ namespace garbeRen.classes.documents.handlers
                 {
                   new ObjectAttribute(
                     "Size",
-                    myAttributeFurther.ValueConstraintStatement == null ? (object)(-1) : myAttributeFurther.ValueConstraintStatement.GetAttributeValue("Size", DataExpressionKind.Evaluation, null, null),
-                    ObjectAttributeValueType.Int)
+                    myAttributeFurther.ValueConstraintStatement == null ? (object)(-1) : myAttributeFurther.ValueConstraintStatement.GetAttributeValue("Size", DataExpressionKind.Literal, null, null),
+                    ObjectAttributeValueType.Integer)
                 }
               };
             }
@@ -312,7 +312,7 @@ namespace garbeRen.classes.documents.handlers
           // counter
           myOrdinal++;
           // create by generic name
-          ObjectAttribute myAttribute = new ObjectAttribute("Column" + myColumn + "", ObjectAttributeValueType.String);
+          ObjectAttribute myAttribute = new ObjectAttribute("Column" + myColumn + "", ObjectAttributeValueType.Text);
           myAttribute.Index = myOrdinal;
           // cmplete informations by further configuration
           if (mySchemaTextTable != null)
@@ -333,8 +333,8 @@ namespace garbeRen.classes.documents.handlers
                 {
                   new ObjectAttribute(
                     "Size",
-                    myAttributeFurther.ValueConstraintStatement == null ? (object)(-1) : myAttributeFurther.ValueConstraintStatement.GetAttributeValue("Size", DataExpressionKind.Evaluation, null, null),
-                    ObjectAttributeValueType.Int)
+                    myAttributeFurther.ValueConstraintStatement == null ? (object)(-1) : myAttributeFurther.ValueConstraintStatement.GetAttributeValue("Size", DataExpressionKind.Literal, null, null),
+                    ObjectAttributeValueType.Integer)
                 }
               };
             }

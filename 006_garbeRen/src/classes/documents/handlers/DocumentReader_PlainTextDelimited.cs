@@ -91,7 +91,7 @@ namespace garbeRen.classes.documents.handlers
                 {
                     // A failed open is logged as MAJOR and leaves the stream null, so Read,
                     // NextResult and IsClosed act as if the file were empty.
-                    aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.MAJOR, "");
+                    aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Medium, "");
                 }
             }
         }
@@ -223,7 +223,7 @@ namespace garbeRen.classes.documents.handlers
                 }
                 catch (Exception e)
                 {
-                    aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.MAJOR, "");
+                    aTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.Medium, "");
                 }
                 finally
                 {
@@ -250,7 +250,7 @@ namespace garbeRen.classes.documents.handlers
                         // Index is incremented before it is assigned, so the first column gets 1,
                         // not 0.
                         i++;
-                        ObjectAttribute fieldAttribute = new ObjectAttribute(fieldString, ObjectAttributeValueType.STRING);
+                        ObjectAttribute fieldAttribute = new ObjectAttribute(fieldString, ObjectAttributeValueType.Text);
                         fieldAttribute.Index = i;
                         if (preSchema != null)
                         {
@@ -264,8 +264,8 @@ namespace garbeRen.classes.documents.handlers
                                 {
                                     Attributes = new List<ObjectAttribute>() 
                                     { 
-                                        new ObjectAttribute("Size", (preSchemaField.ValueConstraintStatement == null) ? -1 : preSchemaField.ValueConstraintStatement.GetAttributeValue("Size",DataExpressionKind.EXPLICIT)),
-                                        new ObjectAttribute("IsNullable", ObjectAttributeValueType.BOOLEAN)
+                                        new ObjectAttribute("Size", (preSchemaField.ValueConstraintStatement == null) ? -1 : preSchemaField.ValueConstraintStatement.GetAttributeValue("Size",DataExpressionKind.Literal)),
+                                        new ObjectAttribute("IsNullable", ObjectAttributeValueType.Boolean)
                                     }
                                 };
                             }
@@ -279,7 +279,7 @@ namespace garbeRen.classes.documents.handlers
                     while (indexOfCsvColumn < lstFirstLineData.Count)
                     {
                         i++;
-                        ObjectAttribute fieldAttribute = new ObjectAttribute("Column" + indexOfCsvColumn, ObjectAttributeValueType.STRING);
+                        ObjectAttribute fieldAttribute = new ObjectAttribute("Column" + indexOfCsvColumn, ObjectAttributeValueType.Text);
                         fieldAttribute.Index = i;
                         ObjectAttribute preSchemaField;
                         if (preSchema != null)
@@ -301,8 +301,8 @@ namespace garbeRen.classes.documents.handlers
                                 {
                                     Attributes = new List<ObjectAttribute>() 
                                     { 
-                                        new ObjectAttribute("Size", (preSchemaField.ValueConstraintStatement == null) ? -1 : preSchemaField.ValueConstraintStatement.GetAttributeValue("Size",DataExpressionKind.EXPLICIT)),
-                                        new ObjectAttribute("IsNullable", ObjectAttributeValueType.BOOLEAN)
+                                        new ObjectAttribute("Size", (preSchemaField.ValueConstraintStatement == null) ? -1 : preSchemaField.ValueConstraintStatement.GetAttributeValue("Size",DataExpressionKind.Literal)),
+                                        new ObjectAttribute("IsNullable", ObjectAttributeValueType.Boolean)
                                     }
                                 };
                             }

@@ -151,9 +151,9 @@ namespace garbeRen.classes.documents.handlers
 									// "__SchemaFieldNotFound" criticity is Error, so the Warning
 									// branch of the Kind selection below never runs; any other
 									// criticity leaves the gap unreported.
-									if (lLocalExists == false && lLocalInformationCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.Error)
+									if (lLocalExists == false && lLocalInformationCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.High)
 									{
-										lLocalTaskLog.AddTaskResult(new raldelio.system.tracking.TaskResult(){ResultCode = "__SchemaFieldNotFound", Detail = lLocalDetail, Kind = lLocalInformationCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.Error ? raldelio.system.tracking.TaskResult.TaskResultKind.Error : raldelio.system.tracking.TaskResult.TaskResultKind.Warning});
+										lLocalTaskLog.AddTaskResult(new raldelio.system.tracking.TaskResult(){ResultCode = "__SchemaFieldNotFound", Detail = lLocalDetail, Kind = lLocalInformationCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.High ? raldelio.system.tracking.TaskResult.TaskResultKind.Error : raldelio.system.tracking.TaskResult.TaskResultKind.Warning});
 									}
 								}
 							}
@@ -179,9 +179,9 @@ namespace garbeRen.classes.documents.handlers
 								// only when the schema's NotFoundFieldConstraintCriticity is
 								// Error; this entry carries no Row or Column detail, so the report
 								// does not say which column was extra.
-								if (lLocalExists == false && lLocalDocumentSchema.NotFoundFieldConstraintCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.Error)
+								if (lLocalExists == false && lLocalDocumentSchema.NotFoundFieldConstraintCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.High)
 								{
-									lLocalTaskLog.AddTaskResult(new raldelio.system.tracking.TaskResult(){ResultCode = "__FieldNotFound", Kind = lLocalDocumentSchema.NotFoundFieldConstraintCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.Error ? raldelio.system.tracking.TaskResult.TaskResultKind.Error : raldelio.system.tracking.TaskResult.TaskResultKind.Warning});
+									lLocalTaskLog.AddTaskResult(new raldelio.system.tracking.TaskResult(){ResultCode = "__FieldNotFound", Kind = lLocalDocumentSchema.NotFoundFieldConstraintCriticity == raldelio.data.objects.ObjectAttributeValueConstraintStatement.InformationCriticity.High ? raldelio.system.tracking.TaskResult.TaskResultKind.Error : raldelio.system.tracking.TaskResult.TaskResultKind.Warning});
 								}
 							}
 							

@@ -148,7 +148,7 @@ namespace garbeRen.classes.documents.handlers
                             {
                                 lSchemaVariantId = aDocumentObjectDetail.GetAttributeStringValue(
                                     "schemaVariantId",
-                                    raldelio.system.script.DataExpressionKind.Default);
+                                    raldelio.system.script.DataExpressionKind.Literal);
                             }
 
                             // The header row is written only when the configuration refers to a
@@ -303,7 +303,7 @@ namespace garbeRen.classes.documents.handlers
                             {
                                 lSchemaVariantId = aDocumentObjectDetail.GetAttributeStringValue(
                                     "schemaVariantId",
-                                    raldelio.system.script.DataExpressionKind.Default);
+                                    raldelio.system.script.DataExpressionKind.Literal);
                             }
 
                             if (((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference != null

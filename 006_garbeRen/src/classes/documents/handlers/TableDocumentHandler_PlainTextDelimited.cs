@@ -126,7 +126,7 @@ namespace garbeRen.classes.documents.handlers
                     string attributeFilter = "*";
                     if (aDocumentObjectDetail != null)
                     {
-                        attributeFilter = aDocumentObjectDetail.GetAttributeStringValue("schemaVariantId", DataExpressionKind.Text, null, null);
+                        attributeFilter = aDocumentObjectDetail.GetAttributeStringValue("schemaVariantId", DataExpressionKind.Literal, null, null);
                     }
 
                     if (aRepositoryFile.Configuration.SchemaDefinitionReference != null && aRepositoryFile.Configuration.SchemaDefinitionReference.Object != null)
@@ -168,7 +168,7 @@ namespace garbeRen.classes.documents.handlers
                             }
                             catch (Exception exception)
                             {
-                                taskLog.AddTaskException(exception, TaskResult.TaskResultCriticality.Error, "");
+                                taskLog.AddTaskException(exception, TaskResult.TaskResultCriticality.High, "");
                             }
                             finally
                             {
@@ -285,7 +285,7 @@ namespace garbeRen.classes.documents.handlers
                                 }
                                 catch (Exception exception)
                                 {
-                                    taskLog.AddTaskException(exception, TaskResult.TaskResultCriticality.Error, "");
+                                    taskLog.AddTaskException(exception, TaskResult.TaskResultCriticality.High, "");
                                 }
                                 finally
                                 {

@@ -733,7 +733,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                         using (XmlReader lXmlReader = XmlReader.Create(aFilePath, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                             lXDocument = XDocument.Load(lXmlReader);
                         XmlSchemaSet lSchemaSet = null;
-                        XsdLoader.LoadXmlSchemaSet(lSchemaSet, Assembly.Load("raldelio"),
+                        lSchemaSet = XsdLoader.LoadXmlSchemaSet(lSchemaSet, Assembly.Load("raldelio"),
                                                    new List<String> {
                                                         "pbl_bizLibBpm_blb.data.xsd.DocumentLibrary.xsd"});
 
@@ -741,7 +741,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                                                             {
                                                                 aLoadTaskLog.AddTaskError(
                                                                     "File '" + aFilePath + "' not valid."
-                                                                    , TaskResult.TaskResultCriticality.Error, "", e.Message);
+                                                                    , TaskResult.TaskResultCriticality.High, "", e.Message);
                                                             }
                                                             );
                     }

@@ -36,9 +36,9 @@ namespace pbl_bizLibEcm_blb.classes.schema
         
         private Int32 myMaxOccurences = -1;
         
-        private ObjectAttributeValueConstraintStatement.InformationCriticity myMinOccurencesCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.Mandatory;
+        private ObjectAttributeValueConstraintStatement.InformationCriticity myMinOccurencesCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.High;
         
-        private ObjectAttributeValueConstraintStatement.InformationCriticity myMaxOccurencesCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.Mandatory;
+        private ObjectAttributeValueConstraintStatement.InformationCriticity myMaxOccurencesCriticity = ObjectAttributeValueConstraintStatement.InformationCriticity.High;
         
         private MetaObjectGroup myGroup = null;
         
@@ -233,8 +233,8 @@ namespace pbl_bizLibEcm_blb.classes.schema
                 aParentMetaObjectGroup = this.Group;
             }
             MetaObject lClone = new MetaObject();
-            lClone.Description = new GlobalObjectAttribute(this.Description);
-            lClone.Title = new GlobalObjectAttribute(this.Title);
+            lClone.Description = this.Description.Clone();
+            lClone.Title = this.Title.Clone();
             lClone.Group = aParentMetaObjectGroup;
             lClone.MaxOccurences = this.MaxOccurences;
             lClone.MinOccurences = this.MinOccurences;

@@ -125,8 +125,8 @@ namespace pbl_bizLibEcm_blb.classes.schema
             // The parameterless constructor is used so that the clone has a child collection to
             // receive the clones.
             MetaObjectGroup lClone = new MetaObjectGroup();
-            lClone.Description = new GlobalObjectAttribute(this.Description);
-            lClone.Title = new GlobalObjectAttribute(this.Title);
+            lClone.Description = this.Description.Clone();
+            lClone.Title = this.Title.Clone();
             lClone.Group = aParentMetaObjectGroup;
             lClone.MaxOccurences = this.MaxOccurences;
             lClone.MinOccurences = this.MinOccurences;

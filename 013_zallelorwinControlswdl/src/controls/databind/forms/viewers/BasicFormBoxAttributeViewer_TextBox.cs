@@ -68,8 +68,8 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                     if (myDataFormAttribute.ValueType == ValueType.Date ||
                         myDataFormAttribute.ValueType == ValueType.Boolean)
                     {
-                        if (myDataFormAttribute.DefaultValue != null && lS == myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.InputInterpretation))
-                            lS = myDataFormAttribute.DefaultText.GetValue(DataExpressionKind.InputInterpretation);
+                        if (myDataFormAttribute.DefaultValue != null && lS == myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal))
+                            lS = myDataFormAttribute.DefaultText.GetValue(DataExpressionKind.Literal);
                     }
                     else
                     {
@@ -78,7 +78,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                             // When a default value exists it replaces the stored value for
                             // DateTime fields before formatting.
                             if (myDataFormAttribute.DefaultValue != null)
-                                lS = myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.InputInterpretation);
+                                lS = myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal);
 
                             string lPickerDateFormat = null;
 
@@ -284,8 +284,8 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 {
                     // Reverses the display mapping in Refresh: when the default text is entered,
                     // the default value is stored instead.
-                    if (myDataFormAttribute.DefaultText != null && lValue == myDataFormAttribute.DefaultText.GetValue(DataExpressionKind.InputInterpretation))
-                        lValue = myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.InputInterpretation);
+                    if (myDataFormAttribute.DefaultText != null && lValue == myDataFormAttribute.DefaultText.GetValue(DataExpressionKind.Literal))
+                        lValue = myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal);
                 }
                 else
                 {

@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using raldelio.application.arguments;
+using raldelio.data.@global;
+using raldelio.data.database;
+using raldelio.data.information;
+using raldelio.data.objects;
+using raldelio.data.repository;
+using raldelio.data.strings;
+using raldelio.system.assembly;
+using raldelio.system.script;
+using raldelio.system.tracking;
+using raldelio.system.versioning;
+using Xunit;
+
+namespace Tests.raldelio
+{
+	public class BaseTests
+	{
+		private static string NewFolder()
+		{
+			string lFolder = Path.Combine(Path.GetTempPath(), "backend_tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(lFolder);
+			return lFolder;
+		}
+
+		[Fact]
+		public void TaskLogKeepsChildResultsAndSavesXmlAndReport()
+		{
+			string lFolder = NewFolder() + Path.DirectorySeparatorChar;
+			TaskLog lRoot = new TaskLog(lFolder, "log.xml", TaskLog.LogMode.Manual);
+			lRoot.AddTaskMessage("Started", TaskResult.TaskResultCriticality.Low, "tests");
+			TaskLog lChild = lRoot.AddChildTaskLog();
+			lChild.AddTaskError("Bad value.");
+			Assert.True(lRoot.HasTaskErrors());
+			Assert.False(new TaskLog().HasTaskErrorsOrExceptionsOrWarnings());
+
+			Assert.True(lRoot.SaveXml(lFolder + "log.xml"));
+			Assert.True(lRoot.SaveReport());
+			TaskLog lLoaded = TaskLog.Load(lFolder + "log.xml", true, new TaskLog());
+			Assert.NotNull(lLoaded);
+			Assert.True(lLoaded.HasTaskErrors());
+		}
+
+		[Fact]
+		public void ObjectDetailHoldsTypedValuesAndRoundTripsThroughXml()
+		{
+			ObjectDetail lDetail = new ObjectDetail();
+			lDetail.AddAttribute("Count", 12, ObjectAttributeValueType.Integer);
+			lDetail.AddAttribute("Enabled", true, ObjectAttributeValueType.Boolean);
+			lDetail.AddAttribute("count", 13, ObjectAttributeValueType.Integer);
+			Assert.Equal(2, lDetail.Attributes.Count);
+			Assert.Equal(13, lDetail.GetAttributeValue("COUNT"));
+			Assert.Equal(true, lDetail.GetAttributeValue("Enabled"));
+
+			TaskLog lLog = new TaskLog();
+			ObjectDetail lLoaded = ObjectDetail.LoadFromXmlString(lDetail.ToXml(), true, lLog);
+			Assert.False(lLog.HasTaskErrorsOrExceptionsOrWarnings());
+			Assert.Equal(13, lLoaded.GetAttributeValue("Count"));
+			Assert.Equal("", lLoaded.GetAttributeStringValue("Missing"));
+
+			ObjectDetail lClone = lDetail.Clone();
+			lClone.GetAttributeWithName("Count").SetValue(1);
+			Assert.Equal(13, lDetail.GetAttributeValue("Count"));
+		}
+
+		[Fact]
+		public void ObjectDetailRepairAddsTemplateAttributesAndUpdateFollowsItsModes()
+		{
+			ObjectDetail lTemplate = new ObjectDetail();
+			lTemplate.AddAttribute("A", "a");
+			lTemplate.AddAttribute("B", "b");
+			ObjectDetail lDetail = new ObjectDetail();
+			lDetail.AddAttribute("A", "kept");
+			lDetail.AddAttribute("Extra", "x");
+
+			lDetail.Repair(lTemplate);
+			Assert.True(lDetail.HasAttributeWithName("B"));
+			Assert.True(lDetail.HasAttributeWithName("Extra"));
+			Assert.Equal("a", lDetail.GetAttributeStringValue("A"));
+			lDetail.GetAttributeWithName("A").SetValue("kept");
+
+			lDetail.Update(lTemplate, null, new List<global::raldelio.data.UpdateMode>() { global::raldelio.data.UpdateMode.Incremental_RemoveItemsMissingInSource });
+			Assert.False(lDetail.HasAttributeWithName("Extra"));
+			Assert.Equal("kept", lDetail.GetAttributeStringValue("A"));
+			lDetail.Update(lTemplate);
+			Assert.Equal("a", lDetail.GetAttributeStringValue("A"));
+		}
+
+		[Fact]
+		public void ConstraintStatementReportsBrokenRules()
+		{
+			ObjectAttributeValueConstraintStatement lStatement = new ObjectAttributeValueConstraintStatement();
+			lStatement.AddAttribute("__ValueType_Integer", true, ObjectAttributeValueType.Integer).Criticity = ObjectAttributeValueConstraintStatement.InformationCriticity.High;
+			lStatement.AddAttribute("__MaxValue", 10, ObjectAttributeValueType.Integer).Criticity = ObjectAttributeValueConstraintStatement.InformationCriticity.Low;
+			CultureInfo lCulture = new CultureInfo("en-US");
+
+			Assert.False(lStatement.CheckValue("7", ObjectAttributeValueType.Integer, lCulture, null, null).HasTaskErrorsOrExceptionsOrWarnings());
+			TaskLog lNotInteger = lStatement.CheckValue("x", ObjectAttributeValueType.Integer, lCulture, "col1", null);
+			Assert.True(lNotInteger.HasTaskErrors());
+			TaskLog lTooLarge = lStatement.CheckValue("11", ObjectAttributeValueType.Integer, lCulture, null, null);
+			Assert.False(lTooLarge.HasTaskErrors());
+			Assert.True(lTooLarge.HasTaskWarnings());
+		}
+
+		[Fact]
+		public void GlobalObjectAttributeGivesLabelsByCultureAndCopies()
+		{
+			GlobalObjectAttribute lTitle = new GlobalObjectAttribute("Default");
+			lTitle.AddValue("fr", "Titre");
+			Assert.Equal("Titre", lTitle.GetLabel("FR"));
+			Assert.Equal("Default", lTitle.GetLabel("de", "*"));
+
+			ObjectAttribute lAttribute = new ObjectAttribute("Name", ObjectAttributeValueType.Text);
+			lAttribute.Title = lTitle;
+			ObjectAttribute lCopy = new ObjectAttribute();
+			lCopy.Update(lAttribute, null);
+			BaseObject lBase = new BaseObject();
+			lBase.Title = lTitle;
+			Assert.Equal("Titre", ((BaseObject)lBase.Clone()).Title.GetLabel("fr"));
+
+			GlobalObjectAttribute lLoaded = GlobalObjectAttribute.LoadFromXmlString(lTitle.ToXml(), true, new TaskLog());
+			Assert.Equal("Titre", lLoaded.GetLabel("fr"));
+		}
+
+		[Fact]
+		public void CarriersCheckRepairAndRoundTrip()
+		{
+			string lFolder = NewFolder();
+			File.WriteAllText(Path.Combine(lFolder, "in.csv"), "a;b");
+			RepositoryFile lFile = new RepositoryFile("in.csv") { RelativePath = lFolder };
+			Assert.True(lFile.IsExisting());
+			Assert.False(lFile.Check(true, false).HasTaskErrors());
+			Assert.True(new RepositoryFile("none.csv") { RelativePath = lFolder }.Check(true, false).HasTaskErrors());
+			Assert.Equal("in.csv", RepositoryFile.LoadFromXmlString(lFile.ToXml()).Path);
+
+			lFile.AvailableObjectKinds.Add(InformationCarrier.InformationCarrierObjectKind.Multiple);
+			lFile.Repair();
+			Assert.Equal(InformationCarrier.InformationCarrierObjectKind.Multiple, lFile.ObjectKind);
+			Assert.Equal("", lFile.Path);
+
+			DatabaseTable lTable = new DatabaseTable() { Name = "orders" };
+			Assert.True(lTable.Check(false, false).HasTaskErrors() == false);
+			Assert.Equal("orders", ((DatabaseTable)DatabaseTable.LoadFromXmlString(lTable.ToXml())).Name);
+		}
+
+		[Fact]
+		public void AppDomainPoolUnloadsADomainWhenItsLastOwnerLeaves()
+		{
+			AppDomainPool lPool = new AppDomainPool();
+			AppDomain lDomain = lPool.Allocate(new AppDomainSetup() { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory }, "pool_test", "owner1");
+			lPool.Allocate(null, "pool_test", "owner2");
+			Assert.Same(lDomain, lPool.GetAppDomain("pool_test"));
+			lPool.Deallocate("pool_test", "owner1");
+			Assert.NotNull(lPool.GetAppDomain("pool_test"));
+			lPool.Deallocate("pool_test", "owner2");
+			Assert.Null(lPool.GetAppDomain("pool_test"));
+		}
+
+		[Fact]
+		public void ArgumentHandlerReadsSwitchesByAlias()
+		{
+			ApplicationArgumentHandler lHandler = new ApplicationArgumentHandler();
+			lHandler.AddDictionaryEntry("folder", true, "-f", "--folder");
+			lHandler.AddDictionaryEntry("verbose", false, "-v");
+			lHandler.BuildValueEntries(new string[] { "--FOLDER", "/tmp/x", "-v", "-unknown" });
+			Assert.Equal("/tmp/x", lHandler.GetValue("folder"));
+			Assert.True(lHandler.HasArgument("verbose"));
+			Assert.Equal("", lHandler.GetValue("missing"));
+		}
+
+		[Fact]
+		public void VersioningComparesAndIncrementsVersions()
+		{
+			Assert.Equal("1.2.3", VersioningHelper.GetVersion(1, 2, 3, 0));
+			Assert.True(VersioningHelper.IsVersionMajor("2.0.0.0", "1.9.0.0", 3));
+			Assert.Null(VersioningHelper.IsVersionMajor("1.2.0.0", "1.2.5.0", 2));
+		}
+
+		[Fact]
+		public void StringHelpersParseScriptText()
+		{
+			Assert.Equal("say \"hi\"", StringParser.GetValueFromText("\"say \"\"hi\"\"\""));
+			Assert.Equal(6, StringParser.GetIndexOfNextString("f(a,b),c", ",", 0));
+			Assert.Equal("a/b/", StringHelper.GetEndedString("a/b", "/"));
+			Assert.Equal(2, StringHelper.CountOccurencesOfChar("a.b.c", '.'));
+		}
+	}
+}
