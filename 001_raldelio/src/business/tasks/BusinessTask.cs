@@ -236,18 +236,18 @@ namespace raldelio.business.tasks
             this.LastModificationDate = aDictionaryBusinessTask.LastModificationDate;
 
             // The existing attributes are replaced, not merged. Each source attribute is cloned
-            // with the Values area.
+            // whole (All areas), so it keeps its name.
             this.Inputs = new List<ObjectAttribute>();
             // Input ObjectAttributes
             foreach( ObjectAttribute lSourceObjectAttribute in aDictionaryBusinessTask.Inputs )
             {
-                this.Inputs.Add( lSourceObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                this.Inputs.Add( lSourceObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
             // Output ObjectAttributes
             this.Outputs = new List<ObjectAttribute>();
             foreach( ObjectAttribute lSourceObjectAttribute in aDictionaryBusinessTask.Outputs )
             {
-                this.Outputs.Add( lSourceObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                this.Outputs.Add( lSourceObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
         }
 
@@ -288,11 +288,11 @@ namespace raldelio.business.tasks
             };
             foreach( ObjectAttribute lObjectAttribute in this.Inputs )
             {
-                lNewBusinessTask.Inputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                lNewBusinessTask.Inputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
             foreach( ObjectAttribute lObjectAttribute in this.Outputs )
             {
-                lNewBusinessTask.Outputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                lNewBusinessTask.Outputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
             return lNewBusinessTask;
         }
@@ -322,11 +322,11 @@ namespace raldelio.business.tasks
 
             foreach( ObjectAttribute lObjectAttribute in this.Inputs )
             {
-                lNewTask.Inputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                lNewTask.Inputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
             foreach( ObjectAttribute lObjectAttribute in this.Outputs )
             {
-                lNewTask.Outputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Values } ) );
+                lNewTask.Outputs.Add( lObjectAttribute.Clone( new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.All } ) );
             }
             return lNewTask;
         }

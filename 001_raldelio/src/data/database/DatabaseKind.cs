@@ -8,6 +8,7 @@ namespace raldelio.data.database
         MSSqlServer,
         Oracle,
         MySQL,
-        PostgreSQL
+        PostgreSQL,
+        MicrosoftAccess
     }
 }

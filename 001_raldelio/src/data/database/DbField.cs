@@ -21,7 +21,10 @@ namespace raldelio.data.database
       Integer,
       Float,
       Bool,
-      DateTime
+      DateTime,
+      Object,
+      VariableText,
+      VariablePrimaryKey
     }
 
     private string myName;

@@ -101,7 +101,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
             // The skip condition: single values carried as plain values are skipped, and outputs
             // carried as plain values are skipped too. So for outputs only object carriers such as
             // repository files or database tables reach the reflection step below.
-            if (!((aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Text && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) || (aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)))
+            if (!((aObjectAttribute.ValueType == ObjectAttributeValueType.Text && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) || (aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)))
             {
                 // The configuration's information kind is set from the attribute before loading,
                 // so loaders working only from the configuration see the same kind.
@@ -114,7 +114,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                 {
                     try
                     {
-                        if (aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Object || aObjectAttribute.ValueType == ObjectAttribute.ObjectAttributeValueType.Text)
+                        if (aObjectAttribute.ValueType == ObjectAttributeValueType.Object || aObjectAttribute.ValueType == ObjectAttributeValueType.Text)
                         {
                             if (aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)
                             {
@@ -243,12 +243,12 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                     }
                     catch
                     {
-                        lReturnedTaskLog.AddTaskError("Bad value type (object/single value/value list) defined for the input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High);
+                        lReturnedTaskLog.AddTaskError("Bad value type (object/single value/value list) defined for the input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High, "", "");
                     }
                 }
                 else
                 {
-                    lReturnedTaskLog.AddTaskError("Input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High);
+                    lReturnedTaskLog.AddTaskError("Input property named '" + aObjectAttribute.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High, "", "");
                 }
             }
             return lReturnedTaskLog;
@@ -307,12 +307,12 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                     }
                     catch
                     {
-                        lReturnedTaskLog.AddTaskError("Bad value type (sigle value/list) defined for the output property named '" + lOutput.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High);
+                        lReturnedTaskLog.AddTaskError("Bad value type (sigle value/list) defined for the output property named '" + lOutput.Name + "' of business task called '" + this.Name + "'.", TaskResult.TaskResultCriticality.High, "", "");
                     }
                 }
                 else
                 {
-                    lReturnedTaskLog.AddTaskError("Output property named '" + lOutput.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High); 
+                    lReturnedTaskLog.AddTaskError("Output property named '" + lOutput.Name + "' of business task called '" + this.Name + "' not existing.", TaskResult.TaskResultCriticality.High, "", ""); 
                 }
             }
             return lReturnedTaskLog;

@@ -188,11 +188,10 @@ public class Workflow : WorkflowElement
                 {
                     foreach(ObjectAttribute tmpObjectAttribute in tmpActivity.Inputs)
                     {
-                        // A workflow input is an activity input whose specification expression is
-                        // WorkflowAttribute and whose value can be set outside design.
+                        // A workflow input is an activity input whose value can be set outside design.
                         // ApplyInputValueObjectDetail uses the same test, so the form and the
                         // apply step cover the same attributes.
-                        if(tmpObjectAttribute.GetExpressionKind(raldelio.system.script.DataExpressionKind.Specification) == raldelio.system.script.SpecificationDataExpressionKind.WorkflowAttribute && tmpObjectAttribute.IsValueSpecificableOutOfDesign())
+                        if(tmpObjectAttribute.IsValueSpecificableOutOfDesign())
                             resultList.Add(tmpObjectAttribute);
                     }
                 }
@@ -646,7 +645,7 @@ public class Workflow : WorkflowElement
             // Testa se o grupo e o atributo do workflow existem dentro da configuraÃ§Ã£o de entrada
             foreach(ObjectAttribute tmpObjectAttribute in tmpActivity.Inputs)
             {
-                if(tmpObjectAttribute.GetExpressionKind(raldelio.system.script.DataExpressionKind.Specification) == raldelio.system.script.SpecificationDataExpressionKind.WorkflowAttribute && tmpObjectAttribute.IsValueSpecificableOutOfDesign())
+                if(tmpObjectAttribute.IsValueSpecificableOutOfDesign())
                 {
                     // Supplied values are matched to the activity input by both GroupId and Name.
                     ObjectAttribute tmpNewObjectAttribute = aInputValueObjectDetail.GetAttributeWithGroupIdAndName(tmpObjectAttribute.GroupId, tmpObjectAttribute.Name);
@@ -654,7 +653,7 @@ public class Workflow : WorkflowElement
                     // logged. A null DefaultValue does not match "", so that case falls through
                     // and is not reported. The loop keeps going, so every missing input is listed
                     // in one log.
-                    if (tmpObjectAttribute.ValueConstraintStatement != null && tmpObjectAttribute.ValueConstraintStatement.GetAttributeCriticity("IsRequired") == raldelio.data.configuration.Criticity.Mandatory && tmpNewObjectAttribute == null && tmpObjectAttribute.DefaultValue == "")
+                    if (tmpObjectAttribute.ValueConstraintStatement != null && tmpObjectAttribute.ValueConstraintStatement.GetAttributeCriticity("IsRequired") == ObjectAttributeValueConstraintStatement.InformationCriticity.High && tmpNewObjectAttribute == null && tmpObjectAttribute.DefaultValue == "")
                     {
                         resultTaskLog.AddTaskError("Activity input value not specified.", TaskResult.TaskResultCriticality.VeryHigh, "", "No value specified for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
                     }
@@ -760,7 +759,7 @@ public class Workflow : WorkflowElement
                     List<InformationConfigurationStatement> tmpList = aConfigurationSettings.GetConfigurationStatements(tmpObjectAttribute.Name, WorkflowElementKind.ActivityInput.ToString(), tmpObjectAttribute.GroupId);
                     // A mandatory input with no matching statement is logged. The other inputs are
                     // still processed.
-                    if(tmpObjectAttribute.ConfigurationRequirementLevel == raldelio.data.configuration.Criticity.Mandatory & tmpList.Count == 0)
+                    if(tmpObjectAttribute.ConfigurationRequirementLevel == raldelio.data.information.InformationRequirementLevel.Required & tmpList.Count == 0)
                     {
                         resultTaskLog.AddTaskError("Activity input not configured.", TaskResult.TaskResultCriticality.VeryHigh, "", "No configuration file defined for the activity input with name '" + tmpObjectAttribute.Name + "' of the activity called '" + tmpActivity.Name + "'.", "CONFIGURATIONMISSING");
                     }

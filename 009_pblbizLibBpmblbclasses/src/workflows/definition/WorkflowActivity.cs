@@ -45,7 +45,11 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 			/// <summary>
 			/// Activity is a kind of business task
 			/// </summary>
-			BusinessTask
+			BusinessTask,
+			/// <summary>
+			/// Used to end a sequence branch
+			/// </summary>
+			End
 		}
 		
 		private string myUniqueName;

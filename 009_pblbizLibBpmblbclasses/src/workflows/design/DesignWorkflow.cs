@@ -411,7 +411,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             }
 
             // A start activity yields a list holding only itself.
-            if (((WorkflowActivity)aDesignActivity.WorkflowObject).ActivityKind == WorkflowActivity.WorkflowActivityKind.StartActivity)
+            if (((WorkflowActivity)aDesignActivity.WorkflowObject).ActivityKind == WorkflowActivity.WorkflowActivityKind.Begin)
             {
                 lResultActivities.Add(aDesignActivity);
                 return lResultActivities;

@@ -33,7 +33,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         public DesignWorkflowActivity(DesignWorkflow aDesignWorkflow,
                                       DesignWorkflowActivityKind aDesignWorkflowActivityKind,
                                       RuntimeBusinessUniverse aRuntimeBusinessUniverse, string aBusinessTaskId = "")
-            : base(DesignWorkflowElementKind.Activity, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignActivity, aDesignWorkflow)
         {
             ActivityKind = aDesignWorkflowActivityKind;
 

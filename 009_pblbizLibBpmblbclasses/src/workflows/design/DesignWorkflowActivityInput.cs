@@ -15,7 +15,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
         public DesignWorkflowActivityInput(DesignWorkflow aDesignWorkflow,
                                            ObjectAttribute aWorkflowInput = null)
-            : base(DesignWorkflowElementKind.ActivityInput, aDesignWorkflow, aWorkflowInput)
+            : base(DesignWorkflowElementKind.DesignActivityInput, aDesignWorkflow, aWorkflowInput)
         {
         }
 

@@ -15,7 +15,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
         public DesignWorkflowActivityOutput(DesignWorkflow aDesignWorkflow,
                                             ObjectAttribute aWorkflowOutput = null)
-            : base(DesignWorkflowElementKind.ActivityOutput, aDesignWorkflow, aWorkflowOutput)
+            : base(DesignWorkflowElementKind.DesignActivityOutput, aDesignWorkflow, aWorkflowOutput)
         {
         }
 

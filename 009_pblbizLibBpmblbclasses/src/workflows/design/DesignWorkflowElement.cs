@@ -190,6 +190,16 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 		public DesignWorkflowElement()
 		{
 		}
+
+		/// <summary>
+		/// Initializes members.
+		/// </summary>
+		public DesignWorkflowElement(DesignWorkflowElementKind aKind, DesignWorkflow aDesignWorkflow, object aWorkflowObject = null)
+		{
+			myKind = aKind;
+			myDesignWorkflow = aDesignWorkflow;
+			myWorkflowObject = aWorkflowObject;
+		}
 		
 		/// <summary>
 		/// Gets the design workflow element name.

@@ -15,7 +15,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         }
 
         public DesignWorkflowSequenceLink(DesignWorkflow aDesignWorkflow)
-            : base(DesignWorkflowElementKind.SequenceLink, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignSequenceLink, aDesignWorkflow)
         {
         }
 
@@ -26,7 +26,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         public DesignWorkflowSequenceLink(DesignWorkflow aDesignWorkflow,
                                           DesignWorkflowActivity aBeginDesignWorkflowActivity,
                                           DesignWorkflowActivity aEndDesignWorkflowActivity)
-            : base(DesignWorkflowElementKind.SequenceLink, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignSequenceLink, aDesignWorkflow)
         {
             BeginActivity = aBeginDesignWorkflowActivity;
             EndActivity = aEndDesignWorkflowActivity;
@@ -43,7 +43,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         public DesignWorkflowSequenceLink(DesignWorkflow aDesignWorkflow,
                                           string aBeginDesignWorkflowActivityName,
                                           string aEndDesignWorkflowActivityName)
-            : base(DesignWorkflowElementKind.SequenceLink, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignSequenceLink, aDesignWorkflow)
         {
             BeginActivityName = aBeginDesignWorkflowActivityName;
             EndActivityName = aEndDesignWorkflowActivityName;

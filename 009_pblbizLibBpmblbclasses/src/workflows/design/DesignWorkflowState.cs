@@ -12,14 +12,14 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         }
 
         public DesignWorkflowState(DesignWorkflow aDesignWorkflow)
-            : base(DesignWorkflowElementKind.State, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignState, aDesignWorkflow)
         {
 
         }
 
         public DesignWorkflowState(DesignWorkflow aDesignWorkflow,
                                    WorkflowVariable aWorkflowVariable)
-            : base(DesignWorkflowElementKind.State, aDesignWorkflow, aWorkflowVariable)
+            : base(DesignWorkflowElementKind.DesignState, aDesignWorkflow, aWorkflowVariable)
         {
             
         }

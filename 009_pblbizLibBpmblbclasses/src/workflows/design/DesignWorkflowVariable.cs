@@ -14,14 +14,14 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         }
 
         public DesignWorkflowVariable(DesignWorkflow aDesignWorkflow)
-            : base(DesignWorkflowElementKind.Variable, aDesignWorkflow)
+            : base(DesignWorkflowElementKind.DesignVariable, aDesignWorkflow)
         {
             
         }
 
         public DesignWorkflowVariable(DesignWorkflow aDesignWorkflow,
                                       WorkflowVariable aWorkflowVariable)
-            : base(DesignWorkflowElementKind.Variable, aDesignWorkflow, aWorkflowVariable)
+            : base(DesignWorkflowElementKind.DesignVariable, aDesignWorkflow, aWorkflowVariable)
         {
         }
 

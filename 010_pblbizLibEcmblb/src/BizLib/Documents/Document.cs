@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 using System.Xml.Serialization;
-using BizLib.BasicBusinessEntities;
-using BizLib.Documents.Schema;
-using BizLib.Information;
-using BizLib.Objects;
+using raldelio.business.entities;
+using pbl_bizLibEcm_blb.classes.schema;
+using raldelio.data.information;
+using raldelio.data.objects;
 
-namespace BizLib.Documents
+namespace pbl_bizLibEcm_blb.classes.documents
 {
 	[Serializable]
 	[XmlRoot("document", Namespace = "http://www.w3.org/2001/dkm.xsd", IsNullable = false)]
@@ -91,7 +91,7 @@ namespace BizLib.Documents
 		// construction
 
 		public Document()
-			: base(nameof(Document) + '_', null)
+			: base(nameof(Document) + '_', BasicBusinessEntity.None)
 		{
 			InformationCarrierKind = InformationCarrierKind.Document;
 			ValueType = ObjectAttributeValueType.Object;

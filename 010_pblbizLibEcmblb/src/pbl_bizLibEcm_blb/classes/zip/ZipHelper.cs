@@ -62,7 +62,7 @@ namespace pbl_bizLibEcm_blb.classes.zip
             }
             catch (Exception e)
             {
-                lTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh);
+                lTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace pbl_bizLibEcm_blb.classes.zip
             }
             catch (Exception e)
             {
-                lTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh);
+                lTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {
