@@ -141,6 +141,12 @@ namespace Tests.raldelio
 			Assert.Equal(InformationCarrier.InformationCarrierObjectKind.Multiple, lFile.ObjectKind);
 			Assert.Equal("", lFile.Path);
 
+			global::raldelio.data.emails.Email lEmail = new global::raldelio.data.emails.Email();
+			Assert.True(lEmail.Check().HasTaskErrors());
+			lEmail.Configuration = new global::raldelio.data.configuration.InformationConfigurationStatement() { InformationFormatUniqueName = "mail" };
+			lEmail.Configuration.SetSettingsObject(new TestSettings());
+			Assert.False(lEmail.Check().HasTaskErrors());
+
 			DatabaseTable lTable = new DatabaseTable() { Name = "orders" };
 			Assert.True(lTable.Check(false, false).HasTaskErrors() == false);
 			Assert.Equal("orders", ((DatabaseTable)DatabaseTable.LoadFromXmlString(lTable.ToXml())).Name);

@@ -74,7 +74,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds {
         /// <param name="aDataModuleDictionary"></param>
         /// <returns></returns>
         public static DatabaseConnectionManager Create(BasicConnectionKind aConnectionKind, string aConnectionString, DatabaseKind aDatabaseKind, ScriptInterpreter aScriptInterpreter = null, DataModuleDictionary aDataModuleDictionary = null) {
-            // FILE and WEBSERVICE yield null. Every other connection kind is built as an OLE DB
+            // FileLocal and None yield null. Every other connection kind is built as an OLE DB
             // manager.
             switch(aConnectionKind) {
                 case BasicConnectionKind.FileLocal:
@@ -135,7 +135,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds {
             // case-insensitive.
             aConnectionString = aConnectionString.ToUpper().Trim();
             // The checks run in order and the first match wins. A string containing both
-            // "SQLOLEDB" and "POSTGRESQL" gives SQLSERVER. With no match the result stays UNKNOWN.
+            // "SQLOLEDB" and "POSTGRESQL" gives MSSqlServer. With no match the result stays None.
             if(aConnectionString.ToUpper().Contains("SQLOLEDB")) {
                 rDatabaseKind = DatabaseKind.MSSqlServer;
             } else if(aConnectionString.ToUpper().Contains("MSDASQL")) {

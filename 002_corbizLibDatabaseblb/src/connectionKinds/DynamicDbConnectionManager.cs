@@ -49,7 +49,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds
 
         #region Constructors *_traditional_*
 
-        public DynamicDbConnectionManager(ScriptInterpreter aScriptInterpreter, DataModuleDictionary aDataModuleDictionary)
+        public DynamicDbConnectionManager(ScriptInterpreter aScriptInterpreter, DataModuleDictionary aDataModuleDictionary = null)
         {
             this.DataModuleDictionary = aDataModuleDictionary;
             myScriptInterpreter = aScriptInterpreter;

@@ -21,7 +21,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.SqlClientEntity {
                     return raldelio.data.database.DatabaseKind.None;
                     default:
                     var lDatabaseKindAttributeValue = myConnectionConfiguration.OptionDetail.GetAttributeStringValue("DatabaseKind");
-                    // The parse ignores case. A missing or unparseable value gives UNKNOWN.
+                    // The parse ignores case. A missing or unparseable value gives None.
                     // DatabaseKind is not in the repair template, so this depends on what the
                     // stored configuration already holds.
                     if(Enum.TryParse<raldelio.data.database.DatabaseKind>(lDatabaseKindAttributeValue, true, out var lDatabaseKind)) {

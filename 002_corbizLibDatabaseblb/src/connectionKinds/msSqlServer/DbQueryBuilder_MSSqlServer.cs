@@ -904,7 +904,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.msSqlServer
 					if (aDbDataQuery.HavingClause != null)
 					{
 						aQuery += " HAVING ";
-						string dtHavingClause = aDbDataQuery.WhereClause.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
+						string dtHavingClause = aDbDataQuery.HavingClause.DataExpression.GetValue(DataExpressionKind.Literal, this.ScriptInterpreter, ref tsk, someInterpretationVariables);
 						aQuery += dtHavingClause;
 					}
 

@@ -22,7 +22,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb {
                     return raldelio.data.database.DatabaseKind.None;
                     default:
                     var lDatabaseKindAttributeValue = myConnectionConfiguration.OptionDetail.GetAttributeStringValue("DatabaseKind");
-                    // The parse ignores case. A missing or unparseable value gives UNKNOWN. A
+                    // The parse ignores case. A missing or unparseable value gives None. A
                     // numeric string parses even if the number names no defined kind.
                     if(Enum.TryParse<raldelio.data.database.DatabaseKind>(lDatabaseKindAttributeValue, true, out var lDatabaseKind)) {
                         return lDatabaseKind;
@@ -63,7 +63,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb {
             };
             // The template takes the stored option values before it replaces the old detail.
             // Assigning first would leave nothing to copy those values from.
-            lOptionDetail.Update(myConnectionConfiguration.OptionDetail, null, new List<raldelio.data.UpdateMode>() { raldelio.data.UpdateMode.Incremental_AddItemsMissingInTarget });
+            lOptionDetail.Update(myConnectionConfiguration.OptionDetail, null, new List<raldelio.data.UpdateMode>() { raldelio.data.UpdateMode.Incremental_AddItemsMissingInTarget, raldelio.data.UpdateMode.Incremental_UpdateCommonItems });
             myConnectionConfiguration.OptionDetail = lOptionDetail;
         }
     }

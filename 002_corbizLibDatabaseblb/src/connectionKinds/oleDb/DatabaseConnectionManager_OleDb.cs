@@ -271,7 +271,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
                     // replaced.
                     if (myOleDbConnection != null && myOleDbConnection.State != System.Data.ConnectionState.Closed) myOleDbConnection.Close();
 
-                    myOleDbConnection = new System.Data.OleDb.OleDbConnection(this.GetSettings().ConnectionString);
+                    myOleDbConnection = new OleDbConnection(this.GetSettings().ConnectionString);
                     // If Open throws, the field already points to the new unopened connection.
                     // Later calls see it as not null and fail when they execute, not with
                     // DBCONNECTION_NOTINITIALIZED.

@@ -89,7 +89,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           aQuery += " FROM ";
           if (aDbDataQuery.FromClause == null || aDbDataQuery.FromClause.Count == 0)
           {
-            aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+            aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
           }
           else
           {
@@ -115,7 +115,6 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                     aQuery += " RIGHT JOIN ";
                     break;
                   case DbDataQueryJointureType.None:
-                    aQuery += " INNER JOIN ";
                     break;
                 }
 
@@ -439,11 +438,6 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
             aQuery += " DISTINCT ";
           }
 
-          if (aDbDataQuery.Top > -1)
-          {
-            aQuery += " TOP " + aDbDataQuery.Top.ToString();
-          }
-
           i = 0;
           foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
           {
@@ -464,7 +458,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               {
                 lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
               }
-              lStrFields += "\"" + lStrValue.ToUpper() + "\".";
+              if (lDbField.DataTableAlias == null || lDbField.DataTableAlias == "")
+              {
+                lStrFields += "\"" + lStrValue.ToUpper() + "\".";
+              }
 
               if (lDbField.DataTableAlias != null && lDbField.DataTableAlias != "")
               {
@@ -541,7 +538,6 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                   aQuery += " RIGHT JOIN ";
                   break;
                 case DbDataQueryJointureType.None:
-                  aQuery += " INNER JOIN ";
                   break;
               }
 
@@ -666,7 +662,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               {
                 lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
               }
-              aQuery += "\"" + lStrValue.ToUpper() + "\".";
+              if (lOrderByStatement.Field.DataTableAlias == null || lOrderByStatement.Field.DataTableAlias == "")
+              {
+                aQuery += "\"" + lStrValue.ToUpper() + "\".";
+              }
 
               if (lOrderByStatement.Field.DataTableAlias != null && lOrderByStatement.Field.DataTableAlias != "")
               {
@@ -698,6 +697,11 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
             }
           }
 
+          if (aDbDataQuery.Top > -1)
+          {
+            aQuery += " LIMIT " + aDbDataQuery.Top.ToString();
+          }
+
           break;
         #endregion Select
         #region Update
@@ -716,18 +720,6 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
             {
               aQuery += ",";
             }
-
-            if (lDbField.DataModule != null)
-            {
-              lStrValue = lDbField.DataModule;
-            }
-            else
-            {
-              lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
-            }
-            aQuery += "\"" + lStrValue.ToUpper() + "\".";
-
-            aQuery += "\"" + lDbField.DataTable.ToUpper() + "\".";
 
             aQuery += "\"" + lDbField.Name.ToUpper() + "\"=";
 
