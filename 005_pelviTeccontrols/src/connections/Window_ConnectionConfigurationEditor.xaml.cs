@@ -18,7 +18,6 @@ using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.system.tracking;
 using pbl_bizLibSession_blb.classes.session.tracking;
 
-using selneRia.definitions.connections;
 
 
 

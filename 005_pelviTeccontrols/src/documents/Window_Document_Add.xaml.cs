@@ -52,10 +52,6 @@ using pelviTec.controls.documents;
 using pelviTec.controls.schema;
 using pelviTec.main;
 
-using selneRia.classes.folders;
-using selneRia.classes.documents;
-using selneRia.classes.requests;
-using selneRia.classes.assignment;
 
 using sydeVan.classes.agents;
 

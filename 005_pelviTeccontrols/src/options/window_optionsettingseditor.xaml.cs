@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
 using raldelio.data.objects;
-using selneRia.classes.objects.localoptions;
 
 using zallelor_winControls_wdl.controls.databind.forms.viewers;
 
