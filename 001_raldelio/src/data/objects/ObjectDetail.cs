@@ -95,11 +95,6 @@ namespace raldelio.data.objects
       }
     }
 
-    public bool HasAttributes()
-    {
-      return (Attributes.Count > 0);
-    }
-
     public bool HasAttributeWithName(string aName)
     {
       return GetAttributeWithName(aName) != null;
@@ -155,17 +150,7 @@ namespace raldelio.data.objects
 
     #endregion //Attributes
 
-    #region Check, Repair and Update
-
-    public TaskLog Check(List<ObjectAttribute.ObjectAttributeCheckArea> someObjectAttributeCheckAreas = null, raldelio.business.universe.BusinessUniverse aBusinessUniverse = null, bool aIsFileExistenceChecked = false)
-    {
-      TaskLog vTaskLog = new TaskLog();
-      foreach (ObjectAttribute vAttribute in Attributes)
-      {
-        vTaskLog.AddTaskResults(vAttribute.Check(someObjectAttributeCheckAreas, aBusinessUniverse, aIsFileExistenceChecked));
-      }
-      return vTaskLog;
-    }
+    #region Repair and Update
 
     /// <summary>
     /// Adds a clone of each template attribute that is missing here (no mode, Full or
@@ -240,7 +225,7 @@ namespace raldelio.data.objects
       return vTaskLog;
     }
 
-    #endregion //Check, Repair and Update
+    #endregion //Repair and Update
 
     #region toText
 

@@ -190,10 +190,5 @@ namespace raldelio.data.repository
 
       return aTaskLog;
     }
-
-    public override TaskLog Repair()
-    {
-      return base.Repair();
-    }
   }
 }
