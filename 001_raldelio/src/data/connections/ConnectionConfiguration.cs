@@ -48,8 +48,9 @@ namespace raldelio.data.connections
 
             ConnectionConfiguration lConnectionConfiguration = new ConnectionConfiguration()
             {
-                Description = new GlobalObjectAttribute(Description),
-                Title = new GlobalObjectAttribute(Title),
+                ConnectionKindUniqueName = ConnectionKindUniqueName,
+                Description = Description.Clone(),
+                Title = Title.Clone(),
                 SpecificationLevels = new List<InformationSpecificationLevel>(SpecificationLevels),
                 Visibility = Visibility,
                 IsLocked = IsLocked,
