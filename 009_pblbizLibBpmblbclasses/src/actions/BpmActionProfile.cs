@@ -154,14 +154,14 @@ namespace pbl_bizLibBpm_blb.classes.actions
         public BpmActionProfile Clone()
         {
             // Description and Title are cloned, so they must not be null. The business task is
-            // cloned when present, Workflow is set to null, and IsDefault is not assigned, so it
+            // cloned when present, the workflow is shared, and IsDefault is not assigned, so it
             // takes its default.
             var wProfile = new BpmActionProfile
                                {
                                    Description = Description.Clone(),
                                    Title = Title.Clone(),
                                    BusinessTask = BusinessTask == null ? null : BusinessTask.Clone(),
-                                   Workflow = null,
+                                   Workflow = Workflow,
                                    Priority = Priority,
                                    Kind = Kind
                                };

@@ -279,8 +279,6 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
        break;
        
       case DataControlType.Label:
-      case DataControlType.TextBox:
-      case DataControlType.Custom:
        if (lDataFormAttribute.DefaultText != null)
        {
 	    DataExpression lValue = new DataExpression();
@@ -322,7 +320,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
     {
      if (lIsXmlNodeRetreive & (lDataFormAttribute.BoundXmlNodeXPath != null))
      {
-	  DataExpression lBoundXmlNodeXPath = new DataExpression("", lDataFormAttribute.BoundXmlNodeXPath);
+	  DataExpression lBoundXmlNodeXPath = new DataExpression(null, lDataFormAttribute.BoundXmlNodeXPath);
       // The bound path is an expression, so it is resolved to literal text before it is used as an
       // XPath.
       String lLiteralBoundXmlNodeXPath = lBoundXmlNodeXPath.GetValue(DataExpressionKind.Literal);
@@ -355,8 +353,6 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
         break;
        
        case DataControlType.Label:
-       case DataControlType.TextBox:
-       case DataControlType.Custom:
         if (lDataFormAttribute.DefaultText != null)
         {
 	     DataExpression lValue = new DataExpression();

@@ -880,7 +880,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
 
 		/// <summary>
 		/// Maps a value type to the control kind used for it. The kind codes come from
-		/// DataAccess.GetInt. ObjectReference, TimeDuration and TimeMoment share one kind, and any
+		/// DataAccess.GetInt. Object and Time share one kind, and any
 		/// type not listed gets the default kind.
 		/// </summary>
 		public static DataControlType GetControlType(ObjectAttributeValueType aValueType)
@@ -893,7 +893,6 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
                     return (DataControlType)DataAccess.GetInt(7);
 				case ObjectAttributeValueType.Object:
 				case ObjectAttributeValueType.Time:
-				case ObjectAttributeValueType.Date:
                     return (DataControlType)DataAccess.GetInt(0);
 				case ObjectAttributeValueType.Boolean:
                     return (DataControlType)DataAccess.GetInt(8);

@@ -309,6 +309,9 @@ namespace pbl_bizLibSession_blb.classes
                 // without starting a new session
                 myMemoryBaseDefinitionEntry.AddSystemElement("DatabaseNames", myApplication.DataModuleDictionary.GetDatabaseNamesInHashTable());
 
+                // The "session" business context that the session script words read the current visitor from.
+                new pbl_bizLibSession_blb.context.DataContext_session(myMemoryBaseDefinitionEntry);
+
                 // The interpreter is built on the data context filled just above and the
                 // connection manager on the interpreter, so these steps must stay in this order.
                 myScriptInterpreter = new ScriptInterpreter((BusinessUniverse)(myApplication.BusinessUniverse), myMemoryBaseDefinitionEntry);
@@ -443,7 +446,7 @@ namespace pbl_bizLibSession_blb.classes
         /// <summary>
         /// Logs In.
         /// </summary>
-        public virtual TaskLog LogIn(string aLogUserCompleteLogin, string aLogUserPassword, Visitor.UserKind aUserKind)
+        public virtual TaskLog LogIn(string aLogUserCompleteLogin, string aLogUserPassword = "", Visitor.UserKind aUserKind = Visitor.UserKind.Standard)
         {
             TaskLog lLoginResult = new TaskLog();
 
@@ -456,6 +459,7 @@ namespace pbl_bizLibSession_blb.classes
             // The working visitor must be set before the log file is configured, because the path
             // comes from that visitor's user folder.
             myWorkingVisitor = myLogVisitor;
+            ((pbl_bizLibSession_blb.context.DataContext_session)myMemoryBaseDefinitionEntry.GetBusinessDataContext("session")).AddCurrentVisitor(myWorkingVisitor, raldelio.data.information.InformationPersistenceLevel.SessionPersistent);
 
             // lLoginResult is newly created and nothing is added to it before this check, so the
             // log is always created here.

@@ -23,7 +23,8 @@ namespace pbl_bizLibSession_blb.classes
             None,
             Standard,
             Ghost,
-            Super
+            Super,
+            Public
             }
 
         /// <summary>
@@ -141,12 +142,12 @@ namespace pbl_bizLibSession_blb.classes
             // login stays one folder name.
             myUserId = (string.IsNullOrEmpty (CompleteLogin) ? BaseObject.NewGuid () : CompleteLogin).Replace ("\\",".").ToLower ();
             TaskLog lLog = new TaskLog ();
-            UserPreferenceStatement lStatement = UserPreferenceStatement.Load (GetPreferenceFilePath (),aAwareIfNotExists: false,aLog: lLog);
+            UserPreferenceStatement lStatement = UserPreferenceStatement.Load (GetPreferenceFilePath (),aIsCheckXml: false,aLoadTaskLog: lLog);
             myPreferenceStatement = lStatement;
             // Loaded preferences are repaired only for the current and session areas; a new
             // statement starts from the application defaults and is repaired in full.
             if (myPreferenceStatement != null)
-                myPreferenceStatement.Repair (SessionManager.ApplicationManager.OptionStatement,aOwners: new System.Collections.Generic.List<ObjectAttribute.ObjectAttributeArea> (
+                myPreferenceStatement.Repair (SessionManager.ApplicationManager.OptionStatement,someAttributeAreas: new System.Collections.Generic.List<ObjectAttribute.ObjectAttributeArea> (
                     new ObjectAttribute.ObjectAttributeArea[] { ObjectAttribute.ObjectAttributeArea.Values,
                     ObjectAttribute.ObjectAttributeArea.Values,
                     ObjectAttribute.ObjectAttributeArea.Values | ObjectAttribute.ObjectAttributeArea.Values}));
@@ -161,7 +162,7 @@ namespace pbl_bizLibSession_blb.classes
             // written back at once.
             myPreferenceStatement.Attributes.RemoveAll (a => (a.ValueSpecificationLevels.Has (InformationSpecificationLevel.Runtime) == false));
             myPreferenceStatement.SaveXml (GetPreferenceFilePath ());
-            UserSelectionStatement lSelStatement = UserSelectionStatement.Load (GetSelectionFilePath (),aAwareIfNotExists: false,aLog: lLog);
+            UserSelectionStatement lSelStatement = UserSelectionStatement.Load (GetSelectionFilePath (),aIsCheckXml: false,aLoadTaskLog: lLog);
             if (lSelStatement != null)
                 mySelectionStatement = lSelStatement;
             else

@@ -5,7 +5,6 @@ using raldelio.data.information;
 using raldelio.data.context;
 using pbl_bizLibSession_blb.classes;
 using pbl_bizLibSession_blb.classes.selection;
-using raldelio.data.formatter;
 using raldelio.data.objects;
 
 namespace pbl_bizLibSession_blb.context

@@ -18,6 +18,7 @@ namespace raldelio.data.objects
         Time,
         Integer,
         Number,
-        Object
+        Object,
+        DateTime
     }
 }

@@ -147,7 +147,7 @@ namespace raldelio.data.strings
         /// <param name="aPath">String to format</param>
         /// <param name="aEndingString">String to concat at the end</param>
         /// <returns>Formatted string</returns>
-        public static string GetEndedString(string aPath, string aEndingString)
+        public static string GetEndedString(this string aPath, string aEndingString)
         {
             // An empty or null path gives "" rather than the ending alone.
             if (!string.IsNullOrEmpty(aPath))

@@ -102,7 +102,7 @@ namespace raldelio.system.script
 		/// <summary>
 		/// Returns the stored text without running it; a missing value becomes "".
 		/// </summary>
-		public string GetValue(DataExpressionKind aDefaultMode, Hashtable someInterpretationVariables)
+		public string GetValue(DataExpressionKind aDefaultMode, Hashtable someInterpretationVariables = null)
 		{
 			string text;
 			if (aDefaultMode == DataExpressionKind.Script)

@@ -1243,6 +1243,11 @@ namespace raldelio.system.tracking
             return AddTaskError(aTitle, TaskResult.TaskResultCriticality.High, "", "");
         }
 
+        public TaskResult AddTaskError(string aTitle, TaskResult.TaskResultCriticality aCriticality, string aApplicationModuleName)
+        {
+            return AddTaskError(aTitle, aCriticality, aApplicationModuleName, "");
+        }
+
         /// <summary>
         /// Ajoute un Avertissement d'une tâche dans le log, de criticité basse.
         /// </summary>

@@ -91,7 +91,10 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 			else
 				aRuntimeBusinessTask.Execute(ref aOutputTaskLog, scriptInterpreter);
 
-			someOutputs = new List<ObjectAttribute>(aRuntimeBusinessTask.Outputs);
+			// The caller's list receives the outputs.
+			List<ObjectAttribute> lOutputs = new List<ObjectAttribute>(aRuntimeBusinessTask.Outputs);
+			someOutputs.Clear();
+			someOutputs.AddRange(lOutputs);
 		}
 
 		public TaskLog Execute(string aBusinessTaskId, List<ObjectAttribute> someInputs, List<ObjectAttribute> someOutputs)
@@ -156,7 +159,10 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
 				else
 					runtimeBizTask.Execute(ref aOutputTaskLog, scriptInterpreter);
 
-				someOutputs = new List<ObjectAttribute>(runtimeBizTask.Outputs);
+				// The caller's list receives the outputs.
+				List<ObjectAttribute> lOutputs = new List<ObjectAttribute>(runtimeBizTask.Outputs);
+				someOutputs.Clear();
+				someOutputs.AddRange(lOutputs);
 			}
 			catch (Exception e)
 			{

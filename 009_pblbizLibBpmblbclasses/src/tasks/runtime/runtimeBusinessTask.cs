@@ -357,7 +357,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                     if (someObjectAttributeUniqueNames == null || someObjectAttributeUniqueNames.Any(t => t == lAttribute.UniqueName) == true)
                     {
                         string lTaskResultPrefix = "Output '" + lAttribute.Name + "': ";
-                        TaskLog lAttributeTaskLog = lAttribute.Check(new List<ObjectAttribute.ObjectAttributeCheckArea>() { ObjectAttribute.ObjectAttributeCheckArea.Configuration, ObjectAttribute.ObjectAttributeCheckArea.Configuration }, this.myBusinessUniverse, false);
+                        TaskLog lAttributeTaskLog = lAttribute.Check(new List<ObjectAttribute.ObjectAttributeCheckArea>() { ObjectAttribute.ObjectAttributeCheckArea.MetaData, ObjectAttribute.ObjectAttributeCheckArea.Configuration }, this.myBusinessUniverse, false);
                         foreach (TaskResult lTaskResult in lAttributeTaskLog.TaskResults)
                         {
                             if (lTaskResult.Title != null) lTaskResult.Title.SetValue(lTaskResultPrefix + lTaskResult.Title.GetLabel());

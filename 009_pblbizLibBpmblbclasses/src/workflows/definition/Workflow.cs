@@ -341,9 +341,9 @@ public class Workflow : WorkflowElement
         {
             foreach(WorkflowActivity tmpWorkflowActivity in this.mySequenceBranch.GetActivities())
             {
-                if(tmpWorkflowActivity.Name != null)
+                if(tmpWorkflowActivity.UniqueName != null)
                 {
-                    if(tmpWorkflowActivity.Name.ToUpper().Equals(aUniqueName.ToUpper()))
+                    if(tmpWorkflowActivity.UniqueName.ToUpper().Equals(aUniqueName.ToUpper()))
                     {
                         return tmpWorkflowActivity;
                     }
@@ -693,7 +693,7 @@ public class Workflow : WorkflowElement
                         tmpConfigurationStatement.TargetGroupId = tmpActivity.Name;
                         tmpConfigurationStatement.TargetGroupTitle = tmpActivity.Title;
                         tmpConfigurationStatement.InformationFormatUniqueName = tmpInformationFormatUniqueName;
-                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityInput.ToString();
+                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityOutput.ToString();
                         tmpConfigurationStatement.TargetId = tmpObjectAttribute.Name;
                         tmpConfigurationStatement.TargetTitle = tmpObjectAttribute.Title;
                         // Testa se a configuraÃ§Ã£o de referÃªncia Ã© nula

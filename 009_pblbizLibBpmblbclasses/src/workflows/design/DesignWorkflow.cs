@@ -417,12 +417,13 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                 return lResultActivities;
             }
 
+            // The predecessors are the activities that name this one among their successors.
             foreach (DesignWorkflowActivity lCurrentActivity in this.myActivities)
             {
-                foreach (string lThisSuccessorActivityName in aDesignActivity.SuccessorActivityNames)
+                foreach (string lThisSuccessorActivityName in lCurrentActivity.SuccessorActivityNames)
                 {
-                    if (lCurrentActivity.WorkflowObject != null && ((WorkflowActivity)lCurrentActivity.WorkflowObject).Name != null &&
-                        ((WorkflowActivity)lCurrentActivity.WorkflowObject).Name.ToUpper().Equals(lThisSuccessorActivityName.ToUpper()))
+                    if (((WorkflowActivity)aDesignActivity.WorkflowObject).Name != null &&
+                        ((WorkflowActivity)aDesignActivity.WorkflowObject).Name.ToUpper().Equals(lThisSuccessorActivityName.ToUpper()))
                     {
                         lResultActivities.Add(lCurrentActivity);
                         break;

@@ -72,7 +72,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                     break;
 
                 case DesignWorkflowActivityKind.While:
-                    wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.End;
+                    wWorkflowActivity.ActivityKind = WorkflowActivity.WorkflowActivityKind.While;
                     wWorkflowActivity.BusinessTaskSourceKind = InformationReferenceSourceKind.SourceId;
                     wBusinessTask = aRuntimeBusinessUniverse.GetBusinessTaskWithUniqueName("Bpm_Conditional_While");
                     break;

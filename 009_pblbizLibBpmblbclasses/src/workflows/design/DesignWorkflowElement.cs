@@ -192,13 +192,29 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 		}
 
 		/// <summary>
-		/// Initializes members.
+		/// Initializes members. Without a given object, an activity, state or variable gets a new
+		/// one of its kind.
 		/// </summary>
 		public DesignWorkflowElement(DesignWorkflowElementKind aKind, DesignWorkflow aDesignWorkflow, object aWorkflowObject = null)
 		{
 			myKind = aKind;
 			myDesignWorkflow = aDesignWorkflow;
 			myWorkflowObject = aWorkflowObject;
+			if (myWorkflowObject == null)
+			{
+				switch (aKind)
+				{
+					case DesignWorkflowElementKind.DesignActivity:
+						myWorkflowObject = new WorkflowActivity();
+						break;
+					case DesignWorkflowElementKind.DesignState:
+						myWorkflowObject = new WorkflowState();
+						break;
+					case DesignWorkflowElementKind.DesignVariable:
+						myWorkflowObject = new WorkflowVariable();
+						break;
+				}
+			}
 		}
 		
 		/// <summary>

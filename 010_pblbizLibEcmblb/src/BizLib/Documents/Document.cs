@@ -93,8 +93,15 @@ namespace pbl_bizLibEcm_blb.classes.documents
 		public Document()
 			: base(nameof(Document) + '_', BasicBusinessEntity.None)
 		{
-			InformationCarrierKind = InformationCarrierKind.Document;
+			InformationCarrierKind = InformationCarrier.InformationCarrierKind.RepositoryFile;
 			ValueType = ObjectAttributeValueType.Object;
+		}
+
+		public Document(InformationCarrier.InformationCarrierKind aInformationCarrierKind, MetaObject aMetaObject)
+			: this()
+		{
+			InformationCarrierKind = aInformationCarrierKind;
+			MetaObject = aMetaObject;
 		}
 
 		// internal
@@ -137,7 +144,7 @@ namespace pbl_bizLibEcm_blb.classes.documents
 				Title = Title.Clone(),
 				UniqueName = UniqueName,
 				ValueConstraintStatement = ValueConstraintStatement,
-				ValueReference = ValueReference.Clone(),
+				ValueReference = ValueReference == null ? null : ValueReference.Clone(),
 				Values = new List<string>(Values),
 				ValueSpecificationLevels = new List<InformationSpecificationLevel>(ValueSpecificationLevels),
 				ValueType = ValueType,
@@ -188,10 +195,21 @@ namespace pbl_bizLibEcm_blb.classes.documents
 							subMetaObjects.Add(foldersSubMetaObject);
 				}
 
-				folder = folder.SuperFolder;
+				folder = folder.Parent;
 			}
 
 			return subMetaObjects;
+		}
+
+		/// <summary>
+		/// Links the document to aMetaObject and takes its title for aVariantId.
+		/// </summary>
+		public void UpdateMetaObject(MetaObject aMetaObject, string aVariantId = "*")
+		{
+			MetaObject = aMetaObject;
+
+			if (aMetaObject != null)
+				Title.AddValue(aVariantId, aMetaObject.GetTitleLabel(aVariantId, "*"));
 		}
 
 		// events

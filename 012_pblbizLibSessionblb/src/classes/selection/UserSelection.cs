@@ -32,6 +32,9 @@ namespace pbl_bizLibSession_blb.classes.selection
         private ObjectDetail myIdDetail = new ObjectDetail ();
         private object mySelectedObject;
         private InformationPersistenceLevel myPersistenceLevel;
+        public UserSelection ()
+            {
+            }
         public UserSelection (string aKeyName)
             {
             myKeyName = aKeyName;

@@ -3,7 +3,7 @@ using raldelio.business.universe;
 using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.serialization;
-using raldelio.system.assemblies;
+using raldelio.system.assembly;
 using raldelio.system.tracking;
 using System;
 using System.Collections.Generic;
@@ -27,12 +27,13 @@ namespace pbl_bizLibSession_blb.classes.selection
 
         [XmlArrayItemAttribute("selectedObject")]
         [XmlArrayAttribute("selectedObjects")]
-        private List<UserSelection> SelectedObjects 
+        public UserSelection[] SelectedObjects 
         {
-            // Only persistent selections are exposed here. The getter returns a new list, so
-            // changes to it do not reach the statement, while the setter replaces the whole list.
-            get { return myObjectSelections.Where(UserSelection => UserSelection.PersistenceLevel == InformationPersistenceLevel.Persistent).ToList(); }
-            set { myObjectSelections = value; }
+            // Only persistent selections are exposed here. The getter returns a new array, so
+            // changes to it do not reach the statement, while the setter (which loading an .aus
+            // file goes through) replaces the whole list.
+            get { return myObjectSelections.Where(UserSelection => UserSelection.PersistenceLevel == InformationPersistenceLevel.Persistent).ToArray(); }
+            set { myObjectSelections = new List<UserSelection>(value); }
         }
         #endregion
 

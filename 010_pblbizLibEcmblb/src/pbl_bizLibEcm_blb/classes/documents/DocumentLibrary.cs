@@ -13,6 +13,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
     using System.Collections.ObjectModel;
     using System.ComponentModel;
 
+    using raldelio.business.entities;
     using raldelio.data.objects;
     using raldelio.system.tracking;
     using raldelio.data.serialization;
@@ -63,7 +64,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
         #endregion Properties
         
         #region Constructors
-        public DocumentLibrary() : base("Library_", null)  {
+        public DocumentLibrary() : base("Library_", BasicBusinessEntity.DocumentLibrary)  {
             this.Name = "MyLibrary";
             this.Title.SetValue("My library");
             this.Description.SetValue("View and organize documents and folders.");
@@ -211,7 +212,8 @@ namespace pbl_bizLibEcm_blb.classes.documents {
 
             // Do not destroy Root folder.
             if (aDocumentFolder.Parent != null) {
-                return aDocumentFolder.Parent.RemoveSubFolder(aDocumentFolder);
+                if (!aDocumentFolder.Parent.RemoveSubFolder(aDocumentFolder))
+                    return false;
             }
 
             if (aIsMustBeSaved == true)
@@ -321,10 +323,10 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             if ((aDestinationDocumentFolder == aDocumentFolder) || (aDestinationDocumentFolder.IsDescendantOf(aDocumentFolder)))
                 return false;
 
-            // If the destination already holds this folder's MetaObject among its sub-groups, the
-            // move counts as done and nothing changes.
-            if (aDestinationDocumentFolder.GetSubMetaObjectGroups().Contains(aDocumentFolder.MetaObject))
-                return true;
+            // A destination whose meta schema does not allow this folder's MetaObject among its
+            // sub-groups refuses the move.
+            if (!aDestinationDocumentFolder.GetSubMetaObjectGroups().Contains(aDocumentFolder.MetaObject))
+                return false;
 
             if (aDocumentFolder.Parent != null)
                 aDocumentFolder.Parent.RemoveSubFolder(aDocumentFolder);
@@ -396,9 +398,6 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             this.Save();
         }
 
-        /// <summary>
-        /// The new document is added to the folder without setting its Folder property here.
-        /// </summary>
         public Document CreateDocument(DocumentFolder aDocumentFolder, MetaObject aMetaObject = null, String aVariantId = "*", bool aIsMustBeSaved = true) {
             if (aDocumentFolder == null)
                 return null;
@@ -408,6 +407,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             lDocument.Name = lDocument.Name.Replace("Attribute", "Document");
             lDocument.UpdateMetaObject(aMetaObject, aVariantId);
             
+            lDocument.Folder = aDocumentFolder;
             aDocumentFolder.Documents.Add(lDocument);
 
             if (aIsMustBeSaved == true)
@@ -421,8 +421,10 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             if ((aDocument == null) || (aDocument.Folder != null))
                 return;
 
-            if (aDocumentFolder != null)
+            if (aDocumentFolder != null) {
+                aDocument.Folder = aDocumentFolder;
                 aDocumentFolder.Documents.Add(aDocument);
+            }
             else
                 this.CopyDocumentToDocumentFolder(aDocument, aDocumentFolder, false);
 
@@ -518,7 +520,8 @@ namespace pbl_bizLibEcm_blb.classes.documents {
         }
 
         /// <summary>
-        /// The clone is not placed in any folder here; DuplicateDocuments adds it to the parent.
+        /// The clone points at the parent but is not placed in it here; DuplicateDocuments adds it
+        /// to the parent.
         /// </summary>
         public Document DuplicateDocument(Document aDocument, DocumentFolder aParentDocumentFolder, bool aIsMustBeSaved = true) {
             if (aDocument == null)
@@ -526,6 +529,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
 
             Document lDocument = aDocument.Clone();
             lDocument.Name = "Copy_" + aDocument.Name;
+            lDocument.Folder = aParentDocumentFolder;
 
             if (aIsMustBeSaved == true)
                 this.Save();
@@ -547,11 +551,12 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             if ((aDocument == null) || (aSourceDocumentFolder == null) || (aDestinationDocumentFolder == null))
                 return false;
 
-            // A destination that already holds the document's MetaObject refuses the move and
-            // returns false.
-            if (aDestinationDocumentFolder.GetSubMetaObjects().Contains(aDocument.MetaObject))
+            // A destination whose meta schema does not allow the document's MetaObject refuses the
+            // move and returns false.
+            if (!aDestinationDocumentFolder.GetSubMetaObjects().Contains(aDocument.MetaObject))
                 return false;
 
+            aSourceDocumentFolder.Documents.Remove(aDocument);
             aDocument.Folder = aDestinationDocumentFolder;
             // The Contains check keeps a repeated move from listing the same document twice.
             if (!aDestinationDocumentFolder.Documents.Contains(aDocument))
@@ -629,84 +634,82 @@ namespace pbl_bizLibEcm_blb.classes.documents {
         /// success, later saves go to that path.
         /// </summary>
         public bool Save(String aFilePath = null) {
-            if (myFileSystemWatcher != null) {
-                // The watcher's current state is saved here and restored below, so the library's
-                // own write does not raise change events and the caller's setting survives.
-                bool lIsRecusiveValue = myFileSystemWatcher.EnableRaisingEvents;
+            // The watcher's current state is saved here and restored below, so the library's
+            // own write does not raise change events and the caller's setting survives.
+            bool lIsRecusiveValue = (myFileSystemWatcher != null) && myFileSystemWatcher.EnableRaisingEvents;
+            if (myFileSystemWatcher != null)
                 myFileSystemWatcher.EnableRaisingEvents = false;
 
-                Boolean lReturn = false;
+            Boolean lReturn = false;
 
-                if (aFilePath == null) 
-                    aFilePath = FilePath;
+            if (aFilePath == null) 
+                aFilePath = FilePath;
 
-                if (!RepositoryConnectionManager_FileLocal.WaitForFile(aFilePath, 2)) {
-                    // For example, "C:\lib\data.xml" gives the backup "C:\lib\data_bkp.dlb".
-                    String lFilePath_Bkp = Path.GetDirectoryName(aFilePath) + "\\" + Path.GetFileNameWithoutExtension(aFilePath) + "_bkp.dlb";
+            if (!RepositoryConnectionManager_FileLocal.WaitForFile(aFilePath, 2)) {
+                // For example, "C:\lib\data.xml" gives the backup "C:\lib\data_bkp.dlb".
+                String lFilePath_Bkp = Path.GetDirectoryName(aFilePath) + "\\" + Path.GetFileNameWithoutExtension(aFilePath) + "_bkp.dlb";
 
-                    StreamWriter writer = null;
-                    try {
-                        // A leftover backup is removed first, because File.Copy without overwrite
-                        // throws when the target exists.
-                        RepositoryConnectionManager_FileLocal.DeleteFile(lFilePath_Bkp);
-                        if (File.Exists(aFilePath))
-                            File.Copy(aFilePath, lFilePath_Bkp);
+                StreamWriter writer = null;
+                try {
+                    // A leftover backup is removed first, because File.Copy without overwrite
+                    // throws when the target exists.
+                    RepositoryConnectionManager_FileLocal.DeleteFile(lFilePath_Bkp);
+                    if (File.Exists(aFilePath))
+                        File.Copy(aFilePath, lFilePath_Bkp);
 
-                        // The folder is created first, so StreamWriter does not throw
-                        // DirectoryNotFoundException for a new location.
-                        if (!System.IO.Directory.Exists(Path.GetDirectoryName(aFilePath)))
-                            Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
+                    // The folder is created first, so StreamWriter does not throw
+                    // DirectoryNotFoundException for a new location.
+                    if (!System.IO.Directory.Exists(Path.GetDirectoryName(aFilePath)))
+                        Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
 
-                        // The serializer is built for the runtime type, so a subclass writes its
-                        // own members too.
-                        XmlSerializer serializer = new XmlSerializer(this.GetType());
-                        // Passing false truncates any existing file instead of appending to it.
-                        writer = new StreamWriter(aFilePath, false, Encoding.UTF8);
+                    // The serializer is built for the runtime type, so a subclass writes its
+                    // own members too.
+                    XmlSerializer serializer = new XmlSerializer(this.GetType());
+                    // Passing false truncates any existing file instead of appending to it.
+                    writer = new StreamWriter(aFilePath, false, Encoding.UTF8);
 
-                        serializer.Serialize(writer, this);
+                    serializer.Serialize(writer, this);
+                    writer.Close();
+
+                    // The backup is removed only after Close has flushed the new file
+                    // completely.
+                    RepositoryConnectionManager_FileLocal.DeleteFile(lFilePath_Bkp);
+
+                    this.FilePath = aFilePath;
+
+                    lReturn = true;
+                }
+                catch (Exception e) {
+                    String lMessage = e.ToString();
+
+                    lReturn = false;
+
+                    // The writer is closed first to release the file handle before the file is
+                    // deleted.
+                    if (writer != null)
                         writer.Close();
 
-                        // The backup is removed only after Close has flushed the new file
-                        // completely.
-                        RepositoryConnectionManager_FileLocal.DeleteFile(lFilePath_Bkp);
-
-                        this.FilePath = aFilePath;
-
-                        lReturn = true;
-                    }
-                    catch (Exception e) {
-                        String lMessage = e.ToString();
-
-                        lReturn = false;
-
-                        // The writer is closed first to release the file handle before the file is
-                        // deleted.
-                        if (writer != null)
-                            writer.Close();
-
-                        // The partly written file is removed and the backup is copied back. A
-                        // failed restore is ignored, and Save still returns false.
-                        RepositoryConnectionManager_FileLocal.DeleteFile(aFilePath);
-                        if ((!File.Exists(aFilePath)) && (File.Exists(lFilePath_Bkp))) {
-                            try {
-                                File.Copy(lFilePath_Bkp, aFilePath);
-                            } 
-                            catch { } 
-                        }
-                    }
-                    finally {
-                        // Calling Close again on a writer that is already closed has no effect.
-                        if (writer != null)
-                            writer.Close();
+                    // The partly written file is removed and the backup is copied back. A
+                    // failed restore is ignored, and Save still returns false.
+                    RepositoryConnectionManager_FileLocal.DeleteFile(aFilePath);
+                    if ((!File.Exists(aFilePath)) && (File.Exists(lFilePath_Bkp))) {
+                        try {
+                            File.Copy(lFilePath_Bkp, aFilePath);
+                        } 
+                        catch { } 
                     }
                 }
-
-                myFileSystemWatcher.EnableRaisingEvents = lIsRecusiveValue;
-
-                return lReturn;
+                finally {
+                    // Calling Close again on a writer that is already closed has no effect.
+                    if (writer != null)
+                        writer.Close();
+                }
             }
 
-            return false;
+            if (myFileSystemWatcher != null)
+                myFileSystemWatcher.EnableRaisingEvents = lIsRecusiveValue;
+
+            return lReturn;
         }
 
         /// <summary>
@@ -726,7 +729,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                 BinaryReader lBinaryReader = null;
                 MemoryStream lMemoryStream = null;
                 try {
-                    if (!aIsCheckXml) {
+                    if (aIsCheckXml) {
                         XDocument lXDocument;
                         // DTDs are refused and no external resources are resolved while the
                         // document is parsed.
@@ -765,7 +768,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                 catch (Exception e) {
                     // Any exception while parsing or deserializing is recorded in the log, and the
                     // method returns null.
-                    aLoadTaskLog.AddTaskException(e);
+                    aLoadTaskLog.AddTaskException(e, TaskResult.TaskResultCriticality.High, "");
                 }
                 finally {
                     if (reader != null) reader.Close();

@@ -245,6 +245,17 @@ namespace pbl_bizLibEcm_blb.classes.schema
         }
         
         /// <summary>
+        /// Links the item to aBusinessEntity and takes its title for aVariantId.
+        /// </summary>
+        public void UpdateBusinessEntity(BusinessEntity aBusinessEntity, String aVariantId = "*")
+        {
+            this.BusinessEntity = aBusinessEntity;
+            if ((aBusinessEntity != null)) {
+                this.Title.AddValue(aVariantId, aBusinessEntity.GetTitleLabel(aVariantId, "*"));
+            }
+        }
+        
+        /// <summary>
         /// Walks up the Group chain. It returns false for the item's own group only when that group
         /// is not aParentMetaObjectGroup and no ancestor matches, and it returns false for a root
         /// item.

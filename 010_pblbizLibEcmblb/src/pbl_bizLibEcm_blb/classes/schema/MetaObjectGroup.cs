@@ -13,7 +13,7 @@ namespace pbl_bizLibEcm_blb.classes.schema
     
     /// <summary>
     /// A schema item that holds sub-items. For XML, the children are serialized through
-    /// _SubMetaObjects, which is a copy made whenever SubMetaObjects is replaced.
+    /// _SubMetaObjects, a copy kept in step with SubMetaObjects.
     /// </summary>
     [XmlRootAttribute("metaObjectGroup", Namespace="http://www.w3.org/2001/dkm.xsd", IsNullable=false)]
     [XmlTypeAttribute("MetaObjectGroup", Namespace="http://www.w3.org/2001/dkm.xsd")]
@@ -27,14 +27,10 @@ namespace pbl_bizLibEcm_blb.classes.schema
         
         private bool myDoesAllowGenericSubObjects;
         
-        /// <summary>
-        /// The parameterless constructor allocates the child collection. The prefixed constructor
-        /// does not, so SubMetaObjects stays null there until it is assigned.
-        /// </summary>
         public MetaObjectGroup() : 
                 base("MetaObjectGroup_")
         {
-            this.mySubMetaObjects = new ObservableCollection<MetaObject>();
+            this.SubMetaObjects = new ObservableCollection<MetaObject>();
             this.myDoesAllowGenericSubGroups = true;
             this.myDoesAllowGenericSubObjects = true;
         }
@@ -48,6 +44,7 @@ namespace pbl_bizLibEcm_blb.classes.schema
             this.MinOccurences = 0;
             this.MaxOccurences = -1;
             this.ImageFileName = null;
+            this.SubMetaObjects = new ObservableCollection<MetaObject>();
         }
 
         private System.Collections.Generic.List<MetaObject> mySubMetaObjectList;
@@ -71,8 +68,9 @@ namespace pbl_bizLibEcm_blb.classes.schema
             set {
                 if ((this.mySubMetaObjects != value)) {
                     this.mySubMetaObjects = value;
-                    // This snapshot is what gets serialized. Adding to the collection in place
-                    // does not update it; only replacing the collection does.
+                    // This snapshot is what gets serialized; the handler keeps it in step with
+                    // changes made in place.
+                    this.mySubMetaObjects.CollectionChanged += this.SubMetaObjects_CollectionChanged;
                     this._SubMetaObjects = new System.Collections.Generic.List<MetaObject>(this.mySubMetaObjects);
                     this.RaizePropertyChanged("SubMetaObjects");
                 }
@@ -99,6 +97,13 @@ namespace pbl_bizLibEcm_blb.classes.schema
             }
         }
         
+        private void SubMetaObjects_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+        {
+            if ((sender == this.mySubMetaObjects)) {
+                this._SubMetaObjects = new System.Collections.Generic.List<MetaObject>(this.mySubMetaObjects);
+            }
+        }
+        
         public void AddSubMetaObject(MetaObject aMetaObject)
         {
             if ((aMetaObject == null)) {
@@ -109,7 +114,6 @@ namespace pbl_bizLibEcm_blb.classes.schema
                 return;
             }
             // Groups are sorted before objects, then by name, through the "A_" and "B_" prefixes.
-            // Replacing the collection also refreshes the serialized snapshot.
             this.SubMetaObjects = new ObservableCollection<MetaObject>(this.SubMetaObjects.OrderBy(lData => ((lData is MetaObjectGroup) ? "A_" : "B_") + lData.Name));
         }
         

@@ -92,7 +92,7 @@ namespace pbl_bizLibEcm_blb.classes.schema
 				result = aMetaObject.Clone(aParentMetaObjectGroup);
 			}
 
-			result.Name = "Copy_" + result.Name;
+			result.Name = "Copy_" + aMetaObject.Name;
 			return result;
 		}
 
