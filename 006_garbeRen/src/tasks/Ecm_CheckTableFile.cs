@@ -6,7 +6,6 @@ using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.@global;
-using pbl_bizLibBpm_blb.extensions;
 using raldelio.system.tracking;
 using raldelio.data.repository;
 using garbeRen.classes.documents.handlers;
@@ -87,8 +86,8 @@ namespace garbeRen.tasks
                     // The report is written to the output report path. MaximumLineNumber is passed
                     // through, and -1 is the default.
                     TableDocumentHandler.CheckReportSummary report = TableDocumentHandler.CheckDocument(myOutputReportFile.GetPath(), myInputFile, ref aTaskLog, myMaximumLineNumber);
-                    ObjectAttribute outputReportAttribute = aTaskLog.Task.GetOutputWithName("OutputReportFile");
-                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.Single)
+                    ObjectAttribute outputReportAttribute = GetOutputWithName("OutputReportFile");
+                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile)
                     {
                         // The output is tagged with the check report kind and linked to the file
                         // that was checked. This is done only when the output is declared as a

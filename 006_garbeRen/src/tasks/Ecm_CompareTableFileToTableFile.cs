@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using raldelio.system.tasks;
 using pbl_bizLibBpm_blb.classes.tasks.runtime;
 using raldelio.data.information;
@@ -6,11 +9,14 @@ using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.schema;
 using raldelio.data.@global;
-using pbl_bizLibBpm_blb.extensions;
 using raldelio.system.tracking;
 using raldelio.data.repository;
 using garbeRen.informationKinds.schemas;
 using garbeRen.classes.documents.handlers;
+using garbeRen.classes.crossReferences;
+using garbeRen.classes.crossReferences.algorithms;
+using garbeRen.classes.crossReferences.results;
+using garbeRen.classes.crossReferences.rules;
 using cor_bizLibStandard_blb.connectionKinds;
 
 
@@ -148,6 +154,138 @@ namespace garbeRen.tasks
             }
         }
 
+        /// <summary>
+        /// Scores every destination row against every source row with the rule set's similarity
+        /// rules (weighted mean of the marks, 0 to 100) and files each source row as found, to be
+        /// defined or not found by the rule set's thresholds; the result is saved as the report
+        /// that the comparison viewer reads.
+        /// </summary>
+        protected override void Process(ref TaskLog aTaskLog)
+        {
+            base.Process(ref aTaskLog);
+            if (mySourceFile == null || myDestinationFile == null || myCrossReferenceStatement == null || myOutputReportFile == null)
+            {
+                aTaskLog.Declare_ExecutionCompletionWithNothingDone();
+                return;
+            }
+            try
+            {
+                DataTable sourceTable = TableDocumentHandler.LoadDocumentDataTable(mySourceFile, ref aTaskLog, myMaximumLineNumber);
+                DataTable destinationTable = TableDocumentHandler.LoadDocumentDataTable(myDestinationFile, ref aTaskLog, myMaximumLineNumber);
+                if (sourceTable == null || destinationTable == null)
+                {
+                    aTaskLog.AddTaskError("Table file not readable.");
+                    aTaskLog.Declare_ExecutionStopByError();
+                    return;
+                }
+                CrossReferenceResult crossReferenceResult = new CrossReferenceResult()
+                {
+                    SourceShowedFields = myCrossReferenceStatement.SourceShowedFields,
+                    DestinationShowedFields = myCrossReferenceStatement.DestinationShowedFields
+                };
+                float globalWeight = myCrossReferenceStatement.GetGlobalSimilarityRuleWeight();
+                for (int sourceRowIndex = 0; sourceRowIndex < sourceTable.Rows.Count; sourceRowIndex++)
+                {
+                    DataRow sourceRow = sourceTable.Rows[sourceRowIndex];
+                    List<TableRowReference_Estimated> candidates = new List<TableRowReference_Estimated>();
+                    for (int destinationRowIndex = 0; destinationRowIndex < destinationTable.Rows.Count; destinationRowIndex++)
+                    {
+                        DataRow destinationRow = destinationTable.Rows[destinationRowIndex];
+                        float mark = 0;
+                        foreach (CrossReferenceSimilarityRule rule in myCrossReferenceStatement.SimilarityRules)
+                        {
+                            mark += (int)rule.Weight * Estimate(rule.Algorithm, GetCellValue(sourceRow, rule.SourceTableColumnReference), GetCellValue(destinationRow, rule.DestinationTableColumnReference), myCrossReferenceStatement.ComparisonLevel);
+                        }
+                        mark = globalWeight > 0 ? mark / globalWeight : 0;
+                        if (mark > 0)
+                        {
+                            TableRowReference_Estimated candidate = new TableRowReference_Estimated() { RowIndex = destinationRowIndex + 1, Mark = mark };
+                            candidate.RowShowedColumns = GetShowedColumns(destinationRow, myCrossReferenceStatement.DestinationShowedFields);
+                            candidates.Add(candidate);
+                        }
+                    }
+                    candidates = candidates.OrderByDescending(candidate => candidate.Mark).ToList();
+                    TableRowCrossReference crossReference = new TableRowCrossReference()
+                    {
+                        SourceTableRowReference = new TableRowReference_Showed() { RowIndex = sourceRowIndex + 1, RowShowedColumns = GetShowedColumns(sourceRow, myCrossReferenceStatement.SourceShowedFields) },
+                        DestinationTableRowReferences = candidates
+                    };
+                    // Found: the best mark reaches the found threshold and beats the runner-up by
+                    // the best-found ratio; it is then the only destination kept.
+                    if (candidates.Count > 0 && candidates[0].Mark >= myCrossReferenceStatement.FoundItemThreshold * 100 && (candidates.Count == 1 || candidates[0].Mark >= myCrossReferenceStatement.BestFoundItemRatio * candidates[1].Mark))
+                    {
+                        crossReference.DestinationTableRowReferences = candidates.GetRange(0, 1);
+                        crossReferenceResult.FoundCrossReferences.Add(crossReference);
+                    }
+                    else if (candidates.Count > 0 && candidates[0].Mark >= myCrossReferenceStatement.ToBeDefinedItemThreshold * 100)
+                    {
+                        crossReferenceResult.ToBeDefinedCrossReferences.Add(crossReference);
+                    }
+                    else
+                    {
+                        crossReferenceResult.NotFoundCrossReferences.Add(crossReference);
+                    }
+                    this.CurrentIndex = (sourceRowIndex + 1) * 100 / sourceTable.Rows.Count;
+                    aTaskLog.SetExecutionProgressIndex(this.CurrentIndex);
+                }
+                if (!crossReferenceResult.SaveXml(myOutputReportFile.GetPath()))
+                {
+                    aTaskLog.AddTaskError("Comparison report not saved: '" + myOutputReportFile.GetPath() + "'.");
+                    aTaskLog.Declare_ExecutionStopByError();
+                    return;
+                }
+                // The output is linked to both compared files, which the comparison viewer
+                // requires before it reads the report.
+                ObjectAttribute outputReportAttribute = GetOutputWithName("OutputReportFile");
+                if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile)
+                {
+                    outputReportAttribute.InformationKindUniqueName = "ECM_Generic$Report_CompareTextTable";
+                    outputReportAttribute.PropertyStatement.AddAttribute("sourceFile", mySourceFile, ObjectAttributeValueType.Object);
+                    outputReportAttribute.PropertyStatement.AddAttribute("destinationFile", myDestinationFile, ObjectAttributeValueType.Object);
+                }
+                aTaskLog.Declare_ExecutionCompletion();
+            }
+            catch (Exception ex)
+            {
+                aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
+                aTaskLog.Declare_ExecutionStopByException();
+            }
+        }
 
+        private static float Estimate(CrossReferenceAlgorithm aAlgorithm, string aSourceString, string aDestinationString, int aComparisonLevel)
+        {
+            switch (aAlgorithm)
+            {
+                case CrossReferenceAlgorithm.Exactitude:
+                    return CrossReferenceHelper_Exactitude.Estimate(aSourceString, aDestinationString, aComparisonLevel);
+                case CrossReferenceAlgorithm.Dice:
+                    return CrossReferenceHelper_WordMatching.Estimate(aSourceString, aDestinationString, aComparisonLevel);
+                default:
+                    return CrossReferenceHelper_GlobalSimilarity.Estimate(aSourceString, aDestinationString, aComparisonLevel);
+            }
+        }
+
+        private static string GetCellValue(DataRow aRow, TableColumnReference aColumnReference)
+        {
+            if (aColumnReference == null)
+            {
+                return null;
+            }
+            if (aColumnReference.GetKind() == TableColumnReference.TableColumnReferenceKind.Name)
+            {
+                return aRow.Table.Columns.Contains(aColumnReference.ColumnName) ? aRow[aColumnReference.ColumnName].ToString() : null;
+            }
+            return aColumnReference.ColumnIndex < aRow.Table.Columns.Count ? aRow[aColumnReference.ColumnIndex].ToString() : null;
+        }
+
+        private static List<TableColumnReference_Valued> GetShowedColumns(DataRow aRow, List<TableColumnReference> someShowedFields)
+        {
+            List<TableColumnReference_Valued> showedColumns = new List<TableColumnReference_Valued>();
+            foreach (TableColumnReference showedField in someShowedFields)
+            {
+                showedColumns.Add(new TableColumnReference_Valued(showedField.ColumnName, GetCellValue(aRow, showedField)) { ColumnIndex = showedField.ColumnIndex });
+            }
+            return showedColumns;
+        }
     }
 }

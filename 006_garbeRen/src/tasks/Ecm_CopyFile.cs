@@ -6,9 +6,7 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Data;
 using System.Data.Common;
-using raldelio.db.connection.manager;
 using raldelio.system.tasks;
-using raldelio.data.expression;
 using raldelio.data.objects;
 using raldelio.data.@global;
 using raldelio.data.repository;
@@ -16,10 +14,6 @@ using raldelio.data.information;
 using raldelio.data.connections;
 using raldelio.system.tracking;
 using pbl_bizLibBpm_blb.classes.tasks.runtime;
-using pbl_bizLibBpm_blb.extensions;
-using pbl_bizLibBpm_blb.global;
-using raldelio.@internal.corTypes;
-using pbl_bizLibEcm_blb.classes.documents.handlers;
 using cor_bizLibStandard_blb.connectionKinds;
 
 
@@ -150,6 +144,11 @@ namespace garbeRen.tasks
                 int fileIndex = 0;
                 foreach (string sourceFilePath in RepositoryConnectionManager.GetFilePaths(mySourceFile))
                 {
+                    // MaximumFileNumber (-1: no limit) caps the number of files taken.
+                    if (myMaximumFileNumber > -1 && fileIndex >= myMaximumFileNumber)
+                    {
+                        break;
+                    }
                     try
                     {
                         // The index starts at 1 and also counts files whose naming step throws.
@@ -266,8 +265,8 @@ namespace garbeRen.tasks
                 if (outputReport != null)
                 {
                     outputReport.SaveXml();
-                    ObjectAttribute outputReportAttribute = aTaskLog.Task.GetOutputWithName("OutputReportFile");
-                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierObjectKind.Single)
+                    ObjectAttribute outputReportAttribute = GetOutputWithName("OutputReportFile");
+                    if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile)
                     {
                         RepositoryFile outputReportFile = new RepositoryFile();
                         outputReportFile.RelativePath = aTaskLog.LogFolderPath;

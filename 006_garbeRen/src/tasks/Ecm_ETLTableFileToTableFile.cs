@@ -7,7 +7,6 @@ using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.@global;
-using pbl_bizLibBpm_blb.extensions;
 using raldelio.system.tracking;
 using raldelio.data.repository;
 using garbeRen.informationKinds.schemas;
@@ -187,12 +186,14 @@ namespace garbeRen.tasks
                         this.CurrentIndex += internalProgressIndexStep/2;
                         aTaskLog.SetExecutionProgressIndex(this.CurrentIndex);
                     }
+                    aTaskLog.Declare_ExecutionCompletion();
                 }
                 catch (Exception ex)
                 {
                     // Only errors outside the per-file loop, such as listing input paths, reach
-                    // here. Completion is not declared in either case.
+                    // here.
                     aTaskLog.AddTaskException(ex, TaskResult.TaskResultCriticality.High, "");
+                    aTaskLog.Declare_ExecutionStopByException();
                 }
             }
         }

@@ -408,8 +408,9 @@ namespace garbeRen.informationKinds.schemas
                 return null;
             }
             ObjectAttribute lResult = null;
-            BaseObject lVariant = GetVariantWithId(aVariantId);
-            // An unknown variant id yields null even when a field carries the label.
+            // Variants are keyed by name, which titles use as their label keys.
+            BaseObject lVariant = GetVariantWithName(aVariantId);
+            // An unknown variant yields null even when a field carries the label.
             if (lVariant != null)
             {
                 foreach (ObjectAttribute dataField in myDetail.Attributes)
@@ -514,7 +515,7 @@ namespace garbeRen.informationKinds.schemas
                 {
                     Alias = "#ROWINDEX",
                     Value = new DataExpression() { Literal = "CASE WHEN ISNUMERIC([" + lEscapedLabel + "]) THEN 1 ELSE 0 END AS [" + lEscapedLabel + "]" },
-                    ValueType = ObjectAttributeValueType.Integer
+                    ValueType = DbField.DbFieldValueTypeKind.Integer
                 });
                 lResult.Add(lQuery);
             }
@@ -599,7 +600,7 @@ namespace garbeRen.informationKinds.schemas
 
             if (lTextTableFile is null)
             {
-                lResult.AddTaskError("File missing.", TaskResult.TaskResultCriticality.VeryHigh);
+                lResult.AddTaskError("File missing.", TaskResult.TaskResultCriticality.VeryHigh, "", "");
                 // Returns before the field list is touched, so a missing file leaves the existing
                 // fields untouched.
                 return lResult;

@@ -4,8 +4,6 @@ using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.schema;
-using raldelio.data.text;
-using raldelio.data.text.markups;
 using System.Xml.Serialization;
 
 namespace garbeRen.informationKinds.schemas {

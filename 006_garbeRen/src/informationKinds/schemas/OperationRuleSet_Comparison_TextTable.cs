@@ -7,27 +7,16 @@ using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.schema;
-using raldelio.data.text;
-using raldelio.data.text.markups;
 using cor_bizLibDatabase_blb.connectionKinds;
 using garbeRen.classes.crossReferences;
 using garbeRen.classes.crossReferences.algorithms;
 using garbeRen.classes.crossReferences.rules;
 using System.Xml.Serialization;
 using raldelio.data;
-using raldelio.programStates.messages;
-using raldelio.programStates.references;
-using raldelio.programStates.wordings;
 using raldelio.data.database;
 using raldelio.system.script;
 using raldelio.system.tracking;
 using System;
-using raldelio.language;
-using cor_bizLibEcm_blb.informationKinds.documents;
-using cor_bizLibDatabase_blb.connectionKinds.dynamic;
-using cor_bizLibDatabase_blb.instructions;
-using raldelio.environment;
-using raldelio.programStates.states;
 
 namespace garbeRen.informationKinds.schemas {
   [Serializable()]

@@ -6,28 +6,17 @@ using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.schema;
-using raldelio.data.text;
-using raldelio.data.text.markups;
 using cor_bizLibDatabase_blb.connectionKinds;
 using garbeRen.classes.crossReferences;
 using garbeRen.classes.crossReferences.rules;
 using System.Xml.Serialization;
 using raldelio.data;
-using raldelio.programStates.messages;
-using raldelio.programStates.references;
-using raldelio.programStates.wordings;
 using raldelio.data.database;
 using raldelio.system.script;
 using raldelio.system.tracking;
 using System;
-using raldelio.language;
-using cor_bizLibEcm_blb.informationKinds.documents;
-using cor_bizLibDatabase_blb.connectionKinds.dynamic;
 using System.Collections;
 using System.Data;
-using cor_bizLibDatabase_blb.instructions;
-using raldelio.environment;
-using raldelio.programStates.states;
 
 namespace garbeRen.informationKinds.schemas
 {
@@ -116,7 +105,7 @@ namespace garbeRen.informationKinds.schemas
         aOutputSchemaDataFields.AddAttribute(anAttribute);
       }
       
-      return this.MappingStatement.Repair(new List<ObjectDetail>() { aOutputSchemaDataFields }, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification }, null, null);
+      return this.MappingStatement.Repair(aOutputSchemaDataFields, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Identification }, null, null);
     }
     
     /// <summary>
@@ -143,7 +132,7 @@ namespace garbeRen.informationKinds.schemas
         aOutputSchemaDataFields.AddAttribute(anAttribute);
       }
 
-      this.MappingStatement.Update(new List<ObjectDetail>() { aOutputSchemaDataFields }, null, null, null);
+      this.MappingStatement.Update(aOutputSchemaDataFields, null, null);
     }
     
     public void UpdateInputSchemas(List<DocumentSchema_TextTable> someInputSchemas)

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 
+using raldelio.data.information;
 using raldelio.data.settings;
 using raldelio.data.strings;
 using raldelio.system.tracking;
@@ -34,6 +35,14 @@ namespace garbeRen.informationKinds.settings
         public bool HasHeader { get; set; }
 
         /// <summary>
+        /// The Excel settings of the carrier's configuration, or null when it has none.
+        /// </summary>
+        public static FormatSettings_File_Excel FromInformationCarrier(InformationCarrier aInformationCarrier)
+        {
+            return aInformationCarrier.Configuration == null ? null : aInformationCarrier.Configuration.GetSettingsObject() as FormatSettings_File_Excel;
+        }
+
+        /// <summary>
         /// Version and sheet name must be non-empty. Each missing value adds one MAJOR error, and
         /// an empty log means valid.
         /// </summary>
@@ -43,11 +52,11 @@ namespace garbeRen.informationKinds.settings
             TaskResult taskResult;
             if (string.IsNullOrEmpty(Version))
             {
-                taskResult = taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(SheetName))
             {
-                taskResult = taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             return taskLog;
         }

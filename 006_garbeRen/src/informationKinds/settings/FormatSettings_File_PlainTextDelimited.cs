@@ -57,15 +57,15 @@ namespace garbeRen.informationKinds.settings
             TaskResult taskResult;
             if (string.IsNullOrEmpty(Encoding))
             {
-                taskResult = taskLog.AddTaskError("Encoding missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Encoding missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(FieldDelimiter))
             {
-                taskResult = taskLog.AddTaskError("Field delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Field delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(TextDelimiter))
             {
-                taskResult = taskLog.AddTaskError("Text delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl");
+                taskResult = taskLog.AddTaskError("Text delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
 
             return taskLog;

@@ -9,7 +9,6 @@ using raldelio.data.objects;
 
 using raldelio.system.tracking;
 
-using raldelio.data.definition.locations;
 
 namespace garbeRen.classes.documents.handlers
 {

@@ -5,7 +5,7 @@ using raldelio.data.objects;
 using raldelio.data.repository;
 using raldelio.system.script;
 using raldelio.system.tracking;
-using Excel;
+using ExcelDataReader;
 using garbeRen.informationKinds.schemas;
 using garbeRen.informationKinds.settings;
 
@@ -156,17 +156,9 @@ namespace garbeRen.classes.documents.handlers
         {
           return -1;
         }
-        // AsDataSet loads the whole workbook, so each call to this property reads all rows again.
-        // HasRows caches the result in myRowCount for that reason.
-        DataSet dataSet = myReader.AsDataSet();
-        if (dataSet == null)
-        {
-          return -1;
-        }
-        // The count is taken from the first table of the workbook, whatever myFormatSheetName
-        // says. With a header, one row is subtracted. Example: 1 header plus 20 data rows gives
-        // 20.
-        return dataSet.Tables[0].Rows.Count - (myFormatHasHeader ? 1 : 0);
+        // The count is taken from the current sheet, the one named by myFormatSheetName. With a
+        // header, one row is subtracted. Example: 1 header plus 20 data rows gives 20.
+        return myReader.RowCount - (myFormatHasHeader ? 1 : 0);
       }
     }
 
@@ -222,12 +214,13 @@ namespace garbeRen.classes.documents.handlers
         // is able to identify?
         if (myReader != null)
         {
-          // RecordsAffected calls AsDataSet on the reader before IsFirstRowAsColumnNames is set,
-          // so the row count here does not depend on that flag. The header row is subtracted
-          // inside RecordsAffected instead.
+          // The reader starts on the first sheet: it moves on to the configured one (ignoring
+          // case), whose rows are then counted. The header row is subtracted inside
+          // RecordsAffected and skipped by Read.
+          while (string.Compare(myReader.Name, myFormatSheetName, true) != 0 && myReader.NextResult())
+          {
+          }
           myRowIndexMax = RecordsAffected;
-          // header existing
-          myReader.IsFirstRowAsColumnNames = myFormatHasHeader;
         }
         #endregion
       }
@@ -391,13 +384,13 @@ namespace garbeRen.classes.documents.handlers
       {
         myReader.Read();
       }
-      if (myRowIndexMax > -1 && myRowIndex > myRowIndexMax)
+      if (myRowIndexMax > -1 && myRowIndex >= myRowIndexMax)
       {
         return false;
       }
       // The return value of the underlying Read is ignored, so the end of the sheet is detected
-      // only by the myRowIndexMax check above. When myRowIndexMax is -1 this method keeps
-      // returning true.
+      // only by the myRowIndexMax check above, which the constructor sets to the sheet's data row
+      // count.
       myReader.Read();
       myRowIndex++;
       return true;

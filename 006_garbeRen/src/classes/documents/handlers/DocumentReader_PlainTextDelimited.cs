@@ -486,7 +486,7 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// A name lookup uses the schema Index as a list position in myFields. The header and
+        /// A name lookup turns the schema Index into a list position in myFields. The header and
         /// generated columns start at 1, while myFields starts at 0.
         /// </summary>
         public override object this[string aName] 
@@ -496,9 +496,9 @@ namespace garbeRen.classes.documents.handlers
                 if (myDocumentSchema != null)
                 {
                     ObjectAttribute field = myDocumentSchema.GetDataFieldWithName(aName);
-                    if (field != null && (field.Index >= 0) && (field.Index < myFields.Count))
+                    if (field != null && (field.Index >= 1) && (field.Index <= myFields.Count))
                     {
-                        return myFields[field.Index];
+                        return myFields[field.Index - 1];
                     }
                 }
                 return null;

@@ -31,6 +31,18 @@ namespace garbeRen.classes.documents.handlers
                         // Unicode here is UTF-16 little-endian.
                         vEncoding = System.Text.Encoding.Unicode;
                         break;
+                    case "bigendianunicode":
+                        vEncoding = System.Text.Encoding.BigEndianUnicode;
+                        break;
+                    case "utf7":
+                        vEncoding = System.Text.Encoding.UTF7;
+                        break;
+                    case "utf32":
+                        vEncoding = System.Text.Encoding.UTF32;
+                        break;
+                    case "ansi":
+                        vEncoding = System.Text.Encoding.Default;
+                        break;
                 }
             }
             return vEncoding;

@@ -11,10 +11,7 @@ using System.Xml.XPath;
 using raldelio.data.configuration;
 using raldelio.data.objects;
 using raldelio.data.repository;
-using raldelio.data.setup;
-using raldelio.data.storage;
 using raldelio.system.tracking;
-using cor_bizLibStandard_blb.utilities;
 using garbeRen.informationKinds.schemas;
 
 namespace garbeRen.classes.documents.handlers

@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.IO;
 
-using Excel;
+using ExcelDataReader;
 using ClosedXML.Excel;
 
 using cor_bizLibDatabase_blb;
@@ -173,8 +173,9 @@ namespace garbeRen.classes.documents.handlers
                                         else
                                         {
                                             // The title label is picked by the schema variant id;
-                                            // "*" is used when no document object detail is given.
-                                            string lSchemaAttributeTitle = lSchemaAttribute.Title.GetLabel(lSchemaVariantId);
+                                            // "*" is used when no document object detail is given
+                                            // or the title has no label for that variant.
+                                            string lSchemaAttributeTitle = lSchemaAttribute.Title.GetLabel(lSchemaVariantId, "*");
 
                                             if(lWorksheet_Excel != null)
                                                 lWorksheet_Excel.Cell(lExcelTableLineIndex, lExcelTableColumnIndex).Value = ( lSchemaAttributeTitle != null ? lSchemaAttributeTitle : "");
@@ -406,13 +407,12 @@ namespace garbeRen.classes.documents.handlers
                                 IExcelDataReader lExcelReader = ExcelReaderFactory.CreateBinaryReader(lStream);
                                 if (lExcelReader != null)
                                 {
-                                    // Each DataTable produced by AsDataSet corresponds to one
-                                    // sheet, and its TableName is the sheet name.
-                                    DataSet lResult = lExcelReader.AsDataSet();
-                                    foreach (DataTable ldatatable in lResult.Tables)
+                                    // Each result of the reader is one sheet, and its Name is
+                                    // the sheet name.
+                                    do
                                     {
-                                        result.Add(ldatatable.TableName);
-                                    }
+                                        result.Add(lExcelReader.Name);
+                                    } while (lExcelReader.NextResult());
                                 }
                             }
                             catch
@@ -504,27 +504,26 @@ namespace garbeRen.classes.documents.handlers
                                 IExcelDataReader lExcelReader = ExcelReaderFactory.CreateBinaryReader(lStream);
                                 if (lExcelReader != null)
                                 {
-                                    DataSet lResult = lExcelReader.AsDataSet();
-                                    foreach (DataTable lDataTable in lResult.Tables)
+                                    do
                                     {
                                         // The sheet is matched by name ignoring case, and only the
-                                        // first matching table is read.
-                                        if (lDataTable.TableName.ToLower() == lSheetName.ToLower())
+                                        // first matching sheet is read.
+                                        if (lExcelReader.Name.ToLower() == lSheetName.ToLower())
                                         {
-                                            if (lDataTable.Rows.Count <= 0)
+                                            if (!lExcelReader.Read())
                                                 break;
                                             else
                                             {
-                                                foreach (DataColumn lDataColumn in lDataTable.Columns)
+                                                for (int lColumn = 0; lColumn < lExcelReader.FieldCount; lColumn++)
                                                 {
-                                                    // Row 0 of the table is taken as the header row, one
+                                                    // The first row of the sheet is taken as the header row, one
                                                     // name per column.
-                                                    result.Add(lDataTable.Rows[0][lDataColumn].ToString());
+                                                    result.Add(Convert.ToString(lExcelReader.GetValue(lColumn)));
                                                 }
                                                 break;
                                             }
                                         }
-                                    }
+                                    } while (lExcelReader.NextResult());
                                 }
                             }
                             catch

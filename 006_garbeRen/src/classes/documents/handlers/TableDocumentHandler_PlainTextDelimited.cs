@@ -15,15 +15,7 @@ using raldelio.data.repository;
 using raldelio.data.information;
 using raldelio.data.configuration;
 using raldelio.data.objects;
-using raldelio.data.definition;
-using raldelio.data.definition.attributes;
-using raldelio.data.definition.placeholders;
-using raldelio.data.definition.elements;
-using raldelio.data.definition.locations;
 
-using garbeRen.informationKinds.references.repository;
-using garbeRen.informationKinds.references.definition;
-using garbeRen.informationKinds.references;
 
 using garbeRen.informationKinds.settings;
 
@@ -122,7 +114,7 @@ namespace garbeRen.classes.documents.handlers
 
                     // Without an object detail every title label is read with the filter "*".
                     // Otherwise the filter is the detail's schemaVariantId value, which can select
-                    // a variant label.
+                    // a variant label; a title without that variant gives its "*" label.
                     string attributeFilter = "*";
                     if (aDocumentObjectDetail != null)
                     {
@@ -155,7 +147,7 @@ namespace garbeRen.classes.documents.handlers
                                             line = line + fieldDelimiter;
                                         }
                                         line = line + textDelimiter;
-                                        string attributeValue = attribute.Title.GetLabel(attributeFilter, null);
+                                        string attributeValue = attribute.Title.GetLabel(attributeFilter, "*");
                                         // Embedded text delimiters are doubled, so with a double
                                         // quote as delimiter, a"b is written as "a""b".
                                         attributeValue = attributeValue.Replace(textDelimiter, textDelimiter + textDelimiter);
@@ -239,10 +231,9 @@ namespace garbeRen.classes.documents.handlers
                                 StreamWriter streamWriter = null;
                                 try
                                 {
-                                    // Opens with append false, which truncates the file. When
-                                    // called after CreateDocument, this overwrites the header just
-                                    // written, so the result holds only the data rows.
-                                    streamWriter = new StreamWriter(aRepositoryFile.GetPath(), false, textEncoding);
+                                    // Opens in append mode, so when called after CreateDocument
+                                    // the rows follow the header just written.
+                                    streamWriter = new StreamWriter(aRepositoryFile.GetPath(), true, textEncoding);
                                     while (aDbDataReader.Read())
                                     {
                                         string line = "";
