@@ -9,6 +9,8 @@ using raldelio.business.dictionaries;
 using raldelio.business.entities;
 using raldelio.business.libraries;
 using raldelio.business.universe;
+using raldelio.data.connections;
+using raldelio.data.information;
 using raldelio.system.script;
 using raldelio.system.tracking;
 
@@ -170,12 +172,40 @@ namespace cor_runtime_wdl.business.universe
                         myBusinessTasks.Add(lTask);
                     }
                 }
+                // Unique and library names are not written to the dictionaries: they are restored
+                // here, "<library>$<kind>" and "<library>$<kind>$<format>".
                 if (aInformationKinds != null)
+                {
+                    foreach (InformationKind lKind in aInformationKinds.InformationKinds)
+                    {
+                        lKind.BusinessLibraryName = Name;
+                        lKind.UniqueName = Name + "$" + lKind.Name;
+                        foreach (InformationFormat lFormat in lKind.Formats)
+                        {
+                            lFormat.BusinessLibraryName = Name;
+                            lFormat.UniqueName = lKind.UniqueName + "$" + lFormat.Name;
+                        }
+                    }
                     myInformationKinds.AddRange(aInformationKinds.InformationKinds);
+                }
                 if (aConnectionKinds != null)
+                {
+                    foreach (ConnectionKind lConnectionKind in aConnectionKinds.ConnectionKinds)
+                    {
+                        lConnectionKind.BusinessLibraryName = Name;
+                        lConnectionKind.UniqueName = Name + "$" + lConnectionKind.Name;
+                    }
                     myConnectionKinds.AddRange(aConnectionKinds.ConnectionKinds);
+                }
                 if (aMetrics != null)
+                {
+                    foreach (raldelio.business.metrics.BusinessMetrics lMetrics in aMetrics.BusinessMetrics)
+                    {
+                        lMetrics.BusinessLibraryName = Name;
+                        lMetrics.UniqueName = Name + "$" + lMetrics.Name;
+                    }
                     myBusinessMetrics.AddRange(aMetrics.BusinessMetrics);
+                }
                 if (aScripts != null)
                     AddScriptWords(aScripts.ScriptWords);
             }
