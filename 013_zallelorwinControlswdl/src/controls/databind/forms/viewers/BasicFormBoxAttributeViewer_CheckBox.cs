@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Resources;
 
-using raldelio.system.diagnostics;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 
 namespace zallelor_winControls_wdl.controls.databind.forms.viewers
@@ -13,7 +12,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
         : BasicFormBoxAttributeViewer
     {
         /// <summary>
-        /// Tick-box editor for one DataFormAttribute. Both constructors force the Normal edition
+        /// Tick-box editor for one DataFormAttribute. Both constructors force the Direct edition
         /// mode, whatever mode is passed in.
         /// </summary>
         CheckBox myCheckBox;
@@ -21,7 +20,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
         public BasicFormBoxAttributeViewer_CheckBox()
             : base()
         {
-            EditionMode = BasicFormBoxAttributeViewer_EditionMode.Normal;
+            EditionMode = BasicFormBoxAttributeViewer_EditionMode.Direct;
         }
 
         public BasicFormBoxAttributeViewer_CheckBox(DataFormAttribute aDataFormAttribute,
@@ -30,7 +29,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
             FormBoxAttributeViewer_ImageSourceSet aImageSet)
             : base(aDataFormAttribute, aIsReadOnly, aEditionMode, aImageSet)
         {
-            EditionMode = BasicFormBoxAttributeViewer_EditionMode.Normal;
+            EditionMode = BasicFormBoxAttributeViewer_EditionMode.Direct;
         }
 
         public override Control GetViewerControl()
@@ -42,17 +41,46 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 Margin = new Thickness(7, 5, 7, 7)
             };
 
-            // Because the mode is forced to Normal, both handlers are always attached, so ticking
+            // Because the mode is forced to Direct, both handlers are always attached, so ticking
             // and unticking are both saved at once.
-            if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Normal ||
-                EditionMode == BasicFormBoxAttributeViewer_EditionMode.Locked)
+            if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Direct ||
+                EditionMode == BasicFormBoxAttributeViewer_EditionMode.Edition)
                 myCheckBox.Checked += CheckBox_CheckedChanged;
 
-            if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Normal ||
-                EditionMode == BasicFormBoxAttributeViewer_EditionMode.Locked)
+            if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Direct ||
+                EditionMode == BasicFormBoxAttributeViewer_EditionMode.Edition)
                 myCheckBox.Unchecked += CheckBox_CheckedChanged;
 
             return myCheckBox;
+        }
+
+        public override void Refresh()
+        {
+            base.Refresh();
+
+            if (myCheckBox != null && myDataFormAttribute != null)
+            {
+                myCheckBox.Checked -= CheckBox_CheckedChanged;
+                myCheckBox.Unchecked -= CheckBox_CheckedChanged;
+
+                bool lIsChecked;
+                myCheckBox.IsChecked = bool.TryParse(myDataFormAttribute.GetValue(), out lIsChecked) && lIsChecked;
+                myCheckBox.IsEnabled = !myIsReadOnly;
+
+                myCheckBox.Checked += CheckBox_CheckedChanged;
+                myCheckBox.Unchecked += CheckBox_CheckedChanged;
+            }
+        }
+
+        /// <summary>
+        /// Stores the tick as "True" or "False" and saves it.
+        /// </summary>
+        void CheckBox_CheckedChanged(object sender, RoutedEventArgs e)
+        {
+            if (myDataFormAttribute != null)
+                myDataFormAttribute.SetValue(myCheckBox.IsChecked == true ? "True" : "False");
+
+            Button_Save_Click(sender, e);
         }
 
         public override void SetFocus()

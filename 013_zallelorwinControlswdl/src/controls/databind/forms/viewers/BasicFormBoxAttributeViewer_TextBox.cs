@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Resources;
 
-using raldelio.system.diagnostics;
 using raldelio.system.script;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.data.objects;
@@ -52,7 +51,10 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
 
             if (myDataFormAttribute != null)
             {
-                ((TextBox)myControl).TextChanged -= Control_ValueChanged;
+                if (myControl is TextBox)
+                    ((TextBox)myControl).TextChanged -= Control_ValueChanged;
+                else
+                    ((PasswordBox)myControl).PasswordChanged -= Control_ValueChanged;
 
                 myControl.ToolTip = string.IsNullOrEmpty(myDataFormAttribute.ComponentToolTip) ? null : myDataFormAttribute.ComponentToolTip;
 
@@ -65,15 +67,15 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
 
                     // For Date and Boolean fields a value equal to the default value is shown as
                     // the default text instead; saving maps that text back to the default value.
-                    if (myDataFormAttribute.ValueType == ValueType.Date ||
-                        myDataFormAttribute.ValueType == ValueType.Boolean)
+                    if (myDataFormAttribute.ValueType == ObjectAttributeValueType.Date ||
+                        myDataFormAttribute.ValueType == ObjectAttributeValueType.Boolean)
                     {
                         if (myDataFormAttribute.DefaultValue != null && lS == myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal))
                             lS = myDataFormAttribute.DefaultText.GetValue(DataExpressionKind.Literal);
                     }
                     else
                     {
-                        if (myDataFormAttribute.ValueType == ValueType.DateTime)
+                        if (myDataFormAttribute.ValueType == ObjectAttributeValueType.DateTime)
                         {
                             // When a default value exists it replaces the stored value for
                             // DateTime fields before formatting.
@@ -107,7 +109,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 {
                     if (myControl is PasswordBox)
                     {
-                        (myControl as TextBox).IsReadOnly = myIsReadOnly || myCurrentMode != BasicFormBoxAttributeViewer_CurrentMode.Insert;
+                        (myControl as PasswordBox).IsEnabled = !(myIsReadOnly || myCurrentMode != BasicFormBoxAttributeViewer_CurrentMode.Insert);
 
                         if (myCurrentMode != BasicFormBoxAttributeViewer_CurrentMode.Insert)
                             (myControl as PasswordBox).Password = "";
@@ -119,9 +121,14 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 // The TextChanged handler is detached at the top of this method so that setting
                 // Text here does not save the value back; it is attached again only in the modes
                 // that save on every change.
-                if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Normal ||
-                    EditionMode == BasicFormBoxAttributeViewer_EditionMode.Locked)
-                    ((TextBox)myControl).TextChanged += Control_ValueChanged;
+                if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Direct ||
+                    EditionMode == BasicFormBoxAttributeViewer_EditionMode.Edition)
+                {
+                    if (myControl is TextBox)
+                        ((TextBox)myControl).TextChanged += Control_ValueChanged;
+                    else
+                        ((PasswordBox)myControl).PasswordChanged += Control_ValueChanged;
+                }
             }
         }
 
@@ -158,10 +165,10 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                         ((TextBox)myControl).VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Auto;
                     }
 
-                    // Normal and Locked modes save on every keystroke; in other modes only a
+                    // Direct and Edition modes save on every keystroke; in other modes only a
                     // single-line box saves, and it does so when Enter is pressed.
-                    if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Normal ||
-                        EditionMode == BasicFormBoxAttributeViewer_EditionMode.Locked)
+                    if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Direct ||
+                        EditionMode == BasicFormBoxAttributeViewer_EditionMode.Edition)
                         ((TextBox)myControl).TextChanged += Control_ValueChanged;
                     else
                     {
@@ -192,10 +199,10 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                         Padding = new Thickness(6, 8, 6, 7)
                     };
 
-                    // Password boxes save on every change in Normal and Locked modes, and
+                    // Password boxes save on every change in Direct and Edition modes, and
                     // otherwise on TouchEnter.
-                    if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Normal ||
-                        EditionMode == BasicFormBoxAttributeViewer_EditionMode.Locked)
+                    if (EditionMode == BasicFormBoxAttributeViewer_EditionMode.Direct ||
+                        EditionMode == BasicFormBoxAttributeViewer_EditionMode.Edition)
                         ((PasswordBox)myControl).PasswordChanged += Control_ValueChanged;
                     else
                         ((PasswordBox)myControl).TouchEnter += Button_Save_Click;
@@ -279,8 +286,8 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                         lValue = "";
                 }
 
-                if (myDataFormAttribute.ValueType == ValueType.Date ||
-                    myDataFormAttribute.ValueType == ValueType.Boolean)
+                if (myDataFormAttribute.ValueType == ObjectAttributeValueType.Date ||
+                    myDataFormAttribute.ValueType == ObjectAttributeValueType.Boolean)
                 {
                     // Reverses the display mapping in Refresh: when the default text is entered,
                     // the default value is stored instead.
@@ -289,7 +296,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 }
                 else
                 {
-                    if (myDataFormAttribute.ValueType == ValueType.DateTime)
+                    if (myDataFormAttribute.ValueType == ObjectAttributeValueType.DateTime)
                     {
                         string lPickerDateFormat = null;
 
@@ -315,7 +322,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                 if (myDataFormAttribute.ValueConstraintStatement != null &&
                     myDataFormAttribute.ValueConstraintStatement.CheckValue(lValue,
                     myDataFormAttribute.ValueType,
-                    new System.Globalization.CultureInfo("en"), "").HasTaskErrorsOrExceptions())
+                    new System.Globalization.CultureInfo("en"), "", null).HasTaskErrorsOrExceptions())
                 {
                     MessageBox.Show("Incorrect value type. '" + myDataFormAttribute.ValueType.ToString() + "' expected.");
                     myControl.Focus();

@@ -321,7 +321,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
         /// </summary>
         /// <param name="sender">Sender object.</param>
         /// <param name="e">Event arguments.</param>
-        protected void Button_Save_Click(object sender, RoutedEventArgs e)
+        protected override void Button_Save_Click(object sender, RoutedEventArgs e)
         {
             // The edited set is written back only when a language is selected and a working set
             // exists. UpdateAttribute runs in every case.
