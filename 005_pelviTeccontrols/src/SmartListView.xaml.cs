@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using raldelio.data;
 using raldelio.system.tracking;
-using cor_runtime_wdl.references;
 using pelviTec.converters;
 using pbl_bizLibFormsGrids_blb.classes.grids;
 using raldelio.data.objects;

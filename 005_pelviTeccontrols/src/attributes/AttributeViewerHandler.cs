@@ -80,7 +80,7 @@ namespace pelviTec.controls.attributes
 						anAttributeViewer_DataSchema.BusinessUniverse = aMainController.ProjectManager.BusinessUniverse;
 						anAttributeViewer_DataSchema.ActionProfile = aActionProfile;
 
-						anAttributeViewer_DataSchema.Options.Concat(someDesignOptions);
+						anAttributeViewer_DataSchema.Options = anAttributeViewer_DataSchema.Options.Concat(someDesignOptions).ToList();
 
 						// ObjectAttribute is assigned after MainController, BusinessUniverse and
 						// ActionProfile, so those are already in place if the setter reads them.
@@ -88,8 +88,7 @@ namespace pelviTec.controls.attributes
 					}
 					break;
 				case InformationCarrier.InformationCarrierKind.RepositoryFile:
-				case InformationCarrier.InformationCarrierKind.RepositoryFile:
-				case InformationCarrier.InformationCarrierKind.RepositoryFile:
+				case InformationCarrier.InformationCarrierKind.Email:
 					AttributeViewer_Document anAttributeViewer_Document = new AttributeViewer_Document();
 					anAttributeViewer_Document.SpecificationLevel = InformationSpecificationLevel.Design;
 					anAttributeViewer_Document.Width = 750;

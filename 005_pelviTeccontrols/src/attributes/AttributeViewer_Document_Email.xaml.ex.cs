@@ -122,11 +122,11 @@ namespace pelviTec.controls.attributes
       TextBox_EmailId.Text= "";
       if (mp!= null)
       {
-        // Only the _Unspecified kind carries a single id, so the text box stays empty for every
+        // Only the Single kind carries a single id, so the text box stays empty for every
         // other kind.
         switch(mp.ObjectKind)
         {
-          case InformationCarrier.InformationCarrierObjectKind._Unspecified:
+          case InformationCarrier.InformationCarrierObjectKind.Single:
             TextBox_EmailId.Text= mp.EmailUniqueId;
             break;
         }
@@ -190,7 +190,7 @@ namespace pelviTec.controls.attributes
 
       // The single-id and multiple-file grids are shown only when no reference grid is visible,
       // and at most one of them, depending on ObjectKind.
-      Grid_Path_Single.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind._Unspecified ? Visibility.Visible : Visibility.Collapsed;
+      Grid_Path_Single.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Single ? Visibility.Visible : Visibility.Collapsed;
       Grid_Path_Multiple.Visibility = Grid_Reference.Visibility == Visibility.Collapsed && mp != null && mp.ObjectKind == InformationCarrier.InformationCarrierObjectKind.Single ? Visibility.Visible : Visibility.Collapsed;
 
       // Index 0 of the reference combo box stands for no editable source, so editing is enabled
@@ -293,10 +293,10 @@ namespace pelviTec.controls.attributes
       if (mp != null)
       {
         InformationCarrier.InformationCarrierObjectKind LocalInformationCarrierObjectKind;
-        // A Tag that does not parse as a kind, case ignored, falls back to _Unspecified.
+        // A Tag that does not parse as a kind, case ignored, falls back to Single.
         Boolean LocalParsed= Enum.TryParse<InformationCarrier.InformationCarrierObjectKind>(((ComboBoxItem)ComboBox_Kind.SelectedItem).Tag.ToString(), true, out LocalInformationCarrierObjectKind);
         if (!LocalParsed)
-          LocalInformationCarrierObjectKind= InformationCarrier.InformationCarrierObjectKind._Unspecified;
+          LocalInformationCarrierObjectKind= InformationCarrier.InformationCarrierObjectKind.Single;
 
         mp.ObjectKind =LocalInformationCarrierObjectKind;
         mo.UpdateObjectAttributeValue();
@@ -384,7 +384,7 @@ namespace pelviTec.controls.attributes
       {
         // Typing an id forces the single-id kind. Only visibility is refreshed, so the text box
         // keeps focus and caret.
-        mp.ObjectKind= InformationCarrier.InformationCarrierObjectKind._Unspecified;
+        mp.ObjectKind= InformationCarrier.InformationCarrierObjectKind.Single;
         mp.EmailUniqueId= TextBox_EmailId.Text;
         mo.UpdateObjectAttributeValue();
       }

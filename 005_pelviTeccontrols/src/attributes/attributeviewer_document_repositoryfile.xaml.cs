@@ -135,7 +135,7 @@ namespace pelviTec.controls.attributes
                 // is shown or resolved.
                 this.MyRepositoryFile.RelativePath = this.MyParent.MainController.ProjectManager.GetProjectFolder();
                 var lConnections = this.MyParent.MainController.ProjectManager.BusinessUniverse.GetConnectionKinds(
-                    aDataObjectKind: DataSourceKind.Database);
+                    aDataSourceKind: DataSourceKind.Database);
                 foreach (ConnectionKind lConnection in lConnections)
                 {
                     // An empty list of available names means every data-provider connection kind
@@ -145,7 +145,7 @@ namespace pelviTec.controls.attributes
                         && (lConnection.UniqueName == null || !MyRepositoryFile.AvailableConnectionKindUniqueNames.Any(e => (e != null && e.ToLower() == lConnection.UniqueName.ToLower())))) continue;
                     this.ComboBox_Connection.Items.Add(new ComboBoxItem()
                     {
-                        Content = lConnection.GetTitleLabel(aScope: MyParent.MainController.UserPreferenceStatement.CurrentUICultureName),
+                        Content = lConnection.GetTitleLabel(aVariantName: MyParent.MainController.UserPreferenceStatement.CurrentUICultureName),
                         Tag = lConnection.UniqueName
                     });
                 }
@@ -402,7 +402,7 @@ namespace pelviTec.controls.attributes
             // project configuration. The held file must already have a configuration.
             string lConnectionKindUniqueName = ((ComboBoxItem)this.ComboBox_Connection.SelectedItem).Tag.ToString();
             Window_SelectConnection l = new Window_SelectConnection(
-                aPanelController: MyParent.MainController,
+                aMainController: MyParent.MainController,
                 aConnectionKindUniqueName: lConnectionKindUniqueName,
                 aConnectionConfiguration: MyParent.MainController.SelectedProject.ConnectionConfigurations.Where(c => c.Name == this.MyRepositoryFile.ConnectionConfiguration.Name).FirstOrDefault()
             );
@@ -580,6 +580,26 @@ namespace pelviTec.controls.attributes
             this.MyRepositoryFile.Filter = "";
             MyParent.UpdateObjectAttributeValue();
             RefreshVisibilityAndEnablement();
+        }
+
+        /// <summary>Click event: picks the single file</summary>
+        private void Button_FilePath_Click(object e, RoutedEventArgs a)
+        {
+            if (this.MyRepositoryFile == null)
+                return;
+            Microsoft.Win32.OpenFileDialog lOpenFileDialog = new Microsoft.Win32.OpenFileDialog()
+            {
+                Title = "Open file",
+                Filter = "All files|*.*|Tab delimited text (*.txt)|*.txt|CSV files (*.csv)|*.csv|Excel 2003 files (*.xls)|*.xls|Excel 2007 files|*.xlsx",
+                FilterIndex = 0,
+                InitialDirectory = System.IO.Path.GetFullPath(MyParent.DefaultFolderPath)
+            };
+            if (lOpenFileDialog.ShowDialog() != true)
+                return;
+            this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
+            this.MyRepositoryFile.Path = lOpenFileDialog.FileName;
+            MyParent.UpdateObjectAttributeValue();
+            MyParent.Refresh();
         }
 
         /// <summary>LostFocus event</summary>

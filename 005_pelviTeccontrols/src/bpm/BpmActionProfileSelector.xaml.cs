@@ -1,6 +1,6 @@
 using pelviTec.main;
 using pbl_bizLibBpm_blb.classes.actions;
-using zallelor_winControls_wdl.controls.databind.forms.viewers.FormBoxAttributeViewer;
+using static zallelor_winControls_wdl.controls.databind.forms.viewers.FormBoxAttributeViewer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,40 +8,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
-using pelviTec.helpers.appCommands;
 using raldelio.data.objects;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.data.controls;
-using pbl_bizLibBpm_blb.classes.executions.negotiations;
 using pbl_bizLibSession_blb.classes;
-using zallelor_winControls_wdl.dispatching;
-using pelviTec.controls.help;
-using zallelor_winControls_wdl.windows.children;
-using pelviTec.controls.appPanelDialogs;
-using pbl_bizLibEcm_blb.classes.configurations;
-using pbl_bizLibBpm_blb.classes.definition;
 using raldelio.system.tracking;
-using pelviTec.interfaces.basic;
 using sydeVan.projects.bpm;
-using raldelio.validation;
-using pelviTec.controls.menus;
-using zallelor_winControls_wdl.controls.processing;
 using zallelor_winControls_wdl.controls.databind.forms;
 using System.Windows.Threading;
-using cor_runtime_wdl.functionality;
 using cor_runtime_wdl.data;
-using zallelor_winControls_wdl.controls.databind.grids;
-using Xceed.Wpf.Toolkit;
-using pbl_bizLibBpm_blb.classes.executions;
-using zallelor_winControls_wdl.controls.databind.grids.viewers.GridFragmentViewer;
 using pbl_bizLibEcm_blb.classes.documents;
 using System.Windows.Shell;
-using pbl_bizLibFormsGrids_blb.classes.forms.dominanceRules;
-using pbl_bizLibFormsGrids_blb.classes.comparers;
-using sydeVan.classes.dashboard;
 using sydeVan.projects.bpm_ecm;
-using pbl_bizLibBpm_blb.classes.dashboard;
-using pelviTec.Convertors;
 using pelviTec.controls.information;
 
 namespace pelviTec.controls.bpm
@@ -171,7 +149,7 @@ namespace pelviTec.controls.bpm
 
                 // The form box shares column 0 with the combo box. In EDIT mode the combo box and
                 // edit icon are hidden so the inline title editor replaces them.
-                this.ComboBox_ActionProfiles.Visibility = this.Image_EditActionProfile.Visibility = this.formBox_ActionProfile.CurrentMode == DataForm.FormBoxMode.EDIT ? Visibility.Collapsed : Visibility.Visible;
+                this.ComboBox_ActionProfiles.Visibility = this.Image_EditActionProfile.Visibility = this.formBox_ActionProfile.CurrentMode == DataForm.FormBoxMode.Edit ? Visibility.Collapsed : Visibility.Visible;
                 // Shown exactly when the edit icon is hidden, that is, in EDIT mode.
                 formBox_ActionProfile.Visibility = this.Image_EditActionProfile.Visibility == Visibility.Collapsed ? Visibility.Visible : Visibility.Collapsed;
             }
@@ -218,13 +196,13 @@ namespace pelviTec.controls.bpm
             actionProfileProject.DeclareUpdate();
             // Back to VIEW before Refresh so the visibility update shows the combo box again
             // instead of the editor.
-            this.formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.VIEW;
+            this.formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.View;
             this.Refresh();
         }
 
         private void formBox_ActionProfile_OnAttributeUpdateCanceled(DataFormAttribute aFormAttribute, raldelio.system.tracking.TaskLog aTaskLog)
         {
-            this.formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.VIEW;
+            this.formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.View;
             this.Refresh();
         }
 
@@ -283,7 +261,7 @@ namespace pelviTec.controls.bpm
             {
                 // Enter EDIT mode before updating so the visibility switch swaps the combo box for
                 // the editor.
-                formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.EDIT;
+                formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.Edit;
                 ComboBoxItem tag = (ComboBoxItem)this.ComboBox_ActionProfiles.SelectedItem;
                 BpmActionProfile profile = (BpmActionProfile)tag.Tag;
                 updateActionProfileSelector(profile);

@@ -7,16 +7,12 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
-using zallelor_winControls_wdl.utils.converters.wpf;
 
-using raldelio.definitions.communication;
 using raldelio.data.objects;
 using raldelio.data.connections;
-using raldelio.data.view;
 
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.system.tracking;
-using pbl_bizLibSession_blb.classes.session.tracking;
 
 
 

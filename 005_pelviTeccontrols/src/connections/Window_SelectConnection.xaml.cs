@@ -7,21 +7,15 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 
-using BitMask = raldelio.utils.BitMask;
 
 using pbl_bizLibFormsGrids_blb.classes.grids;
-using zallelor_winControls_wdl.converters.wpf;
-using zallelor_winControls_wdl.utils.converters.wpf;
-using zallelor_winControls_wdl.manipulators;
 
-using raldelio.definitions.communication;
 using raldelio.data.objects;
 using raldelio.data.connections;
 
 using pbl_bizLibBpm_blb.classes;
 
 
-using pelviTec.repositories;
 using pelviTec.main;
 
 namespace pelviTec.controls.connections

@@ -119,7 +119,7 @@ namespace pelviTec.controls.documents
         {
             // The dialog is rooted at the project's library root and preselects the current
             // folder. Only one folder can be chosen.
-            Window_SelectDocumentFolder oWnd = new Window_SelectDocumentFolder(MainController, Window_SelectDocumentFolder.Mode.CanSelectOnlyOneFolder, DocumentFolderViewer.DocumentFolderSelectionMode.SelectOnlyOneDocumentFolder, 
+            Window_SelectDocumentFolder oWnd = new Window_SelectDocumentFolder(MainController, Window_SelectDocumentFolder.Mode.Select, DocumentFolderViewer.DocumentFolderSelectionMode.Single, 
                 new ObservableCollection<DocumentFolder>() { this.MainController.SelectedProject.DocumentLibrary.Root },
                 this._SelectedDocumentFolder, new ObservableCollection<DocumentFolder>(),
                 new ObservableCollection<DocumentFolder>(), 

@@ -1,4 +1,3 @@
-using raldelio.classes;
 using pelviTec.main;
 using pbl_bizLibEcm_blb.classes.documents;
 using System;

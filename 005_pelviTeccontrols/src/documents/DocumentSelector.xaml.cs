@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using pbl_bizLibEcm_blb.classes.documents;
-using zallelor_winControls_wdl.controls.classes.treeItems;
 using zallelor_winControls_wdl.controls.databind.forms;
 using System.Windows;
 using System.Windows.Controls;

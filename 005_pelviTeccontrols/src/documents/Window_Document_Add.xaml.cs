@@ -9,55 +9,31 @@ using System.Windows.Documents;
 using System.Windows.Input;
 
 using raldelio.data.connections;
-using raldelio.data.extensions;
-using raldelio.data.folders;
 using raldelio.data.@global;
 using raldelio.data.information;
-using raldelio.data.information.CarrierStructures;
-using raldelio.data.index;
 using raldelio.data.objects;
-using raldelio.data.repositories;
 using raldelio.data.schema;
-using raldelio.data.script;
-using raldelio.data.style;
-using raldelio.data.@object;
 using raldelio.system;
-using raldelio.system.objects;
 using raldelio.system.script;
 using raldelio.system.tracking;
-using raldelio.system.entities;
-using raldelio.system.attributes;
 using raldelio.business;
 using raldelio.business.universe;
-using raldelio.business.information;
 
-using pbl_bizLibBpm_blb.classes.entities;
 using pbl_bizLibEcm_blb.classes.schema;
-using pbl_bizLibEcm_blb.classes.table;
-using pbl_bizLibEcm_blb.classes.supervisor;
-using pbl_bizLibEcm_blb.classes.table;
 using pbl_bizLibEcm_blb.classes.documents;
-using pbl_bizLibEcm_blb.classes.grid;
-using pbl_bizLibEcm_blb.classes.exchange;
 
-using pbl_bizLibSession_blb.classes.parameters;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 
-using zallelor_winControls_wdl.controls.grids;
 
-using pelviTec.controls.entities;
 using pelviTec.controls.attributes;
-using pelviTec.controls.statements;
 using pelviTec.controls.documents;
 using pelviTec.controls.schema;
 using pelviTec.main;
 
 
-using sydeVan.classes.agents;
 
 using System.Windows;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit;
 
 namespace pelviTec.controls.documents
 {
@@ -406,7 +382,7 @@ namespace pelviTec.controls.documents
 
             // The viewer is built for the new document instance. Building it earlier would bind it
             // to the document that Initialize just replaced.
-            this.mCurrentAttributeViewer = AttributeViewerHandler.GetAttributeViewer(this.MainController, this.CurrentDocument, AttributeViewerHandler.EditionMode.Advanced, false, new List<AttributeViewerHandler.Option>() { AttributeViewerHandler.Option.DoNotAllowDocumentSelection, AttributeViewerHandler.Option.HideFormatSection, AttributeViewerHandler.Option.HideSchemaSection, AttributeViewerHandler.Option.DoNotAutomaticallyAutoDetect, AttributeViewerHandler.Option.DoNotAutomaticallyEditSchema, AttributeViewerHandler.Option.DoNotAutomaticallyUpdateSchema }, null, null);
+            this.mCurrentAttributeViewer = AttributeViewerHandler.GetAttributeViewer(this.MainController, this.CurrentDocument, AttributeViewerHandler.EditionMode.DefineSettings, false, new List<AttributeViewerHandler.Option>() { AttributeViewerHandler.Option.DoNotAllowDocumentSelection, AttributeViewerHandler.Option.HideFormatSection, AttributeViewerHandler.Option.HideSchemaSection, AttributeViewerHandler.Option.DoNotAutomaticallyAutoDetect, AttributeViewerHandler.Option.DoNotAutomaticallyEditSchema, AttributeViewerHandler.Option.DoNotAutomaticallyUpdateSchema }, null, null);
 
             // Clearing first leaves at most one viewer on page 1 when the user goes back and then
             // forward again.

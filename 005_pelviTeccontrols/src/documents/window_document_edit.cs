@@ -79,8 +79,8 @@ namespace pelviTec.controls.documents
             };
 
             this.ObjectFormBox_Labels.CurrentUICulture = this.MainController.UserPreferenceStatement.CurrentUICultureName;
-            this.ObjectFormBox_Labels.CurrentMode = pbl_bizLibFormsGrids_blb.classes.forms.DataForm.FormBoxMode.edit;
-            this.ObjectFormBox_Labels.EditionMode = zallelor_winControls_wdl.controls.databind.forms.viewers.BasicFormBoxAttributeViewer.BasicFormBoxAttributeViewer_EditionMode.update;
+            this.ObjectFormBox_Labels.CurrentMode = pbl_bizLibFormsGrids_blb.classes.forms.DataForm.FormBoxMode.Edit;
+            this.ObjectFormBox_Labels.EditionMode = zallelor_winControls_wdl.controls.databind.forms.viewers.BasicFormBoxAttributeViewer.BasicFormBoxAttributeViewer_EditionMode.Direct;
 
             this.ObjectFormBox_Labels.SetObject(this.currentDocument, new System.Collections.Generic.List<pbl_bizLibFormsGrids_blb.classes.forms.DataFormAttribute>
             {

@@ -1,12 +1,9 @@
 using raldelio.data.@global;
 using raldelio.data.objects;
 using raldelio.system.tracking;
-using pelviTec.def.forms;
-using pelviTec.dlg.messages;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using zallelor_winControls_wdl.controls.databind.forms;
-using zallelor_winControls_wdl.controls.databind.forms.viewers.FormBoxAttributeViewer;
-using zallelor_winControls_wdl.controls.messages;
+using static zallelor_winControls_wdl.controls.databind.forms.viewers.FormBoxAttributeViewer;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -48,7 +48,7 @@ namespace pelviTec.controls.objects
         /// <summary>
         /// Mode de la formBox
         /// </summary>
-        private DataForm.FormBoxMode _currentMode = DataForm.FormBoxMode.ObjectDescription;
+        private DataForm.FormBoxMode _currentMode = DataForm.FormBoxMode.View;
 
         /// <summary>
         /// Mode lecture seule
@@ -221,7 +221,7 @@ namespace pelviTec.controls.objects
             #region Liste des attributs affich
 
             // Si creation
-            if (_currentMode == DataForm.FormBoxMode.ObjectCreation) _displayedSection = BaseObjectBoxSection.General;
+            if (_currentMode == DataForm.FormBoxMode.Insert) _displayedSection = BaseObjectBoxSection.General;
 
             // Generalits
             List<DataFormAttribute> attributeViewerAttributes = null;

@@ -59,7 +59,7 @@ namespace pelviTec.controls.resources
       {
         // Long names are shortened to 120 characters for display; FileName still holds the full
         // value.
-        TextBox_Title.Text = StringHelper.GetShortString(_fileName, 120, fromStart: true);
+        TextBox_Title.Text = StringHelper.GetShortString(_fileName, 120, aDotAdded: true);
       }
       else
       {

@@ -7,11 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
-using raldelio.dbs.controls;
-using cor_bizLibLocal_blb.forms.grids;
 using pelviTec.main;
-using pbl_bizLibEcm_blb.functions.enums;
-using pbl_bizLibEcm_blb.interfaces.schema;
 
 namespace pelviTec.controls.resources
 	{

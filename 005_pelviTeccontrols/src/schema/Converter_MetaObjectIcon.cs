@@ -5,8 +5,6 @@ using System.Windows.Media.Imaging;
 using raldelio.data.strings;
 using pelviTec.main;
 using pbl_bizLibEcm_blb.classes.schema;
-using pbl_bizLibEcm_blb.interfaces.schema;
-using pbl_bizLibEcm_blb.references;
 
 namespace pelviTec.controls.schema
 	{

@@ -11,7 +11,6 @@ using raldelio.system.tracking;
 using pbl_bizLibEcm_blb.classes.schema;
 using System.Windows.Markup;
 using pbl_bizLibEcm_blb.classes.documents;
-using zallelor_winControls_wdl.controls.classes;
 using raldelio.data.controls;
 using raldelio.data.objects;
 using pelviTec.main;

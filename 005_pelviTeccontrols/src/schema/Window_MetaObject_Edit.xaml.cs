@@ -18,8 +18,6 @@ using pbl_bizLibFormsGrids_blb.classes.forms;
 using sydeVan.projects.bpm_ecm;
 
 using pelviTec.main;
-using pelviTec.pages.metadata;
-using pelviTec.controls.databind.ListItem;
 using zallelor_winControls_wdl.controls.databind.forms;
 using zallelor_winControls_wdl.controls.databind.forms.viewers;
 
@@ -75,7 +73,7 @@ namespace pelviTec.controls.schema
 		/// Drives both the buttons shown and whether the form boxes are editable; only New allows
 		/// edition, every other mode is view-only.
 		/// </summary>
-		DataForm.FormBoxMode aFormBoxMode = DataForm.FormBoxMode.Read;
+		DataForm.FormBoxMode aFormBoxMode = DataForm.FormBoxMode.View;
 
 		#endregion
 
@@ -143,7 +141,7 @@ namespace pelviTec.controls.schema
 		public void Refresh()
 		{
 			// New mode shows Add and Cancel; other modes show only Close.
-			if(aFormBoxMode == DataForm.FormBoxMode.New)
+			if(aFormBoxMode == DataForm.FormBoxMode.Insert)
 			{
 				if (currentMetaObject is MetaObjectGroup)
 					this.Title = "Add a new meta object group";
@@ -195,7 +193,7 @@ namespace pelviTec.controls.schema
 				ObjectFormBox_Cardinality.CurrentMode = aFormBoxMode;
 
 			ObjectFormBox_Labels.EditionMode =
-				ObjectFormBox_Cardinality.EditionMode = (aFormBoxMode == DataForm.FormBoxMode.New)
+				ObjectFormBox_Cardinality.EditionMode = (aFormBoxMode == DataForm.FormBoxMode.Insert)
 				? BasicFormBoxAttributeViewer.BasicFormBoxAttributeViewer_EditionMode.Edition
 				: BasicFormBoxAttributeViewer.BasicFormBoxAttributeViewer_EditionMode.View;
 

@@ -11,9 +11,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using Microsoft.Win32;
-using Xceed.Wpf.Toolkit;
 using raldelio.data.objects;
-using pelviTec.commons;
 
 namespace pelviTec.controls.squares
 {

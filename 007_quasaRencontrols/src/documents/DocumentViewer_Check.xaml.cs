@@ -107,8 +107,8 @@ namespace quasaRen.controls.documents
                 RepositoryFile valueFile = aObjectAttribute.GetValue() as RepositoryFile;
 
                 // The check report is read as a tab-delimited ANSI text table with a header and
-                // quote text delimiters. Its first columns are Kind, ResultCode, Row, Column and
-                // Comment.
+                // quote text delimiters. Its columns are those of the report: Kind, ResultCode, Row,
+                // Column, udx0 and udx1.
                 _repositoryFile_CheckFile = new RepositoryFile(
                     valueFile != null ? valueFile.Path : ""
                 )
@@ -124,11 +124,12 @@ namespace quasaRen.controls.documents
                                 {
                                     Attributes = new List<ObjectAttribute>()
                                     {
-                                        new ObjectAttribute("Kind"),
-                                        new ObjectAttribute("ResultCode"),
-                                        new ObjectAttribute("Row"),
-                                        new ObjectAttribute("Column"),
-                                        new ObjectAttribute("Comment")
+                                        new ObjectAttribute("Kind", ObjectAttributeValueType.Text),
+                                        new ObjectAttribute("ResultCode", ObjectAttributeValueType.Text),
+                                        new ObjectAttribute("Row", ObjectAttributeValueType.Text),
+                                        new ObjectAttribute("Column", ObjectAttributeValueType.Text),
+                                        new ObjectAttribute("udx0", ObjectAttributeValueType.Text),
+                                        new ObjectAttribute("udx1", ObjectAttributeValueType.Text)
                                     }
                                 }
                             }
@@ -394,14 +395,14 @@ namespace quasaRen.controls.documents
                         // whole loop, so no statistics for that report are shown.
                         int rowNumber = int.Parse(value.ToString());
 
-                        // Report column 10 holds the column number. It is written both to row[5],
+                        // Report column 3 holds the column number. It is written both to row[5],
                         // which the per-cell filter below reads as the field number, and to
-                        // row[10], which is later overwritten with the field name.
-                        row[5] = value = _dbDataReader_CheckFile[10];
-                        row[10] = value;
+                        // row[3], which is later overwritten with the field name.
+                        row[5] = value = _dbDataReader_CheckFile[3];
+                        row[3] = value;
                         int columnNumber = int.Parse(value.ToString());
 
-                        row[11] = _dbDataReader_CheckFile[11];
+                        row[4] = _dbDataReader_CheckFile[4];
 
                         // Error count pro Code
                         TableDocumentHandler.CheckReportSummary tableDocumentHandler_CheckReportSummary_code = new TableDocumentHandler.CheckReportSummary();
@@ -447,9 +448,9 @@ namespace quasaRen.controls.documents
                             checkReportSummary_Warning_Global.ErrorNumber++;
                         }
 
-                        // The field name replaces the raw column number in column 10 for display;
+                        // The field name replaces the raw column number in column 3 for display;
                         // it stays empty when the column number is outside 1..field count.
-                        row[10] = key;
+                        row[3] = key;
                         // Any kind other than "E" is shown as "Warning", even though only "W" is
                         // counted as a warning.
                         row[0] = (kind == "E" ? "Error" : "Warning");
@@ -591,8 +592,8 @@ namespace quasaRen.controls.documents
                     _constraintDetail,
                     datarow[1].ToString(),
                     "en",
-                    _selectedTextBox.Text,
-                     datarow[11].ToString());
+                    new string[] { _selectedTextBox.Text,
+                     datarow[4].ToString() });
                 datarowCollection.Add(tableDocumentHandler_CheckReportSummary);
             }
 

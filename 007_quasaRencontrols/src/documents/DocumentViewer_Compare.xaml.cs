@@ -377,7 +377,7 @@ namespace quasaRen.controls.documents
       }
     }
 
-    private void DocumentViewer_Compare_ItemEditor_TableRowCrossReferenceValidated(object sender, DocumentViewer_Compare_ItemEditor.TableRowCrossReferenceEventArgument e)
+    private void DocumentViewer_Compare_ItemEditor_TableRowCrossReferenceValidated(object sender, TableRowCrossReferenceEventArgument e)
     {
       // The editor raises this event with the chosen estimated destination row as sender, and the
       // cast throws if it passes anything else.
@@ -486,7 +486,7 @@ namespace quasaRen.controls.documents
         {
           TableColumnReference lTableColumnReference = aCrossReferenceResult.SourceShowedFields[i];
 
-          string lValue = lTableColumnReference.GetKind() == TableColumnReference.Kind.ColumnName ? lTableColumnReference.ColumnName : lTableColumnReference.ColumnIndex.ToString();
+          string lValue = lTableColumnReference.GetKind() == TableColumnReference.TableColumnReferenceKind.Name ? lTableColumnReference.ColumnName : lTableColumnReference.ColumnIndex.ToString();
 
           lGridViewColumn = new GridViewColumn();
           lGridViewColumn.HeaderContainerStyle = (Style)FindResource("sourceHeaderStyle");
@@ -554,7 +554,7 @@ namespace quasaRen.controls.documents
           {
             TableColumnReference lTableColumnReference = aCrossReferenceResult.DestinationShowedFields[i];
 
-            string lValue = lTableColumnReference.GetKind() == TableColumnReference.Kind.ColumnName ? lTableColumnReference.ColumnName : lTableColumnReference.ColumnIndex.ToString();
+            string lValue = lTableColumnReference.GetKind() == TableColumnReference.TableColumnReferenceKind.Name ? lTableColumnReference.ColumnName : lTableColumnReference.ColumnIndex.ToString();
 
             lGridViewColumn = new GridViewColumn();
             lGridViewColumn.HeaderContainerStyle = (Style)FindResource("destinationHeaderStyle");

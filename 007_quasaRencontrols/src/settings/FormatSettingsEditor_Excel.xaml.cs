@@ -126,6 +126,10 @@ namespace quasaRen.controls.settings {
             Close();
         }
 
+        void myCheckBox_HasHeader_Checked(object sender, RoutedEventArgs e) {
+            myFormatSettings_File_Excel.HasHeader = CheckBox_HasHeader.IsChecked == true;
+        }
+
         void myComboBox_FieldDelimiters_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // The version is cleared first so that a missing selection or null Tag stores an empty
             // version, not the previous one. It is stored even during Refresh; only the reload is

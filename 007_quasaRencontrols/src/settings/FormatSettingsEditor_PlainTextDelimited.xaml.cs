@@ -86,6 +86,10 @@ namespace quasaRen.controls.settings {
             Close();
         }
 
+        void myCheckBox_HasHeader_Checked(object sender, RoutedEventArgs e) {
+            myFormatSettings_File_PlainTextDelimited.HasHeader = CheckBox_HasHeader.IsChecked == true;
+        }
+
         void myComboBox_FieldDelimiters_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // The delimiter is cleared first so that a missing selection or null Tag leaves it
             // empty rather than stale.

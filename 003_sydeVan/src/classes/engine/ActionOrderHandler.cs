@@ -69,12 +69,12 @@ namespace sydeVan.classes.engine
                 if (String.IsNullOrEmpty(aLabel))
                     aLabel  = aActionProfile.Title.GetLabel(aVariantKey);
                 if (String.IsNullOrEmpty(aLabel))
-                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                         aLabel = aActionProfile.BusinessTask.Title.GetLabel("*");
                     else
                         aLabel = aActionProfile.Workflow.Title.GetLabel("*");
                 if (String.IsNullOrEmpty(aLabel))
-                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                         aLabel = aActionProfile.BusinessTask.Title.GetLabel(aVariantKey);
                     else
                         aLabel = aActionProfile.Workflow.Title.GetLabel(aVariantKey);
@@ -88,12 +88,12 @@ namespace sydeVan.classes.engine
                 if (String.IsNullOrEmpty(aLabel))
                     aLabel  = aActionProfile.Description.GetLabel(aVariantKey);
                 if (String.IsNullOrEmpty(aLabel))
-                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                         aLabel = aActionProfile.BusinessTask.Description.GetLabel("*");
                     else
                         aLabel = aActionProfile.Workflow.Description.GetLabel("*");
                 if (String.IsNullOrEmpty(aLabel))
-                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTaskExecution)
+                    if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                         aLabel = aActionProfile.BusinessTask.Description.GetLabel(aVariantKey);
                     else
                         aLabel = aActionProfile.Workflow.Description.GetLabel(aVariantKey);
@@ -160,13 +160,10 @@ namespace sydeVan.classes.engine
                 {
                     // Load the Action Order
                     aExecutionOrder            = BpmActionExecutionOrder.Load(aLastExecutionOrderPath, false, aTaskLog);
-                    // The file is deleted only after a successful load, so an unreadable order
-                    // stays in the folder and is picked again next time.
-                    if (aExecutionOrder != null)
-                    {
-                        // Delete the ActionOrder File
-                        RepositoryConnectionManager_FileLocal.DeleteFile(aLastExecutionOrderPath);
-                    }
+                    // The file is deleted even when it could not be read (the load error is in
+                    // the log), so an unreadable order does not block the orders after it.
+                    // Delete the ActionOrder File
+                    RepositoryConnectionManager_FileLocal.DeleteFile(aLastExecutionOrderPath);
                 }
             }
 

@@ -81,7 +81,7 @@ namespace sydeVan.classes.engine
             // -----------------
             // Setup the project
             // -----------------
-            this.vProjectManager                    = new BpmProjectManager(aAppDomainPool, aPrivateKey, BpmProjectManager.DomainLoadingMode.UserDomain);
+            this.vProjectManager                    = new BpmProjectManager(aAppDomainPool, aPrivateKey, BpmProjectManager.DomainLoadingMode.CurrentDomain);
             this.vProjectManager.SetFolders(aProjectRootFolderPath, aExtensionRootFolderPath); 
             this.vProjectManager.UpdateBusinessModules(aExtensionRootFolderPath); 
             // The order stores the project path relative to the project root, so it is joined back
@@ -98,9 +98,11 @@ namespace sydeVan.classes.engine
             // Update the tasklog folder
             // -----------------
             String folderPath   = this.vProjectManager.GetProjectLogsFolder();
-            // The log is recreated inside the project logs folder, which discards every entry
-            // written so far, including the earlier load messages.
+            // The log is recreated inside the project logs folder; the load messages written so
+            // far are carried into it.
+            TaskLog lLoadTaskLog = this.vTaskLog;
             this.vTaskLog       = new TaskLog(folderPath, "*.log", TaskLog.LogMode.XmlDynamic);
+            this.vTaskLog.AddTaskResults(lLoadTaskLog);
 
             if (vBpmActionProfile != null)
             {
@@ -260,7 +262,7 @@ namespace sydeVan.classes.engine
                         // The stop is declared before the exception is added so the saved log
                         // shows an abnormal end.
                         this.vTaskLog.Declare_ExecutionStopByException(); 
-                        this.vTaskLog.AddTaskException(aEx, TaskResult.TaskResultCriticality.VeryHigh);
+                        this.vTaskLog.AddTaskException(aEx, TaskResult.TaskResultCriticality.VeryHigh, "");
                     }
                 }
                 // Saved whether the run succeeded, failed, or was skipped, giving every order a

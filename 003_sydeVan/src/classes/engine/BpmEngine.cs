@@ -8,9 +8,7 @@ using cor_runtime_wdl.application.options;
 using raldelio.system.tracking;
 using raldelio.system.tasks;
 using pbl_bizLibBpm_blb.classes.actions;
-using raldelio.system.configuration;
 using raldelio.system.script;
-using raldelio.system.messages;
 
 namespace sydeVan.classes.engine
 {

@@ -491,7 +491,7 @@ namespace sydeVan.projects.bpm
                         Description = ((BaseObject)library).Description,
                         FileName = library.FileName,
                         Id = ((BaseObject)library).Id,
-                        Kind = ExtensionReference.ExtensionElementKind.BusinessLibrary,
+                        Kind = ExtensionReference.ExtensionElementKind.BusinessLibary,
                         LastModificationDate = ((BaseObject)library).LastModificationDate,
                         Name = ((BaseObject)library).Name,
                         Title = ((BaseObject)library).Title

@@ -4,43 +4,31 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using raldelio.business;
 using raldelio.data;
-using raldelio.data.builders;
 using raldelio.data.context;
-using raldelio.data.documents;
 using raldelio.data.@global;
 using raldelio.data.objects;
-using raldelio.data.prerequisites;
 using raldelio.data.configuration;
 using raldelio.data.references;
 using raldelio.data.repository;
 using raldelio.data.schema;
-using raldelio.data.operations;
-using raldelio.data.specifications;
-using raldelio.threading;
 using cor_runtime_wdl.business.universe;
+using cor_runtime_wdl.data.context;
+using raldelio.business.entities;
+using raldelio.data.information;
 using raldelio.system;
-using raldelio.system.condition_tree;
-using raldelio.system.patterns;
 using raldelio.system.script;
 using raldelio.system.tracking;
 using sydeVan.projects.bpm_ecm;
 using raldelio.data.strings;
 using pbl_bizLibEcm_blb.classes.documents;
-using pbl_bizLibBpm_blb.classes.forms;
 using sydeVan.projects.extensions;
 using pbl_bizLibBpm_blb.classes.actions;
-using pbl_bizLibBpm_blb.classes.documents.dynamic_characteristics;
-using pbl_bizLibBpm_blb.classes.forms.fields;
 using pbl_bizLibEcm_blb.classes.documents.files;
 using pbl_bizLibEcm_blb.classes.zip;
-using raldelio.data.channels;
 using raldelio.system.assembly;
 using cor_bizLibStandard_blb.connectionKinds.fileLocal;
-using raldelio.data.cryptography.cipher;
 using selneRia.classes.limitations;
-using raldelio.system.encoding;
 
 namespace sydeVan.projects.bpm
 {
@@ -319,6 +307,43 @@ namespace sydeVan.projects.bpm
         {
             return Initialize( CurrentProject );
         }
+
+        /// <summary>
+        /// Makes aProject the current project: takes its application domain (the current one, or
+        /// the pool's domain named after the project), loads the business libraries of its lib
+        /// folder and this program's own words (lib\alvarel_bpm beside the program) into a new
+        /// universe, and builds the data context (holding the project as "CurrentProject") and
+        /// the script interpreter that the analyzer repairs with.
+        /// </summary>
+        public TaskLog Initialize(BpmProject_Ecm aProject)
+        {
+            var lLog = new TaskLog();
+            CurrentProject = aProject;
+            if (CurrentProject == null) return lLog;
+
+            mProjectLibraryFolder = GetProjectFolder() + "lib\\";
+            mAppDomain = mDomainLoadingMode == DomainLoadingMode.Multiple && mAppDomainPool != null
+                ? mAppDomainPool.Allocate(new AppDomainSetup { ApplicationBase = mBasePath_exe, PrivateBinPath = mProjectLibraryFolder }, CurrentProject.Id, CurrentProject.Id)
+                : AppDomain.CurrentDomain;
+
+            mBusinessUniverse = new RuntimeBusinessUniverse(mAppDomain);
+            lLog.AddTaskResults(mBusinessUniverse.LoadBusinessLibraries(mProjectLibraryFolder));
+            mBusinessUniverse.AddLibrary(RuntimeBusinessUniverse.CreateBusinessLibrary(mAppDomain, Path.Combine(mBasePath_exe, "lib", "alvarel_bpm")));
+
+            mDataContext = new RuntimeDataContext(mBusinessUniverse);
+            mDataContext.AddDynamicElement("CurrentProject", BasicBusinessEntity.BpmProject, CurrentProject, InformationPersistenceLevel.Persistent);
+            mScriptInterpreter = new ScriptInterpreter(mBusinessUniverse, mDataContext);
+
+            if (Analyzer != null)
+            {
+                Analyzer.Project = CurrentProject;
+                Analyzer.BusinessUniverse = mBusinessUniverse;
+                Analyzer.DataContext = mDataContext;
+                Analyzer.ScriptInterpreter = mScriptInterpreter;
+            }
+
+            return lLog;
+        }
         
         /// <summary>
         /// Mises a jour des configurations à partir d'objets demandes
@@ -506,7 +531,7 @@ namespace sydeVan.projects.bpm
                 lFileElementKind = BpmProjectManager.FileElementKind.Project;
 	        }
 
-	        if (lProjectFilePath != null && ! lProjectFilePath.Contains('\\'))
+	        if (lProjectFilePath != null && ! Path.IsPathRooted(lProjectFilePath))
 	                lProjectFilePath = ProjectRootFolder + lProjectFilePath;
 
 	        if (lProjectFilePath == null)
@@ -638,7 +663,7 @@ namespace sydeVan.projects.bpm
                                                               Name = lTutorialProject.Name,
                                                               Title = lTutorialProject.Title,
                                                               Description = lTutorialProject.Description,
-                                                              Kind = ExtensionReference.ExtensionElementKind.Tutorial,
+                                                              Kind = ExtensionReference.ExtensionElementKind.Sample,
                                                               Author = lTutorialProject.Author,
                                                               IsActivated = false
                                                           };
@@ -667,7 +692,7 @@ namespace sydeVan.projects.bpm
                                                       Name = CurrentProject.Name,
                                                       Title = CurrentProject.Title,
                                                       Description = CurrentProject.Description,
-                                                      Kind = ExtensionReference.ExtensionElementKind.Square,
+                                                      Kind = ExtensionReference.ExtensionElementKind.BusinessModule,
                                                       Author = CurrentProject.Author,
                                                       Price = aPrice,
                                                       PurchaseUrl = aPurchaseUrl,

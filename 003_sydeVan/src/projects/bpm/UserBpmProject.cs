@@ -10,10 +10,8 @@ using raldelio.data.objects;
 using raldelio.data.serialization;
 using raldelio.system.tracking;
 using raldelio.system.tasks;
-using raldelio.system.messages;
 using cor_runtime_wdl.application.options;
 using pbl_bizLibBpm_blb.classes.actions;
-using raldelio.system.configuration;
 using System.Linq;
 
 namespace sydeVan.projects.bpm
@@ -277,7 +275,7 @@ namespace sydeVan.projects.bpm
 
                     // Load schame
                     XmlSchemaSet lXmlSchemaSet = null;
-                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"), new List<string>() { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.GetExecutingAssembly(), new List<string>() { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
 
                     // Check valid one by one
                     lXDocument.Validate(lXmlSchemaSet, (object sender, ValidationEventArgs aArgs) =>

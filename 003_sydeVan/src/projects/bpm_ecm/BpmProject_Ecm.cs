@@ -101,7 +101,7 @@ namespace sydeVan.projects.bpm_ecm
             
             String vFolderPath = Path.GetDirectoryName(vResult.FilePath);
 
-            RepositoryConnectionManager_FileLocal.DeleteFolder(aFolderPath);
+            RepositoryConnectionManager_FileLocal.DeleteFolder(vFolderPath);
             vResult.ResetFolders();
 
             
@@ -282,6 +282,19 @@ namespace sydeVan.projects.bpm_ecm
                     if (vObjectResult is BaseDataSchema)
                     {
                         DataSchemas.Add(vObjectResult as BaseDataSchema);
+                    }
+                }
+
+                // Organization rules are rebuilt from _OrganizationRules the same way.
+                OrganizationRules = new List<OperationRuleSet_OrganizationRule>();
+
+                foreach (InformationReference vInformationReference in _OrganizationRules ?? new List<InformationReference>())
+                {
+                    Type vInformationKind = aBusinessUniverse.GetBusinessObjectType(BasicBusinessEntity.DataSchema, vInformationReference.DataType);
+
+                    if (InformationReferenceLoader.Load(vInformationReference, vInformationKind, vResult) is OperationRuleSet_OrganizationRule vRule)
+                    {
+                        OrganizationRules.Add(vRule);
                     }
                 }
             }
@@ -830,6 +843,19 @@ namespace sydeVan.projects.bpm_ecm
                         DataString = vSchema.ToXml()
                     });
             }
+
+            _OrganizationRules = new List<InformationReference>();
+
+            foreach (OperationRuleSet_OrganizationRule vRule in OrganizationRules)
+            {
+                _OrganizationRules.Add(
+                    new InformationReference
+                    {
+                        SourceKind = InformationReferenceSourceKind.XmlString,
+                        DataType = vRule.InformationKindUniqueName == null ? "" : vRule.InformationKindUniqueName.ToLower(),
+                        DataString = vRule.ToXml()
+                    });
+            }
         }
 
         /// <summary>
@@ -1111,7 +1137,7 @@ namespace sydeVan.projects.bpm_ecm
                     XmlSchemaSet vXmlSchemaSet = null;
 
                     vXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(vXmlSchemaSet,
-                        Assembly.Load("raldelio"),
+                        Assembly.GetExecutingAssembly(),
                         new List<string> { "sydeVan.data.xsd.BpmProject_Ecm.xsd" });
 
                     // Validation problems are added to aLoadTaskLog, and that blocks

@@ -337,7 +337,7 @@ namespace sydeVan.projects.bpm_ecm
                 {
                     switch (aBpmAction.ActionProfile.Kind)
                     {
-                        case BpmActionProfile.ProfileKind.Service:
+                        case BpmActionProfile.ProfileKind.BusinessTask:
                             RepairBusinessTask(
                                 aBpmAction.ActionProfile.BusinessTask, aIsReferenceObjectLoaded);
                             break;
@@ -362,8 +362,6 @@ namespace sydeVan.projects.bpm_ecm
             if (Project.UserProject != null)
             {
                 // Statements with a null action id, or whose action no longer exists, are removed.
-                // The statement id is lowercased before the comparison but the action id is not,
-                // so an action whose id has uppercase letters never matches.
                 Project.UserProject.ActionProfileStatements.RemoveAll(
                     _ =>
                     {
@@ -371,7 +369,7 @@ namespace sydeVan.projects.bpm_ecm
                             ? (!Project.Actions.Any(
                                 iAction =>
                                 {
-                                    return iAction.Id != null ? (iAction.Id == _.ActionId.ToLower()) : false;
+                                    return iAction.Id != null ? (iAction.Id.ToLower() == _.ActionId.ToLower()) : false;
                                 }))
                             : true;
                     });
@@ -416,7 +414,7 @@ namespace sydeVan.projects.bpm_ecm
                                 iActionProfileStatement.Profiles[0].IsDefault = true;
                             }
                         }
-                        if (lAction.ActionProfile.Kind == BpmActionProfile.ProfileKind.Service)
+                        if (lAction.ActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                         {
                             foreach (BpmActionProfile iActionProfile in
                                 iActionProfileStatement.Profiles)
@@ -448,7 +446,7 @@ namespace sydeVan.projects.bpm_ecm
         {
             if (aActionProfile != null)
             {
-                if (aActionProfile.Kind == BpmActionProfile.ProfileKind.Service)
+                if (aActionProfile.Kind == BpmActionProfile.ProfileKind.BusinessTask)
                 {
                     RepairBusinessTask(aActionProfile.BusinessTask, aIsReferenceObjectLoaded);
                 }

@@ -217,7 +217,7 @@ namespace sydeVan.projects.extensions
                 {
                     var lXDocument = XDocument.Load(aFilePath);
                     XmlSchemaSet lXmlSchemaSet = null;
-                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load("raldelio"),
+                    lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.GetExecutingAssembly(),
                         new List<string>() { "sydeVan.data.xsd.ExtensionReference.xsd" });
                     // Schema problems do not throw. Each one becomes a log entry, so all of them
                     // are reported before the check on the next step.

@@ -333,7 +333,7 @@ namespace pelviTec.main
         /// </summary>
         public MainController(
             System.Windows.Window aMainWindow,
-            ProductInformation aProductInformation = default(ProductInformation),
+            ProductInformation aProductInformation,
             ApplicationOptionStatement aDefinitionOptionStatement = null,
             string aPrivateKey = null,
             string aPrivateKeyIV = null,
@@ -370,7 +370,7 @@ namespace pelviTec.main
             myProjectManager = new BpmProjectManager(
                 myApplicationManager.AppDomainPool,
                 myPrivateKey,
-                BpmProjectManager.DomainLoadingMode.InstantiateInNestedDomains
+                BpmProjectManager.DomainLoadingMode.Multiple
             );
 
             MainWindow = aMainWindow;
@@ -615,21 +615,20 @@ namespace pelviTec.main
 
             // Main data initialization.
 
-            string aRepositoryFolderPath = ApplicationManager.DataModuleDictionary.GetInstancePath("ecm_main_rp");
+            string aRepositoryFolderPath = ApplicationManager.DataModuleDictionary.GetInstancePath("ECM_MAIN_RP");
             // Without a repository path there is no session. Every later use of SessionManager
             // then sees null, and the session-dependent getters fall back to fresh default
             // objects.
             if (string.IsNullOrEmpty(aRepositoryFolderPath))
             {
-                ApplicationManager.TaskLog.AddTaskError("Could not retrieve the repository 'ecm_main_rp'.", TaskResult.TaskResultCriticality.VeryHigh, "", "Repository 'ecm_main_rp' is not defined in the data settings.");
+                ApplicationManager.TaskLog.AddTaskError("Could not retrieve the repository 'ECM_MAIN_RP'.", TaskResult.TaskResultCriticality.VeryHigh, "", "Repository 'ECM_MAIN_RP' is not defined in the data settings.");
             }
             else
             {
                 if (!Directory.Exists(aRepositoryFolderPath))
-                    ApplicationManager.TaskLog.AddTaskWarning("Repository 'ecm_main_rp' was not found and is created.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the repository 'ecm_main_rp' folder path '" + aRepositoryFolderPath + "'. As a consequence, this folder is created.");
+                    ApplicationManager.TaskLog.AddTaskWarning("Repository 'ECM_MAIN_RP' was not found and is created.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the repository 'ECM_MAIN_RP' folder path '" + aRepositoryFolderPath + "'. As a consequence, this folder is created.");
 
-                // The session's runtime folder is "runtime\" under the repository. Note that this
-                // lookup uses "ecm_main_rp" while GetRepositoryFolder uses "ECM_MAIN_RP".
+                // The session's runtime folder is "runtime\" under the repository.
                 mySessionManager = new SessionManager(ApplicationManager, GetRuntimeRootFolder());
 
                 // Login uses the current Windows account name, and its results are merged into the
@@ -1086,7 +1085,7 @@ namespace pelviTec.main
                         if (aBaseDataSchema is DocumentSchema)
                             aResult = (UserControl)aAssembly.CreateInstance(aClassReference.ClassName, true, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, null, new object[] { this, aBaseDataSchema, aObjectAttribute, aActionProfile }, null, null);
                         else if (aBaseDataSchema is OperationRuleSet)
-                            aResult = (UserControl)aAssembly.CreateInstance(aClassReference.ClassName, true, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, null, new object[] { this, aBaseDataSchema, aObjectAttribute, aActionProfile, someDocumentSchemas }, null, null);
+                            aResult = (UserControl)aAssembly.CreateInstance(aClassReference.ClassName, true, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, null, new object[] { this, aBaseDataSchema, aObjectAttribute, aActionProfile, someDocumentSchemas == null ? null : someDocumentSchemas.Cast<BaseDataSchema>().ToList() }, null, null);
                     }
                 }
             }
@@ -1253,7 +1252,7 @@ namespace pelviTec.main
         {
             // Section names and the initialise flag come from the navigation section. Null-name
             // handling is left to the panel overload.
-            this.ShowPanel(aNavigationSection != null ? aNavigationSection.CompleteSectionName : null, aIsNewRecordInHistory, aIsKeepCurrentInHistory, aNavigationSection != null ? aNavigationSection.IsInitializeSection : false, aIsAnchorPage, aNavigationSection.Objects);
+            this.ShowPanel(aNavigationSection != null ? aNavigationSection.CompleteSectionName : null, aIsNewRecordInHistory, aIsKeepCurrentInHistory, aNavigationSection != null ? aNavigationSection.IsInitializeSection : false, aIsAnchorPage, aNavigationSection != null ? aNavigationSection.Objects : null);
         }
 
         public virtual void ShowPanelAndForgetMe(string aPanelName, bool aIsNewRecordInHistory = true, bool aIsInitializePanel = false, params object[] someObjects)
@@ -1382,9 +1381,11 @@ namespace pelviTec.main
                             if ((aInformationMessage.DisplayOption == AutomaticMessage.AutomaticMessage_DisplayOption.Hideable) && ((bool?)SelectedProject.UserProject.GetOptionProfileStatementWithName("automaticMessages").GetProfile("default").GetAttributeValue("isHidden_" + aInformationMessage.Id) == true))
                                 continue;
 
-                            if (aInformationMessage.DisplayCondition != null && !aInformationMessage.DisplayCondition.Evaluate(
+                            TaskLog aConditionTaskLog = new TaskLog();
+                            if (aInformationMessage.DisplayCondition != null && !true.Equals(aInformationMessage.DisplayCondition.Evaluate(
                                     ProjectManager.ScriptInterpreter,
-                                    aParameters
+                                    ref aConditionTaskLog,
+                                    aParameters)
                                 )
                             )
                                 continue;
@@ -1500,9 +1501,7 @@ namespace pelviTec.main
         {
             if (LicenseManager != null)
             {
-                // The presence of the URL is checked on the licence manager's product information,
-                // but the URL itself is taken from this controller's product information.
-                if (!string.IsNullOrEmpty(LicenseManager.ProductInformation.GiveFeedBackUrl))
+                if (!string.IsNullOrEmpty(ProductInformation.GiveFeedBackUrl))
                 {
 
                     string aUrl = ProductInformation.GiveFeedBackUrl.Replace("{0}", UserPreferenceStatement.CurrentUICultureName) + "?";

@@ -9,12 +9,9 @@ using System.Windows.Markup;
 using garbeRen.informationKinds.schemas;
 using pbl_bizLibFormsGrids_blb.classes.grids;
 using System.Windows.Controls.Primitives;
-using quasaRen.propertyEditors;
 using pelviTec.controls;
-using zallelor_winControls_wdl.windows;
 using pelviTec.controls.information;
 using pelviTec.controls.attributes;
-using zallelor_winControls_wdl.classes.files;
 
 using raldelio.data.configuration;
 using raldelio.data.schema;
@@ -24,21 +21,12 @@ using raldelio.data.information;
 using raldelio.data.@global;
 using pelviTec.converters;
 using pelviTec.main;
-using raldelio.usertype;
 using zallelor_winControls_wdl.controls.databind.forms.viewers;
-using pelviTec.converters.items;
-using garbeRen.informationKinds.elements;
 using raldelio.data.repository;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.system.tracking;
-using zallelor_winControls_wdl.controls.markdown;
-using zallelor_winControls_wdl.dialogs;
 using zallelor_winControls_wdl.classes.actions;
 using pbl_bizLibBpm_blb.classes.actions;
-using raldelio.usertype.color;
-using raldelio.collections;
-using zallelor_winControls_wdl.classes.usertype.color;
-using raldelio.usertype.enums;
 using sydeVan.projects.bpm_ecm;
 
 
@@ -132,8 +120,8 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             /* ReadOnly */
             bool tryedit;
             // A null schema counts as editable. Only a schema whose Visibility is something other
-            // than Editable makes the boxes and lists read-only.
-            if (this.mySchema != null && this.mySchema.Visibility != InformationVisibility.Editable)
+            // than Public makes the boxes and lists read-only.
+            if (this.mySchema != null && this.mySchema.Visibility != ObjectVisibility.Public)
             {
                 tryedit = false;
             }
@@ -144,8 +132,8 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             // The General and Labels boxes and both lists share one read-only state.
             this.BaseObjectBox_General.IsReadOnly = this.BaseObjectBox_Labels.IsReadOnly = !tryedit;
 
-            this.SmartListView_Variants.CurrentMode = tryedit ? SmartListView.SmartListViewMode.Normal : SmartListView.SmartListViewMode.ReadOnly;
-            this.SmartListView_Fields.CurrentMode = tryedit ? SmartListView.SmartListViewMode.Normal : SmartListView.SmartListViewMode.ReadOnly;
+            this.SmartListView_Variants.CurrentMode = tryedit ? SmartListView.SmartListViewMode.ContextMenuEdition : SmartListView.SmartListViewMode.ViewOnly;
+            this.SmartListView_Fields.CurrentMode = tryedit ? SmartListView.SmartListViewMode.ContextMenuEdition : SmartListView.SmartListViewMode.ViewOnly;
 
             /* Basic Object Boxes */
             this.BaseObjectBox_Labels.Initialize(this.mySchema);
@@ -155,7 +143,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             this.BaseObjectBox_Labels.CurrentUICulture = this.BaseObjectBox_General.CurrentUICulture = this.myMainController.UserPreferenceStatement.CurrentUICultureName;
 
             /* Fields */
-            this.SmartListView_Fields.AvailableActions = new List<SmartListView.SmartListViewOption> { SmartListView.SmartListViewOption.Add, SmartListView.SmartListViewOption.Up, SmartListView.SmartListViewOption.Down, SmartListView.SmartListViewOption.Duplicate, SmartListView.SmartListViewOption.Remove, SmartListView.SmartListViewOption.Edit };
+            this.SmartListView_Fields.AvailableActions = new List<SmartListView.SmartListViewOption> { SmartListView.SmartListViewOption.AllowAdd, SmartListView.SmartListViewOption.AllowMove, SmartListView.SmartListViewOption.AllowMove, SmartListView.SmartListViewOption.AllowDuplicate, SmartListView.SmartListViewOption.AllowDelete, SmartListView.SmartListViewOption.AllowEdit };
             this.SmartListView_Fields.ImageSourceSet = myMainController.SmartListView_ImageSourceSet;
             List<CustomDataColumn> DataColumns_Fields = new List<CustomDataColumn> {
                 new CustomDataColumn { Text = "Index", BoundDataField = "Index", Width = "50"},
@@ -165,7 +153,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             this.SmartListView_Fields.DataColumns = DataColumns_Fields;
 
             /* Variants */
-            this.SmartListView_Variants.AvailableActions = new List<SmartListView.SmartListViewOption> { SmartListView.SmartListViewOption.Add, SmartListView.SmartListViewOption.Up, SmartListView.SmartListViewOption.Down, SmartListView.SmartListViewOption.Duplicate, SmartListView.SmartListViewOption.Edit };
+            this.SmartListView_Variants.AvailableActions = new List<SmartListView.SmartListViewOption> { SmartListView.SmartListViewOption.AllowAdd, SmartListView.SmartListViewOption.AllowMove, SmartListView.SmartListViewOption.AllowMove, SmartListView.SmartListViewOption.AllowDuplicate, SmartListView.SmartListViewOption.AllowEdit };
             this.SmartListView_Variants.ImageSourceSet = myMainController.SmartListView_ImageSourceSet;
             List<CustomDataColumn> DataColumns_Variants = new List<CustomDataColumn> {
                 new CustomDataColumn { Text = "Name", BoundDataField = "Name", Width = "220"},
@@ -479,7 +467,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             if (variant != null && variant.Name == "*")
             {
                 Window_MessageBox.Show(myMainController.MainWindow, "You cannot delete this variant", "Information", MessageBoxButton.OK, MessageBoxImage.Warning);
-                aTaskLog.AddTaskError();
+                aTaskLog.AddTaskError("");
                 return;
             }
             else

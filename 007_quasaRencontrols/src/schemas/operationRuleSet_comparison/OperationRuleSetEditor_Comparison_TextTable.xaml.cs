@@ -17,7 +17,6 @@ using raldelio.system.tracking;
 using garbeRen.classes.crossReferences.rules;
 using garbeRen.classes.crossReferences.algorithms;
 using pelviTec.controls;
-using garbeRen.classes.documentSchema;
 using zallelor_winControls_wdl.controls.databind.forms;
 using pbl_bizLibFormsGrids_blb.classes.forms;
 using raldelio.data.controls;
@@ -25,11 +24,7 @@ using zallelor_winControls_wdl.controls.databind;
 using zallelor_winControls_wdl.controls.databind.forms.viewers;
 using raldelio.data.objects;
 using raldelio.data.@global;
-using raldelio.data.objects.@enum;
 using pbl_bizLibFormsGrids_blb.classes.grids;
-using raldelio.data.objects.enums;
-using raldelio.data.objects.attributes;
-using garbeRen.classes.dataFormViewMatrix;
 
 using pbl_bizLibBpm_blb.classes.actions;
 using pelviTec.controls.objects;
@@ -126,13 +121,13 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 					// A project reference is looked up by id and kept only if it is a TextTable
 					// schema. An inline reference is parsed from its XML DataString. Any other
 					// source kind leaves mySchema1 null.
-					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == ObjectReferenceSourceKind.ObjectContainedInProject )
+					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
 					{
 						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.SourceSchemaReference.ObjectId ) is DocumentSchema_TextTable )
 							mySchema1 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.SourceSchemaReference.ObjectId ) as DocumentSchema_TextTable;
 					}
 					else
-					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == ObjectReferenceSourceKind.ObjectString )
+					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
 						mySchema1 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSetEditor.SourceSchemaReference.DataString ) as DocumentSchema_TextTable;
 				}
 
@@ -143,20 +138,20 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				{
 					// Resolved the same way as the source schema, but from
 					// DestinationSchemaReference.
-					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == ObjectReferenceSourceKind.ObjectContainedInProject )
+					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
 					{
 						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.DestinationSchemaReference.ObjectId ) is DocumentSchema_TextTable )
 							mySchema2 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.DestinationSchemaReference.ObjectId ) as DocumentSchema_TextTable;
 					}
 					else
-					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == ObjectReferenceSourceKind.ObjectString )
+					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
 						mySchema2 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSetEditor.DestinationSchemaReference.DataString ) as DocumentSchema_TextTable;
 				}
 
 				// SimilarityRule
 				viewEditBox_SimilarityRules.AvailableActions = new List<SmartListView.SmartListViewOption>()
 				{
-					SmartListView.SmartListViewOption.EDITABLE_LABEL, SmartListView.SmartListViewOption.LIST_CANDETAIL, SmartListView.SmartListViewOption.LIST_CANDELETE
+					SmartListView.SmartListViewOption.AllowEdit, SmartListView.SmartListViewOption.AllowView, SmartListView.SmartListViewOption.AllowDelete
 				};
 				viewEditBox_SimilarityRules.ImageSourceSet = myMainController.SmartListView_ImageSourceSet;
 				viewEditBox_SimilarityRules.OnDeleted -= viewEditBox_SimilarityRules_OnDeleted;
@@ -177,7 +172,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				// SourceShowedFields
 				viewEditBox_SourceShowedFields.AvailableActions = new List<SmartListView.SmartListViewOption>()
 				{
-					SmartListView.SmartListViewOption.EDITABLE_LABEL, SmartListView.SmartListViewOption.LIST_CANDETAIL, SmartListView.SmartListViewOption.LIST_CANDELETE
+					SmartListView.SmartListViewOption.AllowEdit, SmartListView.SmartListViewOption.AllowView, SmartListView.SmartListViewOption.AllowDelete
 				};
 				viewEditBox_SourceShowedFields.ImageSourceSet = myMainController.SmartListView_ImageSourceSet;
 				viewEditBox_SourceShowedFields.OnDeleted -= viewEditBox_SourceShowedFields_OnDeleted;
@@ -192,7 +187,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				// DestinationShowedFields
 				viewEditBox_DestinationShowedFields.AvailableActions = new List<SmartListView.SmartListViewOption>()
 				{
-					SmartListView.SmartListViewOption.EDITABLE_LABEL, SmartListView.SmartListViewOption.LIST_CANDETAIL, SmartListView.SmartListViewOption.LIST_CANDELETE
+					SmartListView.SmartListViewOption.AllowEdit, SmartListView.SmartListViewOption.AllowView, SmartListView.SmartListViewOption.AllowDelete
 				};
 				viewEditBox_DestinationShowedFields.ImageSourceSet = myMainController.SmartListView_ImageSourceSet;
 				viewEditBox_DestinationShowedFields.OnDeleted -= viewEditBox_DestinationShowedFields_OnDeleted;
@@ -205,7 +200,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				viewEditBox_DestinationShowedFields.Initialize();
 			}
 
-			( (BasicFormBox) formBox_AdvancedSettings ).ImageSourceSet =
+			( (ObjectFormBox) formBox_AdvancedSettings ).ImageSourceSet =
 				new FormBoxAttributeViewer.FormBoxAttributeViewer_ImageSourceSet()
 				{
 					Source_Edit = new BitmapImage( new Uri( "pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_edit.png" ) ),

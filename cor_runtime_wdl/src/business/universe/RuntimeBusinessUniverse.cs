@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using raldelio.business.dictionaries;
 using raldelio.business.entities;
 using raldelio.business.libraries;
+using raldelio.business.tasks;
 using raldelio.business.universe;
 using raldelio.data.connections;
 using raldelio.data.information;
@@ -47,12 +48,16 @@ namespace cor_runtime_wdl.business.universe
 
         /// <summary>
         /// A new instance of the class the libraries give for this kind of business object and
-        /// unique name; null when no library knows it.
+        /// unique name; null when no library knows it. A business task is initialized from its
+        /// library's dictionary task (inputs, outputs, names).
         /// </summary>
         public object CreateBusinessObjectInstance(BasicBusinessEntity aBasicBusinessEntity, string aUniqueName)
         {
             Type lType = GetBusinessObjectType(aBasicBusinessEntity, aUniqueName);
-            return lType == null ? null : Activator.CreateInstance(lType);
+            object lInstance = lType == null ? null : Activator.CreateInstance(lType);
+            if (lInstance is BusinessTask)
+                ((BusinessTask)lInstance).Initialize(GetBusinessTaskWithUniqueName(aUniqueName));
+            return lInstance;
         }
 
         /// <summary>
