@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using raldelio.business.libraries;
-using raldelio.business.universe;
 using raldelio.data;
 using raldelio.data.connections;
 using raldelio.data.context;
@@ -16,7 +14,7 @@ using raldelio.system.tracking;
 using cor_bizLibDatabase_blb.classes.instances;
 using cor_bizLibDatabase_blb.connectionKinds;
 using cor_bizLibDatabase_blb.context;
-using cor_bizLibDatabase_blb.script;
+using cor_runtime_wdl.business.universe;
 using Xunit;
 
 namespace Tests.cor_bizLibDatabase_blb
@@ -191,38 +189,12 @@ namespace Tests.cor_bizLibDatabase_blb
 			Assert.Equal("INSERT INTO [TESTDB].dbo.[ITEMS] ([KIND],[QTY]) VALUES ('o''k',7)", lSql);
 		}
 
-		/// <summary>
-		/// The words of the library, as the runtime universe holds them once loaded: SqlTable is a
-		/// sub-word of SqlDatabase and SqlField of SqlTable.
-		/// </summary>
-		private class DatabaseLibrary : DynamicBusinessLibrary
-		{
-			public DatabaseLibrary()
-			{
-				Name = "database";
-				AssemblyName = "cor_bizLibDatabase_blb";
-				Assembly = typeof(ScriptDefinition_database).Assembly;
-				DynamicScriptWord lDatabase = Word("SqlDatabase", "Var_SqlDatabase", 1);
-				DynamicScriptWord lTable = Word("SqlTable", "Var_SqlDatabase_SqlTable", 1);
-				lDatabase.SubScriptWords.Add(new DynamicScriptWordKey { Name = "SqlTable" }, lTable);
-				lTable.SubScriptWords.Add(new DynamicScriptWordKey { Name = "SqlField" }, Word("SqlField", "Var_SqlDatabase_SqlTable_SqlField", 1));
-				foreach (DynamicScriptWord lWord in new[] { lDatabase, Word("SqlEqual", "Fun_SqlEqual", 2), Word("SqlNot", "Fun_SqlNot", 1), Word("SqlText", "Fun_SqlText", 1), Word("SqlAnd", "Fun_SqlAnd", 1, true), Word("SqlNull", "Fun_SqlNull", 0) })
-					myScriptWords.Add(new DynamicScriptWordKey { Name = lWord.UniqueName }, lWord);
-			}
-
-			private static DynamicScriptWord Word(string aName, string aMethodName, int aParameterNumber, bool aIsRepeated = false)
-			{
-				return new DynamicScriptWord { UniqueName = aName, Name = aName, MethodName = aMethodName, BusinessLibraryName = "database", MinParameterNumber = aParameterNumber, MaxParameterNumber = aParameterNumber, IsRepeatedParameters = aIsRepeated };
-			}
-		}
-
-		private class Universe : BusinessUniverse { }
-
 		[Fact]
 		public void ScriptWords_ThroughTheInterpreter_AndTheBuilder()
 		{
-			Universe lUniverse = new Universe();
-			lUniverse.AddLibrary(new DatabaseLibrary());
+			// the library "database" as the application loads it from its lib folder
+			RuntimeBusinessUniverse lUniverse = new RuntimeBusinessUniverse();
+			lUniverse.AddLibrary(RuntimeBusinessUniverse.CreateBusinessLibrary(AppDomain.CurrentDomain, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lib", "database")));
 			DataContext lDataContext = new DataContext();
 			DataContext_database lDatabaseContext = new DataContext_database(lDataContext);
 			Assert.Same(lDatabaseContext, lDataContext.GetBusinessDataContext(DataContext_database.DataContextName));
@@ -234,6 +206,8 @@ namespace Tests.cor_bizLibDatabase_blb
 			TaskLog lLog = lInterpreter.Interpret("#SqlAnd(#SqlEqual(%SqlDatabase(\"testdb\")->%SqlTable(\"ITEMS\")->%SqlField(\"KIND\"), #SqlText(\"o'k\")), #SqlNot(#SqlEqual(%SqlTable(\"ITEMS\")->%SqlField(\"QTY\"), %NULL())))", out lResult, lVariables);
 			Assert.False(lLog.HasTaskErrorsOrExceptions(), lLog.ToString());
 			Assert.Equal("(([test_live].dbo.[ITEMS].[KIND]='o''k') AND NOT (([ITEMS].[QTY]=NULL)))", lResult);
+			// the dictionary's parameter numbers hold: a word given too few parameters is kept as written
+			Assert.True(lInterpreter.Interpret("#SqlEqual(1)", out lResult, lVariables).HasTaskErrors());
 			lInterpreter.Interpret("#SqlNull()", out lResult, new Hashtable());
 			Assert.Equal("<DatabaseProvider_Missing>", lResult);
 

@@ -46,9 +46,6 @@ namespace Tests.pbl_bizLibBpm_blb
 			AssemblyName = "Tests";
 			Assembly = typeof(BpmTestLibrary).Assembly;
 			myScriptWords.Add(new DynamicScriptWordKey() { Name = "Next", Id = "Next" }, new DynamicScriptWord() { UniqueName = "Next", Name = "Next", MethodName = "Fun_Next", BusinessLibraryName = "bpmtest", MinParameterNumber = 0, MaxParameterNumber = 0 });
-			BusinessTask lTask = new BusinessTask() { UniqueName = "Bpm_Conditional_While", Name = "While", ClassName = typeof(Bpm_Conditional_While).FullName + "," + typeof(Bpm_Conditional_While).Assembly.GetName().Name };
-			lTask.Outputs.Add(DataAttribute("ConditionValue", ""));
-			myBusinessTasks.Add(lTask);
 		}
 
 		public static ObjectAttribute DataAttribute(string aName, string aValue)
@@ -68,6 +65,8 @@ namespace Tests.pbl_bizLibBpm_blb
 		{
 			aUniverse = new RuntimeBusinessUniverse();
 			aUniverse.AddLibrary(new BpmTestLibrary());
+			// 009's library "BPM_Generic" (its tasks) as the application loads it from its lib folder
+			aUniverse.AddLibrary(RuntimeBusinessUniverse.CreateBusinessLibrary(AppDomain.CurrentDomain, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lib", "BPM_Generic")));
 			return new BusinessTaskExecutor(new ScriptInterpreter(aUniverse, new DataContext()), null, aUniverse, new DataContext());
 		}
 
@@ -174,6 +173,7 @@ namespace Tests.pbl_bizLibBpm_blb
 			lDesign.AddDesignActivity(lBegin);
 			lDesign.AddDesignActivity(lWhile);
 			Assert.Equal(WorkflowActivity.WorkflowActivityKind.While, lWhile.GetWorkflowActivity().ActivityKind);
+			Assert.Single(lWhile.Inputs);
 			Assert.Single(lWhile.Outputs);
 			Assert.Equal(new[] { lBegin }, lDesign.GetPredecessorDesignActivities(lWhile));
 
