@@ -163,21 +163,15 @@ namespace raldelio.data.objects
       TaskLog vTaskLog = new TaskLog();
       if (aTemplateObjectDetail != null)
       {
+        // The attributes themselves are repaired below, so only adding and removing go to Update.
         bool vIsFull = someUpdateModes != null && someUpdateModes.Contains(UpdateMode.Full);
-        if (vIsFull || (someUpdateModes != null && someUpdateModes.Contains(UpdateMode.Incremental_RemoveItemsMissingInSource)))
-        {
-          Attributes.RemoveAll(delegate (ObjectAttribute aAttribute) { return aTemplateObjectDetail.GetAttributeWithName(aAttribute.Name) == null; });
-        }
+        List<UpdateMode> vUpdateModes = new List<UpdateMode>();
         if (someUpdateModes == null || vIsFull || someUpdateModes.Contains(UpdateMode.Incremental_AddItemsMissingInTarget))
-        {
-          foreach (ObjectAttribute vTemplateAttribute in aTemplateObjectDetail.Attributes)
-          {
-            if (GetAttributeWithName(vTemplateAttribute.Name) == null)
-            {
-              AddAttribute(vTemplateAttribute.Clone());
-            }
-          }
-        }
+          vUpdateModes.Add(UpdateMode.Incremental_AddItemsMissingInTarget);
+        if (vIsFull || (someUpdateModes != null && someUpdateModes.Contains(UpdateMode.Incremental_RemoveItemsMissingInSource)))
+          vUpdateModes.Add(UpdateMode.Incremental_RemoveItemsMissingInSource);
+        if (vUpdateModes.Count > 0)
+          Update(aTemplateObjectDetail, null, vUpdateModes);
       }
       foreach (ObjectAttribute vAttribute in Attributes)
       {
@@ -214,7 +208,7 @@ namespace raldelio.data.objects
         ObjectAttribute vAttribute = GetAttributeWithName(vSourceAttribute.Name);
         if (vAttribute == null)
         {
-          if (someUpdateModes == null || vIsFull || someUpdateModes.Contains(UpdateMode.Incremental_AddItemsMissingInTarget))
+          if (vIsFull || someUpdateModes.Contains(UpdateMode.Incremental_AddItemsMissingInTarget))
             AddAttribute(vSourceAttribute.Clone());
         }
         else if (vIsFull || someUpdateModes.Contains(UpdateMode.Incremental_UpdateCommonItems))
