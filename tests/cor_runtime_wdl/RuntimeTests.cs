@@ -53,20 +53,35 @@ namespace Tests.cor_runtime_wdl
 			string lFolder = NewAppFolder();
 			ApplicationOptionStatement lOptions = new ApplicationOptionStatement() { DefaultUICultureName = "fr" };
 			lOptions.AddAttribute("waveRunningMode", "external");
+			lOptions.AddAttribute("MaxRows", "500");
+			lOptions.AddAttribute("Autosave", true, ObjectAttributeValueType.Boolean);
 			lOptions.SaveXml(lFolder + ApplicationManager.OptionFileName);
 			WriteLibraries(lFolder + "lib/");
+			// a malformed library and one whose assembly is missing are reported; the others start
+			Directory.CreateDirectory(lFolder + "lib/broken");
+			File.WriteAllText(lFolder + "lib/broken/broken.library.xml", "<businessLibrary");
+			Directory.CreateDirectory(lFolder + "lib/noasm");
+			File.WriteAllText(lFolder + "lib/noasm/noasm.library.xml", "<businessLibrary " + Ns + " name=\"noasm\"><assemblyName>NoSuchAssembly</assemblyName><fileName>NoSuchAssembly.dll</fileName></businessLibrary>");
 			ApplicationOptionStatement lDefinition = new ApplicationOptionStatement() { DefaultTheme = "default", DefaultUICultureName = "en" };
 			lDefinition.AddAttribute("IsUpdateChecked", "true");
+			lDefinition.AddAttribute("MaxRows", "100");
+			lDefinition.AddAttribute("Autosave", false, ObjectAttributeValueType.Boolean);
 
 			ApplicationManager lManager = new ApplicationManager(lFolder, RuntimeMode.Runtime, lDefinition, null, lFolder + "user");
 			Assert.True(lManager.Start(), string.Join("|", lManager.TaskLog.GetTaskResults(true).ConvertAll(r => r.Title.GetLabel("*") + ":" + r.Description.GetLabel("*"))));
 			Assert.True(lManager.IsLoadCompleted);
 			Assert.Equal("external", lManager.OptionStatement.GetAttributeStringValue("waveRunningMode"));
 			Assert.Equal("true", lManager.OptionStatement.GetAttributeStringValue("IsUpdateChecked"));
+			Assert.Equal("500", lManager.OptionStatement.GetAttributeStringValue("MaxRows"));
+			Assert.Equal(true, lManager.OptionStatement.GetAttributeValue("Autosave"));
+			Assert.True(lManager.TaskLog.HasTaskWarnings());
+			string lWarnings = string.Join("|", lManager.TaskLog.GetTaskResults(true).ConvertAll(r => r.Description.GetLabel("*")));
+			Assert.Contains("broken.library.xml", lWarnings);
+			Assert.Contains("'NoSuchAssembly' of the business library file", lWarnings);
 			Assert.Equal("fr", lManager.OptionStatement.DefaultUICultureName);
 			Assert.Equal("default", lManager.OptionStatement.DefaultTheme);
 			Assert.Equal(lFolder + "repo/", lManager.DataModuleDictionary.GetInstancePath("ecm_main_rp"));
-			Assert.Equal(2, lManager.BusinessUniverse.Libraries.Count);
+			Assert.Equal(3, lManager.BusinessUniverse.Libraries.Count);
 
 			// the chained word, declared after its parent's child, runs through the interpreter; the orphan is left out
 			ScriptInterpreter lInterpreter = new ScriptInterpreter(lManager.BusinessUniverse, new RuntimeDataContext(lManager.BusinessUniverse));
@@ -98,6 +113,7 @@ namespace Tests.cor_runtime_wdl
 
 			object lTask = lUniverse.CreateBusinessObjectInstance(Constants.BusinessEntityVariableTypes.Runtime, "bpm_conditional_while");
 			Assert.IsType<global::pbl_bizLibBpm_blb.tasks.Bpm_Conditional_While>(lTask);
+			Assert.Equal("Bpm_Conditional_While", ((global::raldelio.business.tasks.BusinessTask)lTask).UniqueName);
 			Assert.Equal("bpmrt", lUniverse.GetBusinessTaskWithUniqueName("Bpm_Conditional_While").BusinessLibraryName);
 			Assert.Null(lUniverse.CreateBusinessObjectInstance(BasicBusinessEntity.Task, "unknown"));
 		}

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using raldelio.data.information;
+using raldelio.data.objects;
 using raldelio.system.tracking;
 using cor_runtime_wdl.application;
 using cor_runtime_wdl.application.options;
 using cor_runtime_wdl.application.system;
+using cor_runtime_wdl.business.roles;
 using pbl_bizLibSession_blb.classes;
 using pbl_bizLibSession_blb.classes.navigation;
 using Xunit;
@@ -30,7 +33,9 @@ namespace Tests.pbl_bizLibSession_blb
 			File.WriteAllText(lFolder + ApplicationManager.DataModuleFileName, "<dataModuleDictionary>\n"
 				+ "  <dataModule name=\"FORMTEST\" databaseName=\"formtest\" connectionKind=\"OleDb\" databaseKind=\"PostgreSQL\" connectionString=\"" + ConnectionString + "\" />\n"
 				+ "</dataModuleDictionary>\n");
-			ApplicationManager lApplication = new ApplicationManager(lFolder, RuntimeMode.Runtime, new ApplicationOptionStatement { DefaultTheme = "default", DefaultUICultureName = "en" }, null, lFolder, "testapp");
+			ApplicationOptionStatement lDefinition = new ApplicationOptionStatement { DefaultTheme = "default", DefaultUICultureName = "en" };
+			lDefinition.AddAttribute("pageSize", "10").ValueSpecificationLevels = new List<InformationSpecificationLevel> { InformationSpecificationLevel.Runtime, InformationSpecificationLevel.Configuration };
+			ApplicationManager lApplication = new ApplicationManager(lFolder, RuntimeMode.Runtime, lDefinition, null, lFolder, "testapp");
 			Assert.True(lApplication.Start(), lApplication.TaskLog.ToString());
 			aRootFolder = lFolder + "runtime";
 			return lApplication;
@@ -49,6 +54,7 @@ namespace Tests.pbl_bizLibSession_blb
 			string lUserFolder = lRoot + "/users/domain.ann/";
 			Assert.True(File.Exists(lUserFolder + "testapp.aup"));
 			lSession.ChangeUICulture("fr");
+			lSession.CurrentVisitor.PreferenceStatement.GetAttributeWithName("pageSize").SetValue("50");
 			lSession.CurrentVisitor.SelectionStatement.Select(InformationPersistenceLevel.Persistent, "doc", new[] { new[] { "id", "42" } });
 			lSession.CurrentVisitor.SelectionStatement.Select(InformationPersistenceLevel.Temporary, "tmp");
 			Assert.False(lSession.Save().HasTaskErrorsOrExceptions());
@@ -58,6 +64,7 @@ namespace Tests.pbl_bizLibSession_blb
 			SessionManager lNext = new SessionManager(lApplication, lRoot);
 			lNext.LogIn("DOMAIN\\Ann");
 			Assert.Equal("fr", lNext.CurrentUICultureName);
+			Assert.Equal("50", lNext.CurrentVisitor.PreferenceStatement.GetAttributeStringValue("pageSize"));
 			Assert.Equal("42", lNext.CurrentVisitor.SelectionStatement.GetSelectionIdValue(InformationPersistenceLevel.Persistent, "doc", "id"));
 			Assert.False(lNext.CurrentVisitor.SelectionStatement.HasSelection(InformationPersistenceLevel.Temporary, "tmp"));
 
@@ -106,6 +113,12 @@ namespace Tests.pbl_bizLibSession_blb
 			TaskLog lLog = lSession.ScriptInterpreter.Interpret("%CurrentVisitor()->%Login()|%CurrentVisitor()->%IsLogged()|%CurrentVisitor()->%SessionSelection(doc)->%Id(id)|%CurrentVisitor()->%CurrentUICulture()", out lResult, null);
 			Assert.False(lLog.HasTaskErrorsOrExceptions(), lLog.ToString());
 			Assert.Equal("carl|%True()|7|en", lResult);
+			// a right granted by one of the visitor's roles is granted
+			BusinessRole lEditor = new BusinessRole();
+			lEditor.RightStatement.AddAttribute("doc#edit", true, ObjectAttributeValueType.Boolean);
+			lSession.CurrentVisitor.DefineRightStatement("*", new List<BusinessRole> { lEditor, new BusinessRole() }, null);
+			lSession.ScriptInterpreter.Interpret("%CurrentVisitor()->%UserRight(\"doc\",\"edit\")|%CurrentVisitor()->%UserRight(\"doc\",\"drop\")", out lResult, null);
+			Assert.Equal("TRUE|FALSE", lResult);
 
 			// logging out clears the session's data context: no current visitor any more
 			lSession.LogOut();

@@ -54,12 +54,18 @@ namespace Tests.raldelio
 			Assert.Equal(2, lDetail.Attributes.Count);
 			Assert.Equal(13, lDetail.GetAttributeValue("COUNT"));
 			Assert.Equal(true, lDetail.GetAttributeValue("Enabled"));
+			DateTime lDate = new DateTime(2026, 12, 13, 10, 30, 0);
+			lDetail.AddAttribute("Due", lDate, ObjectAttributeValueType.Date);
 
 			TaskLog lLog = new TaskLog();
 			ObjectDetail lLoaded = ObjectDetail.LoadFromXmlString(lDetail.ToXml(), true, lLog);
 			Assert.False(lLog.HasTaskErrorsOrExceptionsOrWarnings());
 			Assert.Equal(13, lLoaded.GetAttributeValue("Count"));
 			Assert.Equal("", lLoaded.GetAttributeStringValue("Missing"));
+			// a repair keeps the stored booleans and dates
+			lLoaded.Repair();
+			Assert.Equal(true, lLoaded.GetAttributeValue("Enabled"));
+			Assert.Equal(lDate, lLoaded.GetAttributeValue("Due"));
 
 			ObjectDetail lClone = lDetail.Clone();
 			lClone.GetAttributeWithName("Count").SetValue(1);
@@ -76,7 +82,13 @@ namespace Tests.raldelio
 			lDetail.AddAttribute("A", "kept");
 			lDetail.AddAttribute("Extra", "x");
 
+			ObjectAttribute lConfigurable = lDetail.AddAttribute("C", "c");
+			lConfigurable.ConfigurationRequirementLevel = InformationRequirementLevel.Possible;
+			lDetail.Repair();
+			bool lIsConfigured = lConfigurable.Configuration != null;
 			lDetail.Repair(lTemplate);
+			// a second repair leaves the configuration as the first left it
+			Assert.Equal(lIsConfigured, lConfigurable.Configuration != null);
 			Assert.True(lDetail.HasAttributeWithName("B"));
 			Assert.True(lDetail.HasAttributeWithName("Extra"));
 			Assert.Equal("a", lDetail.GetAttributeStringValue("A"));
@@ -161,7 +173,7 @@ namespace Tests.raldelio
 			Assert.Same(lDomain, lPool.GetAppDomain("pool_test"));
 			lPool.Deallocate("pool_test", "owner1");
 			Assert.NotNull(lPool.GetAppDomain("pool_test"));
-			lPool.Deallocate("pool_test", "owner2");
+			lPool.Deallocate("POOL_TEST", "owner2");
 			Assert.Null(lPool.GetAppDomain("pool_test"));
 		}
 

@@ -95,6 +95,9 @@ namespace Tests.raldelio
 			TaskLog lLog = lInterpreter.Interpret("x=#Join(#Upper(\"a\"), %Table(\"T\")->%Field(\"ID\"), b)", out lResult, null);
 			Assert.False(lLog.HasTaskErrorsOrExceptions());
 			Assert.Equal("x=A+T.ID+b", lResult);
+			// a bracket inside quotes opens no group
+			lInterpreter.Interpret("#Upper(\"f(x\") and #Upper(y)", out lResult, null);
+			Assert.Equal("F(X and Y", lResult);
 			Assert.Equal(true, lInterpreter.Evaluate("%TRUE()", null, null));
 		}
 

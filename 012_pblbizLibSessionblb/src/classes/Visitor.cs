@@ -144,13 +144,13 @@ namespace pbl_bizLibSession_blb.classes
             TaskLog lLog = new TaskLog ();
             UserPreferenceStatement lStatement = UserPreferenceStatement.Load (GetPreferenceFilePath (),aIsCheckXml: false,aLoadTaskLog: lLog);
             myPreferenceStatement = lStatement;
-            // Loaded preferences are repaired only for the current and session areas; a new
-            // statement starts from the application defaults and is repaired in full.
+            // Loaded preferences are repaired only for their information area, so the user's values
+            // stay; a new statement starts from the application defaults and is repaired in full.
             if (myPreferenceStatement != null)
                 myPreferenceStatement.Repair (SessionManager.ApplicationManager.OptionStatement,someAttributeAreas: new System.Collections.Generic.List<ObjectAttribute.ObjectAttributeArea> (
-                    new ObjectAttribute.ObjectAttributeArea[] { ObjectAttribute.ObjectAttributeArea.Values,
-                    ObjectAttribute.ObjectAttributeArea.Values,
-                    ObjectAttribute.ObjectAttributeArea.Values | ObjectAttribute.ObjectAttributeArea.Values}));
+                    new ObjectAttribute.ObjectAttributeArea[] { ObjectAttribute.ObjectAttributeArea.Information,
+                    ObjectAttribute.ObjectAttributeArea.Information,
+                    ObjectAttribute.ObjectAttributeArea.Information | ObjectAttribute.ObjectAttributeArea.Information}));
             else
                 {
                 this.myPreferenceStatement = new UserPreferenceStatement ();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.system.assembly;
 using raldelio.system.tasks;
@@ -152,7 +153,9 @@ namespace cor_runtime_wdl.application
                 {
                     if (myDefinitionOptionStatement != null)
                     {
-                        lOptionStatement.Repair(myDefinitionOptionStatement, aTaskLog: lTaskLog);
+                        // the application's own values stay: every area but Values is repaired
+                        lOptionStatement.Repair(myDefinitionOptionStatement, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.Indexation,
+                            ObjectAttribute.ObjectAttributeArea.Information, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.View }, aTaskLog: lTaskLog);
                         if (String.IsNullOrEmpty(lOptionStatement.DefaultTheme))
                             lOptionStatement.DefaultTheme = myDefinitionOptionStatement.DefaultTheme;
                         if (String.IsNullOrEmpty(lOptionStatement.DefaultUICultureName))

@@ -232,7 +232,7 @@ namespace raldelio.business.tasks
 
             this.ReferenceSourceKind = aDictionaryBusinessTask.ReferenceSourceKind;
             this.Name = aDictionaryBusinessTask.Name;
-            this.Id = aDictionaryBusinessTask.Id;
+            this.UniqueName = aDictionaryBusinessTask.UniqueName;
             this.LastModificationDate = aDictionaryBusinessTask.LastModificationDate;
 
             // The existing attributes are replaced, not merged. Each source attribute is cloned

@@ -73,6 +73,7 @@ namespace raldelio.data.database
           myValueType = DbFieldValueTypeKind.Bool;
           break;
         case ObjectAttributeValueType.Date:
+        case ObjectAttributeValueType.DateTime:
         case ObjectAttributeValueType.Time:
           myValueType = DbFieldValueTypeKind.DateTime;
           break;

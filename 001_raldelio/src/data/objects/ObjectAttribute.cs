@@ -417,7 +417,7 @@ namespace raldelio.data.objects
         /// <summary>
         /// This turns a value into the text kept in Values. Null becomes "". A repository file,
         /// database table or email becomes its XML, but only when the carrier kind matches the
-        /// object's type. A DateTime uses "yyyyMMdd HH:mm:ss.fff" and a Boolean becomes "%true()"
+        /// object's type. A DateTime uses "yyyy-MM-dd HH:mm:ss" and a Boolean becomes "%true()"
         /// or "%false()". Anything else goes through ToString, so a bool stored on a Text attribute
         /// becomes "True".
         /// </summary>
@@ -434,7 +434,7 @@ namespace raldelio.data.objects
                             tValue += ((Email)aObject).ToXml();
                         } else {
                             if ((myValueType == ObjectAttributeValueType.Date) & (aObject is DateTime)) {
-                                tValue += ((DateTime)aObject).ToString("yyyyMMdd HH:mm:ss.fff");
+                                tValue += ((DateTime)aObject).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                             } else {
                                 if ((myValueType == ObjectAttributeValueType.Boolean) & (aObject is Boolean)) {
                                     tValue += (((Boolean)aObject) ? "%true()" : "%false()");
@@ -481,7 +481,7 @@ namespace raldelio.data.objects
                             tFormat = ValueConstraintStatement.GetAttributeStringValue("Format", DataExpressionKind.Literal);
                         }
 
-                        if (tFormat == null)
+                        if (string.IsNullOrEmpty(tFormat))
                         {
                             tFormat = "yyyy-MM-dd HH:mm:ss";
                         }
@@ -833,8 +833,8 @@ namespace raldelio.data.objects
                 myValueReference = null;
             }
 
-            // Optional and Forbidden levels discard any configuration. Mandatory and Recommanded
-            // levels get one when it is missing: a clone of the template's configuration when
+            // Possible and NotPossible levels discard any configuration. The Required
+            // level gets one when it is missing: a clone of the template's configuration when
             // there is one, otherwise a new empty statement.
             if (((myConfigurationRequirementLevel == InformationRequirementLevel.Possible) | (myConfigurationRequirementLevel == InformationRequirementLevel.NotPossible)) & (myConfiguration != null))
             {
@@ -842,7 +842,7 @@ namespace raldelio.data.objects
             }
             else
             {
-                if (((myConfigurationRequirementLevel == InformationRequirementLevel.Required) | (myConfigurationRequirementLevel == InformationRequirementLevel.Possible)) & (myConfiguration == null))
+                if ((myConfigurationRequirementLevel == InformationRequirementLevel.Required) & (myConfiguration == null))
                 {
                     if (aObjectAttribute != null)
                     {
@@ -1077,7 +1077,7 @@ namespace raldelio.data.objects
         /// <returns>Si la valeur est valide<br/>False sinon</returns>
         public bool CheckStringValueType(string aString) {
             // Each type has its own accepted text form. A Boolean must parse with bool.TryParse,
-            // so "True" and "false" pass. Floating numbers are read with en-US rules, such as
+            // so "True" and "false" pass, or be the stored "%true()" or "%false()". Floating numbers are read with en-US rules, such as
             // "1.5". Real numbers must fit an int. Dates use the current culture. Text, and all
             // non-Generic carriers, always pass.
             CultureInfo tCultureInfo = new CultureInfo("en-US");
@@ -1085,7 +1085,7 @@ namespace raldelio.data.objects
                 switch (myValueType) {
                     case ObjectAttributeValueType.Boolean: {
                         Boolean tValue2;
-                        if (!bool.TryParse(aString, out tValue2)) {
+                        if (!bool.TryParse(aString, out tValue2) & !aString.ToUpper().Equals("%TRUE()") & !aString.ToUpper().Equals("%FALSE()")) {
                             return false;
                         }
                     }

@@ -81,7 +81,7 @@ namespace raldelio.system.assembly
             }
             
             ResourceAllocations.RemoveAll ( ( iResourceAllocation =>
-                                         iResourceAllocation.AllocatedResourceId == aAppDomainId &&
+                                         iResourceAllocation.AllocatedResourceId.ToLower () == aAppDomainId.ToLower () &&
                                          iResourceAllocation.OwnerId == aOwnerId ) );
             
             // Every call adds one allocation, and the domain stays loaded while any allocation
@@ -98,7 +98,7 @@ namespace raldelio.system.assembly
                 return false;
             
             ResourceAllocations.RemoveAll ( ( iResourceAllocation =>
-                                              iResourceAllocation.AllocatedResourceId == aAppDomainId &&
+                                              iResourceAllocation.AllocatedResourceId.ToLower () == aAppDomainId.ToLower () &&
                                               iResourceAllocation.OwnerId == aOwnerId ) );
 
             // Unloading happens only when no allocation for this id remains, compared

@@ -39,8 +39,8 @@ namespace raldelio.system.script
 
 		/// <summary>
 		/// Returns the index of the next stv at or after aIndexDeb, skipping quoted text and
-		/// bracketed groups, or st.Length if none is found. For f(a,b),c with stv "," it returns 6,
-		/// because the comma inside the brackets is skipped.
+		/// bracketed groups (a bracket in quoted text opens none), or st.Length if none is found.
+		/// For f(a,b),c with stv "," it returns 6, because the comma inside the brackets is skipped.
 		/// </summary>
 		public static int GetIndexOfNextString(string st, string stv, int aIndexDeb)
 		{
@@ -51,7 +51,7 @@ namespace raldelio.system.script
 				{
 					index = StringParser.GetIndexOfNextString(st, "\"", index + 1) + 1;
 				}
-				else if (st.Substring(index, 1) == "(" && stv != "(")
+				else if (st.Substring(index, 1) == "(" && stv != "(" && stv != "\"")
 				{
 					index = StringParser.GetIndexOfNextString(st, ")", index + 1) + 1;
 				}

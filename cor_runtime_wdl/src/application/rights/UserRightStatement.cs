@@ -19,7 +19,8 @@ namespace cor_runtime_wdl.application.rights
         /// </summary>
         public bool GetRuleValue(string aRuleName)
         {
-            return GetAttributeStringValue(aRuleName).ToLower() == "true";
+            string lValue = GetAttributeStringValue(aRuleName).ToLower();
+            return lValue == "true" || lValue == "%true()";
         }
 
         /// <summary>

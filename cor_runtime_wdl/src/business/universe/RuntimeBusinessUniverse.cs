@@ -61,7 +61,8 @@ namespace cor_runtime_wdl.business.universe
         }
 
         /// <summary>
-        /// Loads every library found in the folder and its subfolders into this universe.
+        /// Loads every library found in the folder and its subfolders into this universe; an
+        /// unreadable library file, or a library whose assembly doesn't load, gives a warning.
         /// </summary>
         public TaskLog LoadBusinessLibraries(string aFolderPath)
         {
@@ -72,7 +73,12 @@ namespace cor_runtime_wdl.business.universe
             {
                 try
                 {
-                    AddLibrary(CreateBusinessLibrary(myAppDomain, lFilePath));
+                    DynamicBusinessLibrary lLibrary = CreateBusinessLibrary(myAppDomain, lFilePath);
+                    if (lLibrary == null)
+                        lTaskLog.AddTaskWarning("Business library not loaded.", TaskResult.TaskResultCriticality.Medium, "", "The business library file '" + lFilePath + "' could not be read.");
+                    else if (lLibrary.Assembly == null && !String.IsNullOrEmpty(lLibrary.AssemblyName))
+                        lTaskLog.AddTaskWarning("Business library assembly not loaded.", TaskResult.TaskResultCriticality.Medium, "", "The assembly '" + lLibrary.AssemblyName + "' of the business library file '" + lFilePath + "' could not be loaded.");
+                    AddLibrary(lLibrary);
                 }
                 catch (Exception e)
                 {
