@@ -159,6 +159,15 @@ namespace Tests.cor_bizLibDatabase_blb
 			Assert.Equal("1", lManager.ExecuteDbDataNonQuery(lUpdate).Task.Detail.GetAttributeStringValue("LINENUMBER"));
 			DbDataQueryAdvanced lDelete = new DbDataQueryAdvanced(DbDataQuery.DbDataQueryType.Delete, "TESTDB", "ITEMS") { WhereClause = L("\"QTY\" = 0") };
 			Assert.Equal("1", lManager.ExecuteDbDataNonQuery(lDelete).Task.Detail.GetAttributeStringValue("LINENUMBER"));
+			// The simple writes name the table in its module's schema too.
+			DbDataQuerySimple lSimple = new DbDataQuerySimple(DbDataQuery.DbDataQueryType.Insert, "TESTDB", "ITEMS");
+			lSimple.Fields.Add(F("ITEMS", "KIND", "d"));
+			lSimple.IdFields.Add(F("ITEMS", "KIND", "d"));
+			foreach (DbDataQuery.DbDataQueryType lType in new[] { DbDataQuery.DbDataQueryType.Insert, DbDataQuery.DbDataQueryType.Update, DbDataQuery.DbDataQueryType.Delete })
+			{
+				lSimple.Type = lType;
+				Assert.Equal("1", lManager.ExecuteDbDataNonQuery(lSimple).Task.Detail.GetAttributeStringValue("LINENUMBER"));
+			}
 
 			// Joined, filtered, grouped, having, ordered and limited: c (1) fails HAVING, b comes before a.
 			DataSet lDataSet = null;

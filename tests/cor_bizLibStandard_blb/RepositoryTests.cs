@@ -118,6 +118,9 @@ namespace Tests.cor_bizLibStandard_blb
 				Assert.Equal(new[] { "/pub/" + lId + "_1.csv", "/pub/" + lId + "_2.txt" }, lElements.Select(e => e.FullName).OrderBy(n => n));
 				Assert.Equal(5UL, lElements.Single(e => e.Extension == ".csv").Length);
 				Assert.Contains(lManager.GetRepositoryElements("/", "*.*", false), e => e.Name == "pub" && e.Kind == RepositoryElement.RepositoryElementKind.Folder);
+				// into folders the server lacks: the push creates them
+				Assert.False(lManager.Push(lLocalFolder + "up", "/pub/" + lId + "/a/b", false).HasTaskErrorsOrExceptions());
+				Assert.Equal(new[] { "/pub/" + lId + "/a/b/" + lId + "_1.csv", "/pub/" + lId + "/a/b/" + lId + "_2.txt" }, lManager.GetRepositoryElements("/pub/" + lId, "*.*", true, RepositoryElement.RepositoryElementKind.File).Select(e => e.FullName).OrderBy(n => n));
 
 				// a container on the server is listed through its connection, as Ecm_CopyFile reads it
 				RepositoryFile lRepositoryFile = new RepositoryFile("/pub") { ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer, Filter = lId + "*.csv", ConnectionKindUniqueName = "Ftp", ConnectionConfiguration = lManager.Configuration };

@@ -74,8 +74,8 @@ namespace Tests.pbl_bizLibFormsGrids_blb
 		public void DataForm_UnknownDataModule_LogsError_AndFallsBackToDefaults()
 		{
 			DataForm lForm = new DataForm(OpenSession());
-			DataFormAttribute lName = A("name", null);
-			lName.DefaultValue = new DataExpression("nobody", null);
+			// an attribute left at its new control kind takes its default too
+			DataFormAttribute lName = new DataFormAttribute { Name = "name", DefaultValue = new DataExpression("nobody", null) };
 			lForm.AddAttribute(lName);
 			Assert.True(lForm.UpdateAttributeValues(new DbDataQuerySimple(DbDataQuery.DbDataQueryType.Select, "NOMODULE", "PERSONS")).HasTaskErrorsOrExceptions());
 			Assert.Equal("nobody", lName.GetValue());
@@ -93,9 +93,10 @@ namespace Tests.pbl_bizLibFormsGrids_blb
 			lForm.AddAttribute(A("city", aXPath: "/p:person/p:city"));
 			lForm.AddAttribute(A("zip", aXPath: "p:person/p:zip"));
 			lForm.GetAttributeWithName("zip").SetValue("kept");
+			lForm.AddAttribute(new DataFormAttribute { Name = "remark", BoundXmlNodeXPath = null, DefaultValue = new DataExpression("none", null) });
 			TaskLog lLog = lForm.UpdateAttributeValues(lDocument, lNamespaces);
 			Assert.False(lLog.HasTaskErrorsOrExceptions(), lLog.ToString());
-			Assert.Equal("name: : Ann\ncity: : Paris\nzip: : kept\n", lForm.GetText());
+			Assert.Equal("name: : Ann\ncity: : Paris\nzip: : kept\nremark: : none\n", lForm.GetText());
 		}
 
 		[Fact]

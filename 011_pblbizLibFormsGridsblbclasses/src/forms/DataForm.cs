@@ -263,6 +263,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
      switch (lDataFormAttribute.ControlType)
      {
   	  case DataControlType.TextBox:
+      case DataControlType.Auto:
       case DataControlType.Custom:
       case DataControlType.CheckBox:
       case DataControlType.ComboBox:
@@ -339,6 +340,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
       switch (lDataFormAttribute.ControlType)
       {
   	   case DataControlType.TextBox:
+       case DataControlType.Auto:
        case DataControlType.Custom:
        case DataControlType.CheckBox:
        case DataControlType.ComboBox:

@@ -254,7 +254,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Update
         case query.DbDataQuery.DbDataQueryType.Update:
           aQuery = "UPDATE ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
 
           aQuery += " SET ";
           i = 0;
@@ -323,7 +323,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Delete
         case query.DbDataQuery.DbDataQueryType.Delete:
           aQuery = "DELETE FROM ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
 
           if (aDbDataQuery.IdFields.Count > 0)
           {
@@ -362,7 +362,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Insert
         case query.DbDataQuery.DbDataQueryType.Insert:
           aQuery = "INSERT INTO ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
           aQuery += " (";
           i = 0;
           foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)

@@ -109,7 +109,7 @@ namespace cor_bizLibStandard_blb.connectionKinds.ftp {
         }
 
         /// <summary>
-        /// Uploads a local file to a path of the server; a local folder's files (not its
+        /// Uploads a local file to a path of the server, creating its missing folders; a local folder's files (not its
         /// subfolders) go into the server folder under their names.
         /// </summary>
         public override TaskLog Push(string aSourcePath, string aDestinationPath, bool aCanOverwrite) {
@@ -124,6 +124,20 @@ namespace cor_bizLibStandard_blb.connectionKinds.ftp {
                 if(!aCanOverwrite && IsExisting(aDestinationPath)) {
                     lTaskLog.AddTaskError("File exists", TaskResult.TaskResultCriticality.High, "", "'" + aDestinationPath + "' already exists on the server.");
                     return lTaskLog;
+                }
+                // Creates the missing folders of the path; a folder that exists answers 550.
+                string lFolderPath = "";
+                string[] lNames = aDestinationPath.Replace('\\', '/').Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                for(int i = 0; i < lNames.Length - 1; i++) {
+                    lFolderPath += "/" + lNames[i];
+                    try {
+                        using(GetResponse(lFolderPath, WebRequestMethods.Ftp.MakeDirectory)) {
+                        }
+                    } catch(WebException e) {
+                        if(!(e.Response is FtpWebResponse) || ((FtpWebResponse)e.Response).StatusCode != FtpStatusCode.ActionNotTakenFileUnavailable) {
+                            throw;
+                        }
+                    }
                 }
                 FtpWebRequest lRequest = CreateRequest(aDestinationPath, WebRequestMethods.Ftp.UploadFile);
                 using(FileStream lFileStream = new FileStream(aSourcePath, FileMode.Open, FileAccess.Read)) {
