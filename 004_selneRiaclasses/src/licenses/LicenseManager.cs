@@ -100,8 +100,8 @@ namespace selneRia.classes.licenses
                 foreach (ProductLimitation aProductLimitation in myProductInformation.Limitations)
                     aView.StackPanel_InformationLicense.Children.Add(new TextBlock
                     {
-                        Text = (aProductLimitation.DisplayedTitle == null ? aProductLimitation.BusinessMetricsUniqueName : aProductLimitation.DisplayedTitle.GetLabel(aUICultureName))
-                            + (aProductLimitation.Description == null ? "" : ": " + aProductLimitation.Description.GetLabel(aUICultureName)),
+                        Text = (aProductLimitation.DisplayedTitle == null ? aProductLimitation.BusinessMetricsUniqueName : aProductLimitation.DisplayedTitle.GetLabel(aUICultureName, "*"))
+                            + (aProductLimitation.Description == null ? "" : ": " + aProductLimitation.Description.GetLabel(aUICultureName, "*")),
                         TextWrapping = TextWrapping.Wrap
                     });
             aView.ShowDialog();

@@ -1071,7 +1071,7 @@ namespace pelviTec.main
             {
 			    string aDataClassKindCode = "";
 			    ProjectManager.BusinessUniverse.GetBusinessObjectKind(aBaseDataSchema, out aDataClassKindCode);
-			    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer, aDataClassKindCode, "winForms");
+			    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.DocumentSchemaViewer, aDataClassKindCode, "winForms");
                 // A null assembly name means no viewer is registered, and the error message below
                 // is shown.
                 if (aClassReference.AssemblyName != null)
@@ -1114,7 +1114,7 @@ namespace pelviTec.main
                 {
                     string aDataClassKindCode = "";
                     ProjectManager.BusinessUniverse.GetBusinessObjectKind(aFormatSettings, out aDataClassKindCode);
-                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.DocumentSchemaViewer, aDataClassKindCode, "winForms");
+                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer, aDataClassKindCode, "winForms");
 
                     // The plug-in library must sit in the project library folder under its
                     // assembly name with ".dll".
@@ -1172,7 +1172,7 @@ namespace pelviTec.main
                 try
                 {
                     string aDataClassKindCode = aObjectAttribute.InformationKindUniqueName;
-                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer, aDataClassKindCode, "winForms");
+                    raldelio.system.assembly.AssemblyHelper.ClassReference aClassReference = ProjectManager.BusinessUniverse.GetAssemblyReference(BusinessLibrary.BusinessObjectViewerKind.DocumentSchemaViewer, aDataClassKindCode, "winForms");
 
                     Assembly aAssembly = Assembly.LoadFrom(ProjectManager.GetProjectLibraryFolder() + aClassReference.AssemblyName + ".dll");
                     if (aAssembly != null)

@@ -30,6 +30,7 @@ namespace Microsoft.Shell
                 Id = Setting("ProductId"),
                 Name = Setting("ProductName"),
                 Version = Setting("ProductVersion"),
+                MajorUpdateLevel = Int32.Parse(Setting("MajorUpdateLevel")),
                 Company = Setting("Company"),
                 CompanyUrl = Setting("CompanyUrl"),
                 GiveFeedBackUrl = Setting("GiveFeedBackUrl"),
@@ -42,9 +43,10 @@ namespace Microsoft.Shell
                 AppDomain.CurrentDomain.BaseDirectory + Setting("ApplicationOptionFile"), false, new TaskLog()) ?? new ApplicationOptionStatement();
 
             MainController lMainController = new MainController(lMainWindow, lProductInformation, lOptionStatement);
+            // Shown first: a licence refusal hides it and gives it as owner to the registration view.
+            lMainWindow.Show();
             lMainController.Initialize();
 
-            lMainWindow.Show();
             lApp.Run(lMainWindow);
         }
 
