@@ -128,7 +128,7 @@ public class Workflow : WorkflowElement
         // The default name comes from the clock, so two workflows built within the same tick get
         // the same name.
         Name = "Workflow_" + DateTime.Now.Ticks;
-        mySequenceBranch = new WorkflowSequenceBranch();
+        mySequenceBranch = new WorkflowSequenceBranch() { Workflow = this };
         myStates = new List<WorkflowState>();
         myVariables = new List<WorkflowVariable>();
     }
@@ -693,7 +693,7 @@ public class Workflow : WorkflowElement
                         tmpConfigurationStatement.TargetGroupId = tmpActivity.Name;
                         tmpConfigurationStatement.TargetGroupTitle = tmpActivity.Title;
                         tmpConfigurationStatement.InformationFormatUniqueName = tmpInformationFormatUniqueName;
-                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityOutput.ToString();
+                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityInput.ToString();
                         tmpConfigurationStatement.TargetId = tmpObjectAttribute.Name;
                         tmpConfigurationStatement.TargetTitle = tmpObjectAttribute.Title;
                         // Testa se a configuraÃ§Ã£o de referÃªncia Ã© nula
@@ -722,7 +722,7 @@ public class Workflow : WorkflowElement
                         tmpConfigurationStatement.TargetGroupId = tmpActivity.Name;
                         tmpConfigurationStatement.TargetGroupTitle = tmpActivity.Title;
                         tmpConfigurationStatement.InformationFormatUniqueName = tmpInformationFormatUniqueName;
-                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityInput.ToString();
+                        tmpConfigurationStatement.TargetKind = WorkflowElementKind.ActivityOutput.ToString();
                         tmpConfigurationStatement.TargetId = tmpObjectAttribute.Name;
                         tmpConfigurationStatement.TargetTitle = tmpObjectAttribute.Title;
                         // Testa se a configuraÃ§Ã£o de referÃªncia Ã© nula

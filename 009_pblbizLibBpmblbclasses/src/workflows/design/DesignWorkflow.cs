@@ -319,8 +319,8 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
             foreach (DesignWorkflowState lItem in this.myStates)
             {
-                if (lItem.WorkflowObject != null && ((WorkflowVariable)lItem.WorkflowObject).Name != null &&
-                    ((WorkflowVariable)lItem.WorkflowObject).Name.ToUpper().Equals(aName.ToUpper()))
+                if (lItem.WorkflowObject != null && ((WorkflowElement)lItem.WorkflowObject).Name != null &&
+                    ((WorkflowElement)lItem.WorkflowObject).Name.ToUpper().Equals(aName.ToUpper()))
                 {
                     return lItem;
                 }

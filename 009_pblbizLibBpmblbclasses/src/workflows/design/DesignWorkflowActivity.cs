@@ -92,13 +92,16 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             // task.
             wWorkflowActivity.BusinessTaskSourceKind = wBusinessTask.ReferenceSourceKind;
 
-            // Adds one design input per task input, in task order. Inputs and outputs are appended
-            // to the field-initialised lists.
+            // Adds one design input per task input, in task order, each on a copy of the task's
+            // input; the workflow activity holds the same copies as its inputs and outputs.
             foreach (ObjectAttribute wInput in wBusinessTask.Inputs)
-                myInputs.Add(new DesignWorkflowActivityInput(aDesignWorkflow, wInput));
+                myInputs.Add(new DesignWorkflowActivityInput(aDesignWorkflow, wInput.Clone()));
 
             foreach (ObjectAttribute wOutput in wBusinessTask.Outputs)
-                myOutputs.Add(new DesignWorkflowActivityOutput(aDesignWorkflow, wOutput));
+                myOutputs.Add(new DesignWorkflowActivityOutput(aDesignWorkflow, wOutput.Clone()));
+
+            wWorkflowActivity.Inputs = myInputs.ConvertAll(wDesignInput => wDesignInput.GetWorkflowActivityInput());
+            wWorkflowActivity.Outputs = myOutputs.ConvertAll(wDesignOutput => wDesignOutput.GetWorkflowActivityOutput());
         }
 
         #endregion
