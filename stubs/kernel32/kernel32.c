@@ -1,7 +1,8 @@
 /* A stand-in for the two kernel32 profile (INI file) calls that 010's IniFile makes:
    GetPrivateProfileString and WritePrivateProfileString. Mono reaches it through the
    <dllmap> in 010's pbl_bizLibEcm_blb.dll.config. Section and key names match without case,
-   as kernel32 does; a null key removes the section, a null value removes the key. */
+   as kernel32 does; a null key removes the section, a null value removes the key. A path's
+   backslashes become slashes, as Mono turns them for managed paths (MONO_IOMAP). */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -17,9 +18,19 @@ static char *trim(char *s)
 	return s;
 }
 
+static FILE *open_path(const char *path, const char *mode)
+{
+	char *p = strdup(path), *c;
+	FILE *f;
+	for (c = p; *c; c++) if (*c == '\\') *c = '/';
+	f = fopen(p, mode);
+	free(p);
+	return f;
+}
+
 static char *read_all(const char *path)
 {
-	FILE *f = fopen(path, "rb");
+	FILE *f = open_path(path, "rb");
 	char *buf;
 	long n;
 	if (!f) return NULL;
@@ -63,7 +74,7 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
 	char *all = read_all(path), *line, *next;
 	FILE *f;
 	int in = 0, seen = 0, done = 0;
-	f = fopen(path, "wb");
+	f = open_path(path, "wb");
 	if (!f) { free(all); return 0; }
 	for (line = all; line && *line; line = next) {
 		char copy[4096], *t, *eq;

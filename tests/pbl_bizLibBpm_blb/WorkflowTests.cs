@@ -58,7 +58,7 @@ namespace Tests.pbl_bizLibBpm_blb
 			Workflow lWorkflow = new Workflow();
 			WorkflowActivity lBegin = lWorkflow.SequenceBranch.AddBeginActivity();
 			Assert.Equal(0, lWorkflow.SequenceBranch.GetActivityIndex(lBegin.Name));
-			lBegin.AddInput(new ObjectAttribute() { ConfigurationRequirementLevel = InformationRequirementLevel.Required, GroupId = lBegin.Name, AvailableInformationFormatUniqueNames = { "csv" } });
+			lBegin.AddInput(new ObjectAttribute() { ConfigurationRequirementLevel = InformationRequirementLevel.Required, AvailableInformationFormatUniqueNames = { "csv" } });
 			lBegin.AddOutput(new ObjectAttribute() { ConfigurationRequirementLevel = InformationRequirementLevel.Required, AvailableInformationFormatUniqueNames = { "csv" } });
 			ConfigurationDefinition lSettings = lWorkflow.GetConfigurationSettings();
 			Assert.Equal(new[] { "ActivityInput", "ActivityOutput" }, lSettings.InformationConfigurationStatements.ConvertAll(lStatement => lStatement.TargetKind));

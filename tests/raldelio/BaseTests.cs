@@ -195,6 +195,12 @@ namespace Tests.raldelio
 			Assert.Equal("1.2.3", VersioningHelper.GetVersion(1, 2, 3, 0));
 			Assert.True(VersioningHelper.IsVersionMajor("2.0.0.0", "1.9.0.0", 3));
 			Assert.Null(VersioningHelper.IsVersionMajor("1.2.0.0", "1.2.5.0", 2));
+			// the part that "*" marks is incremented
+			string lVersion;
+			VersioningHelper.GetIncrementedVersion("1.2.4.0", "0.0.0.*", out lVersion, "1.2.3.9");
+			Assert.Equal("1.2.4.0", lVersion);
+			VersioningHelper.GetIncrementedVersion("1.4.2", "1.*.0", out lVersion);
+			Assert.Equal("1.5.0", lVersion);
 		}
 
 		[Fact]

@@ -6,6 +6,8 @@ using pbl_bizLibBpm_blb.classes.actions;
 using raldelio.data.@global;
 using raldelio.system.assembly;
 using raldelio.system.tracking;
+using garbeRen.informationKinds.schemas;
+using sydeVan.classes.engine;
 using sydeVan.projects.bpm;
 using sydeVan.projects.extensions;
 using Xunit;
@@ -52,14 +54,15 @@ namespace Tests.sydeVan
 			Assert.False(NewManager(lRoot).Create("other", null, null, null).HasTaskErrorsOrExceptions());
 			Assert.True(File.Exists(lManager.CurrentProject.FilePath));
 
-			TaskLog lSaveLog = lManager.SaveMLS(lRoot + "demo.mls");
+			// the path's form that the desktop code builds
+			TaskLog lSaveLog = lManager.SaveMLS(lRoot + @"projects\demo.mls");
 			Assert.False(lSaveLog.HasTaskErrorsOrExceptions(), Messages(lSaveLog));
-			foreach (string lFile in new[] { "demo.mls", "projects/" + lId + "/" + lId + ".mlp", "projects/" + lId + "/" + lId + ".dlb", "users/" + lId + ".pup" })
+			foreach (string lFile in new[] { "projects/demo.mls", "projects/" + lId + "/" + lId + ".mlp", "projects/" + lId + "/" + lId + ".dlb", "users/" + lId + ".pup" })
 			{
 				Assert.True(File.Exists(lRoot + lFile), lFile);
 			}
 
-			foreach (string lFile in new[] { lRoot + "demo.mls", lRoot + "projects/" + lId + "/" + lId + ".mlp" })
+			foreach (string lFile in new[] { lRoot + "projects/demo.mls", lRoot + "projects/" + lId + "/" + lId + ".mlp" })
 			{
 				BpmProjectManager lLoader = NewManager(lRoot);
 				TaskLog lLoadLog = new TaskLog();
@@ -96,7 +99,15 @@ namespace Tests.sydeVan
 			string lRoot = NewFolder();
 			BpmProjectManager lManager = NewManager(lRoot);
 			Assert.False(lManager.Create("square", new GlobalObjectAttribute("Square"), null, null).HasTaskErrorsOrExceptions());
-			lManager.CurrentProject.AddAction(new BpmAction(BpmActionProfile.ProfileKind.BusinessTask) { Name = "fromModule" });
+			// The square's library (006's) gives its action's task and its document schema's kind.
+			string lBin = AppDomain.CurrentDomain.BaseDirectory + "/";
+			foreach (string lFile in Directory.GetFiles(lBin + "lib", "ECM_Generic.*").Concat(new[] { lBin + "garbeRen.dll" }))
+			{
+				File.Copy(lFile, lManager.GetProjectLibraryFolder() + Path.GetFileName(lFile));
+			}
+			Assert.False(lManager.ReLoad().HasTaskErrorsOrExceptions());
+			lManager.CurrentProject.AddDataSchema(new DocumentSchema_TextTable() { Name = "orders" });
+			lManager.CurrentProject.AddAction(new BpmAction(new BpmActionProfile(lManager.BusinessUniverse.GetBusinessTaskWithUniqueName("Ecm_CheckTableFile").Clone())) { Name = "fromModule" });
 			string lModuleId = lManager.CurrentProject.Id;
 
 			// Export writes the project as plain XML without keys.
@@ -121,6 +132,19 @@ namespace Tests.sydeVan
 				TaskLog lCreateLog = lUser.Create("client", null, null, lModuleId);
 				Assert.Equal(lIsExpired, lCreateLog.TaskErrors.Any(e => e.Title.GetLabel() == "Square expired."));
 				Assert.Equal(!lIsExpired, lUser.CurrentProject.Actions.Any(a => a.Name == "fromModule"));
+				if (!lIsExpired)
+				{
+					// The client project runs the module's task and holds its document schema, saved and loaded again too.
+					Assert.DoesNotContain(BpmActionExecutor.Check(lUser, lUser.CurrentProject.Actions.First(a => a.Name == "fromModule").ActionProfile).TaskErrors, e => e.Title.GetLabel() == "Could not retrieve the business task.");
+					Assert.NotNull(lUser.CurrentProject.GetDataSchemaWithName("orders"));
+					Assert.False(lUser.SaveMLS(lInstallRoot + "projects/client.mls").HasTaskErrorsOrExceptions());
+					BpmProjectManager lLoader = NewManager(lInstallRoot);
+					TaskLog lLoadLog = new TaskLog();
+					Assert.True(lLoader.LoadFile(lInstallRoot + "projects/client.mls", false, lLoadLog), Messages(lLoadLog));
+					Assert.NotNull(lLoader.CurrentProject.GetDataSchemaWithName("orders"));
+					// A module file that isn't there is reported.
+					Assert.True(lUser.InstallModule(lRoot + "none.zip").HasTaskErrorsOrExceptions());
+				}
 			}
 		}
 

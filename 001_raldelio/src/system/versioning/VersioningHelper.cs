@@ -43,9 +43,9 @@ namespace raldelio.system.versioning
 
 			switch (aLevel)
 			{
-				// Levels 0 and 1 both yield "major.minor"; other levels return null.
+				// Each level yields the parts up to it; other levels return null.
 				case 0:
-					_result = GetVersionElement(aVersion, 0) + "." + GetVersionElement(aVersion, 1);
+					_result = GetVersionElement(aVersion, 0).ToString();
 					break;
 				case 1:
 					_result = GetVersionElement(aVersion, 0) + "." + GetVersionElement(aVersion, 1);
@@ -162,7 +162,7 @@ namespace raldelio.system.versioning
 			{
 				// Only the parts in front of the "*" are compared between the current and the
 				// historic version.
-				var _IsVersionMajor = IsVersionMajor(aCurrentVersion, aHistoricVersion, _incrementingLevel - 1);
+				var _IsVersionMajor = IsVersionMajor(aCurrentVersion, aHistoricVersion, _incrementingLevel);
 
 				if (_IsVersionMajor != null && _IsVersionMajor.Value == true)
 				{
@@ -181,9 +181,8 @@ namespace raldelio.system.versioning
 					aNewVersion = aNewVersion + "." + (GetVersionElement(aHistoricVersion, _incrementingLevel) + 1).ToString();
 					for (int zeroIndex = _incrementingLevel + 1; zeroIndex < _VersionElements.Length; zeroIndex++)
 					{
-						// The parts after the "*" are each raised by one from the historic
-						// version, not reset to zero.
-						aNewVersion = aNewVersion + "." + (GetVersionElement(aHistoricVersion, zeroIndex) + 1).ToString();
+						// The parts after the "*" restart at zero.
+						aNewVersion = aNewVersion + ".0";
 					}
 				}
 				else

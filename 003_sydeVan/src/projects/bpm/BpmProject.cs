@@ -698,6 +698,8 @@ namespace sydeVan.projects.bpm
             StreamWriter streamWriter = null;
             try
             {
+                // the serialized forms (document schemas, rules) are written as they stand now
+                UpdateForSaving();
                 XmlSerializer formatter = new XmlSerializer(GetType());
                 strWriter = new StringWriter();
                 formatter.Serialize(strWriter, this);

@@ -275,14 +275,14 @@ namespace sydeVan.projects.bpm
                     var lProductFolderPath = lNewProject.CurrentFolderPath;
 	                var lRepositoryManager = new RepositoryConnectionManager_FileLocal( null );
                     var lModuleProductFolderPath = lNewModuleProject.CurrentFolderPath;
-                    var lFolderSubPaths = new List<string> { "settings", "ress", "files", "data" };
+                    var lFolderSubPaths = new List<string> { "settings", "ress", "files", "data", "lib" };
 
                     foreach (var lFolderSubPath in lFolderSubPaths)
                     {
                         var lReplicatedFilePath = lModuleProductFolderPath + lFolderSubPath;
                         foreach ( var lRepositoryElement in lRepositoryManager.GetRepositoryElements( lReplicatedFilePath, "*.*", true, RepositoryElement.RepositoryElementKind.File ) )
                         {
-                            lRepositoryManager.Pull( lRepositoryElement.FullName, lProductFolderPath + lRepositoryElement.FullName.ToLower().Replace( lModuleProductFolderPath.ToLower(), "" ), true );
+                            lRepositoryManager.Pull( lRepositoryElement.FullName, lProductFolderPath + lRepositoryElement.FullName.Substring( lModuleProductFolderPath.Length ), true );
                         }
                     }
                 }
@@ -455,6 +455,10 @@ namespace sydeVan.projects.bpm
                     if (lBusinessProject != null)
                     {
                         lBusinessProject.UpdateForLoading();
+                        // its document schemas are read with the square's own libraries
+                        var lModuleUniverse = new RuntimeBusinessUniverse();
+                        aLoadTaskLog.AddTaskResults(lModuleUniverse.LoadBusinessLibraries(ExtensionRootFolder + lExtensionReference.ProjectId + "\\lib\\"));
+                        aLoadTaskLog.AddTaskResults(lBusinessProject.UpdateForLoadingBusiness(lModuleUniverse));
 
                         if (lBusinessProject.IsExpirable && lBusinessProject.ExpirationDate < DateTime.Now )
                         {
@@ -563,11 +567,11 @@ namespace sydeVan.projects.bpm
 
             if (aLoadTaskLog.HasTaskErrorsOrExceptions() ) return lResult;
 
-            lLoadedProject.MergeModule(lBusinessProject);
-
             aLoadTaskLog.AddTaskResults( Initialize(lLoadedProject));
 
             lLoadedProject.UpdateForLoadingBusiness( mBusinessUniverse );
+
+            lLoadedProject.MergeModule(lBusinessProject);
 
 	        if (!String.IsNullOrEmpty(CurrentUserProfileFilePath) )
 	        {
@@ -618,7 +622,7 @@ namespace sydeVan.projects.bpm
                 var lProjectFolderPath = GetProjectFolder();
                 foreach ( var lRepositoryElement in lRepositoryManager.GetRepositoryElements( lProjectFolderPath, "*.*", true, RepositoryElement.RepositoryElementKind.File ) )
                 {
-                    lRepositoryManager.Pull( lRepositoryElement.FullName, lUnpackagingFolderPath + CurrentProject.Id + "\\" + lRepositoryElement.FullName.ToLower().Replace( lProjectFolderPath.ToLower(), "" ), true );
+                    lRepositoryManager.Pull( lRepositoryElement.FullName, lUnpackagingFolderPath + CurrentProject.Id + "\\" + lRepositoryElement.FullName.Substring( lProjectFolderPath.Length ), true );
                 }
                 RepositoryConnectionManager_FileLocal.DeleteFolder(lUnpackagingFolderPath + CurrentProject.Id + "\\logs");
 
@@ -718,7 +722,7 @@ namespace sydeVan.projects.bpm
                     lExtensionReference.Save(lUnpackagingFolderPath + CurrentProject.Id);
 
                     //Zip dans le fichier destination
-                    ZipHelper.ZipFolder(lUnpackagingFolderPath, aFilePath, null, "*.*", SearchOption.AllDirectories);
+                    lLog.AddTaskResults(ZipHelper.ZipFolder(lUnpackagingFolderPath, aFilePath, null, "*.*", SearchOption.AllDirectories));
                 }
             }
             catch (Exception e)
@@ -741,7 +745,7 @@ namespace sydeVan.projects.bpm
                 RepositoryConnectionManager_FileLocal.DeleteFolder(lUnpackagingFolderPath);
                 if( !Directory.Exists(lUnpackagingFolderPath ) ) Directory.CreateDirectory(lUnpackagingFolderPath);
 
-                ZipHelper.Unzip(aFilePath, lUnpackagingFolderPath);
+                lLog.AddTaskResults(ZipHelper.Unzip(aFilePath, lUnpackagingFolderPath));
 
                 RepositoryConnectionManager_FileLocal.DeleteFolder(lUnpackagingFolderPath + "META-INF\\");
 

@@ -756,7 +756,7 @@ public class Workflow : WorkflowElement
                 if(tmpObjectAttribute.IsConfigurable() == true)
                 {
                     // Busca a lista de declaraÃ§Ãµes pelo id do atributo
-                    List<InformationConfigurationStatement> tmpList = aConfigurationSettings.GetConfigurationStatements(tmpObjectAttribute.Name, WorkflowElementKind.ActivityInput.ToString(), tmpObjectAttribute.GroupId);
+                    List<InformationConfigurationStatement> tmpList = aConfigurationSettings.GetConfigurationStatements(tmpObjectAttribute.Name, WorkflowElementKind.ActivityInput.ToString(), tmpActivity.Name);
                     // A mandatory input with no matching statement is logged. The other inputs are
                     // still processed.
                     if(tmpObjectAttribute.ConfigurationRequirementLevel == raldelio.data.information.InformationRequirementLevel.Required & tmpList.Count == 0)
