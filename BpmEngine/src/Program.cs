@@ -37,7 +37,7 @@ namespace BpmEngine
             {
                 foreach (TaskResult lResult in lEngine.TaskLog.TaskResults)
                 {
-                    Console.Error.WriteLine(lResult.Kind + ": " + lResult.Title + " " + lResult.Description);
+                    Console.Error.WriteLine(lResult.Kind + ": " + lResult.Title.GetLabel() + " " + lResult.Description.GetLabel());
                 }
                 return 1;
             }

@@ -199,16 +199,15 @@ namespace Tests.garbeRen
 			Directory.CreateDirectory(Path.Combine(lFolder, "out"));
 			File.WriteAllText(Path.Combine(lFolder, "in", "Report.CSV"), "r");
 			File.WriteAllText(Path.Combine(lFolder, "in", "skip.txt"), "s");
+			File.WriteAllText(Path.Combine(lFolder, "in", "Second.CSV"), "s");
 			BusinessTaskExecutor lExecutor = NewExecutor(out RuntimeBusinessUniverse lUniverse);
-			// The task is created by unique name and given its inputs as the executor does; the
-			// plain-value input that the runtime task does not load into its property is set directly.
+			// The task is created by unique name and given its inputs as the executor does, plain
+			// values too: at most one file is copied.
 			Ecm_CopyFileTask lTask = (Ecm_CopyFileTask)lUniverse.CreateBusinessObjectInstance(Constants.BusinessEntityVariableTypes.Runtime, "Ecm_CopyFile");
-			lTask.Initialize(lUniverse.GetBusinessTaskWithUniqueName("Ecm_CopyFile"));
-			lTask.TemporaryFolderPath = Path.Combine(lFolder, "tmp");
 			RepositoryFile lSource = new RepositoryFile(Path.Combine(lFolder, "in") + "/") { ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer, Filter = "*.CSV", Configuration = new InformationConfigurationStatement() { InformationFormatUniqueName = DelimitedFormat } };
 			RepositoryFile lDestination = new RepositoryFile(Path.Combine(lFolder, "out") + "/") { ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer, Filter = "%filename()_%fileindex().%fileextension()", Configuration = new InformationConfigurationStatement() { InformationFormatUniqueName = DelimitedFormat } };
 			RepositoryFile lReport = new RepositoryFile(Path.Combine(lFolder, "copy.log")) { Configuration = new InformationConfigurationStatement() };
-			lTask.UpdateInputs(new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource) });
+			lTask.UpdateInputs(new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource), new ObjectAttribute("TemporaryFolderPath", Path.Combine(lFolder, "tmp")), new ObjectAttribute("MaximumFileNumber", 1, ObjectAttributeValueType.Integer) });
 			lTask.UpdateNonValueOutputs(new List<ObjectAttribute>() { FileAttribute("DestinationFile", lDestination), FileAttribute("OutputReportFile", lReport) });
 
 			TaskLog lTaskLog = lExecutor.Execute(lTask);
@@ -243,6 +242,10 @@ namespace Tests.garbeRen
 				Assert.Equal(new[] { "Name", "Code", "Alpha", "1", "Be;ta", "2" }, new[] { lSheet.Cell(1, 1), lSheet.Cell(1, 2), lSheet.Cell(2, 1), lSheet.Cell(2, 2), lSheet.Cell(3, 1), lSheet.Cell(3, 2) }.Select(c => c.GetString()));
 				Assert.True(lSheet.Cell(4, 1).IsEmpty());
 			}
+			// and back from the Excel file, its columns found by their header names
+			TaskLog lBackLog = lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", NewExcelFile(Path.Combine(lFolder, "out_in.xlsx"), null)) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", NewDelimitedFile(Path.Combine(lFolder, "back.csv"), NewSchema("Code", "Name"))) });
+			Assert.False(lBackLog.HasTaskErrorsOrExceptions());
+			Assert.Equal(new[] { "\"Code\";\"Name\"", "\"1\";\"Alpha\"", "\"2\";\"Be;ta\"" }, File.ReadAllLines(Path.Combine(lFolder, "back.csv")));
 		}
 
 		[Fact]

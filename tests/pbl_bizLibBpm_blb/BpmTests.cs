@@ -130,24 +130,23 @@ namespace Tests.pbl_bizLibBpm_blb
 			RuntimeBusinessUniverse lUniverse;
 			BusinessTaskExecutor lExecutor = NewExecutor(out lUniverse);
 
-			// By unique name: the task is made from the library, and its outputs reach the caller's list.
-			List<ObjectAttribute> lOutputs = new List<ObjectAttribute>();
-			TaskLog lTaskLog = lExecutor.Execute("Bpm_Conditional_While", null, lOutputs);
-			Assert.False(lTaskLog.HasTaskErrorsOrExceptions());
-			Assert.Single(lOutputs);
-			Assert.Equal("ConditionValue", lOutputs[0].Name);
-
-			// A task object: Process loops on its condition until the script gives %TRUE(), the output
-			// takes the property's value and the state comes from the log.
+			// By unique name: the task is made from the library, its plain input reaches its property,
+			// Process loops on the condition until the script gives %TRUE(), and the output takes the
+			// property's value into the caller's list.
 			Tests.script.ScriptDefinition_bpmtest.NextCalls = 0;
-			Bpm_Conditional_While lTask = new Bpm_Conditional_While() { Condition = "#Next()" };
-			List<ObjectAttribute> lTaskOutputs = new List<ObjectAttribute>() { BpmTestLibrary.DataAttribute("ConditionValue", "") };
-			lTaskLog = lExecutor.Execute(lTask, new List<ObjectAttribute>(), lTaskOutputs);
+			List<ObjectAttribute> lOutputs = new List<ObjectAttribute>();
+			TaskLog lTaskLog = lExecutor.Execute("Bpm_Conditional_While", new List<ObjectAttribute>() { BpmTestLibrary.DataAttribute("Condition", "#Next()") }, lOutputs);
 			Assert.False(lTaskLog.HasTaskErrorsOrExceptions());
 			Assert.Equal(3, Tests.script.ScriptDefinition_bpmtest.NextCalls);
-			Assert.Equal("%TRUE()", lTaskOutputs[0].GetStringValue());
-			// Bpm_Conditional_While declares no completion, so the task keeps the log's running status.
-			Assert.Equal(Task.TaskExecutionStatus.Processing, lTask.Status);
+			Assert.Equal("ConditionValue", Assert.Single(lOutputs).Name);
+			Assert.Equal("%TRUE()", lOutputs[0].GetStringValue());
+			Assert.Equal(Task.TaskExecutionStatus.Completed, lTaskLog.Task.Status);
+
+			// A task object: an unknown word in its condition is an error that stops it.
+			Bpm_Conditional_While lTask = new Bpm_Conditional_While() { Condition = "#Unknown()" };
+			lTaskLog = lExecutor.Execute(lTask, new List<ObjectAttribute>(), null);
+			Assert.True(lTaskLog.HasTaskErrors());
+			Assert.Equal(Task.TaskExecutionStatus.Stopped_Error, lTask.Status);
 
 			// An input without a matching property stops the run before Process.
 			Tests.script.ScriptDefinition_bpmtest.NextCalls = 0;

@@ -102,27 +102,34 @@ namespace Tests.sydeVan
 			BpmProjectManager lManager = NewEngineFolder(lRoot);
 			string lOrderFolder = lRoot + "repository/runtime/bpmEngines/";
 			ActionOrderHandler lHandler = new ActionOrderHandler(lOrderFolder, lRoot + "repository/projects/");
+			// The low order checks its first line only: its project's plain input reaches the task.
+			BpmActionProfile lLow = NewCheckProfile(lManager, "low", "Code;Name\n1;A\nzz;B\n", ActionPriority.Low);
+			lLow.BusinessTask.Inputs.First(i => i.Name == "MaximumLineNumber").SetValue(1);
+			Assert.False(lHandler.SubmitExecutionOrder(lManager.CurrentProject, null, lLow, "me", null).HasTaskErrorsOrExceptions());
 			Assert.False(lHandler.SubmitExecutionOrder(lManager.CurrentProject, null, NewCheckProfile(lManager, "normal", "Code;Name\n1;A\n", ActionPriority.Normal), "me", "main").HasTaskErrorsOrExceptions());
 			Assert.False(lHandler.SubmitExecutionOrder(lManager.CurrentProject, null, NewCheckProfile(lManager, "high", "Code;Name\nzz;B\n", ActionPriority.High), "me", null).HasTaskErrorsOrExceptions());
 			// An order bound to another engine is left alone.
 			Assert.False(lHandler.SubmitExecutionOrder(lManager.CurrentProject, null, NewCheckProfile(lManager, "other", "Code;Name\n1;A\n", ActionPriority.High), "me", "other").HasTaskErrorsOrExceptions());
-			Assert.Equal(3, Directory.GetFiles(lOrderFolder, "*.ord").Length);
+			Assert.Equal(4, Directory.GetFiles(lOrderFolder, "*.ord").Length);
 
 			BpmEngine lEngine = new BpmEngine(lRoot + "engine/", RuntimeMode.Runtime, null, aApplicationFileName: "main");
 			Assert.True(lEngine.Start(), string.Join("\n", lEngine.TaskLog.TaskResults.Select(r => r.Title.GetLabel() + " " + r.Description.GetLabel())));
 			try
 			{
 				string lFiles = lManager.GetProjectFilesFolder();
-				// The high order is taken first, the normal one after it.
-				SpinWait.SpinUntil(() => File.Exists(lFiles + "high.report.txt") || File.Exists(lFiles + "normal.report.txt"), 30000);
-				Assert.True(File.Exists(lFiles + "high.report.txt"));
-				Assert.False(File.Exists(lFiles + "normal.report.txt"));
-				Assert.True(SpinWait.SpinUntil(() => File.Exists(lFiles + "normal.report.txt"), 30000));
+				// The high order is taken first, the normal one after it, the low one last.
+				string[] lReports = new[] { "high", "normal", "low" }.Select(n => lFiles + n + ".report.txt").ToArray();
+				for (int i = 0; i < lReports.Length; i++)
+				{
+					Assert.True(SpinWait.SpinUntil(() => File.Exists(lReports[i]), 30000));
+					Assert.DoesNotContain(lReports.Skip(i + 1), File.Exists);
+				}
 				// The check found the non-integer code of the high order's file only.
 				Assert.Contains("__ValueType_Integer", File.ReadAllText(lFiles + "high.report.txt"));
 				Assert.DoesNotContain("__ValueType_Integer", File.ReadAllText(lFiles + "normal.report.txt"));
+				Assert.DoesNotContain("__ValueType_Integer", File.ReadAllText(lFiles + "low.report.txt"));
 				Assert.Single(Directory.GetFiles(lOrderFolder, "*_other.ord"));
-				Assert.True(SpinWait.SpinUntil(() => Directory.GetFiles(lManager.GetProjectLogsFolder(), "*.log").Length == 2, 30000));
+				Assert.True(SpinWait.SpinUntil(() => Directory.GetFiles(lManager.GetProjectLogsFolder(), "*.log").Length == 3, 30000));
 				Assert.Contains("pendingJobs", File.ReadAllText(lOrderFolder + "main.ack"));
 			}
 			finally

@@ -154,8 +154,9 @@ namespace sydeVan.classes.engine
 
             if (Directory.Exists(vRuntimeFolderPath))
             {
-                // Retrieve First Action Order File Path
-                String aLastExecutionOrderPath   = Directory.GetFiles(vRuntimeFolderPath, "*.ord").ToList().OrderBy(aFileSystemInfo => aFileSystemInfo).Where(aFileSystemInfo => aFileSystemInfo.ToLower().EndsWith("_.ord")|aFileSystemInfo.ToLower().EndsWith("_"+ (this.vEngineId ?? "").ToLower() +".ord")).FirstOrDefault();
+                // Retrieve First Action Order File Path: High, then Normal, then Low (the name's
+                // priority), each by submission time
+                String aLastExecutionOrderPath   = Directory.GetFiles(vRuntimeFolderPath, "*.ord").ToList().OrderByDescending(aFileSystemInfo => Enum.GetNames(typeof(ActionPriority)).ToList().FindIndex(aName => Path.GetFileName(aFileSystemInfo).ToLower().StartsWith(aName.ToLower() + "_"))).ThenBy(aFileSystemInfo => aFileSystemInfo).Where(aFileSystemInfo => aFileSystemInfo.ToLower().EndsWith("_.ord")|aFileSystemInfo.ToLower().EndsWith("_"+ (this.vEngineId ?? "").ToLower() +".ord")).FirstOrDefault();
                 if (aLastExecutionOrderPath != null)
                 {
                     // Load the Action Order

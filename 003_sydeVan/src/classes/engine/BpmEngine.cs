@@ -280,7 +280,7 @@ namespace sydeVan.classes.engine
                     string lData = ((lExecuter.TaskLog.Task == null) ? "" : lExecuter.TaskLog.Task.Id)
                         + "*" + lExecuter.TaskLog.ExecutionProgressIndex.ToString()
                         + "*" + lExecuter.TaskLog.ExecutionProgressMax.ToString()
-                        + "*" + lExecuter.TaskLog.GetLogFilePath(TaskLog.LogMode.Snap);
+                        + "*" + lExecuter.TaskLog.GetLogFilePath(TaskLog.LogMode.XmlDynamic);
 
                     // Add
                     lElement.AddValue(lData);

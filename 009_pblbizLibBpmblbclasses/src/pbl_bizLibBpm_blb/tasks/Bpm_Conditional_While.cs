@@ -38,8 +38,11 @@ namespace pbl_bizLibBpm_blb.tasks
 				string newValue = "";
 				string scriptResult = newValue;
 				raldelio.system.tracking.TaskLog Log = myExecutionScriptInterpreter.Interpret(_condition, out scriptResult, (Hashtable)null);
+				aTaskLog.AddTaskResults(Log);
 				_conditionvalue = scriptResult.ToUpper();
 			}
+			if (aTaskLog.HasTaskErrorsOrExceptions()) aTaskLog.Declare_ExecutionStopByError();
+			else aTaskLog.Declare_ExecutionCompletion();
 				
 			return;
 		}

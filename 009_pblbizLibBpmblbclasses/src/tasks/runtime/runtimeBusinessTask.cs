@@ -98,10 +98,10 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
         private TaskLog UpdateInputPropertyFromInputValue(ObjectAttribute aObjectAttribute, BusinessTaskPropertyKind aBusinessTaskPropertyKind)
         {
             TaskLog lReturnedTaskLog = new TaskLog();
-            // The skip condition: single values carried as plain values are skipped, and outputs
-            // carried as plain values are skipped too. So for outputs only object carriers such as
-            // repository files or database tables reach the reflection step below.
-            if (!((aObjectAttribute.ValueType == ObjectAttributeValueType.Text && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) || (aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)))
+            // The skip condition: outputs carried as plain values are skipped. So for outputs only
+            // object carriers such as repository files or database tables reach the reflection
+            // step below.
+            if (!(aBusinessTaskPropertyKind == BusinessTaskPropertyKind.Output && aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data))
             {
                 // The configuration's information kind is set from the attribute before loading,
                 // so loaders working only from the configuration see the same kind.
@@ -114,7 +114,7 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                 {
                     try
                     {
-                        if (aObjectAttribute.ValueType == ObjectAttributeValueType.Object || aObjectAttribute.ValueType == ObjectAttributeValueType.Text)
+                        if (aObjectAttribute.ValueType == ObjectAttributeValueType.Object || aObjectAttribute.InformationCarrierKind != InformationCarrier.InformationCarrierKind.Data)
                         {
                             if (aObjectAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.Data)
                             {
@@ -236,9 +236,10 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
                         }
                         else
                         {
-                            // A value list is only assigned when IsValueList is set. Any other
-                            // value type with IsValueList false is silently ignored.
+                            // A value list is assigned when IsValueList is set; otherwise a plain
+                            // value, when one is set, is converted to the property's type.
                             if (aObjectAttribute.IsValueList == true) lPropertyInfo.SetValue(this, aObjectAttribute.GetValues(DataExpressionKind.Literal, this.myExecutionScriptInterpreter), null);
+                            else if (aObjectAttribute.Values.Count > 0) lPropertyInfo.SetValue(this, Convert.ChangeType(aObjectAttribute.GetValue(DataExpressionKind.Literal), lPropertyInfo.PropertyType), null);
                         }
                     }
                     catch

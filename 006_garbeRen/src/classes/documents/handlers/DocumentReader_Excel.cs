@@ -644,7 +644,10 @@ namespace garbeRen.classes.documents.handlers
       {
         if (myReader != null)
         {
-          return myReader[aName];
+          // The reader reads by position only: the column's position is the one of its name in
+          // the schema built from the sheet's header names (1-based).
+          int myOrdinal = GetOrdinal(aName);
+          return myOrdinal < 1 ? null : myReader[myOrdinal - 1];
         }
         return null;
       }
