@@ -1077,9 +1077,9 @@ namespace raldelio.data.objects
         /// <returns>Si la valeur est valide<br/>False sinon</returns>
         public bool CheckStringValueType(string aString) {
             // Each type has its own accepted text form. A Boolean must parse with bool.TryParse,
-            // so "True" and "false" pass, or be the stored "%true()" or "%false()". Floating numbers are read with en-US rules, such as
-            // "1.5". Real numbers must fit an int. Dates use the current culture. Text, and all
-            // non-Generic carriers, always pass.
+            // so "True" and "false" pass, or be the stored "%true()" or "%false()". Floating
+            // numbers are read with en-US rules, such as "1.5". Real numbers must fit an int. Dates
+            // use the current culture. Text, and all non-Generic carriers, always pass.
             CultureInfo tCultureInfo = new CultureInfo("en-US");
             if (myInformationCarrierKind == InformationCarrier.InformationCarrierKind.Data) {
                 switch (myValueType) {
