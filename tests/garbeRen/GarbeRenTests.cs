@@ -16,11 +16,14 @@ using garbeRen.informationKinds.schemas;
 using garbeRen.informationKinds.settings;
 using Ecm_CopyFileTask = garbeRen.tasks.Ecm_CopyFile;
 using pbl_bizLibBpm_blb.classes.tasks.runtime;
+using raldelio.business.libraries;
 using raldelio.data.configuration;
 using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.references;
 using raldelio.data.repository;
+using raldelio.data.settings;
+using raldelio.system.assembly;
 using raldelio.system.script;
 using raldelio.system.tracking;
 using TaskExecutionStatus = raldelio.system.tasks.Task.TaskExecutionStatus;
@@ -264,6 +267,31 @@ namespace Tests.garbeRen
 			lSchema.Update(lAttribute);
 			Assert.Equal(new[] { "Code", "Nom été" }, lSchema.Detail.Attributes.Select(a => a.Name));
 			Assert.Equal(new[] { 1, 2 }, lSchema.Detail.Attributes.Select(a => a.Index));
+		}
+
+		[Fact]
+		public void DesktopViewersOfKindsAndFormats()
+		{
+			// As the main controller asks: the kind or format of the object, then its "winForms" viewer.
+			NewExecutor(out RuntimeBusinessUniverse lUniverse);
+			Dictionary<object, string> lViewers = new Dictionary<object, string>()
+			{
+				{ new DocumentSchema_TextTable(), "quasaRen.controls.schemas.documentSchema_textTable.DocumentSchemaEditor_TextTable" },
+				{ new OperationRuleSet_Comparison_TextTable(), "quasaRen.controls.schemas.operationRuleSet_comparison.OperationRuleSetEditor_Comparison_TextTable" },
+				{ new FormatSettings_File_PlainTextDelimited(), "quasaRen.controls.settings.FormatSettingsEditor_PlainTextDelimited" },
+				{ new FormatSettings_File_Excel(), "quasaRen.controls.settings.FormatSettingsEditor_Excel" },
+				{ "ECM_Generic$Report_CheckTextTable", "quasaRen.controls.documents.DocumentViewer_Check" },
+				{ "ECM_Generic$Report_CompareTextTable", "quasaRen.controls.documents.DocumentViewer_Compare" }
+			};
+			foreach (KeyValuePair<object, string> lViewer in lViewers)
+			{
+				string lUniqueName = lViewer.Key as string;
+				if (lUniqueName == null)
+					lUniverse.GetBusinessObjectKind(lViewer.Key, out lUniqueName);
+				AssemblyHelper.ClassReference lReference = lUniverse.GetAssemblyReference(lViewer.Key is FormatSettings ? BusinessLibrary.BusinessObjectViewerKind.FormatSettingsViewer : BusinessLibrary.BusinessObjectViewerKind.DocumentSchemaViewer, lUniqueName, "winForms");
+				Assert.Equal("quasaRen", lReference.AssemblyName);
+				Assert.Equal(lViewer.Value, lReference.ClassName);
+			}
 		}
 
 		[Fact]
