@@ -427,7 +427,16 @@ internal sealed class Inflater
 
 		internal void CopyRaw(byte[] buffer, int offset, int count)
 		{
-			int read = stream.Read(buffer, offset, count);
+			int read = 0;
+			while (read < count)
+			{
+				int chunk = stream.Read(buffer, offset + read, count - read);
+				if (chunk <= 0)
+				{
+					throw new InvalidDataException("Unexpected end of stored block.");
+				}
+				read += chunk;
+			}
 			// Position is kept in bits, so bytes read are shifted by 3.
 			Position += read << 3;
 		}
