@@ -244,7 +244,7 @@ namespace raldelio.data.configuration
 			lClone.InformationKindUniqueName = InformationKindUniqueName;
 			lClone.SettingsRequirementLevel = SettingsRequirementLevel;
 			lClone.SettingsDefinitionReference = SettingsDefinitionReference;
-			lClone.SettingsSpecificationLevels = SettingsSpecificationLevels;
+			lClone.SettingsSpecificationLevels = new List<InformationSpecificationLevel>(SettingsSpecificationLevels);
 			lClone.TargetGroupId = TargetGroupId;
 			lClone.TargetGroupTitle = TargetGroupTitle;
 			lClone.TargetId = TargetId;
