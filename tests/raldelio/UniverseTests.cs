@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using raldelio.business.context;
 using raldelio.business.entities;
 using raldelio.business.libraries;
 using raldelio.business.tasks;
@@ -163,6 +164,9 @@ namespace Tests.raldelio
 			DataContext lLoaded = DataContext.Load(lPath, ref lLog);
 			Assert.Equal("kept", lLoaded.GetDynamicElement("%X()", "Data"));
 			Assert.Equal("merged", lLoaded.GetDynamicElement("%Z()", "Data"));
+			new BusinessDataContext("Orders", lLoaded);
+			lLoaded.RemoveBusinessDataContext("Orders");
+			Assert.Null(lLoaded.GetBusinessDataContext("Orders"));
 		}
 	}
 }

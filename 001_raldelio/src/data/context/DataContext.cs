@@ -239,6 +239,7 @@ namespace raldelio.data.context
         /// <param name="aName">name of the BusinesDataContext to remove</param>
         public void RemoveBusinessDataContext(String aName)
         {
+            aName = aName.ToUpper();
             if (this.myBusinessDataContextElements.ContainsKey(aName))
             {
                 this.myBusinessDataContextElements.Remove(aName);
@@ -436,6 +437,8 @@ namespace raldelio.data.context
                 lStream = File.Open(aFilePath, FileMode.Open);
                 BinaryFormatter lBinaryFormatter = new BinaryFormatter();
                 taskContext = (DataContext)lBinaryFormatter.Deserialize(lStream);
+                if (taskContext != null && taskContext.myBusinessDataContextElements == null)
+                    taskContext.myBusinessDataContextElements = new Hashtable();
             }
             catch (Exception lException)
             {
