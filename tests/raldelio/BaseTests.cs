@@ -115,6 +115,12 @@ namespace Tests.raldelio
 			TaskLog lTooLarge = lStatement.CheckValue("11", ObjectAttributeValueType.Integer, lCulture, null, null);
 			Assert.False(lTooLarge.HasTaskErrors());
 			Assert.True(lTooLarge.HasTaskWarnings());
+
+			// An attribute keeps no value that its forbidden list names.
+			ObjectAttribute lCode = new ObjectAttribute("Code", ObjectAttributeValueType.Text);
+			lCode.ValueConstraintStatement.AddAttribute("__ForbiddenValues", "X");
+			lCode.SetValue("X");
+			Assert.NotEqual("X", lCode.GetStringValue());
 		}
 
 		[Fact]

@@ -55,13 +55,13 @@ namespace raldelio.data.objects
 
         /// <summary>
         /// Returns a boolean that indicates wether the value passed in parameter seems to be allowed 
-        /// according to the 'AllowedValues' and 'ForbiddenValues' those attributes being present or not.
+        /// according to the '__AllowedValues' and '__ForbiddenValues' those attributes being present or not.
         /// </summary>
         /// <param name="aValue">The value to be considered.</param>
         public bool IsValueAllowed(string aValue)
         {
-            ObjectAttribute lAllowedValues = GetAttributeWithName("AllowedValues");
-            ObjectAttribute lForbiddenValues = GetAttributeWithName("ForbiddenValues");
+            ObjectAttribute lAllowedValues = GetAttributeWithName("__AllowedValues");
+            ObjectAttribute lForbiddenValues = GetAttributeWithName("__ForbiddenValues");
 
             // Checking the allowed values.
             if (lAllowedValues != null && lAllowedValues.Values.Count != 0 && !lAllowedValues.HasValue(aValue, false))
