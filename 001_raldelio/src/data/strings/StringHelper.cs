@@ -192,7 +192,7 @@ namespace raldelio.data.strings
                     int lIndex_R2 = GetIndexOfNextString(aString, "}", lLastIndex + lIndexString.Length);
                     // If no closing "}" is found, lFunctionIndex stays "{n}", and the substring
                     // then removes its braces, so only the argument itself is replaced.
-                    if (lIndex_R2 > -1)
+                    if (lIndex_R2 > -1 && lIndex_R2 < aString.Length)
                         lFunctionIndex = aString.Substring(lIndexR, lIndex_R2 - lIndexR + 1);
 
 
