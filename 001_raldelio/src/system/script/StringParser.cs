@@ -33,8 +33,8 @@ namespace raldelio.system.script
 			{
 				valueStart = aStringValue.ToUpper().IndexOf(aParameterName.ToUpper() + "=\"") + (aParameterName + "=\"").Length;
 			}
-			int valueEnd = StringParser.GetIndexOfNextString(aStringValue, "\"", valueStart + 1);
-			return aStringValue.Substring(valueStart, valueEnd - valueStart + 1);
+			int valueEnd = StringParser.GetIndexOfNextString(aStringValue, "\"", valueStart);
+			return aStringValue.Substring(valueStart, valueEnd - valueStart);
 		}
 
 		/// <summary>
