@@ -1283,7 +1283,7 @@ namespace raldelio.system.tracking
         {
             DateTime now = DateTime.Now;
             long ticks = now.Ticks;
-            TaskResult aTaskResult = new TaskResult(ticks.ToString() + "_" + (myTaskResults.Count + 1).ToString(), TaskResult.TaskResultKind.Message,
+            TaskResult aTaskResult = new TaskResult(ticks.ToString() + "_" + (myTaskResults.Count + 1).ToString(), TaskResult.TaskResultKind.Event,
                 aCriticality, null, aApplicationModuleName, "");
             aTaskResult.Title.SetValue(aEventTitle);
             aTaskResult.Description.SetValue(aEventDescription);
@@ -1598,6 +1598,8 @@ namespace raldelio.system.tracking
             myTaskWarnings.Clear();
             myTaskMessages.Clear();
             myTaskExceptions.Clear();
+            myTaskEvents.Clear();
+            myTaskCheckpoints.Clear();
             myTaskResults.Clear();
         }
         
