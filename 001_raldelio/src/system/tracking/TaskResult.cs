@@ -101,6 +101,7 @@ namespace raldelio.system.tracking
 			// 04:05:06.789", so the text sorts in chronological order.
 			myDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
 			myApplicationModuleName = aApplicationModuleName;
+			myResultCode = aResultCode;
 
 			// With a null exception the title and descriptions stay at their initial values and
 			// the stack trace list stays empty.
@@ -188,6 +189,7 @@ namespace raldelio.system.tracking
 				if (trace.IndexOf(")") > -1)
  				{
 					stackTraceItem.MethodParams = trace.Substring(0, trace.IndexOf(")")).Trim();
+					trace = trace.Substring(trace.IndexOf(")") + ")".Length);
 				}
 
 				if (trace.IndexOf(" ") > -1)
