@@ -168,6 +168,18 @@ public class OleDbDataAdapter
 
     public OleDbCommand SelectCommand { get; set; }
 
+    public DataTableMappingCollection TableMappings { get; } = new DataTableMappingCollection();
+
+    public int Fill(DataSet aDataSet)
+    {
+        using (NpgsqlDataAdapter lAdapter = new NpgsqlDataAdapter(SelectCommand.NpgsqlCommand))
+        {
+            foreach (DataTableMapping lMapping in TableMappings)
+                lAdapter.TableMappings.Add(lMapping.SourceTable, lMapping.DataSetTable);
+            return lAdapter.Fill(aDataSet);
+        }
+    }
+
     public int Fill(DataSet aDataSet, string aSrcTable)
     {
         using (NpgsqlDataAdapter lAdapter = new NpgsqlDataAdapter(SelectCommand.NpgsqlCommand))

@@ -13,6 +13,7 @@ using raldelio.system.script;
 using raldelio.system.tracking;
 using cor_bizLibDatabase_blb.classes.instances;
 using cor_bizLibDatabase_blb.connectionKinds;
+using cor_bizLibDatabase_blb.connectionKinds.oleDb;
 using cor_bizLibDatabase_blb.context;
 using cor_runtime_wdl.business.universe;
 using Xunit;
@@ -111,6 +112,11 @@ namespace Tests.cor_bizLibDatabase_blb
 			DataTable lTable = new DataTable();
 			Assert.False(lManager.UpdateDataTable(lSelect, lTable).HasTaskErrorsOrExceptions());
 			Assert.Single(lTable.Rows);
+			// The meta helpers restrict by catalog, owner and table, in the schema rowsets' order.
+			DatabaseConnectionManager_OleDb lOleDb = (DatabaseConnectionManager_OleDb)lManager.CurrentConnectionManager;
+			Assert.Equal(new[] { "ID", "KIND", "QTY" }, lOleDb.GetTableColumns("postgres", "TESTDB", "ITEMS"));
+			Assert.Equal(new[] { "ITEMS", "KINDS" }, lOleDb.GetTables("postgres", "TESTDB").OrderBy(t => t));
+			Assert.Equal("ID", lOleDb.GetPrimaryKeysTable("postgres", "TESTDB", "ITEMS").Rows.Cast<DataRow>().Single()["COLUMN_NAME"]);
 			lManager.Close();
 			Assert.False(lManager.IsConnected());
 

@@ -469,10 +469,12 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
 
                             tOleDbDataAdapter = new OleDbDataAdapter(tOleDbCommand);
 
-                            foreach (var tTableName in someTableNames)
+                            for (int i = 0; i < someTableNames.Count; i++)
                             {
-                                tOleDbDataAdapter.Fill(aDataSet, tTableName);
+                                tOleDbDataAdapter.TableMappings.Add(i == 0 ? "Table" : "Table" + i, someTableNames[i]);
                             }
+
+                            if (someTableNames.Count > 0) tOleDbDataAdapter.Fill(aDataSet);
                         }
                     }
                     catch (Exception e)
@@ -511,14 +513,14 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
 
         /// <summary>
         /// The restriction array follows the OLE DB order catalog, schema, table. The data module
-        /// name fills the catalog slot, the owner fills the schema slot, and the second slot stays
-        /// null. A null entry means no restriction. The connection must be open, or the call
+        /// name fills the catalog slot, the owner fills the schema slot and the table name fills the
+        /// table slot. A null entry means no restriction. The connection must be open, or the call
         /// throws; this method has no try/catch.
         /// </summary>
         public DataTable GetTableColumnsDataTable(string aDataModuleName, string aOwnerName, string aTableName)
         {
             DataTable tOleDbDataTable = myOleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns,
-                                                new object[] { aDataModuleName, null, aOwnerName, aTableName });
+                                                new object[] { aDataModuleName, aOwnerName, aTableName, null });
 
             return tOleDbDataTable;
         }
@@ -546,7 +548,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
         public DataTable GetTableDataTable(string aDataModuleName, string aOwnerName)
         {
             DataTable tOleDbDataTable = myOleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,
-                                                new object[] { aDataModuleName, null, aOwnerName });
+                                                new object[] { aDataModuleName, aOwnerName, null });
 
             return tOleDbDataTable;
         }
@@ -554,7 +556,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.oleDb
         public DataTable GetPrimaryKeysTable(string aDataModuleName, string aOwnerName, string aTableName)
         {
             DataTable tOleDbDataTable = myOleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Primary_Keys,
-                                                new object[] { aDataModuleName, null, aOwnerName, aTableName });
+                                                new object[] { aDataModuleName, aOwnerName, aTableName });
 
             return tOleDbDataTable;
         }
