@@ -329,8 +329,8 @@ namespace sydeVan.projects.bpm
                 OptionDetail = this.OptionDetail.Clone(),
                 BusinessLibraryReferences = new List<ExtensionReference>(this.BusinessLibraryReferences),
                 BasicBusinessEntity = this.BasicBusinessEntity,
-                Limitations = new List<ProductLimitation>(this.Limitations),
-                InformationMessages = new List<AutomaticMessage>(this.InformationMessages),
+                Limitations = this.Limitations != null ? new List<ProductLimitation>(this.Limitations) : null,
+                InformationMessages = this.InformationMessages != null ? new List<AutomaticMessage>(this.InformationMessages) : null,
                 OwnerDomainId = this.OwnerDomainId,
             };
 
@@ -619,7 +619,7 @@ namespace sydeVan.projects.bpm
 
         /// <summary>
         /// Saves the project beside its file as "&lt;name&gt;_temp.mlp". The out path stays null
-        /// when saving throws, so callers should check it together with the log.
+        /// when saving throws or reports errors, so callers should check it together with the log.
         /// </summary>
         public TaskLog CopyTemp(out string aOutputFilePath)
         {
@@ -633,8 +633,15 @@ namespace sydeVan.projects.bpm
 
                 try
                 {
-                    this.Save(tmpPath, false);
-                    outputFilePath = tmpPath;
+                    var saveLog = this.Save(tmpPath, false);
+                    if (saveLog.HasTaskErrorsOrExceptions())
+                    {
+                        log = saveLog;
+                    }
+                    else
+                    {
+                        outputFilePath = tmpPath;
+                    }
                 }
                 catch (Exception exception)
                 {
