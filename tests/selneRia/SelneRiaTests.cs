@@ -87,10 +87,8 @@ namespace Tests.selneRia
 			byte[] lCrypted = EncryptionHelper.EncryptData(lKey, lIV, lClear);
 			Assert.NotEqual(lClear, lCrypted.Take(lClear.Length).ToArray());
 
-			// The result keeps the encrypted length; the bytes after the clear data are zeros.
 			byte[] lDecrypted = EncryptionHelper.DecryptData(lKey, lIV, lCrypted);
-			Assert.Equal(lClear, lDecrypted.Take(lClear.Length).ToArray());
-			Assert.All(lDecrypted.Skip(lClear.Length), b => Assert.Equal(0, b));
+			Assert.Equal(lClear, lDecrypted);
 
 			byte[] lWrong = null;
 			Exception lException = Record.Exception(() => lWrong = EncryptionHelper.DecryptData("nmlkjihgfedcba9876543210", lIV, lCrypted));

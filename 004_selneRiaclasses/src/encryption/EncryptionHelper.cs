@@ -70,7 +70,9 @@ namespace selneRia.classes.encryption
                 objCryptoStream = new CryptoStream(objMemoryStream, _objCspro.CreateDecryptor(), CryptoStreamMode.Read);
 
                 somByteResult = new byte[someInputBytes.Length];
-                objCryptoStream.Read(somByteResult, 0, somByteResult.Length);
+                int totalRead = 0, bytesRead;
+                while ((bytesRead = objCryptoStream.Read(somByteResult, totalRead, somByteResult.Length - totalRead)) > 0) totalRead += bytesRead;
+                System.Array.Resize(ref somByteResult, totalRead);
 
             }
             finally
