@@ -126,10 +126,14 @@ namespace selneRia.classes.versioning
 
         private void webClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (DownloadRate == 100)
+            if (e.Cancelled) return;
+            if (e.Error != null)
             {
-                if (DownloadCompleted != null) DownloadCompleted(strOutputFile, null);
+                Visibility = Visibility.Collapsed;
+                MessageBox.Show("An error occured while trying to download the file.", "Error");
+                return;
             }
+            if (DownloadCompleted != null) DownloadCompleted(strOutputFile, null);
         }
 
         protected void RaizePropertyChanged(string aPropertyName)
