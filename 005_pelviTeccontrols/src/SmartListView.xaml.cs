@@ -907,6 +907,8 @@ namespace pelviTec.controls
             {
                 if (!(availableActions.Contains(SmartListViewOption.AllowAll) | availableActions.Contains(SmartListViewOption.AllowDelete)))
                     return;
+                if (CurrentlySelectedObject is BaseObject && !allowedVisibility.HasFlag(((BaseObject)CurrentlySelectedObject).Visibility))
+                    return;
                 // The arguments are passed as null because bDelete_Click reads neither of them.
                 bDelete_Click(sender, null);
             }
