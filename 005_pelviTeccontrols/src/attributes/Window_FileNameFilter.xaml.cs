@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -23,7 +24,7 @@ namespace pelviTec.controls.attributes
         {
             InitializeComponent();
             Owner = aOwnerWindow;
-            // A null pattern becomes empty so that Refresh can call ToLower without failing.
+            // A null pattern becomes empty so that Refresh can work on it without failing.
             _itsFilter = aFilter == null ? "" : aFilter;
             KeyDown += Window_KeyDown;
             Initialize();
@@ -36,14 +37,13 @@ namespace pelviTec.controls.attributes
 
         public void Refresh()
         {
-            // The whole stored pattern is lowercased before the tokens are swapped for brackets,
-            // so the bracketed display loses the case of any literal text. Token matching is
-            // case-insensitive only on this path.
-            TextBox_Filter.Text = _itsFilter.ToLower();
-            TextBox_Filter.Text = TextBox_Filter.Text.Replace("%filename()", "[name]");
-            TextBox_Filter.Text = TextBox_Filter.Text.Replace("%fileextension()", "[extension]");
-            TextBox_Filter.Text = TextBox_Filter.Text.Replace("%fileindex()", "[index]");
-            TextBox_Filter.Text = TextBox_Filter.Text.Replace("%timestamp()", "[timestamp]");
+            // The tokens are swapped for brackets without changing the case of any literal text.
+            // Token matching is case-insensitive only on this path.
+            TextBox_Filter.Text = _itsFilter;
+            TextBox_Filter.Text = Regex.Replace(TextBox_Filter.Text, Regex.Escape("%filename()"), "[name]", RegexOptions.IgnoreCase);
+            TextBox_Filter.Text = Regex.Replace(TextBox_Filter.Text, Regex.Escape("%fileextension()"), "[extension]", RegexOptions.IgnoreCase);
+            TextBox_Filter.Text = Regex.Replace(TextBox_Filter.Text, Regex.Escape("%fileindex()"), "[index]", RegexOptions.IgnoreCase);
+            TextBox_Filter.Text = Regex.Replace(TextBox_Filter.Text, Regex.Escape("%timestamp()"), "[timestamp]", RegexOptions.IgnoreCase);
             TextBox_Filter.Focus();
         }
 
