@@ -265,6 +265,7 @@ namespace pelviTec.controls.bpm
                 ComboBoxItem tag = (ComboBoxItem)this.ComboBox_ActionProfiles.SelectedItem;
                 BpmActionProfile profile = (BpmActionProfile)tag.Tag;
                 updateActionProfileSelector(profile);
+                Refresh();
             }
         }
 
@@ -291,6 +292,7 @@ namespace pelviTec.controls.bpm
                         // Null when the list is now empty, which clears the selection.
                         BpmActionProfile currentActionProfile = deletedProfileIndex < this.actionProfileStatement.Profiles.Count ? actionProfileStatement.Profiles[deletedProfileIndex] : null;
                         updateActionProfileSelector(currentActionProfile);
+                        Refresh();
 
                         if (this.OnSelectionChanged != null)
                             this.OnSelectionChanged(sender, e);
