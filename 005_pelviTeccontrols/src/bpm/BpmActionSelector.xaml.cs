@@ -104,9 +104,9 @@ namespace pelviTec.controls.bpm
         private void Refresh_EditButtonVisibility()
         {
             TextBlock_EditAction.Visibility = IsEditActionAllowed ? Visibility.Visible : Visibility.Collapsed;
-            // Editing is offered only for index 1, the same index that IsSelectedActionCustom
-            // checks.
-            if (ComboBox_Actions.SelectedIndex != 1)
+            // Editing is offered whenever an item is selected; the placeholder opens the
+            // action list.
+            if (ComboBox_Actions.SelectedIndex < 0)
             {
                 Image_EditAction.Source = new BitmapImage(new Uri("pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_edit_disabled.png"));
                 Hyperlink_EditAction.IsEnabled = false;
