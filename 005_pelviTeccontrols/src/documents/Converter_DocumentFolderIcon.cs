@@ -42,8 +42,8 @@ namespace pelviTec.controls.documents
                 return new System.Windows.Media.Imaging.BitmapImage(new Uri("/pelviTec;component/app_templates/default/mime_all/icon_collection.png", UriKind.RelativeOrAbsolute)); 
             }
 
-            // sPath must form an absolute Uri, so the base directory has to be an absolute path.
-            return new System.Windows.Media.Imaging.BitmapImage(new Uri(sPath));
+            // sPath is resolved to a full path so that a relative base directory also forms an absolute Uri.
+            return new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetFullPath(sPath)));
         }
         object[] IMultiValueConverter.ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
