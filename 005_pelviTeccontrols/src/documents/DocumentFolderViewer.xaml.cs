@@ -46,6 +46,7 @@ namespace pelviTec.controls.documents
         public DocumentFolderViewer(MainController aMainController)
         {
             this.InitializeComponent();
+            this.MainController = aMainController;
             // The XAML binds DisplayedDocumentFolders and, through the ancestor UserControl,
             // CheckBox_Visibility, so both resolve against this control's own properties.
             this.DataContext = this;
@@ -79,7 +80,7 @@ namespace pelviTec.controls.documents
                 if (this.iSelectedDocumentFolders == value)
                     return;
                 this.iSelectedDocumentFolders = value;
-                this.RaizePropertyChanged("SelectedDocumentFolder");
+                this.RaizePropertyChanged("SelectedDocumentFolders");
             }
         }
         public DocumentFolder FirstSelectedDocumentFolder
