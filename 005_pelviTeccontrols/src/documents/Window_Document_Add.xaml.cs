@@ -172,7 +172,7 @@ namespace pelviTec.controls.documents
                 ComboBox_InformationKinds.Items.Add(new ComboBoxItem() { Content = informationKind.GetTitleLabel(this.MainController.UserPreferenceStatement.CurrentUICultureName, "*"), Tag = informationKind.UniqueName });
 
             if (CurrentDocument != null)
-                ComboBox_InformationKinds.SelectedItem = ComboBox_InformationKinds.Items.Cast<ComboBoxItem>().Where(c => c.Tag.ToString() == CurrentDocument.InformationKindUniqueName).FirstOrDefault();
+                ComboBox_InformationKinds.SelectedItem = ComboBox_InformationKinds.Items.Cast<ComboBoxItem>().Where(c => c.Tag != null && c.Tag.ToString() == CurrentDocument.InformationKindUniqueName).FirstOrDefault();
 
             ComboBox_InformationKinds.SelectionChanged += new SelectionChangedEventHandler(ComboBox_InformationKinds_SelectionChange);
 
@@ -374,7 +374,7 @@ namespace pelviTec.controls.documents
             this.mCurrentIndex = (this.mCurrentIndex > 1) ? 1 : this.mCurrentIndex + 1;
 
             // Prepare the attribute viewer
-            string val = ((ComboBoxItem)ComboBox_InformationKinds.SelectedItem).Tag.ToString();
+            string val = this.CurrentDocument.InformationKindUniqueName;
 
             // To generate the right format and all, the document needs to be recreated
             Initialize(this.CurrentDocument.InformationCarrierKind, this.CurrentDocument.MetaObject);
