@@ -32,8 +32,8 @@ namespace pelviTec.controls.documents
     }
 
     /// <summary>
-    /// False only after Select; it stays at its default until a button sets it, so Escape and the
-    /// window close box leave it false as if Select had been pressed.
+    /// False only after Select; it stays at its default until a button or Escape sets it, so the
+    /// window close box leaves it false as if Select had been pressed.
     /// </summary>
     public Boolean IsEchaped
     {
@@ -78,6 +78,8 @@ namespace pelviTec.controls.documents
     private ObservableCollection<Object> mCheckedDocuments;
     private SmartListView.SmartListViewSelectionMode mSelectionMode;
     private DocumentFolder mCurrentDocumentFolder = null;
+    private DocumentFolder mInitialDocumentFolder = null;
+    private Document mInitialDocument = null;
     #endregion Private members
 
     #region Constructor/Initializer
@@ -96,6 +98,8 @@ namespace pelviTec.controls.documents
       this.InitializeComponent();
       this.MainController = aMainController;
       this.SelectionMode = aSelectionMode;
+      this.mInitialDocumentFolder = aCurrentDocumentFolder;
+      this.mInitialDocument = aSelectedDocument;
       this.DocumentFolderSelector1.OnSelectionChanged += this.DocumentFolderSelector1_OnSelectionChanged;
 
       // Initialize later replaces the current selection, so this preset may not survive it.
@@ -110,7 +114,7 @@ namespace pelviTec.controls.documents
 
     public void Initialize()
     {
-      this.Initialize(null, null);
+      this.Initialize(this.mInitialDocumentFolder, this.mInitialDocument);
     }
 
     /// <summary>
@@ -213,13 +217,13 @@ namespace pelviTec.controls.documents
 
     #region Windows events
     /// <summary>
-    /// Escape closes without setting IsEchaped, so callers see its last value, false unless Cancel
-    /// was used before.
+    /// Escape sets IsEchaped and closes, as Cancel does.
     /// </summary>
     private void Window_SelectDocument_KeyDown(object sender, KeyEventArgs e)
     {
       if (e.Key == Key.Escape)
       {
+        this.IsEchaped = true;
         this.Close();
       }
     }
