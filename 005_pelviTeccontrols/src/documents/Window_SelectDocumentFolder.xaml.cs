@@ -49,7 +49,7 @@ namespace pelviTec.controls.documents
     }
 
     /// <summary>
-    /// False only after Select; Escape and the close box leave it at its default false, as Select
+    /// False only after Select; Escape and the close box leave it at its default true, as Cancel
     /// does.
     /// </summary>
     public Boolean IsEchaped
@@ -80,7 +80,7 @@ namespace pelviTec.controls.documents
     #region Private members
     private MainController mMainController;
     private Mode mCurrentMode;
-    private Boolean mIsEchaped;
+    private Boolean mIsEchaped = true;
     private ObservableCollection<DocumentFolder> mSelectedDocumentFolders;
     #endregion Private members
 
@@ -140,7 +140,7 @@ namespace pelviTec.controls.documents
 
     #region Windows events
     /// <summary>
-    /// Escape closes without setting IsEchaped, so only Cancel marks the dialog as dismissed.
+    /// Escape closes without setting IsEchaped, which keeps its default true, so the dialog counts as dismissed.
     /// </summary>
     private void Window_SelectDocumentCollection_KeyDown(object sender, KeyEventArgs e)
     {
