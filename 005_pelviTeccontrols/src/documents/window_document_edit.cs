@@ -150,6 +150,8 @@ namespace pelviTec.controls.documents
         {
             // The form box is refreshed because the schema type was just changed on the document
             // it is bound to.
+            if (this.currentDocument == null)
+                return;
             this.currentDocument.UpdateMetaObject((pbl_bizLibEcm_blb.classes.schema.MetaObject)((ComboBoxItem)ComboBox_MetaObjects.SelectedItem).Tag, this.MainController.UserPreferenceStatement.CurrentUICultureName);
             this.ObjectFormBox_Labels.Refresh();
         }
