@@ -60,7 +60,7 @@ namespace pelviTec.controls
             {
                 var _selectedFiles = (RepositoryFile)SmartListView1.SelectedObject;
 
-                return _selectedFiles.Path;
+                return _selectedFiles?.Path;
             }
 
             set
