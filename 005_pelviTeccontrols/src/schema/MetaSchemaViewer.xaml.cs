@@ -28,7 +28,7 @@ namespace pelviTec.controls.schema
         public ObservableCollection<MetaObject> SelectedMetaObjects
         {
             get { return _SelectedMetaObjects; }
-            set { if (_SelectedMetaObjects != value) { _SelectedMetaObjects = value; RaizePropertyChanged("SelectedMetaObject"); } }
+            set { if (_SelectedMetaObjects != value) { _SelectedMetaObjects = value; RaizePropertyChanged("SelectedMetaObjects"); } }
         }
         public MetaObject FirstSelectedMetaObject
         {
