@@ -128,8 +128,8 @@ namespace pelviTec.controls.smart.smartListView.providers {
             // dict
             case var _ when _mListObject is IDictionary: {
                var _list = (IDictionary)_mListObject;
-               for( var idx = aStartIndex; idx < _endPos; idx++ ) {
-                  _yields.Add( _list[idx] );
+               foreach( var _value in _list.Values.Cast<Object>().Skip( aStartIndex ).Take( _endPos - aStartIndex ) ) {
+                  _yields.Add( _value );
                }
             }
             break;
