@@ -15,9 +15,9 @@ namespace teldavik.view
     {
         object IMultiValueConverter.Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            ObservableCollection<Document> c =(ObservableCollection<Document>) values[0];
-            Document doc =(Document) values[1];
-            if (c.Contains(doc))
+            ObservableCollection<Document> c = values[0] as ObservableCollection<Document>;
+            Document doc = values[1] as Document;
+            if (c != null && doc != null && c.Contains(doc))
                 return true;
             return false;
         }
