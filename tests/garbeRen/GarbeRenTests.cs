@@ -303,6 +303,7 @@ namespace Tests.garbeRen
 			Assert.Equal(100, CrossReferenceHelper_Exactitude.Estimate("Big,Apple", "Big Apple", 2));
 			Assert.Equal(100, CrossReferenceHelper_GlobalSimilarity.Estimate("Apple", "APPLE"));
 			Assert.Equal(0, CrossReferenceHelper_GlobalSimilarity.Estimate("Apple", ""));
+			Assert.Equal(3f, CrossReferenceHelper_GlobalSimilarity.Estimate("ab", "abab"));
 			// One exact word (5) and one prefix "ab" of "abcd" (0.5), averaged over 2 words, times 6.
 			Assert.Equal(16.5f, CrossReferenceHelper_WordMatching.Estimate("big ab", "big abcd"));
 			Assert.Equal(100, CrossReferenceHelper_WordMatching.Estimate("Big Apple", "big apple"));

@@ -57,9 +57,9 @@ namespace garbeRen.classes.crossReferences.algorithms
                 // against "ab" the tail "ab" matches.
                 if ((aDestinationString.Substring(aSourceString.Length).ToLower() == aSourceString.ToLower()))
                 {
-                    // Both lengths are int, so the division truncates; with a shorter source it is
-                    // always 0, and the result is 0 * 6.
-                    return aSourceString.Length / aDestinationString.Length * 6;
+                    // The lengths are divided as float, so the ratio keeps its fraction before it is
+                    // scaled by 6.
+                    return (float)aSourceString.Length / aDestinationString.Length * 6;
                 }
             }
             else if (aDestinationString.Length <= aSourceString.Length)
@@ -68,7 +68,7 @@ namespace garbeRen.classes.crossReferences.algorithms
                 // string.
                 if ((aSourceString.Substring(aDestinationString.Length).ToLower() == aDestinationString.ToLower()))
                 {
-                    return aDestinationString.Length / aSourceString.Length * 6;
+                    return (float)aDestinationString.Length / aSourceString.Length * 6;
                 }
             }
             return 0;
