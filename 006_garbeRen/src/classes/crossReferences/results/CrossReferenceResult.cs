@@ -86,8 +86,8 @@ namespace garbeRen.classes.crossReferences.results
             try
             {
                 // GetDirectoryName returns an empty string for a bare file name, and
-                // CreateDirectory then throws, which is caught and returns false.
-                if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(aFilePath)))
+                // no directory is created in that case.
+                if (!string.IsNullOrEmpty(System.IO.Path.GetDirectoryName(aFilePath)) && !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(aFilePath)))
                 {
                     System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(aFilePath));
                 }
