@@ -417,6 +417,9 @@ namespace garbeRen.classes.documents.handlers
                             }
                             catch
                             {
+                            }
+                            finally
+                            {
                                 if (lStream != null)
                                     lStream.Close();
                             }
@@ -527,6 +530,9 @@ namespace garbeRen.classes.documents.handlers
                                 }
                             }
                             catch
+                            {
+                            }
+                            finally
                             {
                                 if (lStream != null)
                                     lStream.Close();
