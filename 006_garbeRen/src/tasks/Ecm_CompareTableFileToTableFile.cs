@@ -194,7 +194,7 @@ namespace garbeRen.tasks
                         float mark = 0;
                         foreach (CrossReferenceSimilarityRule rule in myCrossReferenceStatement.SimilarityRules)
                         {
-                            mark += (int)rule.Weight * Estimate(rule.Algorithm, GetCellValue(sourceRow, rule.SourceTableColumnReference), GetCellValue(destinationRow, rule.DestinationTableColumnReference), myCrossReferenceStatement.ComparisonLevel);
+                            mark += rule.Weight * Estimate(rule.Algorithm, GetCellValue(sourceRow, rule.SourceTableColumnReference), GetCellValue(destinationRow, rule.DestinationTableColumnReference), myCrossReferenceStatement.ComparisonLevel);
                         }
                         mark = globalWeight > 0 ? mark / globalWeight : 0;
                         if (mark > 0)

@@ -109,11 +109,11 @@ namespace garbeRen.informationKinds.schemas {
     
     #region Rules
     /// <summary>
-    /// Each weight is truncated to an int before summing, so weights 1.5 and 2.7 give 3, not 4.2.
+    /// Sums the weights as floats, so weights 1.5 and 2.7 give 4.2.
     /// </summary>
     public float GetGlobalSimilarityRuleWeight()
     {
-      return this.SimilarityRules.Sum(x=>(int)x.Weight);
+      return this.SimilarityRules.Sum(x=>x.Weight);
     }
     
     /// <summary>
