@@ -98,8 +98,7 @@ namespace garbeRen.informationKinds.schemas
         : aOutputSchema.Id;
       
       ObjectDetail aOutputSchemaDataFields = new ObjectDetail();
-      // aOutputSchema is dereferenced here, so a null schema reaches this line only after the
-      // reference id was set to empty.
+      if (aOutputSchema != null)
       foreach (ObjectAttribute anAttribute in aOutputSchema.Detail.Attributes)
       {
         aOutputSchemaDataFields.AddAttribute(anAttribute);
@@ -127,6 +126,7 @@ namespace garbeRen.informationKinds.schemas
       this.MappingStatement = new ObjectDetail();
       
       ObjectDetail aOutputSchemaDataFields = new ObjectDetail();
+      if (aOutputSchema != null)
       foreach (ObjectAttribute anAttribute in aOutputSchema.Detail.Attributes)
       {
         aOutputSchemaDataFields.AddAttribute(anAttribute);
