@@ -53,6 +53,7 @@ namespace quasaRen.controls.documents
         DataTable _dataTableSchema;
         DbDataReader _dbDataReader_CheckFile = null;
         DataTable _dataTable;
+        DataTable _dataTableLoading = null;
         cor_runtime_wdl.business.universe.RuntimeBusinessUniverse _businessUniverse = null;
         ObjectDetail _objectDetail = null;
         TextBox _selectedTextBox = null;
@@ -271,6 +272,10 @@ namespace quasaRen.controls.documents
             catch (Exception eRead)
             {
                 exceptionText = eRead.ToString();
+                this.Dispatcher.BeginInvoke(new Action(() => {
+                    RootTabControl.IsEnabled = true;
+                    MessageBox.Show(this, eRead.Message);
+                }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
             }
         }
 
@@ -327,13 +332,13 @@ namespace quasaRen.controls.documents
                 TaskLog tl = new TaskLog();
                 _dbDataReader_CheckFile = TableDocumentHandler_PlainTextDelimited.LoadDocument(_repositoryFile_CheckFile, ref tl, -1);
 
-                _dataTable = ((DocumentReader_PlainTextDelimited)_dbDataReader_CheckFile).GetSchemaTable();
+                _dataTableLoading = ((DocumentReader_PlainTextDelimited)_dbDataReader_CheckFile).GetSchemaTable();
 
                 List<CustomDataColumn> customDataColumns = new List<CustomDataColumn>();
 
-                if (_dataTable != null)
+                if (_dataTableLoading != null)
                 {
-                    foreach (DataColumn column in _dataTable.Columns)
+                    foreach (DataColumn column in _dataTableLoading.Columns)
                     {
                         customDataColumns.Add(
                             new CustomDataColumn()
@@ -348,7 +353,6 @@ namespace quasaRen.controls.documents
 
                 this.Dispatcher.BeginInvoke(new Action(() => {
                     FastSmartListView_ErrorList.DataColumns = customDataColumns;
-                    FastSmartListView_ErrorList.CurrentObjectList = _dataTable?.Rows;
                 }), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
 
             }
@@ -381,7 +385,7 @@ namespace quasaRen.controls.documents
                 {
                     while (_dbDataReader_CheckFile.Read())
                     {
-                        DataRow row = _dataTable.NewRow();
+                        DataRow row = _dataTableLoading.NewRow();
                         object value;
 
                         row[0] = value = _dbDataReader_CheckFile[0];
@@ -478,13 +482,14 @@ namespace quasaRen.controls.documents
                             }
                         }
 
-                        _dataTable.Rows.Add(row);
+                        _dataTableLoading.Rows.Add(row);
                     }
                     _dbDataReader_CheckFile.Close();
-                    _rowsNumber = _dataTable.Rows.Count;
+                    _rowsNumber = _dataTableLoading.Rows.Count;
                 }
 
                 this.Dispatcher.BeginInvoke(new Action(() => {
+                    ShowCheckFileRows();
                     ObservableCollection<object> the_Datatable_CheckReportSummary_statistics = new ObservableCollection<object>();
 
                     foreach (DictionaryEntry dictionaryEntry in statistics_code)
@@ -524,7 +529,14 @@ namespace quasaRen.controls.documents
             catch (Exception eRead)
             {
                 exceptionValue = eRead.ToString();
+                this.Dispatcher.BeginInvoke(new Action(ShowCheckFileRows), System.Windows.Threading.DispatcherPriority.Background, null);
             }
+        }
+
+        private void ShowCheckFileRows() // Must work on the UI Thread
+        {
+            _dataTable = _dataTableLoading;
+            FastSmartListView_ErrorList.CurrentObjectList = _dataTable?.Rows;
         }
 
 
