@@ -396,10 +396,10 @@ namespace quasaRen.controls.documents
         }
       });
 
-      // Removal goes by the instance the editor was shown. If that instance is not in the
-      // undecided collection, for example when the editor was opened from another tab, nothing is
-      // removed and the new found entry is still added.
+      // Removal goes by the instance the editor was shown, from whichever of the undecided and
+      // not-found collections holds it.
       ToBeDefinedCrossReferences.Remove(lTableRowCrossReference);
+      NotFoundCrossReferences.Remove(lTableRowCrossReference);
 
       SaveCrossReferenceResult();
     }
