@@ -252,8 +252,8 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
         {
             BpmProject_Ecm project = this.myMainController.SelectedProject;
             // Any accepted attribute change marks the whole project as modified before the view is
-            // redrawn. This assumes a project is selected.
-            project.DeclareUpdate();
+            // redrawn, when a project is selected.
+            project?.DeclareUpdate();
             this.Refresh();
         }
 
@@ -300,7 +300,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
                     this.mySchema.Update(this.myObjectAttribute, this.myMainController.ProjectManager.GetProjectFolder());
                     this.myMainController.ProjectManager.UpdateDocumentSchema(this.myObjectAttribute, this.myActionProfile, this.mySchema);
 
-                    this.myMainController.SelectedProject.DeclareUpdate();
+                    this.myMainController.SelectedProject?.DeclareUpdate();
 
                     this.Refresh();
                 }
@@ -351,7 +351,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             }
             // The schema and the project are both flagged as changed before the duplicate is made.
             this.mySchema.DeclareUpdate();
-            this.myMainController.SelectedProject.DeclareUpdate();
+            this.myMainController.SelectedProject?.DeclareUpdate();
 
         }
 
@@ -374,7 +374,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
                 return;
             }
             this.mySchema.DeclareUpdate();
-            this.myMainController.SelectedProject.DeclareUpdate();
+            this.myMainController.SelectedProject?.DeclareUpdate();
         }
 
         public void SmartListView_Fields_OnDeleted(Object aVariant, TaskLog aTaskLog)
@@ -449,7 +449,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
                 aTaskLog.AddTaskError("User canceled");
                 return;
             }
-            this.myMainController.SelectedProject.DeclareUpdate();
+            this.myMainController.SelectedProject?.DeclareUpdate();
         }
 
         private void SmartListView_Variants_OnDuplicated (Object aObject, TaskLog aTaskLog)
@@ -477,7 +477,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
                 {
                     // Only a confirmed deletion marks the project as changed. The variant itself
                     // is removed in OnDeleted.
-                    this.myMainController.SelectedProject.DeclareUpdate();
+                    this.myMainController.SelectedProject?.DeclareUpdate();
                     return;
                 }
                 else
