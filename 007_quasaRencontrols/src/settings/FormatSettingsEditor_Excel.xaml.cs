@@ -80,7 +80,9 @@ namespace quasaRen.controls.settings {
                 TaskLog taskLog = new TaskLog();
                 // A null sheet list adds no items, and the combo keeps whatever items it already
                 // holds.
-                if( mySheetNames != null )
+                string tStoredSheetName = myFormatSettings_File_Excel.SheetName;
+                if( mySheetNames != null ) {
+                    ComboBox_SheetNames.Items.Clear();
                     foreach( string tSheetName in mySheetNames )
                         ComboBox_SheetNames.Items.Add(new ComboBoxItem {
                             Content = TableDocumentHandler_Excel.GetSheetNameInUserFormat(
@@ -88,9 +90,10 @@ namespace quasaRen.controls.settings {
                             ),
                             Tag = tSheetName
                         });
+                }
 
                 ComboBox_SheetNames.SelectedItem = ComboBox_SheetNames.Items.Cast<ComboBoxItem>()
-                    .Where(Item => ((string)Item.Tag) == myFormatSettings_File_Excel.SheetName).FirstOrDefault();
+                    .Where(Item => ((string)Item.Tag) == tStoredSheetName).FirstOrDefault();
                 // If the stored sheet name matches no Tag, the first sheet is selected. The
                 // selection handler then writes that sheet's Tag into SheetName.
                 if( ComboBox_SheetNames.SelectedItem == null )
