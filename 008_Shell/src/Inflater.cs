@@ -406,9 +406,16 @@ internal sealed class Inflater
 
         internal void ReadRaw(byte[] buffer, int offset, int count)
         {
-            int read = stream.Read(buffer, offset, count);
-            // Counts the bytes actually returned, converted to bits.
-            BitPosition += read << 3;
+            int total = 0;
+            while (total < count)
+            {
+                int read = stream.Read(buffer, offset + total, count - total);
+                if (read <= 0)
+                    throw new EndOfStreamException("Compressed data ended inside a stored block.");
+                total += read;
+                // Counts the bytes actually returned, converted to bits.
+                BitPosition += read << 3;
+            }
         }
     }
 
