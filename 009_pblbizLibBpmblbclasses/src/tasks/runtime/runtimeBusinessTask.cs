@@ -400,10 +400,11 @@ namespace pbl_bizLibBpm_blb.classes.tasks.runtime
             if (aOutputTaskLog.HasTaskErrorsOrExceptions() == false)
             {
                 this.Process(ref aOutputTaskLog);
-                // The task log returned here is not added to aOutputTaskLog. An output whose
-                // property is missing or has the wrong type therefore does not change the task's
-                // state or status.
-                this.UpdateOutputValuesFromOutputProperties();
+                // The task log returned here is added to aOutputTaskLog. An output whose property
+                // is missing or has the wrong type therefore stops the task by error.
+                TaskLog lOutputTaskLog = this.UpdateOutputValuesFromOutputProperties();
+                aOutputTaskLog.AddTaskResults(lOutputTaskLog);
+                if (lOutputTaskLog.HasTaskErrorsOrExceptions() == true && aOutputTaskLog.Task != null) aOutputTaskLog.Declare_ExecutionStopByError();
             }
             else
             {
