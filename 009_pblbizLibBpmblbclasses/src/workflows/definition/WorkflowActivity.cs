@@ -289,7 +289,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 		/// <param name="aWorkflowActivityInput">specifies the workflow activity input.</param>
 		public void RemoveInput(ObjectAttribute aWorkflowActivityInput)
 		{
-			myInputs.Remove(aWorkflowActivityInput);
+			Inputs.Remove(aWorkflowActivityInput);
 		}
 		
 		/// <summary>
@@ -316,7 +316,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 		/// <param name="aWorkflowActivityOutput">specifies the workflow activity output.</param>
 		public void RemoveOutput(ObjectAttribute aWorkflowActivityOutput)
 		{
-			myOutputs.Remove(aWorkflowActivityOutput);
+			Outputs.Remove(aWorkflowActivityOutput);
 		}
 		
 		/// <summary>
@@ -332,7 +332,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 				return null;
 			}
 			
-			foreach(ObjectAttribute lInput in myInputs)
+			foreach(ObjectAttribute lInput in Inputs)
 			{
 				// The match ignores case and skips inputs with a null name. The first match wins,
 				// so later inputs with the same name are never returned.
@@ -379,7 +379,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 				return null;
 			}
 			
-			foreach(ObjectAttribute lOutput in myOutputs)
+			foreach(ObjectAttribute lOutput in Outputs)
 			{
 				// Same rule as for inputs: case-insensitive, null names skipped, first match wins.
 				if (lOutput.Name != null && lOutput.Name.ToUpper().Equals(aName.ToUpper()))
