@@ -165,6 +165,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 		{
 			// The new branch is not added to SubBranchReferences.
 			WorkflowSequenceBranch lSquenceBranch = new WorkflowSequenceBranch();
+			lSquenceBranch.Workflow = Workflow;
 
 			SubBranches.Add(lSquenceBranch);
 			return lSquenceBranch;
