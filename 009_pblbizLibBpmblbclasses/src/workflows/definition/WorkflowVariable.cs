@@ -47,10 +47,10 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 		/// Initializes members.
 		/// </summary>
 		/// <param name="aWorkflow">specifies the workflow to which this initialization corresponds.</param>
-		public WorkflowVariable(Workflow aWorkflow)
+		public WorkflowVariable(Workflow aWorkflow) : this()
 		{
-			// This constructor does not chain to the parameterless one, so Name and Value stay
-			// unset here.
+			// This constructor chains to the parameterless one, so Name and Value are
+			// initialized here as well.
 			Workflow = aWorkflow;
 		}
 
