@@ -148,7 +148,7 @@ namespace pbl_bizLibEcm_blb.classes.schema
 				return null;
 			}
 
-			MetaObjectGroup retVal = new MetaObjectGroup();
+			MetaObjectGroup retVal = new MetaObjectGroup("MetaObjectGroup_");
 			retVal.Group = aParentMetaObjectGroup;
 			aParentMetaObjectGroup.AddSubMetaObject(retVal);
 			return retVal;
