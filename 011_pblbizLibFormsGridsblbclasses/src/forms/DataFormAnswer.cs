@@ -193,8 +193,9 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
                     {
                         // Missing parent folders are created first so the writer can open the
                         // file.
-                        if (!Directory.Exists(Path.GetDirectoryName(aFilePath)))
-                            Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
+                        String lDirectoryName = Path.GetDirectoryName(aFilePath);
+                        if (!String.IsNullOrEmpty(lDirectoryName) && !Directory.Exists(lDirectoryName))
+                            Directory.CreateDirectory(lDirectoryName);
                         XmlSerializer lWriter = new XmlSerializer(this.GetType());
                         // False overwrites any existing file, and the text is written as UTF-8.
                         lFile = new StreamWriter(aFilePath, false, Encoding.UTF8);
