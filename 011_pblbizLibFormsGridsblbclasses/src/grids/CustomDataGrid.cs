@@ -49,14 +49,14 @@ namespace pbl_bizLibFormsGrids_blb.classes.grids
  }
   
  /// <summary>
- /// Same rules as the name lookup, applied to BoundDataField. A column with no bound field throws
+ /// Same rules as the name lookup, applied to BoundDataField. A column with no bound field is skipped
  /// during the scan.
  /// </summary>
  public CustomDataColumn GetCustomDataColumnWithBoundDataFieldId(string aDbDataFieldId)
  {
   foreach (CustomDataColumn lDataColumn in DataColumns)
   {
-       if (lDataColumn.BoundDataField.ToUpper().Equals(aDbDataFieldId.ToUpper())) { return lDataColumn; }
+       if (lDataColumn.BoundDataField != null && lDataColumn.BoundDataField.ToUpper().Equals(aDbDataFieldId.ToUpper())) { return lDataColumn; }
   }
   
   return null;
