@@ -139,10 +139,10 @@ namespace pbl_bizLibSession_blb.classes.navigation
         {
             int i = CurrentIndex - 1;
             // When there is no earlier entry (index 0 or -1), the first section is returned
-            // instead.
+            // instead, or null when the history is empty.
             if (i >= 0 && i <= NavigationSections.Count - 1)
                 return NavigationSections[i];
-            if (i < 0)
+            if (i < 0 && NavigationSections.Count > 0)
                 return NavigationSections[0];
             else
                 return null;
