@@ -223,22 +223,22 @@ namespace raldelio.business.libraries {
         else {
             xDynamicScriptWords = myScriptWords;
         }
-        List < DynamicScriptWord > xFdemto = new List<DynamicScriptWord>();
+        List < DynamicScriptWord > xFoundScriptWords = new List<DynamicScriptWord>();
         foreach (KeyValuePair
           <DynamicScriptWordKey,
           DynamicScriptWord> xKeyValuePair in xDynamicScriptWords) {
             DynamicScriptWord xDynamicScriptWord = null;
             if ((xDynamicScriptWord = xKeyValuePair.Value) != null) {
                 if (xDynamicScriptWord.UniqueName != null && xDynamicScriptWord.UniqueName.ToUpper().Equals(aUniqueName.ToUpper())) {
-                    xFdemto.Add(xDynamicScriptWord);
+                    xFoundScriptWords.Add(xDynamicScriptWord);
                 }
                 else {
-                    xFdemto.AddRange(this.GetScriptWordsWithUniqueName(aUniqueName, xDynamicScriptWord));
+                    xFoundScriptWords.AddRange(this.GetScriptWordsWithUniqueName(aUniqueName, xDynamicScriptWord));
                     
                 }
             }
         }
-        return xFdemto;
+        return xFoundScriptWords;
     }
 
 

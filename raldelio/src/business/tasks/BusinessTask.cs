@@ -169,7 +169,7 @@ namespace raldelio.business.tasks
                 {
                     // Input repair also covers Configuration. Output repair below leaves
                     // Configuration alone.
-                    raldelio.system.tracking.TaskLog lResult = lInputObjectAttribute.Repair( lInputDefinitionObjectAttribute, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Indexation, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Information } );
+                    lInputObjectAttribute.Repair( lInputDefinitionObjectAttribute, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Indexation, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Information } );
                 }
             }
             // This runs after the removal pass, so definition inputs missing here are appended as
@@ -195,7 +195,7 @@ namespace raldelio.business.tasks
                     i--;
                     continue;
                 }
-                raldelio.system.tracking.TaskLog lResult = lOutputObjectAttribute.Repair( lOutputDefinitionObjectAttribute, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Indexation, ObjectAttribute.ObjectAttributeArea.ValueContraints } );
+                lOutputObjectAttribute.Repair( lOutputDefinitionObjectAttribute, new List<ObjectAttribute.ObjectAttributeArea>() { ObjectAttribute.ObjectAttributeArea.Identification, ObjectAttribute.ObjectAttributeArea.ValueContraints, ObjectAttribute.ObjectAttributeArea.Indexation, ObjectAttribute.ObjectAttributeArea.ValueContraints } );
             }
             // Definition outputs missing here are appended as clones after the surviving ones.
             foreach( ObjectAttribute lOutputDefinitionObjectAttribute in aDefinitionBusinessTask.Outputs )

@@ -326,13 +326,13 @@ namespace raldelio.business.universe
         /// </summary>
         public ConnectionKind GetConnectionKindWithUniqueName(string aUniqueName, List<string> someBusinessLibraryNames = null)
         {
-            ConnectionKind oScriptWordKind = null;
+            ConnectionKind oConnectionKind = null;
             foreach (DynamicBusinessLibrary oLibrary in GetLibraries(someBusinessLibraryNames))
             {
-                oScriptWordKind = oLibrary.GetConnectionKindWithUniqueName(aUniqueName);
-                if (oScriptWordKind != null) break;
+                oConnectionKind = oLibrary.GetConnectionKindWithUniqueName(aUniqueName);
+                if (oConnectionKind != null) break;
             }
-            return oScriptWordKind;
+            return oConnectionKind;
         }
 
         // metrics logic

@@ -132,11 +132,11 @@ namespace raldelio.data.context
         {
             if (aBusinessEntityId != null)
             {
-                aName = (aBusinessEntityId.ToUpper() + "$" + aName).ToString();
+                aName = aBusinessEntityId.ToUpper() + "$" + aName;
             }
             else
             {
-                aName = ("$" + aName).ToString();
+                aName = "$" + aName;
             }
 
             if (aPersistenceMode == InformationPersistenceLevel.Temporary)
@@ -268,40 +268,40 @@ namespace raldelio.data.context
             if (aDataContext == null)
                 return;
 
-            foreach (DictionaryEntry main in aDataContext.myBusinessDataContextElements)
+            foreach (DictionaryEntry lEntry in aDataContext.myBusinessDataContextElements)
             {
-                if (!this.myBusinessDataContextElements.Contains(main.Key))
+                if (!this.myBusinessDataContextElements.Contains(lEntry.Key))
                 {
-                    this.myBusinessDataContextElements.Add(main.Key, main.Value);
+                    this.myBusinessDataContextElements.Add(lEntry.Key, lEntry.Value);
                 }
             }
-            foreach (DictionaryEntry main in aDataContext.myDataSets)
+            foreach (DictionaryEntry lEntry in aDataContext.myDataSets)
             {
-                if (!this.myDataSets.Contains(main.Key))
+                if (!this.myDataSets.Contains(lEntry.Key))
                 {
-                    this.myDataSets.Add(main.Key, main.Value);
+                    this.myDataSets.Add(lEntry.Key, lEntry.Value);
                 }
             }
 
-            foreach (DictionaryEntry main in aDataContext.myPersistentElements)
+            foreach (DictionaryEntry lEntry in aDataContext.myPersistentElements)
             {
-                if (!this.myPersistentElements.Contains(main.Key))
+                if (!this.myPersistentElements.Contains(lEntry.Key))
                 {
-                    this.myPersistentElements.Add(main.Key, main.Value);
+                    this.myPersistentElements.Add(lEntry.Key, lEntry.Value);
                 }
             }
-            foreach (DictionaryEntry main in aDataContext.mySystemElements)
+            foreach (DictionaryEntry lEntry in aDataContext.mySystemElements)
             {
-                if (!this.mySystemElements.Contains(main.Key))
+                if (!this.mySystemElements.Contains(lEntry.Key))
                 {
-                    this.mySystemElements.Add(main.Key, main.Value);
+                    this.mySystemElements.Add(lEntry.Key, lEntry.Value);
                 }
             }
-            foreach (DictionaryEntry main in aDataContext.myTemporaryElements)
+            foreach (DictionaryEntry lEntry in aDataContext.myTemporaryElements)
             {
-                if (!this.myTemporaryElements.Contains(main.Key))
+                if (!this.myTemporaryElements.Contains(lEntry.Key))
                 {
-                    this.myTemporaryElements.Add(main.Key, main.Value);
+                    this.myTemporaryElements.Add(lEntry.Key, lEntry.Value);
                 }
             }
             return;
@@ -332,11 +332,11 @@ namespace raldelio.data.context
         {
             if (aBusinessEntityId != null)
             {
-                aName = (aBusinessEntityId.ToUpper() + "$" + aName).ToString();
+                aName = aBusinessEntityId.ToUpper() + "$" + aName;
             }
             else
             {
-                aName = ("$" + aName).ToString();
+                aName = "$" + aName;
             }
 
             if (this.myPersistentElements.Contains(aName))

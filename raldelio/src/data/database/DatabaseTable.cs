@@ -166,8 +166,7 @@ namespace raldelio.data.database
         case InformationCarrier.InformationCarrierObjectKind.Single:
           return false;
         case InformationCarrier.InformationCarrierObjectKind.Multiple:{
-          bool aResult = true;
-          return aResult;}
+          return true;}
       }
       return true;
     }

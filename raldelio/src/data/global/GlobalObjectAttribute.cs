@@ -79,13 +79,11 @@ namespace raldelio.data.global
                 foreach (string lCultureName in UICultureNames)
                 {
                 
-                        string lKeyToCheck = lCultureName ;
-
                         // The test is true when the column holds a value. Every name in
                         // UICultureNames must exist as a column, or the indexer throws.
-                        if (aDataRow.IsNull(lKeyToCheck) == false
-                            || aDataRow[lKeyToCheck] != DBNull.Value) // DB return dbnull value and not null ...
-                            AddValue(new GlobalObjectAttributeValue(lKeyToCheck.ToLower(), aDataRow[lKeyToCheck.ToUpper()].ToString()));
+                        if (aDataRow.IsNull(lCultureName) == false
+                            || aDataRow[lCultureName] != DBNull.Value) // DB return dbnull value and not null ...
+                            AddValue(new GlobalObjectAttributeValue(lCultureName.ToLower(), aDataRow[lCultureName.ToUpper()].ToString()));
 
                 }
             }
@@ -372,8 +370,7 @@ namespace raldelio.data.global
                 if (aIsCheckXml)
                 {
                     XDocument lXDocument = XDocument.Load(XmlReader.Create(lPath, new XmlReaderSettings() { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }));
-                    // The set passed in is null and nothing assigns this variable, so Validate
-                    // receives whatever is still held in it.
+                    // Given null, the loader creates the set and returns it.
                     XmlSchemaSet lXmlSchemaSet = null;
                     lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, System.Reflection.Assembly.Load(new AssemblyName("raldelio")),
                         new List<string>() {"raldelio.data.xsd.TaskLog.xsd","raldelio.data.xsd.TaskResult.xsd","raldelio.data.xsd.Task.xsd",

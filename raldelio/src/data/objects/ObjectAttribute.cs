@@ -122,12 +122,10 @@ namespace raldelio.data.objects
         /// values plus one default.
         /// </summary>
         public void SetValues(List<Object> someValues) {
-            Object tValue;
             String tString;
 
             myValues = new List<String>();
-            foreach (Object tDummyValue in someValues) {
-                tValue = tDummyValue;
+            foreach (Object tValue in someValues) {
                 tString = ConvertObjectToStorageString(tValue);
                 if (myValueConstraintStatement.IsValueAllowed(tString)) {
                     myValues.Add(tString);
@@ -141,11 +139,8 @@ namespace raldelio.data.objects
         /// preserved.
         /// </summary>
         public void SetValues(List<String> someValues) {
-            String tValue;
-
             myValues = new List<String>();
-            foreach (String tDummyValue in someValues) {
-                tValue = tDummyValue;
+            foreach (String tValue in someValues) {
                 if (myValueConstraintStatement.IsValueAllowed(tValue)) {
                     myValues.Add(tValue);
                 } else {
@@ -336,7 +331,7 @@ namespace raldelio.data.objects
             string tReturned = null;
 
             if (!string.IsNullOrEmpty(myScript)) {
-                tReturned = new DataExpression("", myScript).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables).ToString();
+                tReturned = new DataExpression("", myScript).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables);
             } else {
                 switch (aDataExpressionDefaultKind) {
                     case DataExpressionKind.Literal:
@@ -352,9 +347,9 @@ namespace raldelio.data.objects
                     default:
                         if (myValues.Count > 0) {
                             if (aScriptInterpreter == null) {
-                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, someInterpretationVariables).ToString();
+                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, someInterpretationVariables);
                             } else {
-                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables).ToString();
+                                tReturned = new DataExpression("", myValues[0]).GetValue(DataExpressionKind.Script, aScriptInterpreter, someInterpretationVariables);
                             }
                         }
                         break;
@@ -385,11 +380,8 @@ namespace raldelio.data.objects
             switch (aDataExpressionDefaultKind) {
                 case DataExpressionKind.Literal:
 
-                    int tMaxValueNumber = myMaxValueNumber;
-                    int tValueNumber = -1;
-
                     int tNumberOfValues;
-                    if (tMaxValueNumber != tValueNumber) {
+                    if (myMaxValueNumber != -1) {
                         tNumberOfValues = Math.Min(Values.Count, myMaxValueNumber);
                     } else {
                         tNumberOfValues = Values.Count;

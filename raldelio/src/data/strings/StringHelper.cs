@@ -176,20 +176,20 @@ namespace raldelio.data.strings
             // removed and only "{n}" inside is substituted: "a{x{0}y}b" with "Z" gives "axZyb".
             string lIndexString = "{" + aIndex.ToString() + "}";
 
-            int lLastIndex = aString.IndexOf(lIndexString);
+            int lArgumentIndex = aString.IndexOf(lIndexString);
 
-            if (lLastIndex > -1)
+            if (lArgumentIndex > -1)
             {
                 string lFunctionIndex = lIndexString;
                 string lResultString = "";
                 // The backward search starts just before "{n}" and skips quoted text and balanced
                 // () and {} pairs, so only a truly enclosing "{" is found.
-                int lIndexR = GetIndexOfLastString(aString, "{", lLastIndex - 1);
+                int lIndexR = GetIndexOfLastString(aString, "{", lArgumentIndex - 1);
 
                 if (lIndexR > -1)
                 {
 
-                    int lIndex_R2 = GetIndexOfNextString(aString, "}", lLastIndex + lIndexString.Length);
+                    int lIndex_R2 = GetIndexOfNextString(aString, "}", lArgumentIndex + lIndexString.Length);
                     // If no closing "}" is found, lFunctionIndex stays "{n}", and the substring
                     // then removes its braces, so only the argument itself is replaced.
                     if (lIndex_R2 > -1 && lIndex_R2 < aString.Length)

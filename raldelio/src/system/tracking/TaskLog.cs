@@ -441,22 +441,22 @@ namespace raldelio.system.tracking
         {
             get
             {
-                DateTime a;
+                DateTime lStartDate;
                 // The stored duration is kept only so the setter can be used on reload; the getter
                 // always recomputes it from the start and end dates and ignores that stored value.
-                bool d = DateTime.TryParseExact(myExecutionStartDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture,
-                     DateTimeStyles.None, out a);
-                DateTime p;
+                bool lIsStartDateRead = DateTime.TryParseExact(myExecutionStartDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture,
+                     DateTimeStyles.None, out lStartDate);
+                DateTime lEndDate;
                 // Both dates must match "yyyy-MM-dd HH:mm:ss.fff" exactly in the invariant
                 // culture, or the result is an empty string. For example, a start at 10:00:00.000
                 // and an end at 10:01:30.500 give "00:01:30.5000000".
-                if (d && DateTime.TryParseExact(myExecutionEndDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture,
-                     DateTimeStyles.None, out p))
+                if (lIsStartDateRead && DateTime.TryParseExact(myExecutionEndDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture,
+                     DateTimeStyles.None, out lEndDate))
                 {
                     // A restart does not move the start date, so the duration runs from the first
                     // start. It goes negative if the end date is earlier than the start date.
-                    TimeSpan t = p.Subtract(a);
-                    return t.ToString();
+                    TimeSpan lDuration = lEndDate.Subtract(lStartDate);
+                    return lDuration.ToString();
                 }
                 return "";
             }
@@ -1886,10 +1886,10 @@ namespace raldelio.system.tracking
         public int GetChildTaskLogsRecursiveCount()
         {
             // Counts every descendant log, not only the direct children.
-            int resultsCount = myChildTaskLogs.Count;
+            int childCount = myChildTaskLogs.Count;
             foreach (TaskLog aTaskLog in myChildTaskLogs)
-                resultsCount += aTaskLog.GetChildTaskLogsRecursiveCount();
-            return resultsCount;
+                childCount += aTaskLog.GetChildTaskLogsRecursiveCount();
+            return childCount;
         }
 
         /// <summary>
@@ -2309,7 +2309,7 @@ namespace raldelio.system.tracking
                     sLine += lSep;
                     // Quotes are doubled so that a result code containing a quote stays a single
                     // field.
-                    sLine += lDQ + aResult.ResultCode.ToString().Replace(lDQ, lDQ + lDQ) + lDQ;
+                    sLine += lDQ + aResult.ResultCode.Replace(lDQ, lDQ + lDQ) + lDQ;
 
 
                     // One tab-separated column per configured attribute name, in list order. A

@@ -11,7 +11,7 @@ namespace raldelio.data.database.query
    public class DbDataQueryAdvanced : DbDataQuery
     {
         private bool                            _mIsDistinct;
-        private int                             _mTops = -1;
+        private int                             _mTop = -1;
         private DataExpression                  _mWhereClause;
         private List<DbDataQueryFromStatement>  _mFromClause = new List<DbDataQueryFromStatement>();
         private DbDataQueryGroupByStatement     _mGroupByClause;
@@ -44,8 +44,8 @@ namespace raldelio.data.database.query
 
         public int Top
         {
-            get { return _mTops; }
-            set { _mTops = value; }
+            get { return _mTop; }
+            set { _mTop = value; }
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
