@@ -524,25 +524,24 @@ namespace pelviTec.controls
 
             // The context menu is read by fixed position, so this relies on the XAML order: 0
             // Edit, 1 View, 2 separator, 3 Duplicate, 4 Delete, 5 separator, 6 Add, 7 separator, 8
-            // Refresh, 9 separator, 10 Move up, 11 Move down. The local names do not match those
-            // headers: miAdd holds Edit, miEdit holds View, miRefresh holds Add, and position 8 is
-            // never touched. Inserting or reordering entries in the XAML changes which action each
-            // flag drives, and a cast throws if a MenuItem and a Separator swap places.
-            MenuItem miAdd = (MenuItem)dataGrid_element.ContextMenu.Items[0];
-            MenuItem miEdit = (MenuItem)dataGrid_element.ContextMenu.Items[1];
+            // Refresh, 9 separator, 10 Move up, 11 Move down. Position 8 is never touched.
+            // Inserting or reordering entries in the XAML changes which action each flag drives,
+            // and a cast throws if a MenuItem and a Separator swap places.
+            MenuItem miEdit = (MenuItem)dataGrid_element.ContextMenu.Items[0];
+            MenuItem miView = (MenuItem)dataGrid_element.ContextMenu.Items[1];
             Separator seEdit = (Separator)dataGrid_element.ContextMenu.Items[2];
             MenuItem miDuplicate = (MenuItem)dataGrid_element.ContextMenu.Items[3];
             MenuItem miDelete = (MenuItem)dataGrid_element.ContextMenu.Items[4];
-            Separator seAdd = (Separator)dataGrid_element.ContextMenu.Items[5];
-            MenuItem miRefresh = (MenuItem)dataGrid_element.ContextMenu.Items[6];
-            Separator seRefresh = (Separator)dataGrid_element.ContextMenu.Items[7];
+            Separator seDelete = (Separator)dataGrid_element.ContextMenu.Items[5];
+            MenuItem miAdd = (MenuItem)dataGrid_element.ContextMenu.Items[6];
+            Separator seAdd = (Separator)dataGrid_element.ContextMenu.Items[7];
             Separator seMove = (Separator)dataGrid_element.ContextMenu.Items[9];
             MenuItem miMoveUp = (MenuItem)dataGrid_element.ContextMenu.Items[10];
             MenuItem miMoveDown = (MenuItem)dataGrid_element.ContextMenu.Items[11];
 
             // Every entry is first set to Hidden, which keeps its space in the menu, and the
             // blocks below make visible only what the action list allows.
-            miAdd.Visibility = miEdit.Visibility = seEdit.Visibility = miDuplicate.Visibility = miDelete.Visibility = seAdd.Visibility = miRefresh.Visibility = seRefresh.Visibility
+            miEdit.Visibility = miView.Visibility = seEdit.Visibility = miDuplicate.Visibility = miDelete.Visibility = seDelete.Visibility = miAdd.Visibility = seAdd.Visibility
                     = seMove.Visibility = miMoveUp.Visibility = miMoveDown.Visibility = Visibility.Hidden;
 
             if (isEditAvailable)

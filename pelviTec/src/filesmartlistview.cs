@@ -58,9 +58,9 @@ namespace pelviTec.controls
         {
             get
             {
-                var _selectedFiles = (RepositoryFile)SmartListView1.SelectedObject;
+                var _selectedFile = (RepositoryFile)SmartListView1.SelectedObject;
 
-                return _selectedFiles?.Path;
+                return _selectedFile?.Path;
             }
 
             set
@@ -76,7 +76,7 @@ namespace pelviTec.controls
         {
             get
             {
-                return SmartListView1.SelectedObjects.Cast<object>().Select(aFile => ((RepositoryFile)aFile).Path).ToList();
+                return SmartListView1.SelectedObjects.Select(aFile => ((RepositoryFile)aFile).Path).ToList();
             }
         }
 

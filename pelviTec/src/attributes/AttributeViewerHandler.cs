@@ -108,8 +108,8 @@ namespace pelviTec.controls.attributes
 
 					// The project folder is used only when a project is selected and its
 					// CurrentFolderPath exists on disk; otherwise the repository folder is the
-					// default. The cast assumes any selected project is a BpmProject.
-					if (aMainController.SelectedProject == null || !Directory.Exists(((BpmProject)aMainController.SelectedProject).CurrentFolderPath))
+					// default.
+					if (aMainController.SelectedProject == null || !Directory.Exists(aMainController.SelectedProject.CurrentFolderPath))
 						anAttributeViewer_Document.DefaultFolderPath = aMainController.GetRepositoryFolder();
 					else
 						anAttributeViewer_Document.DefaultFolderPath = aMainController.ProjectManager.GetProjectFilesFolder();

@@ -387,8 +387,8 @@ namespace pelviTec.controls.attributes
                 ConnectionConfiguration lConnectionConfiguration = this.MyRepositoryFile.ConnectionConfiguration;
                 if (lConnectionConfiguration == null)
                     break;
-                Window_ConnectionConfigurationEditor l = new Window_ConnectionConfigurationEditor(MyParent.MainController.MainWindow, lConnectionConfiguration);
-                l.ShowDialog();
+                Window_ConnectionConfigurationEditor lWindow_ConnectionConfigurationEditor = new Window_ConnectionConfigurationEditor(MyParent.MainController.MainWindow, lConnectionConfiguration);
+                lWindow_ConnectionConfigurationEditor.ShowDialog();
                 break;
             }
             // This is called even when no configuration was edited.
@@ -401,21 +401,21 @@ namespace pelviTec.controls.attributes
             // The current connection's configuration name is used to preselect the matching
             // project configuration. The held file must already have a configuration.
             string lConnectionKindUniqueName = ((ComboBoxItem)this.ComboBox_Connection.SelectedItem).Tag.ToString();
-            Window_SelectConnection l = new Window_SelectConnection(
+            Window_SelectConnection lWindow_SelectConnection = new Window_SelectConnection(
                 aMainController: MyParent.MainController,
                 aConnectionKindUniqueName: lConnectionKindUniqueName,
                 aConnectionConfiguration: MyParent.MainController.SelectedProject.ConnectionConfigurations.Where(c => c.Name == this.MyRepositoryFile.ConnectionConfiguration.Name).FirstOrDefault()
             );
-            bool? lResult = l.ShowDialog();
+            bool? lResult = lWindow_SelectConnection.ShowDialog();
             while (true)
             {
-                if (l.IsEchaped)
+                if (lWindow_SelectConnection.IsEchaped)
                     return;
-                if (l.SelectedConnectionConfiguration == null ||
+                if (lWindow_SelectConnection.SelectedConnectionConfiguration == null ||
                     this.MyRepositoryFile == null)
                     return;
                 // Update the correct value
-                this.MyRepositoryFile.ConnectionConfiguration = l.SelectedConnectionConfiguration.Clone();
+                this.MyRepositoryFile.ConnectionConfiguration = lWindow_SelectConnection.SelectedConnectionConfiguration.Clone();
                 MyParent.UpdateObjectAttributeValue();
                 break;
             }
@@ -690,10 +690,10 @@ namespace pelviTec.controls.attributes
         {
             if (this.MyRepositoryFile == null)
                 return;
-            Window_FileNameFilter l = new Window_FileNameFilter(Application.Current.MainWindow, this.MyRepositoryFile.Filter);
-            bool? lResult = l.ShowDialog();
+            Window_FileNameFilter lWindow_FileNameFilter = new Window_FileNameFilter(Application.Current.MainWindow, this.MyRepositoryFile.Filter);
+            bool? lResult = lWindow_FileNameFilter.ShowDialog();
             // The filter is taken from the dialog whatever its result.
-            this.MyRepositoryFile.Filter = l.Filter;
+            this.MyRepositoryFile.Filter = lWindow_FileNameFilter.Filter;
             TextBox_FolderFileName.Text = MyRepositoryFile.Filter;
             MyParent.UpdateObjectAttributeValue();
         }

@@ -190,10 +190,7 @@ namespace pelviTec.controls.bpm
 
         private void formBox_ActionProfile_OnAttributeUpdated(DataFormAttribute aFormAttribute, raldelio.system.tracking.TaskLog aTaskLog)
         {
-            // Requires the selected project to be a BpmProject_Ecm; any other project type throws
-            // here.
-            BpmProject_Ecm actionProfileProject = (BpmProject_Ecm)this.MainController.SelectedProject;
-            actionProfileProject.DeclareUpdate();
+            this.MainController.SelectedProject.DeclareUpdate();
             // Back to VIEW before Refresh so the visibility update shows the combo box again
             // instead of the editor.
             this.formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.View;
@@ -262,8 +259,8 @@ namespace pelviTec.controls.bpm
                 // Enter EDIT mode before updating so the visibility switch swaps the combo box for
                 // the editor.
                 formBox_ActionProfile.CurrentMode = DataForm.FormBoxMode.Edit;
-                ComboBoxItem tag = (ComboBoxItem)this.ComboBox_ActionProfiles.SelectedItem;
-                BpmActionProfile profile = (BpmActionProfile)tag.Tag;
+                ComboBoxItem selectedItem = (ComboBoxItem)this.ComboBox_ActionProfiles.SelectedItem;
+                BpmActionProfile profile = (BpmActionProfile)selectedItem.Tag;
                 updateActionProfileSelector(profile);
                 Refresh();
             }

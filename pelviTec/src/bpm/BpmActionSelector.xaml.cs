@@ -76,7 +76,7 @@ namespace pelviTec.controls.bpm
                 // items this runs 3 times and leaves only the placeholder.
                 for (int tPos = 1; tPos < tCount; tPos++) ComboBox_Actions.Items.RemoveAt(1);
 
-                foreach (BpmAction tAction in ((BpmProject)MainController.SelectedProject).Actions)
+                foreach (BpmAction tAction in MainController.SelectedProject.Actions)
                 {
                     // Only actions whose inputs fit mInputAttributes are listed. Tag keeps the
                     // action so that selection and editing can recover it.

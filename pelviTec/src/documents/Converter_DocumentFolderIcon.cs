@@ -22,11 +22,11 @@ namespace pelviTec.controls.documents
 
             if (EntityObject.MetaObject != null)
             {
-                if (string.IsNullOrEmpty(((MetaObject)EntityObject.MetaObject).ImageFileName) == false)
-                    s = ((MetaObject)EntityObject.MetaObject).ImageFileName;
-                else if (((MetaObject)EntityObject.MetaObject).BusinessEntity != null && string.IsNullOrEmpty(((MetaObject)EntityObject.MetaObject).BusinessEntity.ImageFileName) == false)
-                    if (string.IsNullOrEmpty(((MetaObject)EntityObject.MetaObject).BusinessEntity.ImageFileName) == false)
-                        s = ((MetaObject)EntityObject.MetaObject).BusinessEntity.ImageFileName;
+                if (string.IsNullOrEmpty(EntityObject.MetaObject.ImageFileName) == false)
+                    s = EntityObject.MetaObject.ImageFileName;
+                else if (EntityObject.MetaObject.BusinessEntity != null && string.IsNullOrEmpty(EntityObject.MetaObject.BusinessEntity.ImageFileName) == false)
+                    if (string.IsNullOrEmpty(EntityObject.MetaObject.BusinessEntity.ImageFileName) == false)
+                        s = EntityObject.MetaObject.BusinessEntity.ImageFileName;
             }
 
             string BaseUri = "folder";

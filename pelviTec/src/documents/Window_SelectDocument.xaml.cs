@@ -240,7 +240,7 @@ namespace pelviTec.controls.documents
       {
         // Select documents
         this.SelectedDocuments = new ObservableCollection<object>(
-          this.SmartListView_Documents.SelectedObjects.Cast<Object>().ToList());
+          this.SmartListView_Documents.SelectedObjects);
         this.IsEchaped = false;
 
         this.Close();

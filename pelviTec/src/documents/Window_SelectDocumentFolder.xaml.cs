@@ -156,9 +156,7 @@ namespace pelviTec.controls.documents
     {
       // The viewer's collection is handed back itself, not copied, so it may be the caller's
       // someSelectedDocumentFolders.
-      ObservableCollection<DocumentFolder> lSelectedDocumentFolders = this.DocumentFolderViewer1.SelectedDocumentFolders;
-
-      this.SelectedDocumentFolders = lSelectedDocumentFolders;
+      this.SelectedDocumentFolders = this.DocumentFolderViewer1.SelectedDocumentFolders;
       this.IsEchaped = false;
       this.Close();
     }

@@ -154,8 +154,7 @@ namespace pelviTec.controls.fileBrowsers
             // closed and the result is never null.
             var _continueTask = task.ContinueWith((e) =>
             {
-                var loadedComponentElements = e.Result;
-                var elements = loadedComponentElements;
+                var elements = e.Result;
 
                 // In folder mode files are filtered out here, so only folders can ever be listed
                 // or picked.

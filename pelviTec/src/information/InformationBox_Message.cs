@@ -107,11 +107,11 @@ namespace pelviTec.controls.information
         {
             // Session messages are only hidden for this view; all other closable kinds store an
             // "isHidden_" flag keyed by message Id in the user's "automaticMessages" default
-            // profile and save it. SelectedProject must be a BpmProject or the cast throws.
+            // profile and save it.
             if (iAutomaticMessage.DisplayOption != AutomaticMessage.AutomaticMessage_DisplayOption.Session)
             {
-                ((BpmProject)iMainController.SelectedProject).UserProject.AddOptionProfileStatement("automaticMessages").AddProfile("default").AddAttribute("isHidden_" + iAutomaticMessage.Id, true, raldelio.data.objects.ObjectAttributeValueType.Text);
-                ((BpmProject)iMainController.SelectedProject).UserProject.Save();
+                iMainController.SelectedProject.UserProject.AddOptionProfileStatement("automaticMessages").AddProfile("default").AddAttribute("isHidden_" + iAutomaticMessage.Id, true, raldelio.data.objects.ObjectAttributeValueType.Text);
+                iMainController.SelectedProject.UserProject.Save();
             }
 
 

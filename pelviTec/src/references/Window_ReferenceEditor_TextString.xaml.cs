@@ -79,9 +79,7 @@ namespace pelviTec.controls.references
     /// </summary>
     private void _formBox_Connection_OnAttributeUpdating(DataFormAttribute e, TaskLog aTaskLog)
     {
-      TaskLog log = aTaskLog;
-
-      log.AddTaskResults(CheckValues(e));
+      aTaskLog.AddTaskResults(CheckValues(e));
 
       // The box is shown when the shared log holds any error, including ones added before this
       // handler ran.

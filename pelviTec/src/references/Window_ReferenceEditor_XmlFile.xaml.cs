@@ -84,9 +84,7 @@ namespace pelviTec.controls.references
     /// </summary>
     private void _formBox_Connection_OnAttributeUpdating(DataFormAttribute e, TaskLog aTaskLog)
     {
-      TaskLog log = aTaskLog;
-
-      log.AddTaskResults(CheckValues(e));
+      aTaskLog.AddTaskResults(CheckValues(e));
 
       if (aTaskLog.HasTaskErrorsOrExceptions())
       {

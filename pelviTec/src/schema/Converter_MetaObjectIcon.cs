@@ -33,7 +33,7 @@ namespace pelviTec.controls.schema
 			string lvFullFileName = lvProjectResourceFolder.GetEndedString("\\") + lvFileName;   
 			if (lvFileName != null && File.Exists(lvFullFileName))
 				{
-				return new BitmapImage(new Uri($"{lvFullFileName}"));   
+				return new BitmapImage(new Uri(lvFullFileName));   
 				}
 			else if (lvMetaObject is pbl_bizLibEcm_blb.classes.schema.MetaObjectGroup )
 				{

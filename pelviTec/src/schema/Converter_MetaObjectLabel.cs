@@ -18,7 +18,7 @@ namespace pelviTec.controls.schema
 
 			// Example: bounds "0" and "-1" give "Title (0,∞)", while equal bounds "1" and "1" give
 			// "Title (1)".
-			return lvMetaObject.GetTitleLabel(lvLanguageCode, "*") + $" ({lvNotApplicable}" + (lvNotApplicable != lvMaxLength ? "," + (lvMaxLength == "-1" ? "∞" : $"{lvMaxLength}") : "") + ")";    
+			return lvMetaObject.GetTitleLabel(lvLanguageCode, "*") + $" ({lvNotApplicable}" + (lvNotApplicable != lvMaxLength ? "," + (lvMaxLength == "-1" ? "∞" : lvMaxLength) : "") + ")";    
 			}
 
 		object[] IMultiValueConverter.ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

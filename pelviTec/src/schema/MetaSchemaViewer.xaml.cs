@@ -85,7 +85,7 @@ namespace pelviTec.controls.schema
             {
                 List<MetaObject> _DisplayedMetaObjects = new List<MetaObject>();
                 // The tree always has one root, the project's whole schema.
-                _DisplayedMetaObjects.Add((MetaObject)MainController.SelectedProject.MetaSchema);
+                _DisplayedMetaObjects.Add(MainController.SelectedProject.MetaSchema);
                 DisplayedMetaObjects = new ObservableCollection<MetaObject>(_DisplayedMetaObjects);
                 ObservableCollection<MetaObject> _CheckedMetaObjects = new ObservableCollection<MetaObject>();
                 // The selection holds the current entry, which is null until something has been

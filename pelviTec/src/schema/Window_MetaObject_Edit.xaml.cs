@@ -45,7 +45,7 @@ namespace pelviTec.controls.schema
 			set { isEchaped = value; }
 		}
 
-		private MainController acm;
+		private MainController myMainController;
 
 		#endregion
 
@@ -88,7 +88,7 @@ namespace pelviTec.controls.schema
 			if (aMainController != null)
 				this.Owner = aMainController.MainWindow;
 
-			this.acm = aMainController;
+			this.myMainController = aMainController;
 
 			this.aFormBoxMode = aFormBoxMode;
 
@@ -98,19 +98,19 @@ namespace pelviTec.controls.schema
 
 			// With no object given, a fresh one of the requested kind is built. Objects and groups
 			// get a default title in the user's culture, while a schema gets none. This path reads
-			// acm, so it needs a main controller.
+			// myMainController, so it needs a main controller.
 			if (currentMetaObject == null)
 			{
 				switch (aKind)
 				{
 					case MetaObject.MetaObjectKind.Object:
 						currentMetaObject = new MetaObject();
-	currentMetaObject.Title.AddValue(this.acm.UserPreferenceStatement.CurrentUICultureName, "New meta object");
+	currentMetaObject.Title.AddValue(this.myMainController.UserPreferenceStatement.CurrentUICultureName, "New meta object");
 						break;
 
 					case MetaObject.MetaObjectKind.Group:
 						currentMetaObject = new MetaObjectGroup();
-	currentMetaObject.Title.AddValue(this.acm.UserPreferenceStatement.CurrentUICultureName, "New meta group");
+	currentMetaObject.Title.AddValue(this.myMainController.UserPreferenceStatement.CurrentUICultureName, "New meta group");
 
 						((MetaObjectGroup)currentMetaObject).DoesAllowGenericSubGroups = false;
 						((MetaObjectGroup)currentMetaObject).DoesAllowGenericSubObjects = false;
@@ -349,7 +349,7 @@ foreach(BusinessEntity ce in currentProject.BusinessEntities)
 ComboBox_BusinessEntity.Items.Add(new System.Windows.Controls.ComboBoxItem
 
 					{
-	Content = ce.GetTitleLabel(this.acm.UserPreferenceStatement.CurrentUICultureName, "*"),
+	Content = ce.GetTitleLabel(this.myMainController.UserPreferenceStatement.CurrentUICultureName, "*"),
 	Tag = ce
 });
 }
@@ -414,9 +414,9 @@ int minOccurences = currentMetaObject.MinOccurences;
 			this.Close();
 
 			if(this.ComboBox_BusinessEntity.SelectedIndex <= 0)
-				acm.ShowPanel("Project_Configuration_BusinessEntities", true, true, true, true);
+				myMainController.ShowPanel("Project_Configuration_BusinessEntities", true, true, true, true);
 			else
-				acm.ShowPanel("Project_Configuration_BusinessEntity_View", true, true, true, true, (BusinessEntity)((ComboBoxItem)this.ComboBox_BusinessEntity.SelectedItem).Tag);
+				myMainController.ShowPanel("Project_Configuration_BusinessEntity_View", true, true, true, true, (BusinessEntity)((ComboBoxItem)this.ComboBox_BusinessEntity.SelectedItem).Tag);
 		}
 
 		#endregion

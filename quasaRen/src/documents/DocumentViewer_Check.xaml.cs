@@ -460,9 +460,8 @@ namespace quasaRen.controls.documents
                         row[0] = (kind == "E" ? "Error" : "Warning");
 
                         // Only report rows numbered 19 or lower get a colour key; later rows are
-                        // still counted and listed but never coloured. The round trip through
-                        // string is a plain copy of rowNumber.
-                        int rowNumberColor = rowNumber > 19 ? -1 : int.Parse(rowNumber.ToString());
+                        // still counted and listed but never coloured.
+                        int rowNumberColor = rowNumber > 19 ? -1 : rowNumber;
 
                         if (rowNumberColor > -1)
                         {
@@ -497,7 +496,7 @@ namespace quasaRen.controls.documents
                         TableDocumentHandler.CheckReportSummary tableDocumentHandler_CheckReportSummary = (TableDocumentHandler.CheckReportSummary)dictionaryEntry.Value;
 
                         tableDocumentHandler_CheckReportSummary.Text = ObjectAttributeValueConstraintStatement.GetTitle(_constraintDetail, tableDocumentHandler_CheckReportSummary.Code, "en", null);
-                        the_Datatable_CheckReportSummary_statistics.Add((TableDocumentHandler.CheckReportSummary)dictionaryEntry.Value);
+                        the_Datatable_CheckReportSummary_statistics.Add(tableDocumentHandler_CheckReportSummary);
 
                     }
 

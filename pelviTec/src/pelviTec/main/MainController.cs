@@ -1040,8 +1040,7 @@ namespace pelviTec.main
             }
             else
             {
-                Label aLabel_Title = aLabel;
-                aLabel_Title.Content = "";
+                aLabel.Content = "";
             }
         }
 
@@ -1663,13 +1662,13 @@ namespace pelviTec.main
                 string aSettingFilePath = GetRepositoryFolder() + @"settings\bpmEngines\" + aInstanceName + "_settings.xml";
                 TaskLog aTaskLog = new TaskLog();
                 aEngineDynamicOptionStatement = ApplicationOptionStatement.Load(aSettingFilePath, false, aTaskLog);
-                string aAckFolderPath = GetRepositoryFolder() + @"runtime\bpmEngines\" + aInstanceName + ".ack";
+                string aAckFilePath = GetRepositoryFolder() + @"runtime\bpmEngines\" + aInstanceName + ".ack";
                 aTaskLog = new TaskLog();
-                aAckObjectDetail = ObjectDetail.Load(aAckFolderPath, false, aTaskLog);
+                aAckObjectDetail = ObjectDetail.Load(aAckFilePath, false, aTaskLog);
                 if (aEngineDynamicOptionStatement != null && aAckObjectDetail != null)
                 {
 
-                    DateTime aEngineNextTickDate = new DateTime();
+                    DateTime aEngineLastTickDate = new DateTime();
                     bool aTemp = false;
 
                     string aTempString = aEngineDynamicOptionStatement.GetAttributeStringValue("CheckDelay_h");
@@ -1698,12 +1697,12 @@ namespace pelviTec.main
                     aTempString = aAckObjectDetail.GetAttributeStringValue("lastTickDate");
                     // A missing or unreadable last tick date becomes the minimum date, so that
                     // engine always counts as stalled.
-                    aTemp = aTempString != "" && DateTime.TryParse(aTempString, out aEngineNextTickDate);
+                    aTemp = aTempString != "" && DateTime.TryParse(aTempString, out aEngineLastTickDate);
                     if (!aTemp)
-                        aEngineNextTickDate = new DateTime();
+                        aEngineLastTickDate = new DateTime();
 
                     TimeSpan aEngineCheckTime = new TimeSpan(aCheckDelay_Hour, aCheckDelay_Minute, aCheckDelay_Second);
-                    TimeSpan aEngineDelay = DateTime.Now.Subtract(aEngineNextTickDate);
+                    TimeSpan aEngineDelay = DateTime.Now.Subtract(aEngineLastTickDate);
                     // An engine counts as stalled when its last tick is older than twice the check
                     // delay. With a 1-minute delay and a tick 3 minutes ago, 3 − 2 = 1 minute is
                     // over the limit.

@@ -114,7 +114,7 @@ namespace pelviTec.controls.smart.smartListView
       }
     }
 
-    private int _firstRowDataIndex = 1000;
+    private int _fetchDelay = 1000;
     private int _itemsPerPage = 100;
     //  defines how long till the items fetched from the Items Source are considered invalid.
     //  It is given in seconds.
@@ -190,15 +190,15 @@ namespace pelviTec.controls.smart.smartListView
           }
         }
 
-        ParserContext a1 = new ParserContext();
-        a1.XmlnsDictionary.Add("", "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
-        a1.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
+        ParserContext lParserContext = new ParserContext();
+        lParserContext.XmlnsDictionary.Add("", "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
+        lParserContext.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
 
         // BoundDataField and IndexColumnName go straight into this ASCII-encoded XAML, so they
         // must be ASCII and must not contain quotes or braces. Non-ASCII characters would turn
         // into '?'.
         DataTemplate template1 = (DataTemplate)XamlReader.Load(new MemoryStream(ASCIIEncoding.ASCII.GetBytes(columnText)),
-            a1);
+            lParserContext);
         gc.CellTemplate = template1;
 
         //add the gridview (as text passes through this method
@@ -247,13 +247,13 @@ namespace pelviTec.controls.smart.smartListView
       }
 
       // Create a provider
-      Provider_Objects XmaProvider = new Provider_Objects(this._objectList,
+      Provider_Objects lProvider = new Provider_Objects(this._objectList,
                                                           (this._objectList == null ? 0 : objectListCount + 1),
-                                                          this._firstRowDataIndex);
+                                                          this._fetchDelay);
 
       // Inicializar datasource
       this.SynchronizedObjects = new AsyncVirtualizingCollection<object>(
-                                          XmaProvider,
+                                          lProvider,
                                           this._itemsPerPage, this._pageTimeout * 1000);
     }
 

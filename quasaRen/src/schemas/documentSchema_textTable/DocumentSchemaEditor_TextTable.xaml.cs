@@ -363,7 +363,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             this.myMainController.ProjectManager.Analyzer.RepairSchema(this.mySchema);
         }
 
-        public void SmartListView_Fields_OnDeleting(Object aVariant, TaskLog aTaskLog)
+        public void SmartListView_Fields_OnDeleting(Object aField, TaskLog aTaskLog)
         {
             bool res = pelviTec.controls.information.Window_MessageBox.Show(this.myMainController.MainWindow, "Do you really want to delete this field?", "Question", MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK;
 
@@ -377,7 +377,7 @@ namespace quasaRen.controls.schemas.documentSchema_textTable
             this.myMainController.SelectedProject?.DeclareUpdate();
         }
 
-        public void SmartListView_Fields_OnDeleted(Object aVariant, TaskLog aTaskLog)
+        public void SmartListView_Fields_OnDeleted(Object aField, TaskLog aTaskLog)
         {
             this.myMainController.ProjectManager.Analyzer.RepairSchema(this.mySchema);
         }

@@ -43,7 +43,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 		private MainController myMainController = null;
 
-		private garbeRen.informationKinds.schemas.OperationRuleSet_Comparison_TextTable myRuleSetEditor = null;
+		private garbeRen.informationKinds.schemas.OperationRuleSet_Comparison_TextTable myRuleSet = null;
 
 		private List<DocumentSchema_TextTable> mySchemas = new List<DocumentSchema_TextTable>();
 
@@ -65,7 +65,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 			// Null if the rule set given is not the TextTable comparison kind. Most handlers below
 			// dereference it without a check.
-			myRuleSetEditor = aOperationRuleSet as garbeRen.informationKinds.schemas.OperationRuleSet_Comparison_TextTable;
+			myRuleSet = aOperationRuleSet as garbeRen.informationKinds.schemas.OperationRuleSet_Comparison_TextTable;
 
 			// schemas
 			if ( someSchemas != null )
@@ -99,53 +99,53 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				// the selected project. Their indexes must follow the tab order in XAML.
 				TabItem aTab = (TabItem) TabControl.Items[ 0 ];
 				TabItem aTab2 = (TabItem) TabControl.Items[ 4 ];
-				// Contains is called on DataSchemas even when myRuleSetEditor is null, so a null
+				// Contains is called on DataSchemas even when myRuleSet is null, so a null
 				// rule set gives Collapsed.
-				Visibility aVisibility = ( (myMainController.SelectedProject != null) && (myMainController.SelectedProject.DataSchemas.Contains( myRuleSetEditor )) ) ? Visibility.Visible : Visibility.Collapsed;
+				Visibility aVisibility = ( (myMainController.SelectedProject != null) && (myMainController.SelectedProject.DataSchemas.Contains( myRuleSet )) ) ? Visibility.Visible : Visibility.Collapsed;
 				aTab2.Visibility = aTab.Visibility = aVisibility;
 			}
 
 			{
-				BaseObjectBox_Labels.Initialize( myRuleSetEditor );
-				BaseObjectBox_General.Initialize( myRuleSetEditor );
+				BaseObjectBox_Labels.Initialize( myRuleSet );
+				BaseObjectBox_General.Initialize( myRuleSet );
 
 				BaseObjectBox_Labels.CurrentUICulture = BaseObjectBox_General.CurrentUICulture = myMainController.UserPreferenceStatement.CurrentUICultureName;
 
 				// init
 				// mySchema1
 				mySchema1 = null;
-				if ( (myRuleSetEditor != null) && (myMainController.SelectedProject != null) &&
-					(myRuleSetEditor.SourceSchemaReference != null) )
+				if ( (myRuleSet != null) && (myMainController.SelectedProject != null) &&
+					(myRuleSet.SourceSchemaReference != null) )
 				{
 
 					// A project reference is looked up by id and kept only if it is a TextTable
 					// schema. An inline reference is parsed from its XML DataString. Any other
 					// source kind leaves mySchema1 null.
-					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
+					if ( myRuleSet.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
 					{
-						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.SourceSchemaReference.ObjectId ) is DocumentSchema_TextTable )
-							mySchema1 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.SourceSchemaReference.ObjectId ) as DocumentSchema_TextTable;
+						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSet.SourceSchemaReference.ObjectId ) is DocumentSchema_TextTable )
+							mySchema1 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSet.SourceSchemaReference.ObjectId ) as DocumentSchema_TextTable;
 					}
 					else
-					if ( myRuleSetEditor.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
-						mySchema1 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSetEditor.SourceSchemaReference.DataString ) as DocumentSchema_TextTable;
+					if ( myRuleSet.SourceSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
+						mySchema1 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSet.SourceSchemaReference.DataString ) as DocumentSchema_TextTable;
 				}
 
 				// mySchema2
 				mySchema2 = null;
-				if ( (myRuleSetEditor != null) && (myMainController.SelectedProject != null) &&
-					(myRuleSetEditor.DestinationSchemaReference != null) )
+				if ( (myRuleSet != null) && (myMainController.SelectedProject != null) &&
+					(myRuleSet.DestinationSchemaReference != null) )
 				{
 					// Resolved the same way as the source schema, but from
 					// DestinationSchemaReference.
-					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
+					if ( myRuleSet.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.ReferenceSourceId )
 					{
-						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.DestinationSchemaReference.ObjectId ) is DocumentSchema_TextTable )
-							mySchema2 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSetEditor.DestinationSchemaReference.ObjectId ) as DocumentSchema_TextTable;
+						if ( myMainController.SelectedProject.GetDataSchemaWithId( myRuleSet.DestinationSchemaReference.ObjectId ) is DocumentSchema_TextTable )
+							mySchema2 = myMainController.SelectedProject.GetDataSchemaWithId( myRuleSet.DestinationSchemaReference.ObjectId ) as DocumentSchema_TextTable;
 					}
 					else
-					if ( myRuleSetEditor.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
-						mySchema2 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSetEditor.DestinationSchemaReference.DataString ) as DocumentSchema_TextTable;
+					if ( myRuleSet.DestinationSchemaReference.SourceKind == raldelio.data.references.InformationReferenceSourceKind.XmlString )
+						mySchema2 = DocumentSchema_TextTable.LoadFromXmlString( myRuleSet.DestinationSchemaReference.DataString ) as DocumentSchema_TextTable;
 				}
 
 				// SimilarityRule
@@ -200,7 +200,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				viewEditBox_DestinationShowedFields.Initialize();
 			}
 
-			( (ObjectFormBox) formBox_AdvancedSettings ).ImageSourceSet =
+			formBox_AdvancedSettings.ImageSourceSet =
 				new FormBoxAttributeViewer.FormBoxAttributeViewer_ImageSourceSet()
 				{
 					Source_Edit = new BitmapImage( new Uri( "pack://application:,,,/pelviTec;component/app_templates/default/mime_all/icon_edit.png" ) ),
@@ -221,30 +221,30 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 			{
 				// comparison level
-				if ( myRuleSetEditor != null )
+				if ( myRuleSet != null )
 				{
 					// ComparisonLevel is clamped to 0..2 to match the slider Maximum set below. A
 					// stored value of 5 becomes 2, and -1 becomes 0.
-					if ( myRuleSetEditor.ComparisonLevel < 0 )
-						myRuleSetEditor.ComparisonLevel = 0;
-					else if ( myRuleSetEditor.ComparisonLevel > 2 )
-						myRuleSetEditor.ComparisonLevel = 2;
+					if ( myRuleSet.ComparisonLevel < 0 )
+						myRuleSet.ComparisonLevel = 0;
+					else if ( myRuleSet.ComparisonLevel > 2 )
+						myRuleSet.ComparisonLevel = 2;
 
 					// Unhooked while Value is set. Otherwise the handler would write
 					// ComparisonLevel back and call Refresh, re-entering this method.
 					Slider_ComparisonLevel.ValueChanged -= Slider_ComparisonLevel_ValueChanged;
 					Slider_ComparisonLevel.Maximum = 2;
-					Slider_ComparisonLevel.Value = myRuleSetEditor.ComparisonLevel;
-					GlobalObjectAttribute aGlobalObjectAttribute = myRuleSetEditor.GetComparisonLevelTitle();
+					Slider_ComparisonLevel.Value = myRuleSet.ComparisonLevel;
+					GlobalObjectAttribute aGlobalObjectAttribute = myRuleSet.GetComparisonLevelTitle();
 					Label_ComparisonLevel.Content = ( aGlobalObjectAttribute != null ) ? aGlobalObjectAttribute.GetLabel( "en" ) : "";
 					Slider_ComparisonLevel.ValueChanged += Slider_ComparisonLevel_ValueChanged;
 				}
 
 				// Each list view gets a copy of the model list. Edits come back through
 				// UpdateObjectList, not by sharing the list instance.
-				viewEditBox_SimilarityRules.CurrentObjectList = ( myRuleSetEditor == null ) ? null : new List<object>(myRuleSetEditor.SimilarityRules);
-				viewEditBox_SourceShowedFields.CurrentObjectList = ( myRuleSetEditor == null ) ? null : new List<object>( myRuleSetEditor.SourceShowedFields );
-				viewEditBox_DestinationShowedFields.CurrentObjectList = ( myRuleSetEditor == null ) ? null : new List<object>( myRuleSetEditor.DestinationShowedFields );
+				viewEditBox_SimilarityRules.CurrentObjectList = ( myRuleSet == null ) ? null : new List<object>(myRuleSet.SimilarityRules);
+				viewEditBox_SourceShowedFields.CurrentObjectList = ( myRuleSet == null ) ? null : new List<object>( myRuleSet.SourceShowedFields );
+				viewEditBox_DestinationShowedFields.CurrentObjectList = ( myRuleSet == null ) ? null : new List<object>( myRuleSet.DestinationShowedFields );
 
 				// advanced settings
 				{
@@ -254,7 +254,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 					aDataFormAttributes.Add( new DataFormAttribute() { BoundDataField = "BestFoundItemRatio", Text = "Best found item ratio", ControlType = DataControlType.TextBox } );
 					// Thresholds are edited as integers directly on the rule set's properties. The
 					// label marks the first two as percentages.
-					formBox_AdvancedSettings.SetObject( myRuleSetEditor, aDataFormAttributes );
+					formBox_AdvancedSettings.SetObject( myRuleSet, aDataFormAttributes );
 				}
 
 				// ComboBox_SimilarityRuleToAdd_SourceField
@@ -346,7 +346,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 						// compared case-insensitively. This means one field can't be offered
 						// twice, and after "All fields" only the placeholder and "All" remain.
 						foreach ( ObjectAttribute aObjectAttribute in mySchema1.Detail.Attributes )
-							if ( !myRuleSetEditor.SourceShowedFields.Any( x => x.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() ) )
+							if ( !myRuleSet.SourceShowedFields.Any( x => x.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() ) )
 							ComboBox_SourceShowedFields.Items.Add( new ComboBoxItem() { Content = aObjectAttribute.Name, Tag = aObjectAttribute.Name } );
 
 						// Restores the previous choice if it is still offered; otherwise the code
@@ -371,7 +371,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 					if ( mySchema2 != null )
 					{
 						foreach ( ObjectAttribute aObjectAttribute in mySchema2.Detail.Attributes )
-							if ( !myRuleSetEditor.DestinationShowedFields.Any( x => x.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() ) )
+							if ( !myRuleSet.DestinationShowedFields.Any( x => x.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() ) )
 							ComboBox_DestinationShowedFields.Items.Add( new ComboBoxItem() { Content = aObjectAttribute.Name, Tag = aObjectAttribute.Name } );
 
 						ComboBox_DestinationShowedFields.SelectedItem = ComboBox_DestinationShowedFields.Items.Cast<ComboBoxItem>().Where( e => e.Tag.ToString() == aSelectedTag ).FirstOrDefault();
@@ -410,7 +410,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 			// The rule set is written back to the project only when it was opened for an
 			// attribute. Navigation back happens in either case.
 			if ( myObjectAttribute != null )
-				myMainController.ProjectManager.UpdateOperationRuleSet( myObjectAttribute, myRuleSetEditor );
+				myMainController.ProjectManager.UpdateOperationRuleSet( myObjectAttribute, myRuleSet );
 
 			myMainController.GoBackToAnchorPage( true );
 		}
@@ -430,7 +430,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 			// Marks both the project and the rule set as changed before the view reloads. Assumes
 			// SelectedProject is not null.
 			myMainController.SelectedProject.DeclareUpdate();
-			myRuleSetEditor.DeclareUpdate();
+			myRuleSet.DeclareUpdate();
 
 			Refresh();
 		}
@@ -473,7 +473,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				aCrossReferenceSimilarityRule.Weight = aWeight;
 				// The new rule goes straight into the rule set. Unlike the other edits,
 				// DeclareUpdate is not called here.
-				myRuleSetEditor.SimilarityRules.Add( aCrossReferenceSimilarityRule );
+				myRuleSet.SimilarityRules.Add( aCrossReferenceSimilarityRule );
 			}
 
 			Refresh();
@@ -490,7 +490,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 			}
 
 			myMainController.SelectedProject.DeclareUpdate();
-			myRuleSetEditor.DeclareUpdate();
+			myRuleSet.DeclareUpdate();
 			Refresh();
 		}
 
@@ -502,11 +502,11 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 		{
 			// The list view's current list becomes the new SimilarityRules. Every item must be a
 			// CrossReferenceSimilarityRule, or the cast throws.
-			myRuleSetEditor.SimilarityRules = viewEditBox_SimilarityRules.CurrentObjectList.ConvertAll( e => (CrossReferenceSimilarityRule) e );
+			myRuleSet.SimilarityRules = viewEditBox_SimilarityRules.CurrentObjectList.ConvertAll( e => (CrossReferenceSimilarityRule) e );
 
 			// Reassigned so that the view holds a fresh copy of the model list rather than the
 			// same instance.
-			viewEditBox_SimilarityRules.CurrentObjectList = new List<object>( myRuleSetEditor.SimilarityRules );
+			viewEditBox_SimilarityRules.CurrentObjectList = new List<object>( myRuleSet.SimilarityRules );
 		}
 
 
@@ -523,7 +523,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 						foreach ( ObjectAttribute aObjectAttribute in mySchema1.Detail.Attributes )
 						{
 							bool aFound = false;
-							foreach ( TableColumnReference TCR in myRuleSetEditor.SourceShowedFields )
+							foreach ( TableColumnReference TCR in myRuleSet.SourceShowedFields )
 							{
 								if ( TCR.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() )
 								{
@@ -532,7 +532,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 								}
 							}
 							if ( ! aFound )
-								myRuleSetEditor.SourceShowedFields.Add( new TableColumnReference( aObjectAttribute.Name ));
+								myRuleSet.SourceShowedFields.Add( new TableColumnReference( aObjectAttribute.Name ));
 						}
 					}
 
@@ -544,9 +544,9 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 				// field drops out of this list.
 				if ( ( (ComboBoxItem) ComboBox_SourceShowedFields.SelectedItem).Tag.ToString() != "" )
 				{
-					myRuleSetEditor.SourceShowedFields.Add( new TableColumnReference( ( (ComboBoxItem) ComboBox_SourceShowedFields.SelectedItem).Tag.ToString() ) );
+					myRuleSet.SourceShowedFields.Add( new TableColumnReference( ( (ComboBoxItem) ComboBox_SourceShowedFields.SelectedItem).Tag.ToString() ) );
 					myMainController.SelectedProject.DeclareUpdate();
-					myRuleSetEditor.DeclareUpdate();
+					myRuleSet.DeclareUpdate();
 
 					Refresh();
 				}
@@ -556,7 +556,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 		private void viewEditBox_SourceShowedFields_OnDeleted( object objectViewer, TaskLog aTaskLog )
 		{
 			myMainController.SelectedProject.DeclareUpdate();
-			myRuleSetEditor.DeclareUpdate();
+			myRuleSet.DeclareUpdate();
 			Refresh();
 		}
 
@@ -566,9 +566,9 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 		/// <param name="aObjectList"></param>
 		public void viewEditBox_SourceShowedFields_UpdateObjectList( List<object> aObjectList )
 		{
-			myRuleSetEditor.SourceShowedFields = viewEditBox_SourceShowedFields.CurrentObjectList.ConvertAll( e => (TableColumnReference) e );
+			myRuleSet.SourceShowedFields = viewEditBox_SourceShowedFields.CurrentObjectList.ConvertAll( e => (TableColumnReference) e );
 
-			viewEditBox_SourceShowedFields.CurrentObjectList = new List<object>( myRuleSetEditor.SourceShowedFields );
+			viewEditBox_SourceShowedFields.CurrentObjectList = new List<object>( myRuleSet.SourceShowedFields );
 		}
 
 		private void ButtonView_DocumentSchema1_Click( object sender, RoutedEventArgs e )
@@ -579,12 +579,12 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 		private void Slider_ComparisonLevel_ValueChanged( object sender, RoutedPropertyChangedEventArgs<double> e )
 		{
-			if ( myRuleSetEditor == null )
+			if ( myRuleSet == null )
 				return;
 
 			// IsSnapToTickEnabled with TickFrequency 1 keeps Value whole, so the int cast loses
 			// nothing.
-			myRuleSetEditor.ComparisonLevel = (int) Slider_ComparisonLevel.Value;
+			myRuleSet.ComparisonLevel = (int) Slider_ComparisonLevel.Value;
 
 			Refresh();
 		}
@@ -601,7 +601,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 						foreach ( ObjectAttribute aObjectAttribute in mySchema2.Detail.Attributes )
 						{
 							bool aFound = false;
-							foreach ( TableColumnReference TCR in myRuleSetEditor.DestinationShowedFields )
+							foreach ( TableColumnReference TCR in myRuleSet.DestinationShowedFields )
 							{
 								if ( TCR.ColumnName.ToLower() == aObjectAttribute.Name.ToLower() )
 								{
@@ -610,7 +610,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 								}
 							}
 							if ( !aFound )
-								myRuleSetEditor.DestinationShowedFields.Add( new TableColumnReference( aObjectAttribute.Name ) );
+								myRuleSet.DestinationShowedFields.Add( new TableColumnReference( aObjectAttribute.Name ) );
 						}
 					}
 
@@ -620,9 +620,9 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 				if ( ( (ComboBoxItem) ComboBox_DestinationShowedFields.SelectedItem ).Tag.ToString() != "" )
 				{
-					myRuleSetEditor.DestinationShowedFields.Add( new TableColumnReference( ( (ComboBoxItem) ComboBox_DestinationShowedFields.SelectedItem ).Tag.ToString() ) );
+					myRuleSet.DestinationShowedFields.Add( new TableColumnReference( ( (ComboBoxItem) ComboBox_DestinationShowedFields.SelectedItem ).Tag.ToString() ) );
 					myMainController.SelectedProject.DeclareUpdate();
-					myRuleSetEditor.DeclareUpdate();
+					myRuleSet.DeclareUpdate();
 
 					Refresh();
 				}
@@ -632,7 +632,7 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 		private void viewEditBox_DestinationShowedFields_OnDeleted( object objectViewer, TaskLog aTaskLog )
 		{
 			myMainController.SelectedProject.DeclareUpdate();
-			myRuleSetEditor.DeclareUpdate();
+			myRuleSet.DeclareUpdate();
 			Refresh();
 		}
 
@@ -642,9 +642,9 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 		/// <param name="aObjectList"></param>
 		public void viewEditBox_DestinationShowedFields_UpdateObjectList( List<object> aObjectList )
 		{
-			myRuleSetEditor.DestinationShowedFields = viewEditBox_DestinationShowedFields.CurrentObjectList.ConvertAll( e => (TableColumnReference) e );
+			myRuleSet.DestinationShowedFields = viewEditBox_DestinationShowedFields.CurrentObjectList.ConvertAll( e => (TableColumnReference) e );
 
-			viewEditBox_DestinationShowedFields.CurrentObjectList = new List<object>( myRuleSetEditor.DestinationShowedFields );
+			viewEditBox_DestinationShowedFields.CurrentObjectList = new List<object>( myRuleSet.DestinationShowedFields );
 		}
 
 		private void ButtonView_DocumentSchema2_Click( object sender, RoutedEventArgs e )
@@ -655,12 +655,12 @@ namespace quasaRen.controls.schemas.operationRuleSet_comparison
 
 		private void ButtonExport_Click( object sender, RoutedEventArgs e )
 		{
-			myMainController.ShowPanel( "Project_Export", false, false, false, false, myRuleSetEditor );
+			myMainController.ShowPanel( "Project_Export", false, false, false, false, myRuleSet );
 		}
 
 		private void ButtonCheck_Click( object sender, RoutedEventArgs e )
 		{
-			myMainController.ShowPanel( "Project_Check", false, false, false, false, myRuleSetEditor );
+			myMainController.ShowPanel( "Project_Check", false, false, false, false, myRuleSet );
 		}
 
         #region Form methods
