@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using raldelio.system.tasks;
 using pbl_bizLibBpm_blb.classes.tasks.runtime;
 using raldelio.data.information;
@@ -80,12 +79,9 @@ namespace garbeRen.tasks
             {
                 try
                 {
-                    var executionContext = new Hashtable() { { "CurrentTask", this } };
-
-
                     // The report is written to the output report path. MaximumLineNumber is passed
                     // through, and -1 is the default.
-                    TableDocumentHandler.CheckReportSummary report = TableDocumentHandler.CheckDocument(myOutputReportFile.GetPath(), myInputFile, ref aTaskLog, myMaximumLineNumber);
+                    TableDocumentHandler.CheckDocument(myOutputReportFile.GetPath(), myInputFile, ref aTaskLog, myMaximumLineNumber);
                     ObjectAttribute outputReportAttribute = GetOutputWithName("OutputReportFile");
                     if (outputReportAttribute != null && outputReportAttribute.InformationCarrierKind == InformationCarrier.InformationCarrierKind.RepositoryFile)
                     {

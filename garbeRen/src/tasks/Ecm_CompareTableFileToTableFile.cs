@@ -101,8 +101,8 @@ namespace garbeRen.tasks
 
         public override void Repair()
         {
-            TaskLog repairLog = UpdateInputPropertiesFromInputValues();
-            repairLog = UpdateNonValueOutputPropertiesFromOutputValues();
+            UpdateInputPropertiesFromInputValues();
+            UpdateNonValueOutputPropertiesFromOutputValues();
             // The rule set is created when absent, so the steps below can always set references on
             // it.
             if (myCrossReferenceStatement == null)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Collections;
 using raldelio.system.tasks;
 using pbl_bizLibBpm_blb.classes.tasks.runtime;
 using raldelio.data.information;
@@ -96,7 +95,6 @@ namespace garbeRen.tasks
                     string[] inputFilePaths = null;
                     string outputFilePath = "";
                     string outputFileName = "";
-                    var executionContext = new Hashtable() { { "CurrentTask", this } };
 
                     inputFilePaths = RepositoryConnectionManager.GetFilePaths(mySourceFile).ToArray();
                     int internalProgressIndexStep = 0;

@@ -53,12 +53,12 @@ namespace selneRia.classes.versioning
                     {
                         var objItems = from objItem in objDoc.Descendants().First().Elements("channel").Elements("item")
                                        where (objItem.Element("category") != null && objItem.Element("category").Value != null
-                                       && (string)objItem.Element("category").Value.ToString().ToUpper() == aUpdateCheckRequest.ModuleName.ToString().ToUpper().Replace(" ", "_")
+                                       && objItem.Element("category").Value.ToUpper() == aUpdateCheckRequest.ModuleName.ToUpper().Replace(" ", "_")
                                        && objItem.Element("link") != null)
                                        select objItem;
 
                         var objItem2 = (from objItem in objItems
-                                        orderby (string)ReduceVersionString(objItem.Element("title").Value) descending
+                                        orderby ReduceVersionString(objItem.Element("title").Value) descending
                                         select objItem).FirstOrDefault();
 
                         if (objItem2 != null)
@@ -72,10 +72,10 @@ namespace selneRia.classes.versioning
                                 objResult = new UpdateRequest();
                                 objResult.ModuleName = aUpdateCheckRequest.ModuleName;
                                 objResult.NewVersion = strVersion;
-                                objResult.DownloadUri = objItem2.Element("link").Value.ToString();
+                                objResult.DownloadUri = objItem2.Element("link").Value;
 
                                 if (objItem2.Element("description") != null && objItem2.Element("description").Value != null)
-                                    objResult.InformationText = objItem2.Element("description").Value.ToString();
+                                    objResult.InformationText = objItem2.Element("description").Value;
                             }
                         }
 
@@ -97,11 +97,9 @@ namespace selneRia.classes.versioning
         /// <returns></returns>
         private static string ReduceVersionString(string aValue)
         {
-            string somVersion = aValue;
-
-            if (somVersion != null)
+            if (aValue != null)
             {
-                string[] somStringSplit = somVersion.Split(' ');
+                string[] somStringSplit = aValue.Split(' ');
                 string strVersion = "";
 
                 if (somStringSplit.Length > 0)

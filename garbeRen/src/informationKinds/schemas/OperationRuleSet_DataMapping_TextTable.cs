@@ -53,9 +53,7 @@ namespace garbeRen.informationKinds.schemas
     /// </summary>
     public DbDataQuery GetSelectDbDataQuery(DynamicDbConnectionManager aDynamicDbConnectionManager, ScriptInterpreter aScriptInterpreter, Hashtable someInterpretationVariables, ref TaskLog aTaskLog, int aLineMaxNumber = -1)
     {
-      DbDataQuery aSelectDataQuery = null;
-      DbDataQueryAdvanced aSelectDataQuery2 = new DbDataQueryAdvanced() { Type = DbDataQuery.DbDataQueryType.Select, Fields = new List<DbField>(), Top = aLineMaxNumber };
-      aSelectDataQuery = aSelectDataQuery2;
+      DbDataQuery aSelectDataQuery = new DbDataQueryAdvanced() { Type = DbDataQuery.DbDataQueryType.Select, Fields = new List<DbField>(), Top = aLineMaxNumber };
 
       if (this.MappingStatement != null)
       {

@@ -49,14 +49,13 @@ namespace garbeRen.informationKinds.settings
         public override TaskLog CheckValidity()
         {
             TaskLog taskLog = new TaskLog();
-            TaskResult taskResult;
             if (string.IsNullOrEmpty(Version))
             {
-                taskResult = taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
+                taskLog.AddTaskError("Version missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(SheetName))
             {
-                taskResult = taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
+                taskLog.AddTaskError("Sheet name missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             return taskLog;
         }

@@ -54,18 +54,17 @@ namespace garbeRen.informationKinds.settings
         public override TaskLog CheckValidity()
         {
             TaskLog taskLog = new TaskLog();
-            TaskResult taskResult;
             if (string.IsNullOrEmpty(Encoding))
             {
-                taskResult = taskLog.AddTaskError("Encoding missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
+                taskLog.AddTaskError("Encoding missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(FieldDelimiter))
             {
-                taskResult = taskLog.AddTaskError("Field delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
+                taskLog.AddTaskError("Field delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
             if (string.IsNullOrEmpty(TextDelimiter))
             {
-                taskResult = taskLog.AddTaskError("Text delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
+                taskLog.AddTaskError("Text delimiter missing.", TaskResult.TaskResultCriticality.Medium, "ext_docBird_wdl", "");
             }
 
             return taskLog;

@@ -51,7 +51,7 @@ namespace sydeVan.classes.engine
             BpmActionExecutionOrder aOrder                          = new BpmActionExecutionOrder()
             {
                                                                             CreationDate                = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"),
-                                                                            Priority                    = aActionProfile != null ? (ActionPriority)aActionProfile.Priority : ActionPriority.Normal,
+                                                                            Priority                    = aActionProfile != null ? aActionProfile.Priority : ActionPriority.Normal,
                                                                             Owner                       = aOwner,
                                                                             UserActionProfile           = aActionProfile,
                                                                             EngineInstanceName          = aEngineInstanceName
@@ -59,13 +59,10 @@ namespace sydeVan.classes.engine
 
             if (aActionProfile != null)
             {
-                String aLabel;
-
-                aLabel  = "";
                 // Label lookup order: invariant profile label, then the variant, then the task or
                 // workflow label in the same order; the result is stored under the invariant key
                 // only.
-                aLabel  = aActionProfile.Title.GetLabel("*");
+                String aLabel  = aActionProfile.Title.GetLabel("*");
                 if (String.IsNullOrEmpty(aLabel))
                     aLabel  = aActionProfile.Title.GetLabel(aVariantKey);
                 if (String.IsNullOrEmpty(aLabel))
@@ -83,7 +80,6 @@ namespace sydeVan.classes.engine
                     Values = new List<GlobalObjectAttributeValue> { new GlobalObjectAttributeValue("*", aLabel) }
                 };
 
-                aLabel  = "";
                 aLabel  = aActionProfile.Description.GetLabel("*");
                 if (String.IsNullOrEmpty(aLabel))
                     aLabel  = aActionProfile.Description.GetLabel(aVariantKey);
@@ -156,15 +152,15 @@ namespace sydeVan.classes.engine
             {
                 // Retrieve First Action Order File Path: High, then Normal, then Low (the name's
                 // priority), each by submission time
-                String aLastExecutionOrderPath   = Directory.GetFiles(vRuntimeFolderPath, "*.ord").ToList().OrderByDescending(aFileSystemInfo => Enum.GetNames(typeof(ActionPriority)).ToList().FindIndex(aName => Path.GetFileName(aFileSystemInfo).ToLower().StartsWith(aName.ToLower() + "_"))).ThenBy(aFileSystemInfo => aFileSystemInfo).Where(aFileSystemInfo => aFileSystemInfo.ToLower().EndsWith("_.ord")|aFileSystemInfo.ToLower().EndsWith("_"+ (this.vEngineId ?? "").ToLower() +".ord")).FirstOrDefault();
-                if (aLastExecutionOrderPath != null)
+                String aFirstExecutionOrderPath   = Directory.GetFiles(vRuntimeFolderPath, "*.ord").ToList().OrderByDescending(aFilePath => Enum.GetNames(typeof(ActionPriority)).ToList().FindIndex(aName => Path.GetFileName(aFilePath).ToLower().StartsWith(aName.ToLower() + "_"))).ThenBy(aFilePath => aFilePath).Where(aFilePath => aFilePath.ToLower().EndsWith("_.ord")|aFilePath.ToLower().EndsWith("_"+ (this.vEngineId ?? "").ToLower() +".ord")).FirstOrDefault();
+                if (aFirstExecutionOrderPath != null)
                 {
                     // Load the Action Order
-                    aExecutionOrder            = BpmActionExecutionOrder.Load(aLastExecutionOrderPath, false, aTaskLog);
+                    aExecutionOrder            = BpmActionExecutionOrder.Load(aFirstExecutionOrderPath, false, aTaskLog);
                     // The file is deleted even when it could not be read (the load error is in
                     // the log), so an unreadable order does not block the orders after it.
                     // Delete the ActionOrder File
-                    RepositoryConnectionManager_FileLocal.DeleteFile(aLastExecutionOrderPath);
+                    RepositoryConnectionManager_FileLocal.DeleteFile(aFirstExecutionOrderPath);
                 }
             }
 

@@ -67,7 +67,7 @@ namespace sydeVan.classes.engine
             
             // The title falls back to "Unknown" so a missing order still yields a readable task
             // entry before the null check returns.
-            this.vTaskLog.Task                      = new Task { Title = aExecutionOrder != null ? (GlobalObjectAttribute)aExecutionOrder.Title : new GlobalObjectAttribute("Unknown") };
+            this.vTaskLog.Task                      = new Task { Title = aExecutionOrder != null ? aExecutionOrder.Title : new GlobalObjectAttribute("Unknown") };
             // -----------------
             // Check Data
             // -----------------

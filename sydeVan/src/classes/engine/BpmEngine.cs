@@ -40,9 +40,9 @@ namespace sydeVan.classes.engine
         #region Properties
 
         ActionOrderHandler  myActionOrderHandler;
-        string myActionExecutionaLogFolderPath;
-        string myActionExecutionPath;
-        string myActionInfluenceIdentifierFilePath;
+        string myRuntimeFolderPath;
+        string myProjectsFolderPath;
+        string myExtensionsFolderPath;
 
         public List<BpmActionExecutor> ActionExecutors
         {
@@ -170,14 +170,14 @@ namespace sydeVan.classes.engine
             }
 
             //Set the folder path
-            myActionExecutionaLogFolderPath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "runtime\\bpmEngines\\";
-            // All three folders share the same instance root. The log folder goes only to the
+            myRuntimeFolderPath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "runtime\\bpmEngines\\";
+            // All three folders share the same instance root. The runtime folder goes only to the
             // order handler, while the projects and extensions folders are also passed to every
             // executor.
-            myActionExecutionPath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "projects\\";
-            myActionInfluenceIdentifierFilePath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "extensions\\";
+            myProjectsFolderPath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "projects\\";
+            myExtensionsFolderPath = DataModuleDictionary.GetInstancePath("ECM_MAIN_RP") + "extensions\\";
 
-            myActionOrderHandler = new ActionOrderHandler(myActionExecutionaLogFolderPath, myActionExecutionPath, base.ApplicationInstanceName);
+            myActionOrderHandler = new ActionOrderHandler(myRuntimeFolderPath, myProjectsFolderPath, base.ApplicationInstanceName);
 
             return lLoadTaskLog;
         }
@@ -322,7 +322,7 @@ namespace sydeVan.classes.engine
                 TaskLog.AddTaskMessage("Executing order (ID='" + lExecutionOrder.Id + "').", TaskResult.TaskResultCriticality.VeryHigh, "ptf_bpmEngineService_wda");
 
                 //Create action executor
-                BpmActionExecutor lBpmActionExecutor = new BpmActionExecutor(AppDomainPool, lExecutionOrder, TaskLog, myActionExecutionPath, myActionInfluenceIdentifierFilePath, myPrivateKey);
+                BpmActionExecutor lBpmActionExecutor = new BpmActionExecutor(AppDomainPool, lExecutionOrder, TaskLog, myProjectsFolderPath, myExtensionsFolderPath, myPrivateKey);
                 // Settings are applied before the thread starts, so the executor begins with the
                 // current values.
                 lBpmActionExecutor.SetCheckTimerInterval(myCheckTimer.Interval);

@@ -481,20 +481,20 @@ namespace sydeVan.projects.bpm
 
                 var library = RuntimeBusinessUniverse.CreateBusinessLibrary(aAppDomain, aFilePath);
 
-                for (; library != null && ((BaseObject)library).Name != null;)
+                for (; library != null && library.Name != null;)
                 {
-                    this.BusinessLibraryReferences.RemoveAll(el => el.Name != null && el.Name.ToLower() == ((BaseObject)library).Name.ToLower());
+                    this.BusinessLibraryReferences.RemoveAll(el => el.Name != null && el.Name.ToLower() == library.Name.ToLower());
 
                     var tmpResult = new ExtensionReference()
                     {
-                        CreationDate = ((BaseObject)library).CreationDate,
-                        Description = ((BaseObject)library).Description,
+                        CreationDate = library.CreationDate,
+                        Description = library.Description,
                         FileName = library.FileName,
-                        Id = ((BaseObject)library).Id,
+                        Id = library.Id,
                         Kind = ExtensionReference.ExtensionElementKind.BusinessLibary,
-                        LastModificationDate = ((BaseObject)library).LastModificationDate,
-                        Name = ((BaseObject)library).Name,
-                        Title = ((BaseObject)library).Title
+                        LastModificationDate = library.LastModificationDate,
+                        Name = library.Name,
+                        Title = library.Title
                     };
 
                     result = tmpResult;

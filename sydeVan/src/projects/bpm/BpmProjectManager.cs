@@ -125,10 +125,9 @@ namespace sydeVan.projects.bpm
             var lProjectLogsFolder = GetProjectLogsFolder();
             while (true)
             {
-                var lProjectLogsFolder2 = lProjectLogsFolder;
-                if (Directory.Exists(lProjectLogsFolder2))
+                if (Directory.Exists(lProjectLogsFolder))
                 {
-                    return Directory.GetFiles(lProjectLogsFolder2, "*.log").Length > 0;
+                    return Directory.GetFiles(lProjectLogsFolder, "*.log").Length > 0;
                 }
                 return false;
             }
@@ -757,10 +756,9 @@ namespace sydeVan.projects.bpm
                 }
                 RepositoryConnectionManager_FileLocal.DeleteFolder(lUnpackagingFolderPath + "tutorial\\");
 
-                var lpExtensioionFolderPath = ExtensionRootFolder;
                 foreach ( var lRepositoryElement in lRepositoryManager.GetRepositoryElements( lUnpackagingFolderPath, "*.*", true, RepositoryElement.RepositoryElementKind.File ) )
                 {
-                    lRepositoryManager.Pull( lRepositoryElement.FullName, lpExtensioionFolderPath + lRepositoryElement.FullName.Replace( lUnpackagingFolderPath, "" ), true );
+                    lRepositoryManager.Pull( lRepositoryElement.FullName, ExtensionRootFolder + lRepositoryElement.FullName.Replace( lUnpackagingFolderPath, "" ), true );
                 }
             }
             catch (Exception e)

@@ -162,17 +162,15 @@ namespace sydeVan.projects.bpm_ecm
             DocumentSchema lDocumentSchema = (aDataSchema as DocumentSchema);
             if (lDocumentSchema != null)
             {
-                // This is the same object as lDocumentSchema, under a second name.
-                DocumentSchema lSchema = (DocumentSchema)aDataSchema;
                 // Every schema in the project is repaired for each document schema passed in, and
                 // each rule set is updated against that document schema. With several document
                 // schemas, all schemas are repaired several times.
                 foreach (BaseDataSchema iSchema in Project.DataSchemas)
                 {
-                    TaskLog lReportDocument = iSchema.Repair();
+                    iSchema.Repair();
                     if (iSchema is OperationRuleSet)
                     {
-                        (iSchema as OperationRuleSet).UpdateSchema(lSchema);
+                        (iSchema as OperationRuleSet).UpdateSchema(lDocumentSchema);
                     }
                 }
             }
@@ -263,10 +261,8 @@ namespace sydeVan.projects.bpm_ecm
         }
         public void RepairBusinessRoles()
         {
-            // Roles named "*" are removed, ignoring case. The returned count is not used
-            // afterwards.
-            int lDefaultBusinessRolesCount =
-                Project.BusinessRoles.RemoveAll(_ =>
+            // Roles named "*" are removed, ignoring case.
+            Project.BusinessRoles.RemoveAll(_ =>
                 {
                     return _.Name != null ? (_.Name.ToLower() == "*") : false;
                 });
@@ -499,7 +495,7 @@ namespace sydeVan.projects.bpm_ecm
             {
                 if (BusinessUniverse != null)
                 {
-                    TaskLog lReportDocument = aObjectAttribute.Repair(null, null);
+                    aObjectAttribute.Repair(null, null);
                     if (aObjectAttribute.ValueType == ObjectAttributeValueType.Object)
                     {
                         if (aObjectAttribute.InformationCarrierKind ==

@@ -343,7 +343,7 @@ namespace sydeVan.script
                 {
                     // Only an ECM project parent yields schemas. Any other parent value gives the
                     // empty list at the end.
-                    BpmProject_Ecm lBpmProject_Ecm = ((ScriptWord)(aScriptWord.ParentScriptWord)).VariableValue as BpmProject_Ecm;
+                    BpmProject_Ecm lBpmProject_Ecm = aScriptWord.ParentScriptWord.VariableValue as BpmProject_Ecm;
                     if (lBpmProject_Ecm != null)
                     {
                         return lBpmProject_Ecm.DataSchemas.Where(lDataSchema => lDataSchema is DocumentSchema).Cast<DocumentSchema>().ToList();
@@ -367,7 +367,7 @@ namespace sydeVan.script
                 {
                     // The parent must be the list produced by Var_CurrentProject_DocumentSchemas.
                     // Any other value gives null.
-                    List<DocumentSchema> lDocumentSchemas = ((ScriptWord) (aScriptWord.ParentScriptWord)).VariableValue as List<DocumentSchema>;
+                    List<DocumentSchema> lDocumentSchemas = aScriptWord.ParentScriptWord.VariableValue as List<DocumentSchema>;
                     if (lDocumentSchemas != null)
                     {
                         // Ids are matched case-insensitively and the first match wins, so with
@@ -391,7 +391,7 @@ namespace sydeVan.script
                 DynamicScriptWord lDynamicParentScriptWord = aScriptWord.ParentScriptWord;
                 while (lDynamicParentScriptWord != null)
                 {
-                    List<DocumentSchema> lDocumentSchemas = ((ScriptWord)(aScriptWord.ParentScriptWord)).VariableValue as List<DocumentSchema>;
+                    List<DocumentSchema> lDocumentSchemas = aScriptWord.ParentScriptWord.VariableValue as List<DocumentSchema>;
                     if (lDocumentSchemas != null)
                     {
                         return lDocumentSchemas.Count;

@@ -132,7 +132,7 @@ namespace garbeRen.classes.crossReferences.results
             try
             {
                 // --- Check the XML lisibility ----
-                var vDocument = System.Xml.Linq.XDocument.Load(aFilePath);
+                System.Xml.Linq.XDocument.Load(aFilePath);
                 // --------------------------------
                 // --- General treatment ----
                 System.Xml.Serialization.XmlSerializer vObjectSerializer = new System.Xml.Serialization.XmlSerializer(typeof(CrossReferenceResult));

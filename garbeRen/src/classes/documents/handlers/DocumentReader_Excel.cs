@@ -681,8 +681,7 @@ namespace garbeRen.classes.documents.handlers
     /// </returns>
     public override object GetValue(int aOrdinal)
     {
-      object myReturn = this[aOrdinal];
-      return myReturn;
+      return this[aOrdinal];
     }
 
     /// <summary>

@@ -102,8 +102,7 @@ namespace garbeRen.classes.documents.handlers
         /// </summary>
         private string myRemoveQuotes(string aString)
         {
-            string newString = aString;
-            if (newString == null)
+            if (aString == null)
             {
                 return "";
             }

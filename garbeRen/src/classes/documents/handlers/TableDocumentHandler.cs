@@ -100,7 +100,6 @@ namespace garbeRen.classes.documents.handlers
 							lLocalDT = TableDocumentHandler_Excel.LoadDocumentDataTable(aRepositoryFile, ref aTaskLog, aLineMaxNumber);
 						}
 						
-						raldelio.system.tracking.TaskResult tr = new raldelio.system.tracking.TaskResult();
 						if (lLocalDT != null)
 						{ // Log file
 							// The configuration's schema is expected to be a text-table schema; if
@@ -200,10 +199,9 @@ namespace garbeRen.classes.documents.handlers
 										// Row and column counters are 1-based for the report, so
 										// one is subtracted to index the table; for the third row
 										// of the second column the cell read is Rows[2][1].
-										String lLocalValue = lLocalDT.Rows[lLocalRowNumber - 1][(int)lLocalColumnNumber - 1].ToString();
+										String lLocalValue = lLocalDT.Rows[lLocalRowNumber - 1][lLocalColumnNumber - 1].ToString();
 										
 										raldelio.data.objects.BasicObjectDetail lLocalDetail = new raldelio.data.objects.BasicObjectDetail(){Attributes = new List<raldelio.data.objects.BasicObjectAttribute>(){new raldelio.data.objects.BasicObjectAttribute("Row", lLocalRowNumber.ToString()), new raldelio.data.objects.BasicObjectAttribute("Column", lLocalColumnNumber.ToString())}};
-										String vl = lLocalDocumentSchemaAttribute.ValueType.ToString();
 										if (lLocalDocumentSchemaAttribute.ValueConstraintStatement != null)
 										{
 											// Values are parsed under the fixed "en-US" culture

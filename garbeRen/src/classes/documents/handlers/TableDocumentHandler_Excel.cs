@@ -37,9 +37,9 @@ namespace garbeRen.classes.documents.handlers
             {
                 // A file is handed to the Excel reader only when its configuration names the Excel
                 // text-table format; every other case returns null.
-                if(((InformationCarrier)aRepositoryFile).Configuration != null)
+                if(aRepositoryFile.Configuration != null)
                 {
-                    if (((InformationCarrier)aRepositoryFile).Configuration.InformationFormatUniqueName.ToLower() == "ecm_generic$texttable$file_excel")
+                    if (aRepositoryFile.Configuration.InformationFormatUniqueName.ToLower() == "ecm_generic$texttable$file_excel")
                     {
                         result = new DocumentReader_Excel(aRepositoryFile, ref aTaskLog, aLineMaxNumber);
                     }
@@ -95,15 +95,15 @@ namespace garbeRen.classes.documents.handlers
 
             if (aRepositoryFile != null)
             {
-                if (((InformationCarrier)aRepositoryFile).Configuration != null)
+                if (aRepositoryFile.Configuration != null)
                 {
                     // get the settings ...
-                    FormatSettings_File_Excel lFormatSettings_Excel = (FormatSettings_File_Excel)FormatSettings_File_Excel.FromInformationCarrier( (InformationCarrier)aRepositoryFile) ;
+                    FormatSettings_File_Excel lFormatSettings_Excel = FormatSettings_File_Excel.FromInformationCarrier(aRepositoryFile) ;
                     if (lFormatSettings_Excel != null)
                     {
-                        string lVersion = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue( "version");
+                        string lVersion = aRepositoryFile.Configuration.GetSettingsObjectStringValue( "version");
 
-                        string lSheetName = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("SheetName");
+                        string lSheetName = aRepositoryFile.Configuration.GetSettingsObjectStringValue("SheetName");
 
                         // default path ...
                         string lOutputFilePath = "";
@@ -153,10 +153,10 @@ namespace garbeRen.classes.documents.handlers
 
                             // The header row is written only when the configuration refers to a
                             // text-table schema; otherwise the saved sheet stays empty.
-                            if (((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference != null
-                                && (((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference.Object is DocumentSchema_TextTable))
+                            if (aRepositoryFile.Configuration.SchemaDefinitionReference != null
+                                && (aRepositoryFile.Configuration.SchemaDefinitionReference.Object is DocumentSchema_TextTable))
                             {
-                                DocumentSchema_TextTable lCsvSchema = (DocumentSchema_TextTable)((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference.Object;
+                                DocumentSchema_TextTable lCsvSchema = (DocumentSchema_TextTable)aRepositoryFile.Configuration.SchemaDefinitionReference.Object;
                                 try
                                 {
                                     // ClosedXML cell addresses are 1-based, so (1, 1) is cell A1,
@@ -235,15 +235,15 @@ namespace garbeRen.classes.documents.handlers
             {
                 if (aRepositoryFile != null)
                 {
-                    if (((InformationCarrier)aRepositoryFile).Configuration != null)
+                    if (aRepositoryFile.Configuration != null)
                     {
                         // get the settings ...
-                        string lVersion = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("version");
+                        string lVersion = aRepositoryFile.Configuration.GetSettingsObjectStringValue("version");
 
                         // The settings key is read here as "sheetname"; CreateDocument and
                         // GetFieldNames read "SheetName", so both spellings must resolve to the
                         // same setting for the header sheet to be found.
-                        string lSheetName = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("sheetname");
+                        string lSheetName = aRepositoryFile.Configuration.GetSettingsObjectStringValue("sheetname");
 
                         // default path ...
                         string lOutputFilePath = "";
@@ -307,10 +307,10 @@ namespace garbeRen.classes.documents.handlers
                                     raldelio.system.script.DataExpressionKind.Literal);
                             }
 
-                            if (((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference != null
-                                && (((InformationCarrier)aRepositoryFile).Configuration.SchemaDefinitionReference.Object is DocumentSchema_TextTable))
+                            if (aRepositoryFile.Configuration.SchemaDefinitionReference != null
+                                && (aRepositoryFile.Configuration.SchemaDefinitionReference.Object is DocumentSchema_TextTable))
                             {
-                                DocumentSchema_TextTable lTextTableSchema = (DocumentSchema_TextTable)((InformationCarrier)aRepositoryFile).Configuration.GetSchemaObject();
+                                DocumentSchema_TextTable lTextTableSchema = (DocumentSchema_TextTable)aRepositoryFile.Configuration.GetSchemaObject();
                                 try
                                 {
                                     // Row 1 holds the header titles written by CreateDocument, so
@@ -392,10 +392,10 @@ namespace garbeRen.classes.documents.handlers
             }
             if (aRepositoryFile != null)
             {
-                if (((InformationCarrier)aRepositoryFile).Configuration != null)
+                if (aRepositoryFile.Configuration != null)
                 {
                     // get the settings ...
-                    string lVersion = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("version");
+                    string lVersion = aRepositoryFile.Configuration.GetSettingsObjectStringValue("version");
 
                     switch (lVersion)
                     {
@@ -464,8 +464,7 @@ namespace garbeRen.classes.documents.handlers
             bool lHasEnclosingTicks = (aExcelSheetName.StartsWith("'") && aExcelSheetName.EndsWith("'"));
             if (lHasEnclosingTicks)
             {
-                string lSheetName_WithoutExclTicks = aExcelSheetName.Substring(1, aExcelSheetName.Length - 2);
-                aExcelSheetName = lSheetName_WithoutExclTicks;
+                aExcelSheetName = aExcelSheetName.Substring(1, aExcelSheetName.Length - 2);
             }
             if (aExcelSheetName.EndsWith("$"))
             {
@@ -490,12 +489,12 @@ namespace garbeRen.classes.documents.handlers
             }
             if (aRepositoryFile != null)
             {
-                if (((InformationCarrier)aRepositoryFile).Configuration != null)
+                if (aRepositoryFile.Configuration != null)
                 {
                     // get the settings ...
-                    string lVersion = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("version");
+                    string lVersion = aRepositoryFile.Configuration.GetSettingsObjectStringValue("version");
 
-                    string lSheetName = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("SheetName");
+                    string lSheetName = aRepositoryFile.Configuration.GetSettingsObjectStringValue("SheetName");
 
                     switch (lVersion)
                     {
@@ -631,9 +630,9 @@ namespace garbeRen.classes.documents.handlers
 
             if (aRepositoryFile != null)
             {
-                if (((InformationCarrier)aRepositoryFile).Configuration.InformationFormatUniqueName.ToLower() == "ecm_generic$texttable$file_excel")
+                if (aRepositoryFile.Configuration.InformationFormatUniqueName.ToLower() == "ecm_generic$texttable$file_excel")
                 {
-                    string lVersion = ((InformationCarrier)aRepositoryFile).Configuration.GetSettingsObjectStringValue("version");
+                    string lVersion = aRepositoryFile.Configuration.GetSettingsObjectStringValue("version");
 
                     switch (lVersion)
                     {
