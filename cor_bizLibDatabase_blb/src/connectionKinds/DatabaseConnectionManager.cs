@@ -136,13 +136,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds {
             aConnectionString = aConnectionString.ToUpper().Trim();
             // The checks run in order and the first match wins. A string containing both
             // "SQLOLEDB" and "POSTGRESQL" gives MSSqlServer. With no match the result stays None.
-            if(aConnectionString.ToUpper().Contains("SQLOLEDB")) {
+            if(aConnectionString.Contains("SQLOLEDB")) {
                 rDatabaseKind = DatabaseKind.MSSqlServer;
-            } else if(aConnectionString.ToUpper().Contains("MSDASQL")) {
+            } else if(aConnectionString.Contains("MSDASQL")) {
                 rDatabaseKind = DatabaseKind.MicrosoftAccess;
-            } else if(aConnectionString.ToUpper().Contains("MSDAORA")) {
+            } else if(aConnectionString.Contains("MSDAORA")) {
                 rDatabaseKind = DatabaseKind.Oracle;
-            } else if(aConnectionString.ToUpper().Contains("POSTGRESQL")) {
+            } else if(aConnectionString.Contains("POSTGRESQL")) {
                 rDatabaseKind = DatabaseKind.PostgreSQL;
             }
             return rDatabaseKind;

@@ -1236,9 +1236,8 @@ namespace cor_bizLibDatabase_blb.script
 		/// </summary>
 		static public string Var_SqlDatabase(DataContext aDataContext, System.Collections.Hashtable someInterpretationVariables, DynamicScriptWord aScriptWord, string aValue1)
 		{
-			string tValue1 = StringParser.GetValueFromText(aValue1);
+			aValue1 = StringParser.GetValueFromText(aValue1);
 
-			aValue1 = tValue1;
 			String tStringTotal = "";
 
 			if (someInterpretationVariables != null)
@@ -1325,13 +1324,12 @@ namespace cor_bizLibDatabase_blb.script
 					{
 						case DatabaseKind.MSSqlServer:
 							{
-								// aScriptWord must not be null, and the parent must be a
-								// ScriptWord, or the cast throws.
+								// aScriptWord must not be null.
 								if (aScriptWord.ParentScriptWord != null)
 								{
 									// For example, a parent value of "[SALES]" with table "Orders"
 									// gives "[SALES].dbo.[Orders]".
-									tStringTotal = tStringTotal + ((ScriptWord)aScriptWord.ParentScriptWord).VariableValue + @".dbo.";
+									tStringTotal = tStringTotal + aScriptWord.ParentScriptWord.VariableValue + @".dbo.";
 								}
 
 								tStringTotal = tStringTotal + @"[" + StringParser.GetValueFromText(aValue1) + @"]";
@@ -1344,7 +1342,7 @@ namespace cor_bizLibDatabase_blb.script
 									// In this case the prefix is joined with only ".", with no
 									// schema. For example, "SALES" with "Orders" gives
 									// "SALES"."Orders".
-									tStringTotal = tStringTotal + ((ScriptWord)aScriptWord.ParentScriptWord).VariableValue + @".";
+									tStringTotal = tStringTotal + aScriptWord.ParentScriptWord.VariableValue + @".";
 								}
 
 								tStringTotal = tStringTotal + @"""" + StringParser.GetValueFromText(aValue1) + @"""";
@@ -1390,7 +1388,7 @@ namespace cor_bizLibDatabase_blb.script
 							{
 								if (aScriptWord.ParentScriptWord != null)
 								{
-									tStringTotal = tStringTotal + ((ScriptWord)aScriptWord.ParentScriptWord).VariableValue + @".";
+									tStringTotal = tStringTotal + aScriptWord.ParentScriptWord.VariableValue + @".";
 								}
 
 								// The field name is not upper-cased, unlike the database name.
@@ -1401,7 +1399,7 @@ namespace cor_bizLibDatabase_blb.script
 							{
 								if (aScriptWord.ParentScriptWord != null)
 								{
-									tStringTotal = tStringTotal + ((ScriptWord)aScriptWord.ParentScriptWord).VariableValue + @".";
+									tStringTotal = tStringTotal + aScriptWord.ParentScriptWord.VariableValue + @".";
 								}
 
 								tStringTotal = tStringTotal + @"""" + StringParser.GetValueFromText(aValue1) + @"""";

@@ -245,7 +245,6 @@ namespace pbl_bizLibBpm_blb.classes.actions
 
             // The description follows the same four-step fallback, and the result replaces the
             // task description with a single "*" value.
-            wName = "";
             wName = Description.GetLabel("*");
             if (string.IsNullOrEmpty(wName))
                 wName = Description.GetLabel(aVariantKey);

@@ -124,7 +124,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
         /// <returns></returns>
         public static DataFormAnswer Load(String aFilePath, Boolean aIsCheckXml, TaskLog aLoadTaskLog)
         {
-            DataFormAnswer lTasks = null;
+            DataFormAnswer lLoadedAnswer = null;
             try
             {
                 if (aIsCheckXml)
@@ -163,7 +163,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
                     {
                         // The root must be dataFormAnswer in the namespace declared on the class;
                         // any other root throws and is logged below.
-                        lTasks = (DataFormAnswer)lReader.Deserialize(XmlReader.Create(lFile));
+                        lLoadedAnswer = (DataFormAnswer)lReader.Deserialize(XmlReader.Create(lFile));
                     }
                 }
             }
@@ -173,7 +173,7 @@ namespace pbl_bizLibFormsGrids_blb.classes.forms
                 // caller then gets null.
                 aLoadTaskLog.AddTaskException(lEx, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
-            return lTasks;
+            return lLoadedAnswer;
         }
         /// <summary>
         /// Saves the data form answer to a file. If the aFilePath is empty then nothing is saved and false is returned.

@@ -314,7 +314,7 @@ namespace pbl_bizLibSession_blb.classes
 
                 // The interpreter is built on the data context filled just above and the
                 // connection manager on the interpreter, so these steps must stay in this order.
-                myScriptInterpreter = new ScriptInterpreter((BusinessUniverse)(myApplication.BusinessUniverse), myMemoryBaseDefinitionEntry);
+                myScriptInterpreter = new ScriptInterpreter(myApplication.BusinessUniverse, myMemoryBaseDefinitionEntry);
                 myScriptInterpreter.Load(null);
 
                 myDbConnectionManager = new DynamicDbConnectionManager(ScriptInterpreter, myApplication.DataModuleDictionary);

@@ -142,8 +142,7 @@ namespace pbl_bizLibSession_blb.classes
             // login stays one folder name.
             myUserId = (string.IsNullOrEmpty (CompleteLogin) ? BaseObject.NewGuid () : CompleteLogin).Replace ("\\",".").ToLower ();
             TaskLog lLog = new TaskLog ();
-            UserPreferenceStatement lStatement = UserPreferenceStatement.Load (GetPreferenceFilePath (),aIsCheckXml: false,aLoadTaskLog: lLog);
-            myPreferenceStatement = lStatement;
+            myPreferenceStatement = UserPreferenceStatement.Load (GetPreferenceFilePath (),aIsCheckXml: false,aLoadTaskLog: lLog);
             // Loaded preferences are repaired only for their information area, so the user's values
             // stay; a new statement starts from the application defaults and is repaired in full.
             if (myPreferenceStatement != null)

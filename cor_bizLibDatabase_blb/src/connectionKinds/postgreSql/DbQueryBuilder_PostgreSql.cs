@@ -36,14 +36,14 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
       int i;
       aQuery = "";
 
-      switch (((query.DbDataQuery)aDbDataQuery).Type)
+      switch (aDbDataQuery.Type)
       {
         #region Select
         case query.DbDataQuery.DbDataQueryType.Select:
           aQuery = "SELECT ";
 
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -64,7 +64,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               }
               else
               {
-                lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                lStrValue = aDbDataQuery.DataModule;
               }
               lStrFields += "\"" + lStrValue.ToUpper() + "\".";
 
@@ -89,7 +89,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           aQuery += " FROM ";
           if (aDbDataQuery.FromClause == null || aDbDataQuery.FromClause.Count == 0)
           {
-            aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+            aQuery += "\"" + aDbDataQuery.DataModule.ToUpper() + "\".\"" + aDbDataQuery.DataTable + "\"";
           }
           else
           {
@@ -124,7 +124,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                 }
                 else
                 {
-                  lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                  lStrValue = aDbDataQuery.DataModule;
                 }
                 aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
@@ -179,7 +179,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               }
               else
               {
-                lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                lStrValue = aDbDataQuery.DataModule;
               }
               aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
@@ -254,11 +254,11 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Update
         case query.DbDataQuery.DbDataQueryType.Update:
           aQuery = "UPDATE ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataModule.ToUpper() + "\".\"" + aDbDataQuery.DataTable + "\"";
 
           aQuery += " SET ";
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -323,7 +323,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Delete
         case query.DbDataQuery.DbDataQueryType.Delete:
           aQuery = "DELETE FROM ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataModule.ToUpper() + "\".\"" + aDbDataQuery.DataTable + "\"";
 
           if (aDbDataQuery.IdFields.Count > 0)
           {
@@ -362,10 +362,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         #region Insert
         case query.DbDataQuery.DbDataQueryType.Insert:
           aQuery = "INSERT INTO ";
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataModule.ToUpper() + "\".\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataModule.ToUpper() + "\".\"" + aDbDataQuery.DataTable + "\"";
           aQuery += " (";
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -378,10 +378,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           }
           aQuery += ") VALUES (";
 
-          if (((query.DbDataQuery)aDbDataQuery).Fields.Count > 0)
+          if (aDbDataQuery.Fields.Count > 0)
           {
             i = 0;
-            foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+            foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
             {
               if (i > 0)
               {
@@ -427,7 +427,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
       int i;
       aQuery = "";
 
-      switch (((query.DbDataQuery)aDbDataQuery).Type)
+      switch (aDbDataQuery.Type)
       {
         #region Select
         case query.DbDataQuery.DbDataQueryType.Select:
@@ -439,7 +439,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           }
 
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -456,7 +456,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               }
               else
               {
-                lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                lStrValue = aDbDataQuery.DataModule;
               }
               if (lDbField.DataTableAlias == null || lDbField.DataTableAlias == "")
               {
@@ -547,7 +547,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               }
               else
               {
-                lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                lStrValue = aDbDataQuery.DataModule;
               }
               aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
@@ -616,7 +616,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
                   }
                   else
                   {
-                    lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                    lStrValue = aDbDataQuery.DataModule;
                   }
                   aQuery += "\"" + lStrValue.ToUpper() + "\".";
                   aQuery += "\"" + lDbField.DataTable + "\".";
@@ -660,7 +660,7 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
               }
               else
               {
-                lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+                lStrValue = aDbDataQuery.DataModule;
               }
               if (lOrderByStatement.Field.DataTableAlias == null || lOrderByStatement.Field.DataTableAlias == "")
               {
@@ -708,13 +708,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         case query.DbDataQuery.DbDataQueryType.Update:
           aQuery = "UPDATE ";
 
-          lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+          lStrValue = aDbDataQuery.DataModule;
           aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataTable + "\"";
           aQuery += " SET ";
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -754,10 +754,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         case query.DbDataQuery.DbDataQueryType.Delete:
           aQuery = "DELETE FROM ";
 
-          lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+          lStrValue = aDbDataQuery.DataModule;
           aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataTable + "\"";
 
           if (aDbDataQuery.WhereClause != null)
           {
@@ -771,13 +771,13 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
         case query.DbDataQuery.DbDataQueryType.Insert:
           aQuery = "INSERT INTO ";
 
-          lStrValue = ((query.DbDataQuery)aDbDataQuery).DataModule;
+          lStrValue = aDbDataQuery.DataModule;
           aQuery += "\"" + lStrValue.ToUpper() + "\".";
 
-          aQuery += "\"" + ((query.DbDataQuery)aDbDataQuery).DataTable + "\"";
+          aQuery += "\"" + aDbDataQuery.DataTable + "\"";
           aQuery += " (";
           i = 0;
-          foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+          foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
           {
             if (i > 0)
             {
@@ -790,10 +790,10 @@ namespace cor_bizLibDatabase_blb.connectionKinds.postgreSql
           }
           aQuery += ") VALUES (";
 
-          if (((query.DbDataQuery)aDbDataQuery).Fields.Count > 0)
+          if (aDbDataQuery.Fields.Count > 0)
           {
             i = 0;
-            foreach (libDatabase.DbField lDbField in ((query.DbDataQuery)aDbDataQuery).Fields)
+            foreach (libDatabase.DbField lDbField in aDbDataQuery.Fields)
             {
               if (i > 0)
               {

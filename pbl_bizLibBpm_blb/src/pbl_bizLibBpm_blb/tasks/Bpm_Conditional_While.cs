@@ -1,6 +1,5 @@
 using System;
 using RuntimeBusinessObjects = pbl_bizLibBpm_blb.classes.tasks.runtime;
-using System.Collections;
 
 namespace pbl_bizLibBpm_blb.tasks
 {
@@ -35,9 +34,8 @@ namespace pbl_bizLibBpm_blb.tasks
 			// Starting as "%False()", the condition runs at least once unless a designer sets
 			// another value; comparing upper case also matches "%false()".
 			while (_conditionvalue.ToUpper() == "%FALSE()") {
-				string newValue = "";
-				string scriptResult = newValue;
-				raldelio.system.tracking.TaskLog Log = myExecutionScriptInterpreter.Interpret(_condition, out scriptResult, (Hashtable)null);
+				string scriptResult;
+				raldelio.system.tracking.TaskLog Log = myExecutionScriptInterpreter.Interpret(_condition, out scriptResult, null);
 				aTaskLog.AddTaskResults(Log);
 				_conditionvalue = scriptResult.ToUpper();
 			}

@@ -88,9 +88,8 @@ namespace pbl_bizLibBpm_blb.classes.workflows.definition
 		/// <returns>list of activities.</returns>
 		public List<WorkflowActivity> GetActivities()
 		{
-			List<WorkflowActivity> lActivities = new List<WorkflowActivity>();
 			// A copy is taken, so adding to the result leaves Activities unchanged.
-			lActivities = new List<WorkflowActivity>(Activities);
+			List<WorkflowActivity> lActivities = new List<WorkflowActivity>(Activities);
 			
 			// The order is this branch's own activities first, then each sub branch depth-first in
 			// list order. GetActivityIndex depends on this order.

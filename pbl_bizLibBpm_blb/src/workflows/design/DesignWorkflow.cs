@@ -485,12 +485,12 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
         /// </summary>
         public void RemoveVariable(string aDesignWorkflowVariableName)
         {
-            DesignWorkflowVariable lActivity = this.GetDesignVariableWithName(aDesignWorkflowVariableName);
-            if (lActivity == null)
+            DesignWorkflowVariable lVariable = this.GetDesignVariableWithName(aDesignWorkflowVariableName);
+            if (lVariable == null)
             {
                 return;
             }
-            this.myVariables.Remove(lActivity);
+            this.myVariables.Remove(lVariable);
         }
 
         public void AddDesignState(DesignWorkflowState aDesignWorkflowState)
@@ -506,12 +506,12 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
         public void RemoveState(string aDesignWorkflowStateName)
         {
-            DesignWorkflowState lActivity = this.GetDesignStateWithName(aDesignWorkflowStateName);
-            if (lActivity == null)
+            DesignWorkflowState lState = this.GetDesignStateWithName(aDesignWorkflowStateName);
+            if (lState == null)
             {
                 return;
             }
-            this.myStates.Remove(lActivity);
+            this.myStates.Remove(lState);
         }
 
         public void AddDesignActivity(DesignWorkflowActivity aDesignWorkflowActivity)

@@ -99,7 +99,7 @@ namespace pbl_bizLibSession_blb.classes.preferences
                 CreationDate = CreationDate,
                 CurrentTheme = CurrentTheme,
                 CurrentUICultureName = CurrentUICultureName,
-                Description = (object)Description == null ? null : (string)Description.Clone(),
+                Description = Description,
                 LastModificationDate = LastModificationDate,
                 UserId = UserId,
                 Attributes = Attributes == null ? new List<ObjectAttribute>() : new List<ObjectAttribute>(Attributes)

@@ -343,13 +343,10 @@ namespace pbl_bizLibSession_blb.classes.selection
                 return null;
             
             
-            /// creating the log
-            TaskLog lLoadingTaskLog = aLoadTaskLog;
-            
             /// works only if the file exists
             if (!File.Exists(aFilePath))
             {
-                lLoadingTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the user preference file.");
+                aLoadTaskLog.AddTaskError("User preference file not found.", TaskResult.TaskResultCriticality.VeryHigh, "", "Could not find the user preference file.");
                 return null;
             }
             
@@ -375,13 +372,13 @@ namespace pbl_bizLibSession_blb.classes.selection
                     // continues through the whole document.
                     lXmlStatement.Validate(lXmlSchemaSet, (object sender, ValidationEventArgs e) =>
                     {
-                        lLoadingTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
+                        aLoadTaskLog.AddTaskError("File '" + aFilePath + "' not valid.", TaskResult.TaskResultCriticality.VeryHigh, "", e.Message);
                     
                     });
                 }
                 // Checks the caller's whole log, so errors or warnings already in it before this
                 // call also prevent deserialization.
-                if (!lLoadingTaskLog.HasTaskErrorsOrExceptionsOrWarnings())
+                if (!aLoadTaskLog.HasTaskErrorsOrExceptionsOrWarnings())
                 {
 
                     XmlSerializer lXmlSerializer = new XmlSerializer(typeof(UserSelectionStatement));
@@ -393,7 +390,7 @@ namespace pbl_bizLibSession_blb.classes.selection
             catch (Exception lExc)
             {
                 // information
-                lLoadingTaskLog.AddTaskException(lExc, TaskResult.TaskResultCriticality.VeryHigh, "");
+                aLoadTaskLog.AddTaskException(lExc, TaskResult.TaskResultCriticality.VeryHigh, "");
             }
             finally
             {

@@ -636,7 +636,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
         public bool Save(String aFilePath = null) {
             // The watcher's current state is saved here and restored below, so the library's
             // own write does not raise change events and the caller's setting survives.
-            bool lIsRecusiveValue = (myFileSystemWatcher != null) && myFileSystemWatcher.EnableRaisingEvents;
+            bool lWasRaisingEvents = (myFileSystemWatcher != null) && myFileSystemWatcher.EnableRaisingEvents;
             if (myFileSystemWatcher != null)
                 myFileSystemWatcher.EnableRaisingEvents = false;
 
@@ -679,9 +679,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
 
                     lReturn = true;
                 }
-                catch (Exception e) {
-                    String lMessage = e.ToString();
-
+                catch (Exception) {
                     lReturn = false;
 
                     // The writer is closed first to release the file handle before the file is
@@ -707,7 +705,7 @@ namespace pbl_bizLibEcm_blb.classes.documents {
             }
 
             if (myFileSystemWatcher != null)
-                myFileSystemWatcher.EnableRaisingEvents = lIsRecusiveValue;
+                myFileSystemWatcher.EnableRaisingEvents = lWasRaisingEvents;
 
             return lReturn;
         }
@@ -726,8 +724,6 @@ namespace pbl_bizLibEcm_blb.classes.documents {
 
             if (!RepositoryConnectionManager_FileLocal.WaitForFile(aFilePath, 2)) {
                 StreamReader reader = null;
-                BinaryReader lBinaryReader = null;
-                MemoryStream lMemoryStream = null;
                 try {
                     if (aIsCheckXml) {
                         XDocument lXDocument;
@@ -772,8 +768,6 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                 }
                 finally {
                     if (reader != null) reader.Close();
-                    if (lBinaryReader != null) lBinaryReader.Close();
-                    if (lMemoryStream != null) lMemoryStream.Close();
                 }
             }
 

@@ -38,7 +38,7 @@ namespace pbl_bizLibEcm_blb.classes.documents.files
         public string Read(string section,string key)
         {
             StringBuilder result = new StringBuilder(255);
-            int wResult = GetPrivateProfileString(section, key, "", result, 255, file);
+            GetPrivateProfileString(section, key, "", result, 255, file);
 
             return result.ToString();
         }

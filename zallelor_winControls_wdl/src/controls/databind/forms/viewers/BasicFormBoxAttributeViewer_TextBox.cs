@@ -151,9 +151,9 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
 
                     // Normal is single-line and takes no Enter, so Enter can trigger a save; Memo
                     // wraps and accepts Enter as a new line.
-                    bool lAcceptsReturn = (myKind == BasicFormBoxAttributeViewer_TextBoxKind.Normal);
+                    bool lIsSingleLine = (myKind == BasicFormBoxAttributeViewer_TextBoxKind.Normal);
 
-                    if (lAcceptsReturn)
+                    if (lIsSingleLine)
                     {
                         ((TextBox)myControl).TextWrapping = System.Windows.TextWrapping.NoWrap;
                         ((TextBox)myControl).AcceptsReturn = false;

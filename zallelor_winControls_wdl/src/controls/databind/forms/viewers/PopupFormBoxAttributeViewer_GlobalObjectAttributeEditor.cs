@@ -66,10 +66,9 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
 
                 if ((objAttrs != null) && (objAttrs.Values.Count > 0))
                 {
-                    string currentKey = "";
                     // The label for the key named by the "CurrentKey" control option is shown.
                     // Without that option, the first stored value is shown.
-                    currentKey = myDataFormAttribute.GetControlOptionValue("CurrentKey");                    
+                    string currentKey = myDataFormAttribute.GetControlOptionValue("CurrentKey");                    
                     if (currentKey != "")
                         mTextbox_Viewer.Text = objAttrs.GetLabel(currentKey);
                     else
@@ -159,15 +158,15 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
             grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(0.5, GridUnitType.Pixel) });
             grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1.0, GridUnitType.Auto) });
 
-            Label lbl1 = new Label()
+            Label lblAddRemoveLanguages = new Label()
             {
                 Content = "Add/remove languages",
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                 VerticalAlignment = System.Windows.VerticalAlignment.Stretch
             };
 
-            grid.Children.Add(lbl1);
-            Grid.SetRow(lbl1, 1);
+            grid.Children.Add(lblAddRemoveLanguages);
+            Grid.SetRow(lblAddRemoveLanguages, 1);
 
             Grid gridLabel = new Grid()
             {
@@ -189,27 +188,27 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
             grid.Children.Add(gridLabel);
             Grid.SetRow(gridLabel, 0);
 
-            Label lbl2 = new Label()
+            Label lblLanguages = new Label()
             {
                 Content = "Languages",
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                 VerticalAlignment = System.Windows.VerticalAlignment.Stretch
             };
 
-            Label lbl3 = new Label()
+            Label lblText = new Label()
             {
                 Content = "Text",
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch,
                 VerticalAlignment = System.Windows.VerticalAlignment.Stretch
             };
 
-            Grid.SetRow(lbl2, 0);
-            Grid.SetColumn(lbl2, 0);
-            Grid.SetRow(lbl3, 0);
-            Grid.SetColumn(lbl3, 2);
+            Grid.SetRow(lblLanguages, 0);
+            Grid.SetColumn(lblLanguages, 0);
+            Grid.SetRow(lblText, 0);
+            Grid.SetColumn(lblText, 2);
 
-            gridLabel.Children.Add(lbl2);
-            gridLabel.Children.Add(lbl3);
+            gridLabel.Children.Add(lblLanguages);
+            gridLabel.Children.Add(lblText);
 
             mListBox_Options = new ListBox() {};
             mListBox_Options.SelectionChanged += new SelectionChangedEventHandler(this.mListBox_Options_SelectionChanged);
