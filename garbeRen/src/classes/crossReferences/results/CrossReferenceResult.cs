@@ -87,9 +87,10 @@ namespace garbeRen.classes.crossReferences.results
             {
                 // GetDirectoryName returns an empty string for a bare file name, and
                 // no directory is created in that case.
-                if (!string.IsNullOrEmpty(System.IO.Path.GetDirectoryName(aFilePath)) && !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(aFilePath)))
+                string vDirectoryPath = System.IO.Path.GetDirectoryName(aFilePath);
+                if (!string.IsNullOrEmpty(vDirectoryPath) && !System.IO.Directory.Exists(vDirectoryPath))
                 {
-                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(aFilePath));
+                    System.IO.Directory.CreateDirectory(vDirectoryPath);
                 }
                 // Serialises this.GetType(), so a derived instance is written with its own runtime
                 // type.
