@@ -16,6 +16,7 @@ using cor_bizLibDatabase_blb.connectionKinds;
 using cor_bizLibDatabase_blb.connectionKinds.oleDb;
 using cor_bizLibDatabase_blb.context;
 using cor_runtime_wdl.business.universe;
+using pbl_bizLibSession_blb.dataqueries;
 using Xunit;
 
 namespace Tests.cor_bizLibDatabase_blb
@@ -230,6 +231,9 @@ namespace Tests.cor_bizLibDatabase_blb
 			DbDataQueryAdvanced lDelete = new DbDataQueryAdvanced(DbDataQuery.DbDataQueryType.Delete, "TESTDB", "ITEMS") { WhereClause = new DataExpression { Script = "#SqlEqual(%SqlField(\"QTY\"), 3)" } };
 			DbQueryBuilder.Create(DatabaseKind.MSSqlServer, lInterpreter).BuildQuery(lDelete, null, out lResult);
 			Assert.Equal("DELETE FROM [TESTDB].dbo.[ITEMS] WHERE ([QTY]=3)", lResult);
+			// a workflow name with quotes stays one text value
+			DbQueryBuilder.Create(DatabaseKind.MSSqlServer, lInterpreter).BuildQuery(DataQueryDefinition_ecm_standard.GetDbDataQuery_SelectDesignWorkflowWithName("say \"hi\"", 1), null, out lResult);
+			Assert.EndsWith("='say \"hi\"')", lResult);
 		}
 	}
 }

@@ -88,7 +88,7 @@ namespace Tests.cor_bizLibStandard_blb
 	/// </summary>
 	public class FtpRepositoryTests
 	{
-		private static ConnectionConfiguration CreateConfiguration(string aPort)
+		internal static ConnectionConfiguration CreateConfiguration(string aPort)
 		{
 			ConnectionConfiguration lConfiguration = new ConnectionConfiguration("Ftp");
 			lConfiguration.OptionDetail.AddAttribute("ServerName", "127.0.0.1");

@@ -220,6 +220,16 @@ namespace Tests.garbeRen
 			Assert.True(File.Exists(lReport.Path));
 			// The report output of the task itself is tagged with the report kind.
 			Assert.Equal("ECM_Generic$Report_CopyFile", lTask.GetOutputWithName("OutputReportFile").InformationKindUniqueName);
+
+			// To a server folder that takes no files: the failed push is the file's result, not a success.
+			Ecm_CopyFileTask lFtpTask = (Ecm_CopyFileTask)lUniverse.CreateBusinessObjectInstance(Constants.BusinessEntityVariableTypes.Runtime, "Ecm_CopyFile");
+			RepositoryFile lFtpDestination = new RepositoryFile("/") { ObjectKind = InformationCarrier.InformationCarrierObjectKind.MultipleInContainer, ConnectionKindUniqueName = "Ftp", ConnectionConfiguration = global::Tests.cor_bizLibStandard_blb.FtpRepositoryTests.CreateConfiguration(Environment.GetEnvironmentVariable("FTPPORT") ?? "2121"), Configuration = new InformationConfigurationStatement() { InformationFormatUniqueName = DelimitedFormat } };
+			RepositoryFile lFtpReport = new RepositoryFile(Path.Combine(lFolder, "ftp.log")) { Configuration = new InformationConfigurationStatement() };
+			lFtpTask.UpdateInputs(new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource), new ObjectAttribute("TemporaryFolderPath", Path.Combine(lFolder, "tmp")), new ObjectAttribute("MaximumFileNumber", 1, ObjectAttributeValueType.Integer) });
+			lFtpTask.UpdateNonValueOutputs(new List<ObjectAttribute>() { FileAttribute("DestinationFile", lFtpDestination), FileAttribute("OutputReportFile", lFtpReport) });
+			lExecutor.Execute(lFtpTask);
+			Assert.Contains("FTP upload failed", File.ReadAllText(lFtpReport.Path));
+			Assert.DoesNotContain("successfully copied", File.ReadAllText(lFtpReport.Path));
 		}
 
 		[Fact]
@@ -237,6 +247,7 @@ namespace Tests.garbeRen
 				TaskLog lTaskLog = lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", lDestination) });
 				Assert.False(lTaskLog.HasTaskErrorsOrExceptions(), string.Join("\n", lTaskLog.TaskResults.Select(r => r.Title.GetLabel() + " " + r.Description.GetLabel())));
 				Assert.Equal(TaskExecutionStatus.Completed, lTaskLog.Task.Status);
+				Assert.DoesNotContain(lTaskLog.GetTaskResults(true), r => r.Kind == TaskResult.TaskResultKind.Message && r.Criticality == TaskResult.TaskResultCriticality.High);
 			}
 			Assert.Equal(new[] { "\"Name\";\"Code\"", "\"Alpha\";\"1\"", "\"Be;ta\";\"2\"" }, File.ReadAllLines(Path.Combine(lFolder, "out_in.csv")));
 			using (XLWorkbook lWorkbook = new XLWorkbook(Path.Combine(lFolder, "out_in.xlsx")))
@@ -261,6 +272,7 @@ namespace Tests.garbeRen
 			RepositoryFile lFile = (RepositoryFile)lSchema.DetectSettings(new RepositoryFile(lPath), ref lTaskLog);
 			FormatSettings_File_PlainTextDelimited lSettings = Assert.IsType<FormatSettings_File_PlainTextDelimited>(lFile.Configuration.GetSettingsObject());
 			Assert.Equal(new[] { "BigEndianUnicode", "\"", "|" }, new[] { lSettings.Encoding, lSettings.TextDelimiter, lSettings.FieldDelimiter });
+			Assert.StartsWith(lFile.Configuration.InformationKindUniqueName + "$", lFile.Configuration.InformationFormatUniqueName);
 
 			ObjectAttribute lAttribute = new ObjectAttribute("File", ObjectAttributeValueType.Object) { InformationCarrierKind = InformationCarrier.InformationCarrierKind.RepositoryFile, Configuration = lFile.Configuration };
 			lAttribute.SetValue(lFile);

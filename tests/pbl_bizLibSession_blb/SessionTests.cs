@@ -124,6 +124,7 @@ namespace Tests.pbl_bizLibSession_blb
 			lSession.LogOut();
 			lSession.ScriptInterpreter.Interpret("%CurrentVisitor()->%Login()", out lResult, null);
 			Assert.Equal("", lResult);
+			Assert.False(lSession.ScriptInterpreter.Interpret("%CurrentVisitor()->%Selection(doc)", out lResult, null).HasTaskErrorsOrExceptions());
 		}
 	}
 }

@@ -30,6 +30,10 @@ namespace Tests.raldelio
 			Assert.True(new InformationReference(InformationReferenceSourceKind.XmlFile) { FilePath = "/nonexistent/file.xml" }.Check().HasTaskErrors());
 			Assert.True(new InformationReference(InformationReferenceSourceKind.DkMScript).Check("id").HasTaskErrors());
 			Assert.False(new InformationReference(InformationReferenceSourceKind.DkMScript) { Script = "%TRUE()" }.Check().HasTaskErrors());
+			// a text reference holds its text in its data string, not in a file path
+			Assert.False(new InformationReference(InformationReferenceSourceKind.TextString) { DataString = "text" }.Check().HasTaskErrors());
+			Assert.True(new InformationReference(InformationReferenceSourceKind.TextString) { FilePath = "/srv/a.txt" }.Check().HasTaskErrors());
+			Assert.Equal("schema", new InformationReference() { DataType = "schema" }.Clone().DataType);
 		}
 	}
 }

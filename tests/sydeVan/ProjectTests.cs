@@ -91,6 +91,11 @@ namespace Tests.sydeVan
 			Assert.Equal("demo", lSampleLoader.CurrentProject.Name);
 			Assert.NotEqual(lId, lSampleLoader.CurrentProject.Id);
 			Assert.True(lSampleLoader.IsCurrentProjectUnsaved());
+
+			// A copy that cannot be written (a folder holds its name) keeps the project's own file.
+			Directory.CreateDirectory(lManager.CurrentProject.CurrentFolderPath + "copy.mlp");
+			Assert.True(lManager.CurrentProject.Save(lManager.CurrentProject.CurrentFolderPath + "copy.mlp", false).HasTaskErrorsOrExceptions());
+			Assert.True(File.Exists(lManager.CurrentProject.FilePath));
 		}
 
 		[Fact]
@@ -153,7 +158,10 @@ namespace Tests.sydeVan
 		{
 			string lRoot = NewFolder();
 			BpmProjectManager lManager = NewManager(lRoot);
-			Assert.False(lManager.Create("Bad name!", null, null, null).HasTaskErrorsOrExceptions());
+			// the name's bad pairs are replaced, shrinking it while it is checked
+			Assert.False(lManager.Create("a!a!a!a!a!", null, null, null).HasTaskErrorsOrExceptions());
+			// a master data element of repository kind that holds no file yet
+			lManager.CurrentProject.AddMasterDataElement(new global::raldelio.data.objects.ObjectAttribute("logo", global::raldelio.data.objects.ObjectAttributeValueType.Object) { InformationCarrierKind = global::raldelio.data.information.InformationCarrier.InformationCarrierKind.RepositoryFile });
 			BpmAction lAction = new BpmAction(BpmActionProfile.ProfileKind.BusinessTask) { Id = "Action_UPPER" };
 			lManager.CurrentProject.AddAction(lAction);
 			UserBpmProject lUserProject = lManager.CurrentProject.UserProject;
@@ -162,6 +170,8 @@ namespace Tests.sydeVan
 
 			lManager.Analyzer.Repair(lManager.GetProjectLibraryFolder());
 
+			Assert.Equal("_____", lManager.CurrentProject.Name);
+			Assert.IsType<global::raldelio.data.repository.RepositoryFile>(lManager.CurrentProject.MasterDataDetail.Attributes[0].GetValue());
 			Assert.Contains(lManager.CurrentProject.BusinessRoles, r => r.Name == "Default" && r.IsDefault);
 			Assert.Contains("registered", lManager.CurrentProject.RegistrationModes);
 			// The statement of an existing action is kept, whatever the case of its id, and gets one default profile.

@@ -215,10 +215,7 @@ namespace garbeRen.tasks
                     if (!tl.HasTaskErrorsOrExceptions() && (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FileLocal.ToString().ToLower()) & (myDestinationFile.ConnectionKindUniqueName.ToLower() != BasicConnectionKind.FileLocal.ToString().ToLower()))
                     {
                         var pushResults = toRcm.Push(myTemporaryFolderPath, myDestinationFile.GetPath(), CanOverwriteExistingFiles);
-                        if (outputReport != null)
-                        {
-                            outputReport.AddTaskResults(pushResults);
-                        }
+                        tl.AddTaskResults(pushResults);
                     }
                     if (outputReport != null)
                     {
@@ -226,7 +223,7 @@ namespace garbeRen.tasks
                         TaskResult taskResult = null;
                         if (tl.HasTaskErrorsOrExceptions())
                         {
-                            // Only the first result of a failed pull gets the source and
+                            // Only the first result of a failed pull or push gets the source and
                             // destination prefix in its title and description.
                             taskResult = tl.TaskResults[0];
                             if (taskResult.Title != null)

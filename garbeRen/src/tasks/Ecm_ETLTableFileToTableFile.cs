@@ -161,7 +161,7 @@ namespace garbeRen.tasks
                             myExecutionDynamicDbConnectionManager.Close();
                             if (!writingLog.HasTaskErrorsOrExceptions())
                             {
-                                writingLog.AddTaskMessage("File correctly transformed.", TaskResult.TaskResultCriticality.High, "", "Table file correctly transformed.");
+                                writingLog.AddTaskMessage("File correctly transformed.", TaskResult.TaskResultCriticality.Low, "", "Table file correctly transformed.");
                             }
                         }
                         catch (Exception ex)

@@ -80,9 +80,8 @@ namespace pbl_bizLibSession_blb.script
             UserSelection lSel = ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentRequestSelectionObject ();
             if (lSel != null)
                 return lSel;
-            // Throws when no current visitor is present, unlike the session variant below, which
-            // returns null.
-            return ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentVisitor ().SelectionStatement.GetSelection (InformationPersistenceLevel.Temporary,aObjectName);
+            // Without a current visitor this gives null, as the session variant below does.
+            return ((DataContext_session)aDataContext.GetBusinessDataContext ("session")).GetCurrentVisitor ()?.SelectionStatement.GetSelection (InformationPersistenceLevel.Temporary,aObjectName);
             }
         public static UserSelection Var_CurrentVisitor_SessionSelection (DataContext aDataContext,Hashtable someInterpretationVariables,DynamicScriptWord aScriptWord,string aObjectName)
             {

@@ -171,7 +171,7 @@ namespace pelviTec.controls.attributes
       // The configuration links also appear at the DefinableProjects level, but only once a
       // ConnectionConfiguration exists, because both link handlers read it.
       TextBlock_EditConfiguration.Visibility= TextBlock_SelectConfiguration.Visibility= myEmail!= null && (myEmail.ConnectionKindSpecificationLevels.Has(myParent.SpecificationLevel) | myEmail.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.Design)) && myEmail.ConnectionConfiguration!= null? Visibility.Visible: Visibility.Collapsed;
-      Image_EditConfiguration.Visibility= myParent.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink)? Visibility.Visible: Visibility.Collapsed;
+      Image_EditConfiguration.Visibility= myParent.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink)? Visibility.Collapsed: Visibility.Visible;
 
       Grid_Kind.Visibility= (myEmail!= null && myEmail.ObjectKindSpecificationLevels.Has(myParent.SpecificationLevel))? Visibility.Visible: Visibility.Collapsed;
       if (myParent.Options.Contains(AttributeViewerHandler.Option.HideKindSection))
@@ -276,7 +276,7 @@ namespace pelviTec.controls.attributes
     {
       // The project configuration is found by name; when none matches, the general connection list
       // is opened instead, and only while the parent's schema selection is at index 0.
-      ConnectionConfiguration CurrentItem = myParent.MainController.SelectedProject.ConnectionConfigurations.Where(i => i.Name == myEmail.ConnectionConfiguration.Name).FirstOrDefault();
+      ConnectionConfiguration CurrentItem = myParent.MainController.SelectedProject.ConnectionConfigurations.Where(i => myEmail?.ConnectionConfiguration != null && i.Name == myEmail.ConnectionConfiguration.Name).FirstOrDefault();
 
       if (CurrentItem != null)
       {
@@ -327,10 +327,11 @@ namespace pelviTec.controls.attributes
     {
       if (myParent.ObjectAttribute != null)
       {
-        // Unchecking drops the reference and switches to the multiple-file kind; the attribute
-        // value is not rewritten here.
+        // Unchecking drops the reference and switches to the single kind, written back as the
+        // checked handler does.
         myParent.ObjectAttribute.ValueReference = null;
         myEmail.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
+        myParent.UpdateObjectAttributeValue();
       }
 
       myParent.Refresh();

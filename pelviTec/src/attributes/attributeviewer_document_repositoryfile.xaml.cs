@@ -255,7 +255,7 @@ namespace pelviTec.controls.attributes
                 MyRepositoryFile.ConnectionKindSpecificationLevels.Has(InformationSpecificationLevel.Configuration))
                     && MyRepositoryFile.ConnectionConfiguration != null
                     && this.ComboBox_Connection.SelectedIndex > 0) ? Visibility.Visible : Visibility.Hidden;
-            this.Image_EditConfiguration.Visibility = MyParent.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink) ? Visibility.Visible : Visibility.Hidden;
+            this.Image_EditConfiguration.Visibility = MyParent.Options.Contains(AttributeViewerHandler.Option.DoNotAllowConnectionConfigurationLink) ? Visibility.Hidden : Visibility.Visible;
             // Kind
             this.Grid_Kind.Visibility = (MyRepositoryFile != null && MyRepositoryFile.ObjectKindSpecificationLevels.Has(MyParent.SpecificationLevel)) ? Visibility.Visible : Visibility.Collapsed;
             if (MyParent.Options.Contains(AttributeViewerHandler.Option.HideKindSection)) this.Grid_Kind.Visibility = Visibility.Collapsed;
@@ -428,7 +428,7 @@ namespace pelviTec.controls.attributes
             // This only works when there is only 1 connection of a function within a kind. If this will become an
             // issue in the future, this can be changed to be more functional
             ConnectionConfiguration lConnectionConfiguration = MyParent.MainController.SelectedProject.ConnectionConfigurations.Where(
-                c => c.Name == this.MyRepositoryFile.ConnectionConfiguration.Name).FirstOrDefault();
+                c => this.MyRepositoryFile?.ConnectionConfiguration != null && c.Name == this.MyRepositoryFile.ConnectionConfiguration.Name).FirstOrDefault();
             // A project configuration with the same name is opened directly. The first match by
             // name is taken.
             if (lConnectionConfiguration != null)
@@ -502,6 +502,7 @@ namespace pelviTec.controls.attributes
                 // Unchecking drops the reference and switches the kind to FileList. The path is
                 // not reset here.
                 this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Multiple;
+                MyParent.UpdateObjectAttributeValue();
                 break;
             }
             MyParent.Refresh();

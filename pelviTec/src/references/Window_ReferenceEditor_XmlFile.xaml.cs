@@ -64,7 +64,7 @@ namespace pelviTec.controls.references
         {
               new DataFormAttribute()
               {
-                // Both FilePath and XPath use the file path select control.
+                // The file path uses the file select control, the XPath a text box.
                 BoundDataField = "FilePath",
                 Text = "File path",
                 ControlType = DataControlType.ClientFileSelector
@@ -73,7 +73,7 @@ namespace pelviTec.controls.references
               {
                 BoundDataField = "XPath",
                 Text = "XPath",
-                ControlType = DataControlType.ClientFileSelector
+                ControlType = DataControlType.TextBox
               }
         });
     }

@@ -690,7 +690,7 @@ namespace garbeRen.informationKinds.schemas
                             // Any extension other than .xlsx or .xls, including none, is treated
                             // as delimited text.
                             default:
-                                lSettingsFile.Configuration.InformationFormatUniqueName = "ecm_generic$texttable$File_PlainTextDelimited";
+                                lSettingsFile.Configuration.InformationFormatUniqueName = "ecm_generic$TextTable$File_PlainTextDelimited";
                                 lSettingsFile.Configuration.SettingsDefinitionReference.Object = new FormatSettings_File_PlainTextDelimited();
                                 break;
                         }

@@ -34,7 +34,7 @@ namespace pbl_bizLibSession_blb.dataqueries
                 null,
                 "#SqlEqual" + "(" +
                     "%SqlTable(\"DESIGNWORKFLOW\")" + "->" + "%SqlField(\"NAME\")" + ", " +
-                    "#SqlText(\"" + aDesignWorkflowName.ToString() + "\")" +
+                    "#SqlText(\"" + aDesignWorkflowName.Replace("\"", "\"\"") + "\")" +
                 " )");
             return result;
         }

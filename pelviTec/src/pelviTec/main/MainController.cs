@@ -1632,8 +1632,8 @@ namespace pelviTec.main
                         GetEngineInformation(aEngineInstanceName, out aEngineDynamicOptionStatement, out aAckObjectDetail);
                         // The assignment inside the condition is intended: the loop stops at the
                         // first engine whose acknowledgement state reads as running, ignoring
-                        // case.
-                        if (aIsRunning = aAckObjectDetail.GetAttributeStringValue("state").ToLower() == Task.TaskExecutionState.Pending.ToString().ToLower())
+                        // case. An engine without a readable acknowledgement is not running.
+                        if (aIsRunning = aAckObjectDetail != null && aAckObjectDetail.GetAttributeStringValue("state").ToLower() == Task.TaskExecutionState.Pending.ToString().ToLower())
                             break;
                     }
                     if (!aIsRunning)

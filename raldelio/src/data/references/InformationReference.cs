@@ -173,6 +173,7 @@ namespace raldelio.data.references
             InformationReference tReference = new InformationReference();
 
             tReference.DataBusinessEntity = this.DataBusinessEntity;
+            tReference.DataType           = this.DataType;
             tReference.DataFieldIndex     = this.DataFieldIndex;
             tReference.DataFieldName      = this.DataFieldName;
             tReference.DataQuery          = this.DataQuery;
@@ -233,7 +234,7 @@ namespace raldelio.data.references
                     break;
 
                 case (InformationReferenceSourceKind.TextString):
-                    if (String.IsNullOrEmpty(myFilePath) == true)
+                    if (String.IsNullOrEmpty(myDataString) == true)
                     {
                         tTaskLog.AddTaskError("Empty text in reference."
                             , TaskResult.TaskResultCriticality.High

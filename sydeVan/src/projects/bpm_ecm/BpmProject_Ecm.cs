@@ -1072,16 +1072,16 @@ namespace sydeVan.projects.bpm_ecm
                 {
                     vStreamWriter.Close();
                 }
-                RepositoryConnectionManager_FileLocal.DeleteFile(FilePath);
+                RepositoryConnectionManager_FileLocal.DeleteFile(vNewFilePath);
                 // Failures while restoring from the backup are swallowed, so the exception logged
                 // above stays the one reported.
                 try
                 {
-                    if (!File.Exists(FilePath) && File.Exists(vBackupFilePath))
+                    if (!File.Exists(vNewFilePath) && File.Exists(vBackupFilePath))
                     {
-                        File.Copy(vBackupFilePath, FilePath);
+                        File.Copy(vBackupFilePath, vNewFilePath);
 
-                        if (File.Exists(FilePath))
+                        if (File.Exists(vNewFilePath))
                         {
                             File.Delete(vBackupFilePath);
                         }

@@ -66,14 +66,14 @@ namespace sydeVan.projects.bpm_ecm
                     // The loop steps by two and stops two characters short of the trimmed length.
                     // With a 10-character name it checks the pairs that start at 0, 2, 4 and 6,
                     // and never the last pair.
-                    for (int i = 0; (i < (lProjectName.Length - 2)); i = (i + 2))
+                    for (int i = 0; (i < (Math.Min(lProjectName.Length, Project.Name.Length) - 2)); i = (i + 2))
                     {
                         if (!StringHelper.CheckNameFormat(Project.Name.Substring(i, 2), 2))
                         {
                             // Replace swaps every occurrence of the two-character pair in the
                             // whole name for one underscore, so the name shrinks while the loop
-                            // keeps indexing it. The loop limit comes from the trimmed copy taken
-                            // before the loop, not from the current name.
+                            // keeps indexing it. The loop limit therefore also follows the current
+                            // name.
                             Project.Name = Project.Name.Replace(Project.Name.Substring(i, 2), "_");
                         }
                     }
@@ -196,7 +196,8 @@ namespace sydeVan.projects.bpm_ecm
                     aObjectAttribute.ValueType = ObjectAttributeValueType.Object;
                 }
                 if (aObjectAttribute.InformationCarrierKind !=
-                        InformationCarrier.InformationCarrierKind.RepositoryFile)
+                        InformationCarrier.InformationCarrierKind.RepositoryFile
+                    || !(aObjectAttribute.GetValue() is RepositoryFile))
                 {
                     aObjectAttribute.InformationCarrierKind =
                         InformationCarrier.InformationCarrierKind.RepositoryFile;
@@ -210,9 +211,7 @@ namespace sydeVan.projects.bpm_ecm
                             ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single,
                         });
                 }
-                // The cast assumes the stored value is a RepositoryFile. That is guaranteed only
-                // when the block above has just set it. An attribute that was already of
-                // repository kind keeps whatever value it held.
+                // The block above has set a new file when the value held none, so the cast holds.
                 RepositoryFile lRepositoryFile = (RepositoryFile)aObjectAttribute.GetValue();
                 // The relative path always follows the current project folder, so master data
                 // files resolve against where the project now lives.
