@@ -228,8 +228,9 @@ namespace Tests.garbeRen
 			lFtpTask.UpdateInputs(new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource), new ObjectAttribute("TemporaryFolderPath", Path.Combine(lFolder, "tmp")), new ObjectAttribute("MaximumFileNumber", 1, ObjectAttributeValueType.Integer) });
 			lFtpTask.UpdateNonValueOutputs(new List<ObjectAttribute>() { FileAttribute("DestinationFile", lFtpDestination), FileAttribute("OutputReportFile", lFtpReport) });
 			lExecutor.Execute(lFtpTask);
-			Assert.Contains("FTP upload failed", File.ReadAllText(lFtpReport.Path));
-			Assert.DoesNotContain("successfully copied", File.ReadAllText(lFtpReport.Path));
+			string lFtpReportText = File.ReadAllText(lFtpReport.Path);
+			Assert.Contains("FTP upload failed", lFtpReportText);
+			Assert.DoesNotContain("successfully copied", lFtpReportText);
 		}
 
 		[Fact]
