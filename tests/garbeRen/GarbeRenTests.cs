@@ -243,7 +243,8 @@ namespace Tests.garbeRen
 			// The destination schema names the columns to take from the source, in its own order.
 			RepositoryFile lDelimited = NewDelimitedFile(Path.Combine(lFolder, "out_%filename().%fileextension()"), NewSchema("Name", "Code"));
 			RepositoryFile lExcel = NewExcelFile(Path.Combine(lFolder, "out_%filename().%fileextension()"), NewSchema("Name", "Code"));
-			foreach (RepositoryFile lDestination in new[] { lDelimited, lExcel })
+			RepositoryFile lBare = NewFile(Path.Combine(lFolder, "bare_%filename().%fileextension()"), DelimitedFormat, new FormatSettings_File_PlainTextDelimited() { Encoding = "UTF8", FieldDelimiter = ";", TextDelimiter = "none" }, NewSchema("Name", "Code"));
+			foreach (RepositoryFile lDestination in new[] { lDelimited, lExcel, lBare })
 			{
 				TaskLog lTaskLog = lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", lSource) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", lDestination) });
 				Assert.False(lTaskLog.HasTaskErrorsOrExceptions(), string.Join("\n", lTaskLog.TaskResults.Select(r => r.Title.GetLabel() + " " + r.Description.GetLabel())));
@@ -251,16 +252,46 @@ namespace Tests.garbeRen
 				Assert.DoesNotContain(lTaskLog.GetTaskResults(true), r => r.Kind == TaskResult.TaskResultKind.Message && r.Criticality == TaskResult.TaskResultCriticality.High);
 			}
 			Assert.Equal(new[] { "\"Name\";\"Code\"", "\"Alpha\";\"1\"", "\"Be;ta\";\"2\"" }, File.ReadAllLines(Path.Combine(lFolder, "out_in.csv")));
+			// The text delimiter "none", as detection gives it, writes fields bare.
+			Assert.Equal(new[] { "Name;Code", "Alpha;1", "Be;ta;2" }, File.ReadAllLines(Path.Combine(lFolder, "bare_in.csv")));
 			using (XLWorkbook lWorkbook = new XLWorkbook(Path.Combine(lFolder, "out_in.xlsx")))
 			{
 				IXLWorksheet lSheet = lWorkbook.Worksheet("Data");
 				Assert.Equal(new[] { "Name", "Code", "Alpha", "1", "Be;ta", "2" }, new[] { lSheet.Cell(1, 1), lSheet.Cell(1, 2), lSheet.Cell(2, 1), lSheet.Cell(2, 2), lSheet.Cell(3, 1), lSheet.Cell(3, 2) }.Select(c => c.GetString()));
 				Assert.True(lSheet.Cell(4, 1).IsEmpty());
 			}
-			// and back from the Excel file, its columns found by their header names
-			TaskLog lBackLog = lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", NewExcelFile(Path.Combine(lFolder, "out_in.xlsx"), null)) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", NewDelimitedFile(Path.Combine(lFolder, "back.csv"), NewSchema("Code", "Name"))) });
+			// and back from the Excel file, its columns found by their header names, at most one line
+			TaskLog lBackLog = lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", NewExcelFile(Path.Combine(lFolder, "out_in.xlsx"), null)), new ObjectAttribute("MaximumLineNumber", 1, ObjectAttributeValueType.Integer) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", NewDelimitedFile(Path.Combine(lFolder, "back.csv"), NewSchema("Code", "Name"))) });
 			Assert.False(lBackLog.HasTaskErrorsOrExceptions());
-			Assert.Equal(new[] { "\"Code\";\"Name\"", "\"1\";\"Alpha\"", "\"2\";\"Be;ta\"" }, File.ReadAllLines(Path.Combine(lFolder, "back.csv")));
+			Assert.Equal(new[] { "\"Code\";\"Name\"", "\"1\";\"Alpha\"" }, File.ReadAllLines(Path.Combine(lFolder, "back.csv")));
+			// Files without a header take their column names from the schema's fields, numbered from 1;
+			// "none" reads fields bare.
+			File.WriteAllText(Path.Combine(lFolder, "headless.csv"), "1;none or none\n");
+			WriteWorkbook(Path.Combine(lFolder, "headless.xlsx"), new[] { "Data", "1;none or none" });
+			foreach (RepositoryFile lHeadless in new[] { NewFile(Path.Combine(lFolder, "headless.csv"), DelimitedFormat, new FormatSettings_File_PlainTextDelimited() { Encoding = "UTF8", FieldDelimiter = ";", TextDelimiter = "none", HasHeader = false }, NewSchema("Code", "Name")), NewFile(Path.Combine(lFolder, "headless.xlsx"), ExcelFormat, new FormatSettings_File_Excel() { Version = "2007", SheetName = "Data", HasHeader = false }, NewSchema("Code", "Name")) })
+			{
+				string lNamed = lHeadless.Path + ".csv";
+				Assert.False(lExecutor.Execute("Ecm_ETLTableFileToTableFile", new List<ObjectAttribute>() { FileAttribute("SourceFile", lHeadless) }, new List<ObjectAttribute>() { FileAttribute("DestinationFile", NewDelimitedFile(lNamed, NewSchema("Name", "Code"))) }).HasTaskErrorsOrExceptions());
+				Assert.Equal(new[] { "\"Name\";\"Code\"", "\"none or none\";\"1\"" }, File.ReadAllLines(lNamed));
+			}
+
+			// The readers' ordinals start at 0, as their value accessors do, and a file is one result set.
+			foreach (RepositoryFile lFile in new[] { lSource, NewExcelFile(Path.Combine(lFolder, "out_in.xlsx"), null) })
+			{
+				TaskLog lReadLog = new TaskLog();
+				DocumentReader lReader = TableDocumentHandler.LoadDocument(lFile, ref lReadLog);
+				object[] lValues = new object[lReader.FieldCount];
+				Assert.True(lReader.Read());
+				Assert.Equal(lReader.FieldCount, lReader.GetValues(lValues));
+				Assert.Equal("Alpha", lValues[lReader.GetOrdinal("Name")]);
+				Assert.Equal("Name", lReader.GetName(lReader.GetOrdinal("Name")));
+				Assert.Equal(typeof(string), lReader.GetFieldType(0));
+				Assert.False(lReader.NextResult());
+				lReader.Close();
+			}
+			DocumentReader lClosed = TableDocumentHandler.LoadDocument(lSource, ref lBackLog);
+			lClosed.Close();
+			Assert.True(lClosed.IsClosed);
 		}
 
 		[Fact]

@@ -54,6 +54,15 @@ namespace Tests.pbl_bizLibBpm_blb
 			lDesign.RemoveState("Done");
 			Assert.Empty(lDesign.DesignStates);
 
+			// A saved design passes the design schemas, from its file and as a string, and its file is let go.
+			string lDesignPath = Path.Combine(Path.GetTempPath(), "backend_tests", Guid.NewGuid().ToString("N"), "design.wkd");
+			Assert.True(lDesign.SaveXml(lDesignPath));
+			TaskLog lDesignLog = new TaskLog();
+			Assert.Equal(2, DesignWorkflow.Load(lDesignPath, true, lDesignLog).DesignActivities.Count);
+			File.Open(lDesignPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			Assert.Equal(2, DesignWorkflow.LoadFromXmlString(File.ReadAllText(lDesignPath), true, lDesignLog).DesignActivities.Count);
+			Assert.False(lDesignLog.HasTaskErrorsOrExceptionsOrWarnings());
+
 			// A new workflow's branch finds its activities; configuration statements tag inputs and outputs by kind.
 			Workflow lWorkflow = new Workflow();
 			WorkflowActivity lBegin = lWorkflow.SequenceBranch.AddBeginActivity();

@@ -55,6 +55,12 @@ namespace Tests.pbl_bizLibEcm_blb
 			Assert.Same(lLoaded.GetFolderWithId(lB.Id), lLoadedCopy.Parent);
 			Assert.Same(lLoadedCopy, lLoadedCopy.Documents.Single().Folder);
 			Assert.Equal("Root\\" + lB.Name + "\\", lLoaded.GetFolderWithId(lB.Id).GetPath());
+
+			// A save whose backup cannot be made (a folder holds its name and a file of the library's) leaves the file as it was.
+			Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(lFilePath), "lib_bkp.dlb"));
+			File.WriteAllText(Path.Combine(Path.GetDirectoryName(lFilePath), "lib_bkp.dlb", "lib.dlb"), "");
+			Assert.False(lLibrary.Save());
+			Assert.True(File.Exists(lFilePath));
 		}
 
 		[Fact]

@@ -66,6 +66,19 @@ namespace Tests.raldelio
 			lLoaded.Repair();
 			Assert.Equal(true, lLoaded.GetAttributeValue("Enabled"));
 			Assert.Equal(lDate, lLoaded.GetAttributeValue("Due"));
+			// and a floating number stored under a comma culture
+			CultureInfo lCulture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				ObjectAttribute lRate = new ObjectAttribute("Rate", 1.5, ObjectAttributeValueType.Number);
+				lRate.Repair();
+				Assert.Equal(1.5, lRate.GetValue());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = lCulture;
+			}
 
 			ObjectDetail lClone = lDetail.Clone();
 			lClone.GetAttributeWithName("Count").SetValue(1);

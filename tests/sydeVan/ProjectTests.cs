@@ -96,6 +96,11 @@ namespace Tests.sydeVan
 			Directory.CreateDirectory(lManager.CurrentProject.CurrentFolderPath + "copy.mlp");
 			Assert.True(lManager.CurrentProject.Save(lManager.CurrentProject.CurrentFolderPath + "copy.mlp", false).HasTaskErrorsOrExceptions());
 			Assert.True(File.Exists(lManager.CurrentProject.FilePath));
+			// and so does a save whose backup cannot be made (a folder holds its name and a file of the project's)
+			Directory.CreateDirectory(lManager.CurrentProject.CurrentFolderPath + lId + "_bkp.mlp");
+			File.WriteAllText(lManager.CurrentProject.CurrentFolderPath + lId + "_bkp.mlp/" + lId + ".mlp", "");
+			Assert.True(lManager.CurrentProject.Save().HasTaskErrorsOrExceptions());
+			Assert.True(File.Exists(lManager.CurrentProject.FilePath));
 		}
 
 		[Fact]
@@ -167,12 +172,14 @@ namespace Tests.sydeVan
 			UserBpmProject lUserProject = lManager.CurrentProject.UserProject;
 			lUserProject.AddActionProfileStatement(new BpmActionProfileStatement("action_upper"));
 			lUserProject.AddActionProfileStatement(new BpmActionProfileStatement("gone"));
+			// the default flag on a role of another name, and a role without a name
+			lManager.CurrentProject.BusinessRoles = new System.Collections.Generic.List<global::cor_runtime_wdl.business.roles.BusinessRole>() { new global::cor_runtime_wdl.business.roles.BusinessRole() { Name = "Manager", IsDefault = true }, new global::cor_runtime_wdl.business.roles.BusinessRole() { Name = null } };
 
 			lManager.Analyzer.Repair(lManager.GetProjectLibraryFolder());
 
 			Assert.Equal("_____", lManager.CurrentProject.Name);
 			Assert.IsType<global::raldelio.data.repository.RepositoryFile>(lManager.CurrentProject.MasterDataDetail.Attributes[0].GetValue());
-			Assert.Contains(lManager.CurrentProject.BusinessRoles, r => r.Name == "Default" && r.IsDefault);
+			Assert.Equal("Default", lManager.CurrentProject.GetDefaultBusinessRole().Name);
 			Assert.Contains("registered", lManager.CurrentProject.RegistrationModes);
 			// The statement of an existing action is kept, whatever the case of its id, and gets one default profile.
 			BpmActionProfileStatement lStatement = Assert.Single(lUserProject.ActionProfileStatements);

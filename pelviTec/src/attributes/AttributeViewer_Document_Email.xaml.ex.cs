@@ -309,11 +309,13 @@ namespace pelviTec.controls.attributes
     {
       if (myParent.ObjectAttribute != null)
       {
-        // Checking starts a fresh, empty reference and switches the e-mail to the _Reference kind
-        // so the path grids are hidden.
+        // Checking starts a fresh, empty reference and switches the e-mail, if there is one, to
+        // the _Reference kind so the path grids are hidden.
         myParent.ObjectAttribute.ValueReference = new InformationReference();
         while(true)
         {
+          if (myEmail == null)
+            break;
           myEmail.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Referenced;
           myParent.UpdateObjectAttributeValue();
           break;
@@ -327,10 +329,11 @@ namespace pelviTec.controls.attributes
     {
       if (myParent.ObjectAttribute != null)
       {
-        // Unchecking drops the reference and switches to the single kind, written back as the
-        // checked handler does.
+        // Unchecking drops the reference and switches a held e-mail to the single kind, written
+        // back as the checked handler does.
         myParent.ObjectAttribute.ValueReference = null;
-        myEmail.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
+        if (myEmail != null)
+          myEmail.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
         myParent.UpdateObjectAttributeValue();
       }
 

@@ -476,11 +476,13 @@ namespace pelviTec.controls.attributes
             {
                 if (MyParent.ObjectAttribute == null)
                     break;
-                // Any earlier reference is replaced by a new default one, and the file kind
-                // becomes Self, since the value then comes from the reference.
+                // Any earlier reference is replaced by a new default one, and the file kind, if
+                // there is a file, becomes Self, since the value then comes from the reference.
                 MyParent.ObjectAttribute.ValueReference = new InformationReference();
                 while (true)
                 {
+                    if (this.MyRepositoryFile == null)
+                        break;
                     this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Single;
                     this.MyRepositoryFile.InitializePath();
                     MyParent.UpdateObjectAttributeValue();
@@ -499,9 +501,10 @@ namespace pelviTec.controls.attributes
                 if (MyParent.ObjectAttribute == null)
                     break;
                 this.MyParent.ObjectAttribute.ValueReference = null;
-                // Unchecking drops the reference and switches the kind to FileList. The path is
-                // not reset here.
-                this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Multiple;
+                // Unchecking drops the reference and switches the kind of a held file to FileList.
+                // The path is not reset here.
+                if (this.MyRepositoryFile != null)
+                    this.MyRepositoryFile.ObjectKind = InformationCarrier.InformationCarrierObjectKind.Multiple;
                 MyParent.UpdateObjectAttributeValue();
                 break;
             }

@@ -605,7 +605,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                 if (!aLoadTaskLog.HasTaskErrorsOrExceptionsOrWarnings())
                 {
                     XmlSerializer lXmlSerializer = new XmlSerializer(typeof(DesignWorkflow));
-                    StreamReader lStreamReader = new StreamReader(aFilePath);
+                    using StreamReader lStreamReader = new StreamReader(aFilePath);
                     lLoadedDesignWorkflow = (DesignWorkflow)lXmlSerializer.Deserialize(XmlReader.Create(lStreamReader));
                 }
             }
@@ -633,14 +633,15 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                     XDocument lXDocument = XDocument.Parse(aXmlString);
                     XmlSchemaSet lXmlSchemaSet = null;
                     lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
-                        new List<string>() {"raldelio.data.xsd.TaskLog.xsd",
-                        "raldelio.data.xsd.TaskResult.xsd",
-                        "raldelio.data.xsd.Task.xsd",
-                        "raldelio.data.xsd.GlobalObjectAttribute.xsd",
-                        "raldelio.data.xsd.GlobalObjectAttributeValue.xsd",
-                        "raldelio.data.xsd.ObjectDetail.xsd",
-                        "raldelio.data.xsd.ObjectAttribute.xsd",
-                        "raldelio.data.xsd.ObjectAttributeValueType.xsd"});
+                        new List<string>() {"raldelio.data.xsd.DesignWorkflowElement.xsd",
+                        "raldelio.data.xsd.DesignWorkflow.xsd",
+                        "raldelio.data.xsd.DesignWorkflowActivity.xsd",
+                        "raldelio.data.xsd.DesignWorkflowSequenceBranch.xsd",
+                        "raldelio.data.xsd.DesignWorkflowState.xsd",
+                        "raldelio.data.xsd.DesignWorkflowVariable.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementKind.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementExecutionState.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementExecutionStatus.xsd"});
                     lXDocument.Validate(lXmlSchemaSet,
                         delegate(object sender, ValidationEventArgs e)
                         {

@@ -410,8 +410,8 @@ namespace raldelio.data.objects
         /// This turns a value into the text kept in Values. Null becomes "". A repository file,
         /// database table or email becomes its XML, but only when the carrier kind matches the
         /// object's type. A DateTime uses "yyyy-MM-dd HH:mm:ss" and a Boolean becomes "%true()"
-        /// or "%false()". Anything else goes through ToString, so a bool stored on a Text attribute
-        /// becomes "True".
+        /// or "%false()". A floating number is written in the invariant culture, such as "1.5".
+        /// Anything else goes through ToString, so a bool stored on a Text attribute becomes "True".
         /// </summary>
         private String ConvertObjectToStorageString(Object aObject) {
             String tValue = "";
@@ -431,7 +431,7 @@ namespace raldelio.data.objects
                                 if ((myValueType == ObjectAttributeValueType.Boolean) & (aObject is Boolean)) {
                                     tValue += (((Boolean)aObject) ? "%true()" : "%false()");
                                 } else {
-                                    tValue += aObject.ToString();
+                                    tValue += (myValueType == ObjectAttributeValueType.Number) ? Convert.ToString(aObject, CultureInfo.InvariantCulture) : aObject.ToString();
                                 }
                             }
                         }
@@ -492,7 +492,7 @@ namespace raldelio.data.objects
                         } else {
                             if (myValueType == ObjectAttributeValueType.Number) {
                                 Double tValue2 = 0;
-                                if (!Double.TryParse(aString, out tValue2)) {
+                                if (!Double.TryParse(aString, NumberStyles.Float, CultureInfo.InvariantCulture, out tValue2)) {
                                     tValue2 = 0;
                                 }
 

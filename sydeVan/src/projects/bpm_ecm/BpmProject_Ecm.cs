@@ -1072,7 +1072,10 @@ namespace sydeVan.projects.bpm_ecm
                 {
                     vStreamWriter.Close();
                 }
-                RepositoryConnectionManager_FileLocal.DeleteFile(vNewFilePath);
+                // Only a file that was being written is removed; a failure before writing leaves it
+                // as it was.
+                if (vStreamWriter != null)
+                    RepositoryConnectionManager_FileLocal.DeleteFile(vNewFilePath);
                 // Failures while restoring from the backup are swallowed, so the exception logged
                 // above stays the one reported.
                 try

@@ -265,11 +265,11 @@ namespace sydeVan.projects.bpm_ecm
                 {
                     return _.Name != null ? (_.Name.ToLower() == "*") : false;
                 });
-            // The cast throws if any remaining role has a null IsDefault.
-            if (!Project.BusinessRoles.Any(_ => { return (bool)_.IsDefault; }))
+            // The default flag follows the name below, so a role named "Default" is added when
+            // there is none.
+            if (!Project.BusinessRoles.Any(_ => { return _.Name != null && _.Name.ToLower() == "default"; }))
             {
-                // A role named "Default" is added only when no role is flagged default. Its title
-                // carries the "*" entry and the "en" entry.
+                // Its title carries the "*" entry and the "en" entry.
                 Project.AddBusinessRole(
                     new BusinessRole()
                     {
@@ -291,8 +291,8 @@ namespace sydeVan.projects.bpm_ecm
                      Project.BusinessRoles)
                 {
                     // The default flag is rebuilt from the name alone, so a role flagged default
-                    // under another name loses the flag. A null Name throws here.
-                    iBusinessRole.IsDefault = iBusinessRole.Name.ToLower() == "default";
+                    // under another name loses the flag to the "Default" role.
+                    iBusinessRole.IsDefault = iBusinessRole.Name != null && iBusinessRole.Name.ToLower() == "default";
                     RepairBusinessRole(iBusinessRole);
                 }
             }

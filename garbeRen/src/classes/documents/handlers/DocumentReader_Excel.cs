@@ -189,6 +189,8 @@ namespace garbeRen.classes.documents.handlers
         // sheet has no header row.
         myFormatHasHeader = aRepositoryFile.Configuration.GetSettingsObjectStringValue("hasHeader").ToLower().Equals("true");
         myDataSchemaVariantId = aRepositoryFile.Configuration.GetSettingsObjectStringValue("schemaVariantId");
+        // The Excel settings name no variant, so the schema's "*" variant is kept.
+        if (myDataSchemaVariantId == "") myDataSchemaVariantId = "*";
       }
       // The schema is built after the settings have been read, because the column naming depends
       // on myFormatHasHeader and myDataSchemaVariantId.
@@ -216,11 +218,11 @@ namespace garbeRen.classes.documents.handlers
         {
           // The reader starts on the first sheet: it moves on to the configured one (ignoring
           // case), whose rows are then counted. The header row is subtracted inside
-          // RecordsAffected and skipped by Read.
+          // RecordsAffected and skipped by Read. A lower row limit given by the caller stays.
           while (string.Compare(myReader.Name, myFormatSheetName, true) != 0 && myReader.NextResult())
           {
           }
-          myRowIndexMax = RecordsAffected;
+          myRowIndexMax = myRowIndexMax > -1 ? Math.Min(myRowIndexMax, RecordsAffected) : RecordsAffected;
         }
         #endregion
       }
@@ -257,7 +259,7 @@ namespace garbeRen.classes.documents.handlers
       }
 
       // combine
-      int myOrdinal = 0;
+      int myOrdinal = -1;
       // With a header, each column is named after its header text and is matched to the configured
       // schema by label under the schema variant.
       if (myFormatHasHeader)
@@ -268,8 +270,8 @@ namespace garbeRen.classes.documents.handlers
           myOrdinal++;
           // create by name
           ObjectAttribute myAttribute = new ObjectAttribute(myFieldName, ObjectAttributeValueType.Text);
-          // Index starts at 1, so GetOrdinal returns values 1-based while the value accessors take
-          // zero-based ordinals.
+          // Index starts at 0, so GetOrdinal returns the zero-based ordinal that the value
+          // accessors take.
           myAttribute.Index = myOrdinal;
           // cmplete informations by further configuration
           if (mySchemaTextTable != null)
@@ -310,8 +312,9 @@ namespace garbeRen.classes.documents.handlers
           // cmplete informations by further configuration
           if (mySchemaTextTable != null)
           {
-            // Here the configured field is found by the zero-based column position, not by label.
-            ObjectAttribute myAttributeFurther = mySchemaTextTable.GetDataFieldWithIndex(myColumn);
+            // Here the configured field is found by the column position, which the schema numbers
+            // from 1, not by label.
+            ObjectAttribute myAttributeFurther = mySchemaTextTable.GetDataFieldWithIndex(myColumn + 1);
             if (myAttributeFurther != null)
             {
               if (myAttributeFurther.Title != null)
@@ -390,7 +393,7 @@ namespace garbeRen.classes.documents.handlers
       }
       // The return value of the underlying Read is ignored, so the end of the sheet is detected
       // only by the myRowIndexMax check above, which the constructor sets to the sheet's data row
-      // count.
+      // count, or to the caller's lower limit.
       myReader.Read();
       myRowIndex++;
       return true;
@@ -645,9 +648,9 @@ namespace garbeRen.classes.documents.handlers
         if (myReader != null)
         {
           // The reader reads by position only: the column's position is the one of its name in
-          // the schema built from the sheet's header names (1-based).
+          // the schema built from the sheet's header names (zero-based).
           int myOrdinal = GetOrdinal(aName);
-          return myOrdinal < 1 ? null : myReader[myOrdinal - 1];
+          return myOrdinal < 0 ? null : myReader[myOrdinal];
         }
         return null;
       }
@@ -707,8 +710,14 @@ namespace garbeRen.classes.documents.handlers
     {
       if (myReader != null)
       {
-        // The result is whatever the library returns. -1 signals that there is no reader.
-        return myReader.GetValues(someArrayObjects);
+        // The library does not copy a row, so the columns are copied by position, as many as the
+        // array holds, and their number is returned. -1 signals that there is no reader.
+        int myCount = Math.Min(myReader.FieldCount, someArrayObjects.Length);
+        for (int myOrdinal = 0; myOrdinal < myCount; myOrdinal++)
+        {
+          someArrayObjects[myOrdinal] = myReader[myOrdinal];
+        }
+        return myCount;
       }
       return -1;
     }
@@ -739,9 +748,8 @@ namespace garbeRen.classes.documents.handlers
         ObjectAttribute myAttributeSel = mySchemaTextTable.GetDataFieldWithIndex(aOrdinal);
         while (myAttributeSel != null)
         {
-          // This returns the type of the attribute object itself, not the configured value type of
-          // the column.
-          return myAttributeSel.GetType();
+          // Every column is typed as string, as in GetSchemaTable.
+          return typeof(string);
         }
         break;
       }

@@ -73,9 +73,10 @@ namespace garbeRen.classes.documents.handlers
                         mySchemaVariantId = aRepositoryFile.Configuration.GetSettingsObjectStringValue("schemaVariantId");
                     }
                 }
-                // The word "tab" in any letter case becomes a real tab character, and any other
-                // value is used as given.
+                // The word "tab" in any letter case becomes a real tab character, the text
+                // delimiter "none" becomes no delimiter, and any other value is used as given.
                 myFieldDelimiter = myFieldDelimiter != null && myFieldDelimiter.ToLower() == "tab" ? "\t" : myFieldDelimiter;
+                myTextDelimiter = myTextDelimiter != null && myTextDelimiter.ToLower() == "none" ? "" : myTextDelimiter;
                 myEncoding = EncodingHandler.GetEncoding(myEncodingDesc);
                 // The encoding must be resolved first, because the schema pass opens the file
                 // again with it. That pass uses its own reader, so the row stream opened below
@@ -241,13 +242,13 @@ namespace garbeRen.classes.documents.handlers
                         preSchema = (DocumentSchema_TextTable)aRepositoryFile.Configuration.SchemaDefinitionReference.Object;
                     }
                 }
-                int i = 0;
+                int i = -1;
                 if (myHasHeader)
                 {
                     foreach (string fieldString in lstFirstLineData)
                     {
-                        // Index is incremented before it is assigned, so the first column gets 1,
-                        // not 0.
+                        // Index is incremented before it is assigned, so the first column gets 0,
+                        // the ordinal that the value accessors take.
                         i++;
                         ObjectAttribute fieldAttribute = new ObjectAttribute(fieldString, ObjectAttributeValueType.Text);
                         fieldAttribute.Index = i;
@@ -283,9 +284,9 @@ namespace garbeRen.classes.documents.handlers
                         ObjectAttribute preSchemaField;
                         if (preSchema != null)
                         {
-                            // Without a header, the predefined schema is matched by zero-based
-                            // column position.
-                            preSchemaField = preSchema.GetDataFieldWithIndex(indexOfCsvColumn);
+                            // Without a header, the predefined schema is matched by column
+                            // position, which it numbers from 1.
+                            preSchemaField = preSchema.GetDataFieldWithIndex(indexOfCsvColumn + 1);
                             if (preSchemaField != null)
                             {
                                 // preset field name only when pre-schema has title
@@ -319,12 +320,13 @@ namespace garbeRen.classes.documents.handlers
             if (myStreamReader != null)
             {
                 myStreamReader.Close();
+                myStreamReader = null;
             }
         }
 
         /// <summary>
-        /// Reads the rest of the file without parsing it and returns true whenever a stream exists.
-        /// The file holds only one result set.
+        /// Reads the rest of the file without parsing it and returns false, as the file holds only
+        /// one result set.
         /// </summary>
         public override bool NextResult()
         {
@@ -334,7 +336,7 @@ namespace garbeRen.classes.documents.handlers
                 {
                     myStreamReader.ReadLine();
                 }
-                return true;
+                return false;
             }
             else {
                 return false;
@@ -485,8 +487,7 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// A name lookup turns the schema Index into a list position in myFields. The header and
-        /// generated columns start at 1, while myFields starts at 0.
+        /// A name lookup takes the schema Index as the list position in myFields. Both start at 0.
         /// </summary>
         public override object this[string aName] 
         {
@@ -495,9 +496,9 @@ namespace garbeRen.classes.documents.handlers
                 if (myDocumentSchema != null)
                 {
                     ObjectAttribute field = myDocumentSchema.GetDataFieldWithName(aName);
-                    if (field != null && (field.Index >= 1) && (field.Index <= myFields.Count))
+                    if (field != null && (field.Index >= 0) && (field.Index < myFields.Count))
                     {
-                        return myFields[field.Index - 1];
+                        return myFields[field.Index];
                     }
                 }
                 return null;
@@ -533,8 +534,8 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// Assigning the parameter does not reach the caller's array. Only the returned count gets
-        /// back.
+        /// Copies the row's fields into the caller's array, as many as it holds, and returns their
+        /// number.
         /// </summary>
         public override int GetValues(object[] someArrayObjects)
         {
@@ -547,8 +548,8 @@ namespace garbeRen.classes.documents.handlers
                     objectValue[i] = field;
                     i++;
                 }
-                someArrayObjects = objectValue;
-                return myFields.Count;
+                Array.Copy(objectValue, someArrayObjects, Math.Min(objectValue.Length, someArrayObjects.Length));
+                return Math.Min(objectValue.Length, someArrayObjects.Length);
             }
             someArrayObjects = new object[0];
             return 0;
@@ -599,7 +600,7 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// Reports closed once the stream has reached its end, not only after Close.
+        /// Reports closed once the stream has reached its end, or after Close.
         /// </summary>
         public override bool IsClosed
         {
@@ -753,9 +754,8 @@ namespace garbeRen.classes.documents.handlers
             {
                 if (myDocumentSchema.GetDataFieldWithIndex(aOrdinal) != null)
                 {
-                    // This returns the runtime type of the schema attribute object, not the
-                    // column's value type.
-                    type = myDocumentSchema.GetDataFieldWithIndex(aOrdinal).GetType();
+                    // Every column is typed as string, as in GetSchemaTable.
+                    type = typeof(string);
                 }
             }
             return type;

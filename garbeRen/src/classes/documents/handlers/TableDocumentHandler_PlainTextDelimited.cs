@@ -109,6 +109,7 @@ namespace garbeRen.classes.documents.handlers
                     }
                     //convert shortnotation
                     fieldDelimiter = (fieldDelimiter != null && fieldDelimiter.ToLower() == "tab" ? "\t" : fieldDelimiter);
+                    textDelimiter = (textDelimiter != null && textDelimiter.ToLower() == "none" ? "" : textDelimiter);
 
                     Encoding textEncoding = EncodingHandler.GetEncoding(encoding);
 
@@ -149,8 +150,9 @@ namespace garbeRen.classes.documents.handlers
                                         line = line + textDelimiter;
                                         string attributeValue = attribute.Title.GetLabel(attributeFilter, "*");
                                         // Embedded text delimiters are doubled, so with a double
-                                        // quote as delimiter, a"b is written as "a""b".
-                                        attributeValue = attributeValue.Replace(textDelimiter, textDelimiter + textDelimiter);
+                                        // quote as delimiter, a"b is written as "a""b". Without
+                                        // one, nothing is doubled.
+                                        attributeValue = textDelimiter == "" ? attributeValue : attributeValue.Replace(textDelimiter, textDelimiter + textDelimiter);
                                         line = line + attributeValue;
                                         line = line + textDelimiter;
                                         count = count + 1;
@@ -219,6 +221,7 @@ namespace garbeRen.classes.documents.handlers
                         }
                         //convert shortnotation
                         fieldDelimiter = (fieldDelimiter != null && fieldDelimiter.ToLower() == "tab" ? "\t" : fieldDelimiter);
+                        textDelimiter = (textDelimiter != null && textDelimiter.ToLower() == "none" ? "" : textDelimiter);
 
                         Encoding textEncoding = EncodingHandler.GetEncoding(encoding);
 
@@ -265,7 +268,7 @@ namespace garbeRen.classes.documents.handlers
                                                     attributeValue = aDbDataReader[attributeName].ToString();
                                                 }
 
-                                                attributeValue = attributeValue.Replace(textDelimiter, textDelimiter + textDelimiter);
+                                                attributeValue = textDelimiter == "" ? attributeValue : attributeValue.Replace(textDelimiter, textDelimiter + textDelimiter);
                                                 line = line + attributeValue;
                                                 line = line + textDelimiter;
                                                 count = count + 1;

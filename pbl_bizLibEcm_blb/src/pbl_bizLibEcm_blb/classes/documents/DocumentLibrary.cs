@@ -687,9 +687,11 @@ namespace pbl_bizLibEcm_blb.classes.documents {
                     if (writer != null)
                         writer.Close();
 
-                    // The partly written file is removed and the backup is copied back. A
-                    // failed restore is ignored, and Save still returns false.
-                    RepositoryConnectionManager_FileLocal.DeleteFile(aFilePath);
+                    // A partly written file is removed and the backup is copied back; a failure
+                    // before writing leaves the file as it was. A failed restore is ignored, and
+                    // Save still returns false.
+                    if (writer != null)
+                        RepositoryConnectionManager_FileLocal.DeleteFile(aFilePath);
                     if ((!File.Exists(aFilePath)) && (File.Exists(lFilePath_Bkp))) {
                         try {
                             File.Copy(lFilePath_Bkp, aFilePath);

@@ -77,9 +77,9 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                     {
                         if (myDataFormAttribute.ValueType == ObjectAttributeValueType.DateTime)
                         {
-                            // When a default value exists it replaces the stored value for
+                            // When a default value exists it replaces an empty stored value for
                             // DateTime fields before formatting.
-                            if (myDataFormAttribute.DefaultValue != null)
+                            if (myDataFormAttribute.DefaultValue != null && string.IsNullOrEmpty(lS))
                                 lS = myDataFormAttribute.DefaultValue.GetValue(DataExpressionKind.Literal);
 
                             string lPickerDateFormat = null;
@@ -95,11 +95,12 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                             DateTime lDateTime;
 
                             // Stored date-times use the invariant "yyyy-MM-dd HH:mm:ss" form; with
-                            // Format "dd/MM/yyyy", "2024-03-05 14:30:00" is shown as "05/03/2024".
-                            // Text that does not parse is shown unchanged.
+                            // Format "dd/MM/yyyy", "2024-03-05 14:30:00" is shown as "05/03/2024",
+                            // in the invariant culture that saving parses with. Text that does not
+                            // parse is shown unchanged.
                             if (DateTime.TryParseExact(lS, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture,
                                 System.Globalization.DateTimeStyles.None, out lDateTime))
-                                lS = lDateTime.ToString(lPickerDateFormat);
+                                lS = lDateTime.ToString(lPickerDateFormat, System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
 
@@ -313,7 +314,7 @@ namespace zallelor_winControls_wdl.controls.databind.forms.viewers
                         // Text that does not parse is kept as typed and is then checked below.
                         if (DateTime.TryParseExact(lValue, lPickerDateFormat, System.Globalization.CultureInfo.InvariantCulture,
                             System.Globalization.DateTimeStyles.None, out lDateTime))
-                            myDataFormAttribute.SetValue(lValue = lDateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+                            myDataFormAttribute.SetValue(lValue = lDateTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
 
