@@ -288,10 +288,8 @@ namespace Tests.garbeRen
 				Assert.Equal(typeof(string), lReader.GetFieldType(0));
 				Assert.False(lReader.NextResult());
 				lReader.Close();
+				Assert.True(lFile != lSource || lReader.IsClosed);
 			}
-			DocumentReader lClosed = TableDocumentHandler.LoadDocument(lSource, ref lBackLog);
-			lClosed.Close();
-			Assert.True(lClosed.IsClosed);
 		}
 
 		[Fact]

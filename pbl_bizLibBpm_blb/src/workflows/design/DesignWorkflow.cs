@@ -565,6 +565,17 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
 
         #region serialization
 
+        // The schemas that Load and LoadFromXmlString check a design against.
+        private static readonly List<string> myDesignSchemaNames = new List<string>() {"raldelio.data.xsd.DesignWorkflowElement.xsd",
+                        "raldelio.data.xsd.DesignWorkflow.xsd",
+                        "raldelio.data.xsd.DesignWorkflowActivity.xsd",
+                        "raldelio.data.xsd.DesignWorkflowSequenceBranch.xsd",
+                        "raldelio.data.xsd.DesignWorkflowState.xsd",
+                        "raldelio.data.xsd.DesignWorkflowVariable.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementKind.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementExecutionState.xsd",
+                        "raldelio.data.xsd.DesignWorkflowElementExecutionStatus.xsd"};
+
         /// <summary>
         /// Always returns a workflow, never null. On a validation failure or any exception it is
         /// the fresh empty design from the constructor, with only the log telling the two apart, so
@@ -580,15 +591,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                     XDocument lXDocument = XDocument.Load(aFilePath);
                     XmlSchemaSet lXmlSchemaSet = null;
                     lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
-                        new List<string>() {"raldelio.data.xsd.DesignWorkflowElement.xsd",
-										"raldelio.data.xsd.DesignWorkflow.xsd",
-										"raldelio.data.xsd.DesignWorkflowActivity.xsd",
-										"raldelio.data.xsd.DesignWorkflowSequenceBranch.xsd",
-										"raldelio.data.xsd.DesignWorkflowState.xsd",
-										"raldelio.data.xsd.DesignWorkflowVariable.xsd",
-										"raldelio.data.xsd.DesignWorkflowElementKind.xsd",
-										"raldelio.data.xsd.DesignWorkflowElementExecutionState.xsd",
-										"raldelio.data.xsd.DesignWorkflowElementExecutionStatus.xsd"});
+                        myDesignSchemaNames);
                     // Validation problems go to the handler instead of being thrown, so every
                     // invalid spot adds one log entry and execution still reaches the check below.
                     lXDocument.Validate(lXmlSchemaSet,
@@ -633,15 +636,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
                     XDocument lXDocument = XDocument.Parse(aXmlString);
                     XmlSchemaSet lXmlSchemaSet = null;
                     lXmlSchemaSet = XsdLoader.LoadXmlSchemaSet(lXmlSchemaSet, Assembly.Load("raldelio"),
-                        new List<string>() {"raldelio.data.xsd.DesignWorkflowElement.xsd",
-                        "raldelio.data.xsd.DesignWorkflow.xsd",
-                        "raldelio.data.xsd.DesignWorkflowActivity.xsd",
-                        "raldelio.data.xsd.DesignWorkflowSequenceBranch.xsd",
-                        "raldelio.data.xsd.DesignWorkflowState.xsd",
-                        "raldelio.data.xsd.DesignWorkflowVariable.xsd",
-                        "raldelio.data.xsd.DesignWorkflowElementKind.xsd",
-                        "raldelio.data.xsd.DesignWorkflowElementExecutionState.xsd",
-                        "raldelio.data.xsd.DesignWorkflowElementExecutionStatus.xsd"});
+                        myDesignSchemaNames);
                     lXDocument.Validate(lXmlSchemaSet,
                         delegate(object sender, ValidationEventArgs e)
                         {
