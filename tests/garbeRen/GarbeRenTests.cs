@@ -238,11 +238,12 @@ namespace Tests.garbeRen
 		{
 			string lFolder = NewFolder();
 			BusinessTaskExecutor lExecutor = NewExecutor(out RuntimeBusinessUniverse lUniverse);
-			File.WriteAllText(Path.Combine(lFolder, "in.csv"), "Code;Name;Extra\n1;Alpha;x\n2;\"Be;ta\";y\n");
+			Guid lGuid = Guid.NewGuid();
+			File.WriteAllText(Path.Combine(lFolder, "in.csv"), "Code;Name;Extra\n1;Alpha;" + lGuid + "\n2;\"Be;ta\";y\n");
 			RepositoryFile lSource = NewDelimitedFile(Path.Combine(lFolder, "in.csv"), null);
 			// The destination schema names the columns to take from the source, in its own order.
 			RepositoryFile lDelimited = NewDelimitedFile(Path.Combine(lFolder, "out_%filename().%fileextension()"), NewSchema("Name", "Code"));
-			RepositoryFile lExcel = NewExcelFile(Path.Combine(lFolder, "out_%filename().%fileextension()"), NewSchema("Name", "Code"));
+			RepositoryFile lExcel = NewExcelFile(Path.Combine(lFolder, "out_%filename().%fileextension()"), NewSchema("Name", "Code", "Extra"));
 			RepositoryFile lBare = NewFile(Path.Combine(lFolder, "bare_%filename().%fileextension()"), DelimitedFormat, new FormatSettings_File_PlainTextDelimited() { Encoding = "UTF8", FieldDelimiter = ";", TextDelimiter = "none" }, NewSchema("Name", "Code"));
 			foreach (RepositoryFile lDestination in new[] { lDelimited, lExcel, lBare })
 			{
@@ -275,7 +276,8 @@ namespace Tests.garbeRen
 				Assert.Equal(new[] { "\"Name\";\"Code\"", "\"none or none\";\"1\"" }, File.ReadAllLines(lNamed));
 			}
 
-			// The readers' ordinals start at 0, as their value accessors do, and a file is one result set.
+			// The readers' ordinals start at 0, as their value accessors do, typed getters parse the row's
+			// values, and a file is one result set.
 			foreach (RepositoryFile lFile in new[] { lSource, NewExcelFile(Path.Combine(lFolder, "out_in.xlsx"), null) })
 			{
 				TaskLog lReadLog = new TaskLog();
@@ -286,6 +288,8 @@ namespace Tests.garbeRen
 				Assert.Equal("Alpha", lValues[lReader.GetOrdinal("Name")]);
 				Assert.Equal("Name", lReader.GetName(lReader.GetOrdinal("Name")));
 				Assert.Equal(typeof(string), lReader.GetFieldType(0));
+				Assert.Equal(1, lReader.GetInt32(lReader.GetOrdinal("Code")));
+				Assert.Equal(lGuid, lReader.GetGuid(lReader.GetOrdinal("Extra")));
 				Assert.False(lReader.NextResult());
 				lReader.Close();
 				Assert.True(lFile != lSource || lReader.IsClosed);

@@ -88,7 +88,7 @@ namespace pbl_bizLibBpm_blb.classes.workflows.design
             if (wBusinessTask == null)
                 return;
 
-            // This replaces the Bpm source kind set above with the source kind of the resolved
+            // This replaces the source kind set above with the source kind of the resolved
             // task.
             wWorkflowActivity.BusinessTaskSourceKind = wBusinessTask.ReferenceSourceKind;
 

@@ -16,8 +16,8 @@ namespace raldelio.data.information
         /// <param name="aInformationSpecificationLevel">The information specification level that needed.</param>
         public static bool Has(this List<InformationSpecificationLevel> someInformationSpecificationLevels, InformationSpecificationLevel aInformationSpecificationLevel)
         {
-            // The default level never matches, even when the list holds EverybodyKnows; any other
-            // level matches whenever EverybodyKnows is present. A null list throws, because
+            // The default level never matches, even when the list holds All; any other
+            // level matches whenever All is present. A null list throws, because
             // Contains is called on it.
             return aInformationSpecificationLevel != default(InformationSpecificationLevel) && (someInformationSpecificationLevels.Contains(InformationSpecificationLevel.All) || someInformationSpecificationLevels.Contains(aInformationSpecificationLevel));
         }

@@ -217,8 +217,8 @@ namespace raldelio.data.objects
 		    
 		public void AddSpecificationLevel(InformationSpecificationLevel aInformationSpecificationLevel)
 		{
-			// Adding Undefined discards all previously added levels and leaves a list holding only
-			// Undefined.
+			// Adding None discards all previously added levels and leaves a list holding only
+			// None.
 			if(mySpecificationLevels == null || aInformationSpecificationLevel == InformationSpecificationLevel.None)
 				mySpecificationLevels = new List<InformationSpecificationLevel>();
 			

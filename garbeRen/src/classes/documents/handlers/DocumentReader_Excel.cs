@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using raldelio.data.information;
 using raldelio.data.objects;
 using raldelio.data.repository;
@@ -408,15 +409,14 @@ namespace garbeRen.classes.documents.handlers
     /// </returns>
     public override bool GetBoolean(int aOrdinal)
     {
-      // Each typed getter returns the value only when the cell already holds exactly that type,
-      // with no conversion. Otherwise it returns the type's default: false, 0, NaN or
-      // DateTime.MinValue.
+      // Each typed getter converts the cell's value in the invariant culture. An empty cell gives
+      // the type's default: false, 0, NaN or DateTime.MinValue.
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn is bool)
+        while (myReturn != null)
         {
-          return (bool)myReturn;
+          return Convert.ToBoolean(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -435,9 +435,9 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn is byte)
+        while (myReturn != null)
         {
-          return (byte)myReturn;
+          return Convert.ToByte(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -456,9 +456,9 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn is char)
+        while (myReturn != null)
         {
-          return (char)myReturn;
+          return Convert.ToChar(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -475,11 +475,11 @@ namespace garbeRen.classes.documents.handlers
     public override DateTime GetDateTime(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is DateTime)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (DateTime)myReturn;
+          return Convert.ToDateTime(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -496,11 +496,11 @@ namespace garbeRen.classes.documents.handlers
     public override decimal GetDecimal(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is decimal)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (decimal)myReturn;
+          return Convert.ToDecimal(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -517,16 +517,15 @@ namespace garbeRen.classes.documents.handlers
     public override double GetDouble(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is double)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (double)myReturn;
+          return Convert.ToDouble(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
-      // A mismatch or empty cell gives NaN here rather than 0, so callers can tell it apart from a
-      // real zero.
+      // An empty cell gives NaN here rather than 0, so callers can tell it apart from a real zero.
       return double.NaN;
     }
 
@@ -540,11 +539,11 @@ namespace garbeRen.classes.documents.handlers
     public override float GetFloat(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is float)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (float)myReturn;
+          return Convert.ToSingle(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -561,11 +560,11 @@ namespace garbeRen.classes.documents.handlers
     public override short GetInt16(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is short)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (short)myReturn;
+          return Convert.ToInt16(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -582,11 +581,11 @@ namespace garbeRen.classes.documents.handlers
     public override int GetInt32(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is int)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (int)myReturn;
+          return Convert.ToInt32(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -603,11 +602,11 @@ namespace garbeRen.classes.documents.handlers
     public override long GetInt64(int aOrdinal)
     {
       object myReturn = this[aOrdinal];
-      while (myReturn is long)
+      while (myReturn != null)
       {
         while (myReturn != null)
         {
-          return (long)myReturn;
+          return Convert.ToInt64(myReturn, CultureInfo.InvariantCulture);
         }
         break;
       }
@@ -828,9 +827,8 @@ namespace garbeRen.classes.documents.handlers
         ObjectAttribute myAttributeSel = mySchemaTextTable.GetDataFieldWithIndex(aOrdinal);
         while (myAttributeSel != null)
         {
-          // The Guid is built from the schema attribute's Id, not from the cell content, so every
-          // row gives the same value for a column.
-          return new System.Guid(myAttributeSel.Id);
+          // The Guid is parsed from the cell content of the schema attribute's column.
+          return new System.Guid(this[aOrdinal].ToString());
         }
         break;
       }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Globalization;
 
 using raldelio.data.repository;
 using raldelio.system.tracking;
@@ -372,16 +373,15 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// These typed getters return the raw field, which the indexer only ever gives as a string.
-        /// Every type check except the string getter therefore fails, and the type's default is
-        /// returned.
+        /// These typed getters parse the raw field, which the indexer only ever gives as a string,
+        /// in the invariant culture. A missing field gives the type's default.
         /// </summary>
         public override bool GetBoolean(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is Boolean)
+            if (objectValue != null)
             {
-                return (Boolean)objectValue;
+                return Convert.ToBoolean(objectValue, CultureInfo.InvariantCulture);
             }
             return false;
         }
@@ -389,9 +389,9 @@ namespace garbeRen.classes.documents.handlers
         public override byte GetByte(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is byte)
+            if (objectValue != null)
             {
-                return (byte)objectValue;
+                return Convert.ToByte(objectValue, CultureInfo.InvariantCulture);
             }
             return (byte)0;
         }
@@ -399,9 +399,9 @@ namespace garbeRen.classes.documents.handlers
         public override char GetChar(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is Char)
+            if (objectValue != null)
             {
-                return (Char)objectValue;
+                return Convert.ToChar(objectValue, CultureInfo.InvariantCulture);
             }
             return (Char)0;
         }
@@ -409,9 +409,9 @@ namespace garbeRen.classes.documents.handlers
         public override DateTime GetDateTime(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is DateTime)
+            if (objectValue != null)
             {
-                return (DateTime)objectValue;
+                return Convert.ToDateTime(objectValue, CultureInfo.InvariantCulture);
             }
             return new DateTime();
         }
@@ -419,9 +419,9 @@ namespace garbeRen.classes.documents.handlers
         public override decimal GetDecimal(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is decimal)
+            if (objectValue != null)
             {
-                return (decimal)objectValue;
+                return Convert.ToDecimal(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -429,9 +429,9 @@ namespace garbeRen.classes.documents.handlers
         public override double GetDouble(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is double)
+            if (objectValue != null)
             {
-                return (double)objectValue;
+                return Convert.ToDouble(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -439,9 +439,9 @@ namespace garbeRen.classes.documents.handlers
         public override float GetFloat(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is float)
+            if (objectValue != null)
             {
-                return (Int16)objectValue;
+                return Convert.ToSingle(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -449,9 +449,9 @@ namespace garbeRen.classes.documents.handlers
         public override Int16 GetInt16(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is Int16)
+            if (objectValue != null)
             {
-                return (Int16)objectValue;
+                return Convert.ToInt16(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -459,9 +459,9 @@ namespace garbeRen.classes.documents.handlers
         public override Int32 GetInt32(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is Int32)
+            if (objectValue != null)
             {
-                return (Int32)objectValue;
+                return Convert.ToInt32(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -469,9 +469,9 @@ namespace garbeRen.classes.documents.handlers
         public override Int64 GetInt64(int aOrdinal)
         {
             object objectValue = this[aOrdinal];
-            if (objectValue != null && objectValue is Int64)
+            if (objectValue != null)
             {
-                return (Int64)objectValue;
+                return Convert.ToInt64(objectValue, CultureInfo.InvariantCulture);
             }
             return 0;
         }
@@ -707,8 +707,7 @@ namespace garbeRen.classes.documents.handlers
         }
 
         /// <summary>
-        /// Builds the Guid from the schema field's Id, not from the row value. No matching field
-        /// gives Guid.Empty.
+        /// Parses the row value of a schema field. No matching field gives Guid.Empty.
         /// </summary>
         public override System.Guid GetGuid(int aOrdinal)
         {
@@ -717,7 +716,7 @@ namespace garbeRen.classes.documents.handlers
                 ObjectAttribute oa = myDocumentSchema.GetDataFieldWithIndex(aOrdinal);
                 if (oa != null)
                 {
-                    return new System.Guid(oa.Id);
+                    return new System.Guid(this[aOrdinal].ToString());
                 }
             }
             return new System.Guid();
