@@ -414,11 +414,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToBoolean(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToBoolean(myReturn, CultureInfo.InvariantCulture);
       }
       return false;
     }
@@ -435,11 +431,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToByte(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToByte(myReturn, CultureInfo.InvariantCulture);
       }
       return (byte) 0;
     }
@@ -456,11 +448,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToChar(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToChar(myReturn, CultureInfo.InvariantCulture);
       }
       return (char)0;
     }
@@ -477,11 +465,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToDateTime(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToDateTime(myReturn, CultureInfo.InvariantCulture);
       }
       return new DateTime();
     }
@@ -498,11 +482,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToDecimal(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToDecimal(myReturn, CultureInfo.InvariantCulture);
       }
       return 0;
     }
@@ -519,11 +499,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToDouble(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToDouble(myReturn, CultureInfo.InvariantCulture);
       }
       // An empty cell gives NaN here rather than 0, so callers can tell it apart from a real zero.
       return double.NaN;
@@ -541,11 +517,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToSingle(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToSingle(myReturn, CultureInfo.InvariantCulture);
       }
       return float.NaN;
     }
@@ -562,11 +534,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToInt16(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToInt16(myReturn, CultureInfo.InvariantCulture);
       }
       return (short)0;
     }
@@ -583,11 +551,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToInt32(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToInt32(myReturn, CultureInfo.InvariantCulture);
       }
       return 0;
     }
@@ -604,11 +568,7 @@ namespace garbeRen.classes.documents.handlers
       object myReturn = this[aOrdinal];
       while (myReturn != null)
       {
-        while (myReturn != null)
-        {
-          return Convert.ToInt64(myReturn, CultureInfo.InvariantCulture);
-        }
-        break;
+        return Convert.ToInt64(myReturn, CultureInfo.InvariantCulture);
       }
       return 0;
     }
